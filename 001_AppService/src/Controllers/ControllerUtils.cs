@@ -1,0 +1,76 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Mvc;
+
+namespace AppService.Controllers
+{
+    public static partial class ControllerUtils
+    {
+        /// <summary>
+        /// Returns true and a 409 result when the device is not in the required mode; callers
+        /// return the conflict as is. The error cause follows the required mode: Rx yields
+        /// NotAllowedInRxMode, anything else NotAllowedInTxMode.
+        /// </summary>
+        public static bool CheckForConflictWithDeviceMode(IDevicePublicDataAdapter adapter, OperationalMode requiredMode, [NotNullWhen(true)] out ConflictObjectResult? conflict)
+        {
+            if (adapter.OperationalModeStatus == requiredMode)
+            {
+                conflict = null;
+                return false;
+            }
+
+            conflict = new ConflictObjectResult(
+                           new LocalErrorResponseStatus()
+                           {
+                               ErrorCause = requiredMode == OperationalMode.Rx ? ErrorCause.NotAllowedInRxMode : ErrorCause.NotAllowedInTxMode, 
+                               Message = $"Operation invalid on {adapter.OperationalModeStatus}."
+                           });
+
+            return true;
+        }
+        
+        /// <summary>
+        /// Four octets from 0 to 255 without leading zeros; the optional dot plus word boundary
+        /// means a trailing dot is accepted, as in "10.0.0.1.".
+        /// </summary>
+        [GeneratedRegex(@"^((25[0-5]|(2[0-4]|1\d|[1-9]|)\d)\.?\b){4}$")]
+        private static partial Regex Ipv4Regex();
+        
+        /// <summary>
+        /// Accepts only eight full groups, or one to six groups, "::" and a final group; forms such
+        /// as "::1" or "fe80::" do not match.
+        /// </summary>
+        [GeneratedRegex(@"^((([0-9A-Fa-f]{1,4}:){1,6}:)|(([0-9A-Fa-f]{1,4}:){7}))([0-9A-Fa-f]{1,4})$")]
+        private static partial Regex Ipv6Regex();
+
+        /// <summary>
+        /// Whole name is limited to 253 characters; each label is 1 to 63 characters and cannot
+        /// begin or end with a hyphen.
+        /// </summary>
+        [GeneratedRegex(@"^(?=.{1,253}$)(([a-zA-Z0-9]|[a-zA-Z0-9][a-zA-Z0-9\-]{0,61}[a-zA-Z0-9])\.)*([A-Za-z0-9]|[A-Za-z0-9][A-Za-z0-9\-]{0,61}[A-Za-z0-9])$")]
+        private static partial Regex HostnameRegex();
+
+        [GeneratedRegex(@"^(128|192|224|240|248|252|254|255)\.0\.0\.0$|^255\.(0|128|192|224|240|248|252|254|255)\.0\.0$|^255\.255\.(0|128|192|224|240|248|252|254|255)\.0$|^255\.255\.255\.(0|128|192|224|240|248|252|254|255)$|^255\.255\.255\.255$")]
+        private static partial Regex Ipv4NetmaskRegex();
+
+        public static bool ValidateIPv4(string ipAddress)
+        {
+            return Ipv4Regex().Match(ipAddress).Success;
+        }
+
+        public static bool ValidateIPv6(string ipAddress)
+        {
+            return Ipv6Regex().Match(ipAddress).Success;
+        }
+
+        public static bool ValidateHostname(string hostname)
+        {
+            return HostnameRegex().Match(hostname).Success;
+        }
+
+        public static bool ValidateIpv4Netmask(string ipAddress)
+        {
+            return Ipv4NetmaskRegex().IsMatch(ipAddress);
+        }
+    }
+}

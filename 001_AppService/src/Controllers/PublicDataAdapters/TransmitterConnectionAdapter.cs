@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Threading.Tasks;
+using AppService.Connection;
+using AutoMapper;
+using FrameworkExt;
+using InternalTypes.Device;
+using Microsoft.Extensions.Logging;
+using SignalR.Events;
+using ConnectionSharingSettings = LocalService.Controllers.PublicModel.Connection.ConnectionSharingSettings;
+
+namespace AppService.Controllers.PublicDataAdapters
+{
+    public partial class TransmitterConnectionAdapter : ITransmitterConnectionAdapter, IPublicDataEventSource
+    {
+        private static string AdapterTag => "[Adapter/Settings/TxConnection]";
+
+        private readonly ILogger logger;
+        private readonly IMapper mapper;
+        private readonly ITransmitterConnectionManager transmitterConnectionManager;
+        private readonly object adapterLock = new();
+
+        public TransmitterConnectionAdapter(ILogger<TransmitterConnectionAdapter> logger, IMapper mapper, ITransmitterConnectionManager transmitterConnectionManager)
+        {
+            this.logger = logger;
+            this.mapper = mapper;
+            this.transmitterConnectionManager = transmitterConnectionManager;
+            this.transmitterConnectionManager.InternalDataChanged += this.InternalDataChangedHandler;
+            this.InitCache();
+            this.logger.LogInformation("{AdapterTag} Finished initialization.", AdapterTag);
+        }
+
+        public event EventHandler<EventArgs<(DataOperation Op, object? data)>>? PublicDataChanged;
+
+        /// <summary>
+        /// Starts as Exclusive, and InitCache replaces it with the manager's value during
+        /// construction.
+        /// </summary>
+        public ConnectionSharingSettings? ConnectionSharingSettings { get; private set; } = new()
+        {
+            Mode = LocalService.Controllers.PublicModel.Connection.ConnectionSharingMode.Exclusive,
+        };
+
+        public List<Model.ConnectedDevice> AllConnectedDevices
+        {
+            get
+            {
+                lock (this.adapterLock)
+                {
+                    return this.allConnectedDevices;
+                }
+            }
+        }
+
+        private List<Model.ConnectedDevice> allConnectedDevices = new();
+
+        public Task<OperationOutcome> SetConnectionSharingSettingsAsync(ConnectionSharingSettings? newSettings)
+        {
+            // newSettings is dereferenced here without a null check, and only Mode is passed on to
+            // the manager.
+            return this.transmitterConnectionManager.SetConnectionSharingAsync(this.mapper.Map<InternalTypes.Device.ConnectionSharing>(newSettings.Mode));
+        }
+
+        private void InitCache()
+        {
+            lock (this.adapterLock)
+            {
+                this.ConnectionSharingSettings = new ConnectionSharingSettings
+                {
+                    Mode = this.mapper.Map<LocalService.Controllers.PublicModel.Connection.ConnectionSharingMode>(this.transmitterConnectionManager.ConnectionSharing)
+                };
+                this.allConnectedDevices = this.mapper.Map<List<Model.ConnectedDevice>>(this.transmitterConnectionManager.AllConnectedDevices);
+            }
+        }
+
+        private void InternalDataChangedHandler(object? sender, EventArgs<(DataOperation Op, object? data)> args)
+        {
+            var (op, data) = args.Value;
+            if (data == null)
+            {
+                this.logger.LogWarning("{AdapterTag} Couldn't update public data: args was null.", AdapterTag);
+                return;
+            }
+
+            // Remove is rejected here, so UpdatePublicData only ever receives additions or
+            // modifications.
+            if (op == DataOperation.Remove)
+            {
+                this.logger.LogWarning("{AdapterTag} Remove operation is not expected.", AdapterTag);
+                return;
+            }
+
+            this.UpdatePublicData(data);
+
+            switch (data)
+            {
+                case InternalTypes.Device.ConnectionSharing:
+                    {
+                        this.PublicDataChanged?.Invoke(
+                            this,
+                            new EventArgs<(DataOperation Op, object? data)>(
+                                (op, this.ConnectionSharingSettings)));
+                        break;
+                    }
+                case List<InternalTypes.Streaming.ConnectedDevice>:
+                    {
+                        this.PublicDataChanged?.Invoke(
+                            this,
+                            new EventArgs<(DataOperation Op, object? data)>(
+                                (op, ("status.connection.devices", this.allConnectedDevices))));
+                        break;
+                    }
+            }
+        }
+    }
+}

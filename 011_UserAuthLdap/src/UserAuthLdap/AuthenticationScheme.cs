@@ -1,0 +1,6 @@
+namespace UserAuthLdap;
+
+public class AuthenticationScheme
+{
+    public const string LdapScheme = "ldap";
+}

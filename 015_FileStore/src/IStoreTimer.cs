@@ -1,0 +1,6 @@
+namespace FileStore;
+
+public interface IStoreTimer
+{
+    void Reset();
+}
