@@ -1,4 +1,3 @@
-using EdidParser.ModeTables.Standard;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;

@@ -309,7 +309,7 @@ namespace EdidParser
     /// </summary>
     public static bool IsSupported(uint bufferSize, ref byte[] buffer)
     {
-      if (bufferSize < EDID_BLOCK_SIZE)
+      if (bufferSize < ExtDefaultSize)
       {
         return false;
       }
@@ -318,7 +318,7 @@ namespace EdidParser
         return false;
       }
 
-      if (buffer[(byte)EBaseOffset.Tag] != (byte)EType.DisplayID)
+      if (buffer[(byte)EExtension_Offsets.Tag] != (byte)EType.DisplayID)
       {
         return false;
       }
@@ -337,7 +337,7 @@ namespace EdidParser
       // Check DisplayID length
       var lenTotalDataBlock = (uint)(buffer[(byte)Dis_Off.ExtLength] + DisplayIDMandatorySize);
       // The declared section must fit in the block, leaving two bytes spare.
-      if (lenTotalDataBlock > EDID_BLOCK_SIZE - 2)
+      if (lenTotalDataBlock > ExtDefaultSize - 2)
       {
         return false;
       }
