@@ -15,5 +15,23 @@ public enum LdapError
     NullConnection = 7,
     TokenNotFound = 8,
     ExpiredConnection = 9,
-    CertificateValidationFailed = 10
+    CertificateValidationFailed = 10,
+
+    /// <summary>
+    /// Names under which UserAuthLdap and AuthService read the results above.
+    /// </summary>
+    NoError = None,
+    ConnectionTokenNotFound = TokenNotFound,
+    ServerCertificateValidationFailed = CertificateValidationFailed,
+
+    /// <summary>
+    /// The server refused the bind: wrong user name or password.
+    /// </summary>
+    AccessDenied = ServerBindingError,
+
+    /// <summary>
+    /// No server could be reached; UserAuthLdap then falls back to its cached login.
+    /// </summary>
+    ServerDown = ServerConnectionError,
+    AuthenticationFailed = 11
 }
