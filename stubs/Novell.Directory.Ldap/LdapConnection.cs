@@ -6,9 +6,13 @@
 //   caller's callback (System.DirectoryServices.Protocols opens its socket only at the first request
 //   and does not call such a callback on Linux). libldap then checks the certificate again with its
 //   own trust (LDAPTLS_CACERT, /etc/ldap/ldap.conf).
-// - Active Directory takes "user@domain" and "DOMAIN\user" as bind names; a server that refuses them
-//   as no DN gets the DN of that account, looked up anonymously by userPrincipalName/sAMAccountName.
-// - Errors come as LdapException with the LDAP result code; search errors are raised by Next().
+// - Active Directory takes "user@domain" and "DOMAIN\user" as bind names, other servers want a DN: such
+//   a name is first looked up anonymously (userPrincipalName, sAMAccountName) and the DN found is
+//   bound; without one the name goes as it is.
+// - Entry DNs come back as Active Directory writes them, "CN=...,OU=...,DC=..." (013 matches "^CN=");
+//   OpenLDAP writes the attribute types in lower case.
+// - Errors come as LdapException with the LDAP result code (80 where System.DirectoryServices.Protocols
+//   gives none); search errors are raised by Next(), as is each referral not followed.
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -55,8 +59,7 @@ public class LdapConnection : IDisposable
 {
     public const int ScopeSub = 2;
 
-    internal const int ServerDown = 81;
-    private const int InvalidDnSyntax = 34;
+    private const int ServerDown = 81;
     private const int SslHandshakeFailed = 113;
 
     private readonly LdapConnectionOptions options;
@@ -68,6 +71,7 @@ public class LdapConnection : IDisposable
         this.options = options;
     }
 
+    /// <summary>The connection's defaults; each Search here brings its own.</summary>
     public LdapSearchConstraints Constraints { get; } = new();
 
     /// <summary>Milliseconds; 0 for the system's own limit.</summary>
@@ -115,15 +119,8 @@ public class LdapConnection : IDisposable
     public void Bind(string dn, string passwd)
     {
         var bound = Connected();
-        try
-        {
-            Call(() => bound.Bind(new NetworkCredential(dn, passwd)));
-        }
-        catch (LdapException e) when (e.ResultCode == InvalidDnSyntax && FindAccountDn(dn) is { } accountDn)
-        {
-            Call(() => bound.Bind(new NetworkCredential(accountDn, passwd)));
-        }
-
+        string name = dn.Contains('=') ? dn : FindAccountDn(dn) ?? dn;
+        Call(() => bound.Bind(new NetworkCredential(name, passwd)));
         Bound = true;
     }
 
@@ -137,7 +134,7 @@ public class LdapConnection : IDisposable
             request.TimeLimit = TimeSpan.FromMilliseconds(cons.ServerTimeLimit);
         }
 
-        var errors = new List<object>();
+        LdapException? error = null;
         Sds.SearchResponse? response = null;
         try
         {
@@ -148,11 +145,11 @@ public class LdapConnection : IDisposable
         catch (Sds.DirectoryOperationException e)
         {
             response = e.Response as Sds.SearchResponse;
-            errors.Add(ToLdapException(e));
+            error = ToLdapException(e);
         }
         catch (Sds.LdapException e)
         {
-            errors.Add(ToLdapException(e));
+            error = ToLdapException(e);
         }
 
         // Entries first, then one error for each referral not followed, then the search's own error.
@@ -161,7 +158,7 @@ public class LdapConnection : IDisposable
         {
             foreach (Sds.SearchResultEntry entry in response.Entries)
             {
-                items.Add(new LdapEntry(AdStyleDn(entry.DistinguishedName), ReadAttributes(entry, attrs)));
+                items.Add(new LdapEntry(AdStyleDn(entry.DistinguishedName), ReadAttributes(entry)));
             }
 
             foreach (Sds.SearchResultReference reference in response.References)
@@ -170,7 +167,11 @@ public class LdapConnection : IDisposable
             }
         }
 
-        items.AddRange(errors);
+        if (error != null)
+        {
+            items.Add(error);
+        }
+
         return new LdapSearchResults(items);
     }
 
@@ -187,11 +188,9 @@ public class LdapConnection : IDisposable
         GC.SuppressFinalize(this);
     }
 
-    internal static LdapException ToLdapException(Sds.DirectoryException exception) => exception switch
+    private static LdapException ToLdapException(Sds.DirectoryException exception) => exception switch
     {
         Sds.DirectoryOperationException e => new LdapException((int?)e.Response?.ResultCode ?? 80, e.Message),
-        // libldap reports a lost or refused connection as -1, a failed connect as -11.
-        Sds.LdapException { ErrorCode: -1 or -11 } e => new LdapException(ServerDown, e.Message),
         Sds.LdapException e => new LdapException(e.ErrorCode, e.Message),
         _ => new LdapException(80, exception.Message),
     };
@@ -200,14 +199,12 @@ public class LdapConnection : IDisposable
     private static string AdStyleDn(string dn) =>
         Regex.Replace(dn, @"(^|(?<!\\),)\s*([A-Za-z][A-Za-z0-9-]*)=", m => m.Groups[1].Value + m.Groups[2].Value.ToUpperInvariant() + "=");
 
-    private static List<LdapAttribute> ReadAttributes(Sds.SearchResultEntry entry, string[] requested)
+    private static List<LdapAttribute> ReadAttributes(Sds.SearchResultEntry entry)
     {
         var attributes = new List<LdapAttribute>();
         foreach (Sds.DirectoryAttribute attribute in entry.Attributes.Values)
         {
-            // The name as the caller asked for it (System.DirectoryServices.Protocols lower-cases it).
-            string name = requested.FirstOrDefault(r => r.Equals(attribute.Name, StringComparison.OrdinalIgnoreCase)) ?? attribute.Name;
-            attributes.Add(new LdapAttribute(name, (string[])attribute.GetValues(typeof(string))));
+            attributes.Add(new LdapAttribute(attribute.Name, (string[])attribute.GetValues(typeof(string))));
         }
 
         return attributes;
@@ -234,7 +231,6 @@ public class LdapConnection : IDisposable
         var opened = new Sds.LdapConnection(server, null, authType) { AutoBind = false };
         opened.SessionOptions.ProtocolVersion = 3;
         opened.SessionOptions.SecureSocketLayer = options.Ssl;
-        opened.SessionOptions.ReferralChasing = Constraints.ReferralFollowing ? Sds.ReferralChasingOptions.All : Sds.ReferralChasingOptions.None;
         if (ConnectionTimeout > 0)
         {
             opened.Timeout = TimeSpan.FromMilliseconds(ConnectionTimeout);
@@ -245,11 +241,6 @@ public class LdapConnection : IDisposable
 
     private string? FindAccountDn(string name)
     {
-        if (name.Contains('='))
-        {
-            return null;
-        }
-
         string[] downLevel = name.Split('\\');
         string filter = downLevel.Length == 2
             ? $"(sAMAccountName={EscapeFilterValue(downLevel[1])})"
@@ -273,7 +264,7 @@ public class LdapConnection : IDisposable
         }
         catch (Sds.DirectoryException)
         {
-            // No anonymous look-up here: the bind error stands.
+            // No anonymous look-up on this server: the name goes as it is.
         }
 
         return null;
