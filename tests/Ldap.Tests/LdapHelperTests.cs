@@ -91,7 +91,7 @@ public class LdapHelperTests
     }
 
     [Fact]
-    public void UntrustedServerCertificate_IsACertificateError()
+    public async Task UntrustedServerCertificate_IsACertificateError()
     {
         using var key = RSA.Create(2048);
         using var certificate = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
@@ -107,7 +107,7 @@ public class LdapHelperTests
         });
 
         Assert.Equal(LdapError.CertificateValidationFailed, ConnectThroughPort(((IPEndPoint)listener.LocalEndpoint).Port));
-        server.Wait(TimeSpan.FromSeconds(10));
+        await server.WaitAsync(TimeSpan.FromSeconds(10));
         listener.Stop();
     }
 
