@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Throwaway OpenLDAP server for the Ldap tests (test fixture, not part of the device).
 #   eval "$(bash .ci/slapd.sh start)"   # starts it and prints the variables the tests read
+#                                       # (also in $LDAP_TEST_DIR/env)
 #   bash .ci/slapd.sh stop
 # Its own folder ($LDAP_TEST_DIR, default $TMPDIR/avdevice-slapd), its own slapd.conf, a test CA,
 # LDAPS on 127.0.0.1:$LDAP_TEST_PORT (default 6360) only. Nothing of the machine's slapd setup is
@@ -114,9 +115,10 @@ EOF
 
   slapadd -f slapd.conf -l data.ldif >/dev/null
   slapd -f slapd.conf -h "ldaps://127.0.0.1:$PORT/"
-  for _ in $(seq 50); do
+  for try in $(seq 50); do
     LDAPTLS_CACERT="$DIR/ca.crt" ldapsearch -x -LLL -H "ldaps://localhost:$PORT" -b "DC=localhost" \
       -s base dn >/dev/null 2>&1 && break
+    [ "$try" -lt 50 ] || { echo "slapd does not answer on port $PORT" >&2; exit 1; }
     sleep 0.2
   done
 
