@@ -70,11 +70,11 @@ namespace AppService.Managers
                 TPriority typedItem = (TPriority)(object)item;
                 switch (item)
                 {
-                    case CommonInformationPriority.CommonArea:
+                    case CommonInformationPriority.Initialization:
                         InitializePriorityLists(typedItem, capacity: 1);
                         break;
 
-                    case CommonInformationPriority.Installation:
+                    case CommonInformationPriority.NetworkChange:
                         InitializePriorityLists(typedItem, capacity: 1);
                         break;
 

@@ -34,17 +34,17 @@ namespace AppService.Managers
                     case DeviceEventsPriority.InitializationRetry:
                         // Retries are paced: initialization 100 ms apart, server update retries
                         // one minute apart, list and network changes one second apart.
-                        InitializePriorityLists(item, capacity: 1, delta: TimeSpan.FromMilliseconds(100d));
+                        InitializePriorityLists(item, capacity: 1, quietDuration: TimeSpan.FromMilliseconds(100d));
                         break;
 
                     case DeviceEventsPriority.UpdateConnectedServerRetry:
-                        InitializePriorityLists(item, capacity: 1, delta: TimeSpan.FromMinutes(1d));
+                        InitializePriorityLists(item, capacity: 1, quietDuration: TimeSpan.FromMinutes(1d));
                         break;
                     case DeviceEventsPriority.DiscoveryServerListChanged:
-                        InitializePriorityLists(item, capacity: 1, delta: TimeSpan.FromSeconds(1d));
+                        InitializePriorityLists(item, capacity: 1, quietDuration: TimeSpan.FromSeconds(1d));
                         break;
                     case DeviceEventsPriority.NetworkStateChanged:
-                        InitializePriorityLists(item, capacity: 1, delta: TimeSpan.FromSeconds(1d));
+                        InitializePriorityLists(item, capacity: 1, quietDuration: TimeSpan.FromSeconds(1d));
                         break;
                     case DeviceEventsPriority.NodeStatusChange:
                         InitializePriorityLists(item, capacity: 1);
@@ -66,7 +66,7 @@ namespace AppService.Managers
         }
         #endregion
 
-        protected override ReactiveQueueEntry<ManagerEntry<OperationOutcome>> DequeueItem((DeviceEventsPriority priority, int capacity) item)
+        protected override ReactiveQueueEntry<ManagerEntry<OperationOutcome>> DequeueItem((DeviceEventsPriority Priority, int Index) item)
         {
             // Dequeue runs under QueueLock so it cannot interleave with other operations on the
             // queue that take the same lock.

@@ -141,5 +141,23 @@ namespace AppService.Managers
 
         protected ILogger Logger { get; private set; }
         #endregion
+
+        #region Logging
+
+        /// <summary>
+        /// Writes a warning with a message template and its arguments.
+        /// </summary>
+        protected void LogWarning(string message, params object[] args) => Logger.LogWarning(message, args);
+
+        /// <summary>
+        /// Writes an information message with a message template and its arguments.
+        /// </summary>
+        protected void LogInformation(string message, params object[] args) => Logger.LogInformation(message, args);
+
+        /// <summary>
+        /// Writes an error with a message template and its arguments.
+        /// </summary>
+        protected void LogError(string message, params object[] args) => Logger.LogError(message, args);
+        #endregion
     }
 }

@@ -20,7 +20,7 @@ namespace AppService.Managers
 
         #region Configuration
         /// <summary>
-        /// Initialization holds one entry and status updates hold up to three.
+        /// Network changes hold one entry and status updates hold up to three.
         /// </summary>
         protected override void InitializeValueTypes()
         {
@@ -28,7 +28,7 @@ namespace AppService.Managers
             {
                 switch (item)
                 {
-                    case NetworkStatusPriority.Initialization:
+                    case NetworkStatusPriority.NetworkChange:
                         InitializePriorityLists(item, capacity: 1);
                         break;
 
@@ -44,7 +44,7 @@ namespace AppService.Managers
         }
         #endregion
 
-        protected override ReactiveQueueEntry<ManagerEntry<OperationOutcome>> DequeueItem((NetworkStatusPriority priority, int capacity) item)
+        protected override ReactiveQueueEntry<ManagerEntry<OperationOutcome>> DequeueItem((NetworkStatusPriority Priority, int Index) item)
         {
             // QueueLock serialises dequeuing against other operations on the queue that take the
             // same lock.

@@ -702,7 +702,7 @@ namespace AppService.Managers
                     int remainingEntriesInPriorityQueue = Queue[priority]?.Count ?? 0;
                     if (remainingEntriesInPriorityQueue != 0)
                     {
-                        entry.Values = new(remainingEntriesInPriorityQueue);
+                        entry.Values = new List<TEntry>(remainingEntriesInPriorityQueue);
                     }
 
                     // Iterates from the end so that removing index i does not shift the positions

@@ -2,7 +2,6 @@ namespace AppService.Managers
 {
     using System;
     using Microsoft.Extensions.Logging;
-    using AppService.Settings.Rx;
 
     /// <summary>
     /// Implements the KeepAlive management queue.
@@ -27,15 +26,15 @@ namespace AppService.Managers
             {
                 switch (typeValue)
                 {
-                    case RxConnectionEventsPriority.High:
-                        // High gets two lists while the other priorities get one; the second
-                        // argument sets how many lists a priority owns.
+                    case RxConnectionEventsPriority.KeepAliveCleanUp:
+                        // Keep-alive clean-up holds two entries while the other priorities hold
+                        // one; the second argument is the list capacity.
                         this.InitializePriorityLists(typeValue, 2);
                         break;
 
-                    case RxConnectionEventsPriority.Medium:
-                    case RxConnectionEventsPriority.ConnectionStatus:
-                    case RxConnectionEventsPriority.Low:
+                    case RxConnectionEventsPriority.ConnectionAction:
+                    case RxConnectionEventsPriority.AutoConnect:
+                    case RxConnectionEventsPriority.PeriodicProcessing:
                         this.InitializePriorityLists(typeValue, 1);
                         break;
 
@@ -47,7 +46,7 @@ namespace AppService.Managers
         }
 
         /// <inheritdoc />
-        protected override ReactiveQueueEntry<ManagerEntry<InternalTypes.Device.OperationOutcome>> DequeueItem((RxConnectionEventsPriority, int Idx) item)
+        protected override ReactiveQueueEntry<ManagerEntry<InternalTypes.Device.OperationOutcome>> DequeueItem((RxConnectionEventsPriority Priority, int Index) item)
         {
             // Dequeuing is serialized on the queue lock so concurrent consumers cannot take the
             // same item.

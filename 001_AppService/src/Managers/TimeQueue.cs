@@ -2,7 +2,6 @@ namespace AppService.Managers
 {
     using System;
     using Microsoft.Extensions.Logging;
-    using AppService.Settings.Rx;
 
     /// <summary>
     /// Queue responsible for time-based processing.
@@ -26,9 +25,9 @@ namespace AppService.Managers
             {
                 switch (typeValue)
                 {
-                    case TimePriority.High:
-                    case TimePriority.Low:
-                        // High and Low each get a single list.
+                    case TimePriority.PtpStatus:
+                    case TimePriority.SettingsChange:
+                        // PTP status and settings changes each get a single-entry list.
                         this.InitializePriorityLists(typeValue, 1);
                         break;
 
