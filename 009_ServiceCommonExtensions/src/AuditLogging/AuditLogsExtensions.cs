@@ -200,5 +200,32 @@ public static class AuditLogsExtensions
         logger.LogInformation("{Audit} Denied {Operation} to {SettingsName}, as requested by {Username} at {Origin} because {DenialCause}.", AuditTag, operation, settingsName, username, origin, info);
     }
 
+    // Auditing for created entities
+
+    /// <summary>
+    /// Logs a successful audit message for a created entity.
+    /// </summary>
+    /// <param name="logger">The logger instance.</param>
+    /// <param name="entityType">The kind of the created entity.</param>
+    /// <param name="entityName">The name of the created entity.</param>
+    /// <param name="username">The username of the user making the request.</param>
+    /// <param name="origin">The origin of the request.</param>
+    public static void LogCreatedEntityAuditMessage(this ILogger logger, string entityType, string entityName, string username, string origin)
+    {
+        logger.LogInformation("{Audit} {EntityType} '{EntityName}' has been successfully created by {UserName} at {Origin}.", AuditTag, entityType, entityName, username, origin);
+    }
+
+    /// <summary>
+    /// Logs a denial audit message for an entity that could not be created.
+    /// </summary>
+    /// <param name="logger">The logger instance.</param>
+    /// <param name="entityType">The kind of the entity.</param>
+    /// <param name="username">The username of the user making the request.</param>
+    /// <param name="origin">The origin of the request.</param>
+    public static void LogCreatedEntityDenialAuditMessage(this ILogger logger, string entityType, string username, string origin)
+    {
+        logger.LogInformation("{Audit} Denied creation of {EntityType}, as requested by {UserName} at {Origin}.", AuditTag, entityType, username, origin);
+    }
+
     #endregion
 }
