@@ -7,6 +7,7 @@ namespace InternalTypes.Device
     public enum ButtonLock
     {
         Locked = 1,
-        Unlocked = 2
+        Unlocked = 2,
+        UnlockPwChange = 3
     }
 }

@@ -2,12 +2,13 @@ namespace InternalTypes.Device
 {
 
     /// <summary>
-    /// Has no zero member, so default(ConnectionSharing) is not a named value.
+    /// default(ConnectionSharing) is Invalid.
     /// </summary>
     public enum ConnectionSharing
     {
         ShareAudioVideoUsb = 1,
         ShareAudioVideo = 2,
-        ShareNone = 3
+        ShareNone = 3,
+        Invalid = 0
     }
 }

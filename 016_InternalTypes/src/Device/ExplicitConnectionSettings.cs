@@ -143,7 +143,7 @@ namespace InternalTypes.Device
         /// Keeps one entry per connection, duplicates included, so a Uuid can appear more than
         /// once.
         /// </summary>
-        public override List<(TxStreamId streamId, VideoStreamOutputRegion videoStreamOutputRegion)> GetTransmitterVideoStreamsToConnect()
+        public override List<(TxStreamId, VideoStreamOutputRegion)> GetTransmitterVideoStreamsToConnect()
         {
             var list = new List<(TxStreamId, VideoStreamOutputRegion)>();    
             foreach (var connection in VideoConnections)
@@ -157,7 +157,7 @@ namespace InternalTypes.Device
         }
 
 
-        public override List<(TxStreamId streamId, StreamOutput streamOutput)> GetTransmitterAudioStreamsToConnect()
+        public override List<(TxStreamId, StreamOutput)> GetTransmitterAudioStreamsToConnect()
         {
             var list = new List<(TxStreamId, StreamOutput)>();
             foreach (var connection in AudioConnections)

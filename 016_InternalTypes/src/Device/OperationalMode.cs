@@ -10,9 +10,24 @@ namespace InternalTypes.Device
    public enum OperationalMode
    {
       /// <summary>
-      /// The enum has no zero member, so default(OperationalMode) is neither Rx nor Tx.
+      /// default(OperationalMode): not yet known, before the first status is read.
       /// </summary>
+      Idle = 0,
       Rx = 1,
-      Tx = 2
+      Tx = 2,
+      Transceiver = 3,
+      Ice = 4,
+      Stream = 5,
+      Switch = 6,
+      Primary = 7,
+      OutputB = 8,
+
+      /// <summary>
+      /// Other names of Rx and Tx, declared after them so ToString() still gives Rx and Tx.
+      /// </summary>
+      Receiver = Rx,
+      Reception = Rx,
+      Transmitter = Tx,
+      Transmission = Tx
    }
 }

@@ -9,9 +9,11 @@ namespace InternalTypes.Device
    public enum SfpModuleSpeed
    {
       /// <summary>
-      /// The enum has no zero member, so default(SfpModuleSpeed) matches neither speed.
+      /// default(SfpModuleSpeed) is Unknown, which matches neither speed.
       /// </summary>
       SFP_1GB = 1,
-      SFP_10GB = 2
+      SFP_10GB = 2,
+      Speed25G = 3,
+      Unknown = 0
    }
 }

@@ -34,6 +34,7 @@ namespace InternalTypes.Diagnostics
       TrustedEcdsaCertificateAlt1,
       TrustedEcdsaCertificateAlt2,
       TrustedEcdsaCertificateAlt3,
+      ServerCloudAuthPrivateKey0,
       /// <summary>
       /// This member is placed last so that its value, 29, is one more than the highest entry. Any
       /// new entry has to go before it to keep that true.

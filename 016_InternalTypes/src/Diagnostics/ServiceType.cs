@@ -17,6 +17,8 @@ namespace InternalTypes.Diagnostics
       NmosServer,
       NmosRegistryServer,
       HDCP,
+      ServiceWidevineAuth,
+      ServiceWsapiSettings,
       Last
 
    }

@@ -12,6 +12,9 @@ namespace InternalTypes.Discovery
       None = 0,
       Announcer = 1,
       Resolver = 2,
-      Both = Announcer | Resolver
+      Both = Announcer | Resolver,
+      Public = 4,
+      Private = 8,
+      LinkLocal = 16
    }
 }

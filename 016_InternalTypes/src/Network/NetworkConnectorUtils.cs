@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FrameworkExt;
 
 namespace InternalTypes.Network;
 
@@ -58,7 +57,7 @@ public static class NetworkConnectorUtils
     /// <summary>
     /// Builds a new list on each call. Unknown and unlisted connectors yield an empty list.
     /// </summary>
-    public static List<string> InternalNetworkConnectorToInterfaceId(NetworkConnector networkConnector)
+    public static List<string> InternalNetworkConnectorToInterfaceId(this NetworkConnector networkConnector)
     {
         List<string> id;
 
@@ -84,7 +83,7 @@ public static class NetworkConnectorUtils
         return id;
     }
 
-    public static int NetworkConnectorToConvertIpInterfaceIndex(NetworkConnector connector)
+    public static int NetworkConnectorToConvertIpInterfaceIndex(this NetworkConnector connector)
     {
         int index;
 
@@ -133,7 +132,7 @@ public static class NetworkConnectorUtils
         return isR5;
     }
 
-    public static bool IsNotR5InterfaceId(string interfaceId)
+    public static bool IsNotR5InterfaceId(this string interfaceId)
         => !IsR5InterfaceId(interfaceId);
 
 

@@ -22,7 +22,9 @@ namespace InternalTypes.Nmos
       V1_0,
       V1_1,
       V1_2,
-      V1_3
+      V1_3,
+      v1_2 = V1_2,
+      v1_3 = V1_3
    }
 
    /// <summary>
@@ -44,7 +46,9 @@ namespace InternalTypes.Nmos
    {
       Unknown = 0,
       Http = 1,
-      Https = 2
+      Https = 2,
+      http = Http,
+      https = Https
    }
 
    /// <summary>Specify means by which Node API endpoints are announced</summary>
@@ -55,7 +59,11 @@ namespace InternalTypes.Nmos
       /// </summary>
       None = 0,
       Mdns = 1,
-      DnsSd = 2
+      DnsSd = 2,
+      Manual = 3,
+      MulticastDns = Mdns,
+      Dns = DnsSd,
+      Unicast_DNS = DnsSd
    };  // end of NmosAnnouncementMethod
 
    /// <summary>Method used for NMOS Registry discovery</summary>
@@ -70,6 +78,8 @@ namespace InternalTypes.Nmos
       Mdns = 1,
       DnsSd = 2,
       Both = Mdns | DnsSd,
-      Manual = 4
+      Manual = 4,
+      SearchDomain = 8,
+      Invalid = 16
    }  // end of RegistryDiscoveryMethod
 }

@@ -12,12 +12,12 @@ namespace InternalTypes.Nmos
         public int? ManualQueryPort { get; init; }
 
         /// <summary>
-        /// Only DiscoveryMethod decides this; a NONE method means uninitialized, and manual address
+        /// Only DiscoveryMethod decides this; an Unknown method means uninitialized, and manual address
         /// and ports are never checked.
         /// </summary>
         public bool IsInitialized()
         {
-            return DiscoveryMethod != NmosRegistryDiscoveryMethod.NONE;
+            return DiscoveryMethod != NmosRegistryDiscoveryMethod.Unknown;
         }
     }
 }

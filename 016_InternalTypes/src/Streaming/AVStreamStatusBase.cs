@@ -1,5 +1,4 @@
 namespace InternalTypes.Streaming;
-using InternalTypes.Signal;
 using SignalR.Attributes;
 using System.Diagnostics.CodeAnalysis;
 

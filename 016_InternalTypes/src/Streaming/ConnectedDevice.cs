@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 // ReSharper disable CheckNamespace
 namespace InternalTypes.Streaming;
 

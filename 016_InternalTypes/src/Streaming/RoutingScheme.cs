@@ -6,6 +6,7 @@ namespace InternalTypes.Streaming
    public enum RoutingScheme
    {
       UnicastAuto = 1,
-      Multicast = 2
+      Multicast = 2,
+      RCast = 3
    }
 }

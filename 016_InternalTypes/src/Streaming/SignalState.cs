@@ -20,6 +20,7 @@ namespace InternalTypes.Streaming
       /// <summary>
       /// Cancelled/Blanked State
       /// </summary>
-      Blanked = 3
+      Blanked = 3,
+      Unknown = 4
    }
 }

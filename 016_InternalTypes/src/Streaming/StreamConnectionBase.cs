@@ -1,6 +1,3 @@
-using System;
-using System.Runtime.CompilerServices;
-
 
 // ReSharper disable CheckNamespace
 namespace InternalTypes.Streaming;

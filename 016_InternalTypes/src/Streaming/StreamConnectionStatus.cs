@@ -30,6 +30,10 @@ namespace InternalTypes.Streaming
       /// <summary>
       /// Disconnecting stream failed.
       /// </summary>
-      DisconnectionFailed = 6
+      DisconnectionFailed = 6,
+      ConfigurationFailed = 7,
+      Disabled = 8,
+      Enabled = 9,
+      Error = 10
    }
 }

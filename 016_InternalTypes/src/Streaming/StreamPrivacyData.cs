@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 
 // ReSharper disable CheckNamespace

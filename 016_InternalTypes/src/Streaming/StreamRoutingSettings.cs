@@ -1,5 +1,3 @@
-using System.Text.Json.Serialization;
-using FrameworkEx;
 using SignalR.Attributes;
 
 namespace InternalTypes.Streaming;

@@ -7,6 +7,7 @@ namespace InternalTypes.Streaming
    {
       Audio = 1,
       Video = 2,
-      Usb = 3
+      Usb = 3,
+      Type3gSdi = 4
    }
 }

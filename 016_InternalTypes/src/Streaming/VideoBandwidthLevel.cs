@@ -13,5 +13,15 @@ namespace InternalTypes.Streaming
       High10G = 5,
       Uncompressed = 6,
       Custom = 7,
+      Auto = 8,
+      Level_1 = 9,
+      Level_2 = 10,
+      Level_3 = 11,
+      Level_4 = 12,
+      Level_5 = 13,
+      Level_6 = 14,
+      Advanced = 15,
+      Advanced_3Gbps_HevcJ2K10 = 16,
+      Highest = 17,
    }
 }

@@ -1,4 +1,3 @@
-using InternalTypes.Signal;
 using SignalR.Attributes;
 
 namespace InternalTypes.Streaming;

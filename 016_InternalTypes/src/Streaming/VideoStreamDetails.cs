@@ -1,7 +1,3 @@
-using System.Numerics;
-using System.Text.Json.Serialization;
-using InternalTypes.Signal;
-
 namespace InternalTypes.Streaming;
 
 public record VideoStreamDetails : StreamDetails

@@ -8,6 +8,8 @@ namespace InternalTypes.VideoSettings
    {
       Unknown = 0,
       JPEGXS = 1,
-      ProAV = 2
+      ProAV = 2,
+      H264_HIGH_10 = 3,
+      H265 = 4
    }
 }

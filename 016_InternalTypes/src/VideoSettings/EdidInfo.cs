@@ -1,6 +1,5 @@
 namespace InternalTypes.VideoSettings;
 
-using InternalTypes.Properties;
 using SignalR.Attributes;
 using System.Diagnostics.CodeAnalysis;
 

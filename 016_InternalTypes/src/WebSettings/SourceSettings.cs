@@ -1,5 +1,4 @@
 namespace InternalTypes.WebSettings;
-using SignalR.Attributes;
 
 public record SourceSettings
 {

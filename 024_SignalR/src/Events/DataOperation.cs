@@ -1,8 +1,8 @@
 namespace SignalR.Events
 {
     /// <summary>
-    /// What happened to a published value. The upper-case and the removal names are other
-    /// spellings of one operation: a listener that tests for Delete also sees Remove.
+    /// What happened to a published value. Each name has its own value, so clients see the
+    /// name the source used.
     /// </summary>
     public enum DataOperation
     {
@@ -16,13 +16,12 @@ namespace SignalR.Events
         Modify,
         Set,
         Delete,
+        Remove,
         Clear,
         ApplyChanges,
         Ping,
-
-        UPDATE = Update,
-        Remove = Delete,
-        DELETE = Delete,
-        OBJECT_REMOVED = Delete,
+        UPDATE,
+        DELETE,
+        OBJECT_REMOVED,
     }
 }

@@ -6,7 +6,7 @@ namespace Discovery.LLMNR
     using System.Collections.Generic;
     using System.Linq;
 
-    internal class LinkLocalMulticastAnnouncerSettings : ILinkLocalMulticastAnnouncerSettings
+    public class LinkLocalMulticastAnnouncerSettings : ILinkLocalMulticastAnnouncerSettings, IDeviceDiscoveryClientSettings
     {
         private List<string> allowedNetworkInterfaceNames = new List<string>();
 
