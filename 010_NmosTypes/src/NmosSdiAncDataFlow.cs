@@ -17,7 +17,7 @@ public record NmosSdiAncDataFlow : NmosFlow
     /// Key is upper case unlike the others; record equality compares this list by reference, not by
     /// contents.
     /// </summary>
-    [JsonPropertyName("DID_SID")]
+    [JsonPropertyName("DID_SDID")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
     public List<NmosDataIdentificationWord>? DataIdentificationWords { get; set; }
 }
