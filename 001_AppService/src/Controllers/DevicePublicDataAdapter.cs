@@ -49,7 +49,7 @@ public class DevicePublicDataAdapter : IDevicePublicDataAdapter
 	private int volume = 50;
 	private bool muteStatus = false;
 
-	public event EventHandler<EventArgs<(DataOperation operationType, object? newValue)>>? PublicDataChanged;
+	public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
 	public OperationalMode OperationalModeSettings
 	{

@@ -23,7 +23,7 @@ public class DiagnosticsR5Adapter : IDiagnosticsR5Adapter
 	private R5DiagnosticStreamingData r5DiagnosticData = new R5DiagnosticStreamingData();
 	private R5OtherSettings r5OtherSettings = new R5OtherSettings();
 
-	public event EventHandler<EventArgs<(DataOperation operationType, object? newValue)>>? PublicDataChanged;
+	public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
 	public R5DiagnosticControlSettings R5DiagnosticControlSettings
 	{

@@ -43,7 +43,7 @@ namespace AppService.Controllers
 
         #region IAdapter implementation
 
-        public event EventHandler<EventArgs<(DataOperation op, object rawData)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object)>>? PublicDataChanged;
 
         #endregion IAdapter implementation
 

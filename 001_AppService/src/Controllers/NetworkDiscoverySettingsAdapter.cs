@@ -66,7 +66,7 @@ public class NetworkDiscoverySettingsAdapter : INetworkDiscoverySettingsAdapter,
 
     #region IAdapter implementation
 
-    public event EventHandler<EventArgs<(DataOperation op, object rawData)>>? PublicDataChanged;
+    public event EventHandler<EventArgs<(DataOperation, object)>>? PublicDataChanged;
 
     public NetworkDiscoverySettings LlmnrDiscoverySettings
     {

@@ -44,7 +44,7 @@ public class SourceSettingsAdapter : ISourceSettingsAdapter, IPublicDataEventSou
         logger.LogInformation("{AdapterTag} Finished initialization.", AdapterTag);
     }
 
-    public event EventHandler<EventArgs<(DataOperation Op, object? NewValue)>>? PublicDataChanged;
+    public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
     public SourceSettings DefaultSettings
     {

@@ -51,7 +51,7 @@ namespace AppService.Managers
         /// <summary>
         /// Raised without a lock, unlike Changed.
         /// </summary>
-        public event EventHandler<EventArgs<(DataOperation operation, object value)>> InternalDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object)>> InternalDataChanged;
 
         #endregion
 

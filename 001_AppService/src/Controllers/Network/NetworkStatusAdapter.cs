@@ -46,7 +46,7 @@ namespace AppService.Controllers.Network
         }
         
         /// <inheritdoc />
-        public event EventHandler<EventArgs<(DataOperation theEvent, object? args)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
         /// <inheritdoc />
         public NetworkStatus PublicNetworkStatus

@@ -36,7 +36,7 @@ namespace AppService.Controllers.PublicDataAdapters
             this.logger.LogInformation("{AdapterTag} Finished initialization.", AdapterTag);
         }
 
-        public event EventHandler<EventArgs<(DataOperation Op, object? data)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
         /// <summary>
         /// Returns the live dictionary without locking; it is filled once in InitCache and not

@@ -28,7 +28,7 @@ namespace AppService.Controllers.PublicDataAdapters
             this.certificatesManager.InternalDataChanged += HandleInternalDataChanged;
         }
 
-        public event EventHandler<EventArgs<(DataOperation Op, object? data)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
         public Dictionary<string, CertificateStatus> CertificateAuthorities
         {

@@ -35,7 +35,7 @@ namespace AppService.Controllers.PublicDataAdapters
             this.logger.LogInformation("{AdapterTag} Finished initialization.", AdapterTag);
         }
 
-        public event EventHandler<EventArgs<(DataOperation Op, object? data)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
         public ConnectionSettings? ConnectionSettings
         {

@@ -31,7 +31,7 @@ namespace AppService.Controllers.PublicDataAdapters
             this.logger.LogInformation("{AdapterTag} Finished initialization.", AdapterTag);
         }
 
-        public event EventHandler<EventArgs<(DataOperation Op, object? data)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
         /// <summary>
         /// Starts as Exclusive, and InitCache replaces it with the manager's value during

@@ -33,7 +33,7 @@ namespace WebAppService.Controllers
         FolderSettings defaultFolderSettings = new();
         WebSourceSettings defaultSourceSettings = new();
 
-        public event EventHandler<EventArgs<(DataOperation operation, object data)>>? PublicDataChanged;
+        public event EventHandler<EventArgs<(DataOperation, object)>>? PublicDataChanged;
         /// <summary>
         /// A fresh copy is returned each time, so callers can enumerate it while handlers change
         /// the cache.
