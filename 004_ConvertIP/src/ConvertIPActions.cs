@@ -23,7 +23,7 @@ namespace ConvertIP
     /// Class to handle interactions with the native CIP library.
     /// </summary>
     [SuppressMessage("Design", "CA1031:Do not catch general exception types", Justification = "Library error handled.")]
-    public abstract class ConvertIPActions : IConvertIP
+    public abstract class ConvertIPActions : IConvertIP, IDisposable
     {
         /// <summary>
         /// Overlay limits checked by ShowOverlay: width 128 to 1280 in steps of 16, height 8 to 720
@@ -501,12 +501,12 @@ namespace ConvertIP
                     uint refreshRateDenominator = cip_VideoStream.m_uiRefreshRateDen;
                     XwPixelFormat pixelFormat = cip_VideoStream.m_ePixelFormat;
 
-                    // When either selection is SELECT_USER_SETTING, values come from the frame
+                    // When either selection is FORCE, values come from the frame
                     // buffer status instead of the stream settings. The resolution selection
                     // replaces size and refresh rate, and the pixel-format selection replaces the
                     // pixel format.
-                    if (cip_VideoStream.m_eSelectResolution == Cip_SelectResolution.SELECT_USER_SETTING ||
-                        cip_VideoStream.m_eSelectPixelFormat == Cip_SelectPixelFormat.SELECT_USER_SETTING)
+                    if (cip_VideoStream.m_eSelectResolution == Cip_VideoInSelectResolution.VIDEO_IN_RESOLUTION_FORCE ||
+                        cip_VideoStream.m_eSelectPixelFormat == Cip_VideoInSelectPixelFormat.VIDEO_IN_PIXELFORMAT_FORCE)
                     {
                         // GetStatus is called while SyncLock is still held, so settings and status
                         // come from one locked sequence. A failed status read or an absent frame
@@ -524,7 +524,7 @@ namespace ConvertIP
                         }
 
                         var videoStatus = latestStatus.Value.m_oFrameBuffer;
-                        if (cip_VideoStream.m_eSelectResolution == Cip_SelectResolution.SELECT_USER_SETTING)
+                        if (cip_VideoStream.m_eSelectResolution == Cip_VideoInSelectResolution.VIDEO_IN_RESOLUTION_FORCE)
                         {
                             width = videoStatus.m_oResolutionDesc.m_uiWidth;
                             height = videoStatus.m_oResolutionDesc.m_uiHeight;
@@ -532,7 +532,7 @@ namespace ConvertIP
                             refreshRateDenominator = videoStatus.m_oFrameRateDesc.m_uiRefreshRateDen;
                         }
 
-                        if (cip_VideoStream.m_eSelectPixelFormat == Cip_SelectPixelFormat.SELECT_USER_SETTING)
+                        if (cip_VideoStream.m_eSelectPixelFormat == Cip_VideoInSelectPixelFormat.VIDEO_IN_PIXELFORMAT_FORCE)
                         {
                             // The frame buffer reports a colour format, not a pixel format, so it
                             // is converted. Combinations without a match become Undefined.
@@ -986,7 +986,7 @@ namespace ConvertIP
                 cip_VideoStream.m_fBitRateUHD = uhdBitrate;
                 // isJpegXs matters only when compression is on, choosing JPEG XS over HEVC. The
                 // bitrates are written whatever codec results.
-                cip_VideoStream.m_uiCodec = isCompressionEnabled ? (isJpegXs ? Cip_Codec.CIP_CODEC_JXSV : Cip_Codec.CIP_CODEC_HEVC) : Cip_Codec.CIP_CODEC_UNCOMPRESSED;
+                cip_VideoStream.m_uiCodec = isCompressionEnabled ? (isJpegXs ? Cip_Codec.HM_VIDEOCODEC_JPEGXS : Cip_Codec.HM_VIDEOCODEC_COLIBRI) : Cip_Codec.HM_VIDEOCODEC_RAW;
 
                 if (this.cipApi.Cip_SetVideoStream((uint)Cip_StreamIndex.Render, ref cip_VideoStream) == Cip_RetCode.CipRet_Fail)
                 {
@@ -1117,13 +1117,13 @@ namespace ConvertIP
                 IgmpQueryCounter1 = (int)cip_TelemetryInfo.m_auiIgmpQueryCounter[1],
                 BitrateInInterface0 = (int)cip_TelemetryInfo.m_uiBitrateInInterface0,
                 BitrateInInterface1 = (int)cip_TelemetryInfo.m_uiBitrateInInterface1,
-                BitrateOutInterface1 = (int)cip_TelemetryInfo.m_uiBitrateOutInterface0,
-                BitrateOutInterface0 = (int)cip_TelemetryInfo.m_uiBitrateOutInterface1,
+                BitrateOutInterface0 = (int)cip_TelemetryInfo.m_uiBitrateOutInterface0,
+                BitrateOutInterface1 = (int)cip_TelemetryInfo.m_uiBitrateOutInterface1,
             };
         }
 
         /// <inheritdoc />
-        public (string NodeName, string NodeDescription, string NmosUrl, int NodePort)? GetNmosNodeSettings()
+        public (string Label, string Description, string InterfaceName, int Port)? GetNmosNodeSettings()
         {
             var cip_NmosRegistryServer = default(Cip_NmosRegisterServer);
 
@@ -1227,7 +1227,7 @@ namespace ConvertIP
         }
 
         /// <inheritdoc />
-        public (bool IsNmosResourcesRegistered, int Reserved, ServerStatus RegistryApiServer, ServiceStatus[] ServicesStatus)? GetDiagnosticDeviceStatus()
+        public (bool isNmosResourcesRegistered, int reserved, ServerStatus registryServer, ServiceStatus[] servicesStatus)? GetDiagnosticDeviceStatus()
         {
             Cip_DeviceStatus cip_DevStatus = default;
 
@@ -1277,7 +1277,7 @@ namespace ConvertIP
                 };
             }
 
-            return (IsNmosResourcesRegistered: cip_DevStatus.m_bIsNmosResourcesRegistered, Reserved: (int)cip_DevStatus.m_uiReserved, RegistryApiServer: registryApiServer, ServicesStatus: servicesStatus);
+            return (isNmosResourcesRegistered: cip_DevStatus.m_bIsNmosResourcesRegistered, reserved: (int)cip_DevStatus.m_uiReserved, registryServer: registryApiServer, servicesStatus: servicesStatus);
         }
 
         /// <inheritdoc />
@@ -1782,7 +1782,7 @@ namespace ConvertIP
                 cipOverlay.m_uiHeight = height;
                 cipOverlay.m_uiPositionX = left;
                 cipOverlay.m_uiPositionY = top;
-                cipOverlay.m_eOpacity = halfOpacity ? Cip_OverlayOpacity.OPACITY_HALF : Cip_OverlayOpacity.OPACITY_FULL;
+                cipOverlay.m_eOpacity = halfOpacity ? Cip_OverlayOpacity.HALF : Cip_OverlayOpacity.FULL;
                 // Every overlay shown through this method uses surface 0.
                 cipOverlay.m_uiSrfIndex = 0;
 
@@ -2551,7 +2551,7 @@ namespace ConvertIP
         /// <param name="streamType">Type of stream.</param>
         /// <param name="isHDMI">HDMI audio stream defined in CIP-bridge as audio stream index 2.</param>
         /// <returns>Indexes for the stream type.</returns>
-        internal R5IndexObject GetAllIndexesForStream(StreamType streamType, bool isHDMI)
+        internal R5IndexObject GetAllIndexesForStream(StreamType streamType, bool isHDMI = false)
         {
             // Unlike ConvertToNmosIndex, this never rejects an index: only the stream type and
             // isHDMI choose the result. Only an unknown stream type yields -1 in every field.

@@ -79,7 +79,7 @@ namespace ConvertIP
 
         public event EventHandler<R5StatusChangedEventArgs<TemperatureStatus>>? TemperatureStatusChanged;
 
-        public event EventHandler<R5StatusChangedEventArgs<(int StreamIndex, AudioInfo SignalInfo)>>? AudioSignalInfoChanged;
+        public event EventHandler<R5StatusChangedEventArgs<(int streamIndex, AudioInfo data)>>? AudioSignalInfoChanged;
 
         public event EventHandler<R5StatusChangedEventArgs<HdmiStatus>>? HdmiStatusChanged;
 
@@ -126,17 +126,17 @@ namespace ConvertIP
             return true;
         }
 
-        public (IList<NetworkInterface> NetworkInterfaces, PtpStatus? PtpStatus) GetNetworkAndPtpStatus()
+        public (IList<NetworkInterface>, PtpStatus?) GetNetworkAndPtpStatus()
         {
             return (new List<NetworkInterface>(), null);
         }
 
-        public (string HostName, string Label, string Description, int Index)? GetNmosNodeSettings()
+        public (string Label, string Description, string InterfaceName, int Port)? GetNmosNodeSettings()
         {
             return null;
         }
 
-        public (bool IsAutomatic, NmosRegistryServerSelectionType RequestedMode, NmosApiVersion RequestedVersion, string ManualHost, int? ManualPort)?
+        public (bool IsEnabled, NmosRegistryServerSelectionType SelectionType, NmosApiVersion ApiVersion, string Host, int? Port)?
             GetNmosRegistryServerSettings()
         {
             return null;
@@ -158,13 +158,13 @@ namespace ConvertIP
             return false;
         }
 
-        public (string DestAddress, int DestPort, string RedundantDestAddress, int RedundantDestPort)? GetStreamRoutingSettings(StreamType streamType, int index)
+        public (string DestinationIp, int DestinationPort, string RedundancyDestinationIp, int RedundancyDestinationPort)? GetStreamRoutingSettings(StreamType streamType, int index)
         {
             // Returns the same fixed pair of addresses and ports for every stream type and index.
             return ("192.168.154.1", 5050, "192.168.154.2", 5051);
         }
 
-        public (VideoCodec VideoCodec, int HdBitrate, int UhdBitrate) GetVideoStreamQuality(int streamIndex)
+        public (VideoCodec Codec, int BitrateHD, int BitrateUHD) GetVideoStreamQuality(int streamIndex)
         {
             // Yields the enum defaults and zero bitrates.
             return default;
@@ -303,7 +303,7 @@ namespace ConvertIP
             return true;
         }
 
-        public (bool Changes, int DeviceState, ServerStatus Services, ServiceStatus[] Streams)? GetDiagnosticDeviceStatus()
+        public (bool isNmosResourcesRegistered, int reserved, ServerStatus registryServer, ServiceStatus[] servicesStatus)? GetDiagnosticDeviceStatus()
         {
             return null;
         }

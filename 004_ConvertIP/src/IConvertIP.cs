@@ -71,7 +71,7 @@ namespace ConvertIP
         /// A null result means the settings could not be read; the addresses inside may also be
         /// null.
         /// </summary>
-        public (string? destAddress, int destPort, string? redundDestAddress, int redundDestPort)? GetStreamRoutingSettings(StreamType streamType, int index);
+        public (string? DestinationIp, int DestinationPort, string? RedundancyDestinationIp, int RedundancyDestinationPort)? GetStreamRoutingSettings(StreamType streamType, int index);
 
         /// <summary>
         /// Null arguments are allowed for each address and port independently.
@@ -81,7 +81,7 @@ namespace ConvertIP
         /// <summary>
         /// VideoCodec is a Flags enum, so Codec may hold more than one bit.
         /// </summary>
-        public (VideoCodec Codec, int StreamBitrate, int VideoBitrate) GetVideoStreamQuality(int streamIndex);
+        public (VideoCodec Codec, int BitrateHD, int BitrateUHD) GetVideoStreamQuality(int streamIndex);
 
         /// <summary>
         /// Separate HD and UHD bitrates are given; isJpegXs chooses between the compressed codecs.
@@ -106,7 +106,7 @@ namespace ConvertIP
         public bool? GetButtonsLocked();
 
         /// <returns>NodeName, NodeDescription, IP address on selected interface, PortId</returns>
-        public (string NodeName, string NodeDescription, string IpAddress, int PortId)? GetNmosNodeSettings();
+        public (string Label, string Description, string InterfaceName, int Port)? GetNmosNodeSettings();
 
         /// <summary>
         /// Node name and description are set together in one call.
@@ -125,14 +125,14 @@ namespace ConvertIP
         /// <summary>
         /// Null on read failure; ServicesStatus holds one entry per reported service.
         /// </summary>
-        public (bool IsEnabled, int ConflictingStreams, ServerStatus Status, ServiceStatus[] ServicesStatus)? GetDiagnosticDeviceStatus();
+        public (bool isNmosResourcesRegistered, int reserved, ServerStatus registryServer, ServiceStatus[] servicesStatus)? GetDiagnosticDeviceStatus();
 
         public TelemetryInfo GetR5StreamingData();
 
         /// <summary>
         /// Port is nullable so that a missing port can be told apart from a given one.
         /// </summary>
-        public (bool IsEnabled, NmosRegistryServerSelectionType DiscoveryMode, NmosApiVersion ApiVersion, string Host, int? Port)?
+        public (bool IsEnabled, NmosRegistryServerSelectionType SelectionType, NmosApiVersion ApiVersion, string Host, int? Port)?
             GetNmosRegistryServerSettings();
 
         /// <summary>

@@ -5,8 +5,6 @@ using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-using FrameworkExtLib;
-
 using ConvertIP.NativeMethods;
 using ConvertIP.Types;
 
@@ -26,7 +24,7 @@ namespace ConvertIP
 		public event EventHandler<R5StatusChangedEventArgs<bool>>? NmosResourceRegisteredStateChanged;
 		public event EventHandler<R5StatusChangedEventArgs<TemperatureStatus>>? TemperatureStatusChanged;
 		public event EventHandler<R5StatusChangedEventArgs<VideoInfo>>? VideoSignalInfoChanged;
-		public event EventHandler<R5StatusChangedEventArgs<(int index, AudioInfo audio)>>? AudioSignalInfoChanged;
+		public event EventHandler<R5StatusChangedEventArgs<(int streamIndex, AudioInfo data)>>? AudioSignalInfoChanged;
 		public event EventHandler<R5StatusChangedEventArgs<HdmiStatus>>? HdmiStatusChanged;
 		public event EventHandler<R5StatusChangedEventArgs<ActionButtonState>>? ButtonStateChanged;
 		public event EventHandler<R5StatusChangedEventArgs<CipUsbStatus>>? UsbStatusChanged;
@@ -656,9 +654,9 @@ namespace ConvertIP
 					},
 					PixelFormat = (PixelFormat)ConvertIPActions.ConvertColorFmtToXwPixelFormat(
 						latestStatus.m_oFrameBuffer.m_oResolutionDesc.m_oColorFmt),
-					ResolutionScan = latestStatus.m_oFrameBuffer.m_oFrameRateDesc.m_eScan == NativeMethods.NativeMethods.Cip_ScanMode.MODE_PROGRESSIVE
-						? ResolutionScan.Progressive 
-						: ResolutionScan.Interlace
+					ResolutionScan = latestStatus.m_oFrameBuffer.m_oFrameRateDesc.m_eScan == NativeMethods.NativeMethods.Cip_ResolutionScan.SCAN_PROGRESSIVE
+						? ResolutionScan.SCAN_PROGRESSIVE 
+						: ResolutionScan.SCAN_INTERLACED
 				};
 
 				if (this.SdpUrlChanged)
@@ -733,9 +731,9 @@ namespace ConvertIP
 							: 0
 					},
 					PixelFormat = (PixelFormat)ConvertColorFmtToXwPixelFormat(latestStatus.m_aoVideo[0].m_oResolutionDesc.m_oColorFmt),
-					ResolutionScan = latestStatus.m_aoVideo[0].m_oFrameRateDesc.m_eScan == NativeMethods.NativeMethods.Cip_ScanMode.MODE_PROGRESSIVE
-						? ResolutionScan.Progressive 
-						: ResolutionScan.Interlace,
+					ResolutionScan = latestStatus.m_aoVideo[0].m_oFrameRateDesc.m_eScan == NativeMethods.NativeMethods.Cip_ResolutionScan.SCAN_PROGRESSIVE
+						? ResolutionScan.SCAN_PROGRESSIVE 
+						: ResolutionScan.SCAN_INTERLACED,
 				};
 			}
 			else

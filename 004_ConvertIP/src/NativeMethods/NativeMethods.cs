@@ -416,6 +416,17 @@ namespace ConvertIP.NativeMethods
             SIGNAL_BLANKED
         }
 
+        /// <summary>
+        /// Storage index of the rendered streams in Cip_Get/SetVideoStream and Cip_Get/SetAudioStream,
+        /// also the slot of their key id in Cip_Privacy.m_aui64KeyId (same order as PrivacyMediaType).
+        /// </summary>
+        public enum Cip_StreamIndex : uint
+        {
+            Render = 0,
+            RenderNmosMain = 1,
+            Usb = 3
+        }
+
         public enum Cip_StreamType : uint
         {
             HM_VIDEO_STREAM = 1,

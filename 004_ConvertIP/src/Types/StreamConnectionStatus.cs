@@ -10,6 +10,7 @@ namespace ConvertIP.Types
         Connected,
         NmosConnected,
         ConnectionFailed,
-        DisconnectionFailed
+        DisconnectionFailed,
+        Streaming
     }
 }
