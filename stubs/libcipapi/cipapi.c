@@ -3,7 +3,8 @@
  * available here). ConvertIP loads it through DllImport("libcipapi"), see
  * 004_ConvertIP/src/Abstraction/CIPApi.cs. There is no board and no media plane: each Cip_Set*
  * keeps what it is given and the matching Cip_Get* returns it; the get-only calls (Cip_GetStatus,
- * Cip_GetCaps, Cip_GetDeviceStatus, Cip_GetTelemetryInfo) are built from that kept state.
+ * Cip_GetCaps, Cip_GetDeviceStatus, Cip_GetTelemetryInfo) are built from that kept state. Every
+ * call fails (CipRet_Fail) until Cip_Init, and again once each Cip_Init has had its Cip_Release.
  *
  * The initial state is that of a receiver or a transmitter, chosen at Cip_Init by the environment
  * variable CIPAPI_STUB_MODE=rx|tx (default tx). Nothing is kept across processes.
@@ -24,7 +25,7 @@ enum { NETWORK_PORT_RJ45_1G = 5, NETWORK_PORT_SFP_10G = 8 };
 enum { NETWORK_SPEED_10G = 2, NETWORK_SPEED_1G = 4 };
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static int seeded, initialised, rx;
+static int seeded, initialised, rx; /* initialised counts Cip_Init calls not yet released */
 
 static struct {
     Cip_Version version;
@@ -220,7 +221,7 @@ EXPORT Cip_RetCode Cip_Init(void)
         seed();
         seeded = 1;
     }
-    initialised = 1;
+    initialised++;
     pthread_mutex_unlock(&lock);
     return CipRet_Ok;
 }
@@ -228,7 +229,8 @@ EXPORT Cip_RetCode Cip_Init(void)
 EXPORT Cip_RetCode Cip_Release(void)
 {
     pthread_mutex_lock(&lock);
-    initialised = 0;
+    if (initialised > 0)
+        initialised--;
     pthread_mutex_unlock(&lock);
     return CipRet_Ok;
 }
