@@ -27,7 +27,7 @@ public class ConfigResetProvider : IConfigResetProvider
         this.linuxProcess = processProvider;
     }
 
-    public (bool result, string failureCause) ResetCompleteConfiguration(bool rebootDevice)
+    public (bool result, string failureCause) ResetCompleteConfiguration(bool clearKeys)
     {
         // Atomic exchange lets exactly one caller start a reset; later callers get a failure until
         // the flag is cleared.
@@ -54,9 +54,9 @@ public class ConfigResetProvider : IConfigResetProvider
             try
             {
                 // Handing the script to "at now" runs it outside this process, so it keeps going
-                // if the service is stopped; with reboot requested the script receives "reboot" as
+                // if the service is stopped; with keys to clear the script receives "clear-keys" as
                 // its argument.
-                linuxProcess.Execute("bash", $"-c \"echo \\\"{this.resetConfigurationScriptPath} {(rebootDevice ? "reboot" : String.Empty)}\\\" | at now\"", ProcessStartType.Launch, out _, false, out _);
+                linuxProcess.Execute("bash", $"-c \"echo \\\"{this.resetConfigurationScriptPath} {(clearKeys ? "clear-keys" : String.Empty)}\\\" | at now\"", ProcessStartType.Launch, out _, false, out _);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Logging;
 using LinuxExt.Interfaces;
-using LinuxExt.Extensions;
 using LinuxExt.FilePath.Interface;
 using LinuxExt.Types;
 using LinuxExt.FileOperation;

@@ -1,4 +1,3 @@
-using FrameworkExtLib.Logging;
 using LinuxExt.FileOperation;
 using LinuxExt.FilePath;
 using LinuxExt.Interfaces;

@@ -1,4 +1,3 @@
-using FrameworkExtLib.Logging;
 using LinuxExt.Interfaces;
 using LinuxExt.Providers;
 using Microsoft.Extensions.Logging;
