@@ -40,9 +40,9 @@ public class NetworkDiscoveryAnnouncerTests
 
         Assert.True(
             provider.SetDiscoveryMethod(
-                method: DeviceDiscoveryMethod.MDNS,
+                clientType: DeviceDiscoveryMethod.MDNS,
                 active: active,
-                networkInterfaceNames: new List<string>() { "eth0","eth1" }));
+                affectedInterfaces: new List<string>() { "eth0","eth1" }));
 
         // The interface list is joined with ", ", so { "eth0", "eth1" } becomes "eth0, eth1".
         // Activating sets use-ipv4=yes and disable-publishing=no, and use-ipv6 stays "no" in both
@@ -76,9 +76,9 @@ public class NetworkDiscoveryAnnouncerTests
 
         Assert.True(
             provider.SetDiscoveryMethod(
-                method: DeviceDiscoveryMethod.LLMNR,
+                clientType: DeviceDiscoveryMethod.LLMNR,
                 active: active,
-                networkInterfaceNames: new List<string>() { "eth0", "eth1" }));
+                affectedInterfaces: new List<string>() { "eth0", "eth1" }));
 
         // All three files must get the same LLMNR value. Checking each one catches a provider that
         // updates only the global file or only the per-interface files.
@@ -120,9 +120,9 @@ public class NetworkDiscoveryAnnouncerTests
 
         Assert.True(
             provider.SetMode(
-                method: DeviceDiscoveryMethod.MDNS,
+                clientType: DeviceDiscoveryMethod.MDNS,
                 mode: mode,
-                networkInterfaceNames: new List<string>() { "eth0", "eth1" }));
+                affectedInterfaces: new List<string>() { "eth0", "eth1" }));
 
         Assert.Equal(
             $"use-ipv4={(mode.HasFlag(DiscoveryMode.Announcer) ? "yes" : "no")}\nuse-ipv6=no\nallow-interfaces=eth0, eth1\ndisable-publishing={(mode.HasFlag(DiscoveryMode.Announcer) ? "no" : "yes")}",
@@ -154,9 +154,9 @@ public class NetworkDiscoveryAnnouncerTests
 
         Assert.True(
             provider.SetMode(
-                method: DeviceDiscoveryMethod.LLMNR,
+                clientType: DeviceDiscoveryMethod.LLMNR,
                 mode: mode,
-                networkInterfaceNames: new List<string>() { "eth0", "eth1" }));
+                affectedInterfaces: new List<string>() { "eth0", "eth1" }));
 
         Assert.Equal(
             $"LLMNR={(mode.HasFlag(DiscoveryMode.Announcer) ? "yes" : "no")}",

@@ -13,9 +13,9 @@ using Xunit;
 
 namespace LinuxExt.Tests;
 /// <summary>
-/// Most of these tests run the real LinuxProcessControlProvider and can only pass on a configured
-/// Linux host. Those are skipped on other platforms, and only the timesyncd.conf file access is
-/// mocked.
+/// Most of these tests run the real LinuxProcessControlProvider, which on Linux starts the
+/// timedatectl and systemctl stand-ins of stubs/bin (put first on PATH by StubsPath). Those are
+/// skipped on other platforms, and only the timesyncd.conf file access is mocked.
 /// </summary>
 public class NetworkTimeTests
 {
@@ -42,7 +42,7 @@ public class NetworkTimeTests
     [SkippableFact]
     public void TestEnableNTP()
     {
-        // Skipped off Linux because switching the sync mode runs real system commands through
+        // Skipped off Linux because switching the sync mode runs system commands through
         // LinuxProcessControlProvider.
         Skip.IfNot(RuntimeInformation.IsOSPlatform(OSPlatform.Linux));
 
@@ -129,8 +129,7 @@ public class NetworkTimeTests
             new TimesyncdConfigOperations(loggerFactory.CreateLogger<TimesyncdConfigOperations>()),
             fileSystemOperationProviderMock);
 
-        // This reads the real host's time status, so the result depends on the machine state and
-        // not on the mocked file.
+        // This reads the time status from timedatectl, not from the mocked file.
         var (method, _, _, _) = target.GetTimeStatusData();
         Assert.NotEqual(TimeRunningMethod.Unknown, method);
     }
@@ -144,9 +143,8 @@ public class NetworkTimeTests
             new TimesyncdConfigOperations(loggerFactory.CreateLogger<TimesyncdConfigOperations>()),
             fileSystemOperationProviderMock);
 
+        _ = target.EnableNtp();
         var (method, _, server, _) = target.GetTimeStatusData();
-        // This test and TestActiveServerNTPDisabled expect opposite methods from the same call, so
-        // at most one of them can pass on a given host.
         Assert.Equal(TimeRunningMethod.NTP, method);
         Assert.NotNull(server);
     }
@@ -160,6 +158,7 @@ public class NetworkTimeTests
             new TimesyncdConfigOperations(loggerFactory.CreateLogger<TimesyncdConfigOperations>()),
             fileSystemOperationProviderMock);
 
+        _ = target.DisableNtp();
         var (method, _, server, _) = target.GetTimeStatusData();
         Assert.Equal(TimeRunningMethod.FreeRunning, method);
         Assert.Empty(server);
@@ -210,6 +209,7 @@ public class NetworkTimeTests
             new TimesyncdConfigOperations(loggerFactory.CreateLogger<TimesyncdConfigOperations>()),
             fileSystemOperationProviderMock);
 
+        _ = target.EnableNtp();
         var (method, _, _, synced) = target.GetTimeStatusData();
         Assert.Equal(TimeRunningMethod.NTP, method);
         Assert.True(synced);

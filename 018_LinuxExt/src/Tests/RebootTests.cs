@@ -37,10 +37,9 @@ public class RebootTests
 
         var rebootProvider = new RebootProvider(loggerFactory.CreateLogger<RebootProvider>(), linuxProcessControlProvider);
 
-        // The reboot fires on a timer, so the test waits 50 ms, well beyond the 1 ms delay, before
-        // checking the flag.
+        // The reboot runs on a thread-pool task after the 1 ms delay, so the test waits for the
+        // flag, up to 5 s on a busy machine.
         rebootProvider.RebootIn(TimeSpan.FromMilliseconds(1));
-        Thread.Sleep(TimeSpan.FromMilliseconds(50));
-        Assert.True(isReboot);
+        Assert.True(SpinWait.SpinUntil(() => isReboot, TimeSpan.FromSeconds(5)));
     }
 }
