@@ -6,12 +6,12 @@ using Microsoft.Extensions.Logging;
 namespace LinuxExt.Providers;
 
 /// <summary>
-/// Adds and removes certificate authorities in the host's local store
-/// (/usr/local/share/ca-certificates) and rebuilds the trusted bundle with update-ca-certificates.
+/// Adds and removes certificate authorities in the device's local store on the writable partition
+/// (/rw/config/ca-certificates) and rebuilds the trusted bundle with update-ca-certificates.
 /// </summary>
 public class CertificateAuthorityProvider : ICertificateAuthorityProvider
 {
-    private const string LocalCertificateAuthoritiesPath = "/usr/local/share/ca-certificates";
+    private const string LocalCertificateAuthoritiesPath = "/rw/config/ca-certificates";
     private const string UpdateCommand = "update-ca-certificates";
     private readonly ILogger logger;
     private readonly ILinuxProcessControlProvider processProvider;
@@ -66,7 +66,7 @@ public class CertificateAuthorityProvider : ICertificateAuthorityProvider
 
     private LinuxError UpdateStore()
     {
-        var exitCode = processProvider.Execute(UpdateCommand, "--fresh", ProcessStartType.Wait, out _, true, out var error);
+        var exitCode = processProvider.Execute(UpdateCommand, "--localcertsdir " + LocalCertificateAuthoritiesPath, ProcessStartType.Wait, out _, true, out var error);
         if (exitCode != 0)
         {
             logger.LogError("{Command} failed with exit code {ExitCode}: {Error}", UpdateCommand, exitCode, error);
