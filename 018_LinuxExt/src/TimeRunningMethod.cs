@@ -1,4 +1,4 @@
-namespace LinuxExt.Types;
+namespace LinuxExt;
 
 /// <summary>
 /// How the system clock is kept: synchronised by NTP or free running.
