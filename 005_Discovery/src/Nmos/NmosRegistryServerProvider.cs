@@ -445,7 +445,7 @@ namespace Discovery.Nmos
                                     var txtQuery = await dnsClient.QueryAsync(registryServerDomain, DnsType.TXT);
                                     // When the TXT records carry no api_ver key, version 1.3 is
                                     // assumed.
-                                    var apiVersions = new List<NmosApiVersion>() { NmosApiVersion.v1_3 };
+                                    var apiVersions = new List<NmosApiVersion>() { NmosApiVersion.V1_3 };
                                     int? priority = default;
                                     NmosHttpProtocol? protocol = default;
                                     bool? useAuthentication = default;
@@ -501,8 +501,8 @@ namespace Discovery.Nmos
                                     // A server with no A or AAAA record is skipped.
                                     if (ip != null)
                                     {
-                                        status.Add(new NmosRegistryServiceInformation(NmosAnnouncementMethod.Dns, ip.ToString(), serverPort, apiVersions, priority, protocol, useAuthentication));
-                                        logger.LogDebug("{ProviderTag} Discovered DNS-SD server: {RegistryServer}", ProviderTag, new NmosRegistryServiceInformation(NmosAnnouncementMethod.Dns, ip.ToString(), serverPort, apiVersions, priority, protocol, useAuthentication));
+                                        status.Add(new NmosRegistryServiceInformation(NmosAnnouncementMethod.DnsSd, ip.ToString(), serverPort, apiVersions, priority, protocol, useAuthentication));
+                                        logger.LogDebug("{ProviderTag} Discovered DNS-SD server: {RegistryServer}", ProviderTag, new NmosRegistryServiceInformation(NmosAnnouncementMethod.DnsSd, ip.ToString(), serverPort, apiVersions, priority, protocol, useAuthentication));
                                     }
                                 }
                             }
@@ -631,9 +631,9 @@ namespace Discovery.Nmos
         {
             switch (apiVersion)
             {
-                case NmosApiVersion.v1_2:
+                case NmosApiVersion.V1_2:
                     return "v1.2";
-                case NmosApiVersion.v1_3:
+                case NmosApiVersion.V1_3:
                     return "v1.3";
                 default:
                     return string.Empty;

@@ -181,7 +181,7 @@ namespace Discovery.Nmos
                                     {
                                         var updateType = gr.Post is null
                                             ? DeviceUpdateType.Removed
-                                            : DeviceUpdateType.Updated;
+                                            : DeviceUpdateType.AddedOrUpdated;
 
                                         NmosResource? data = gr.Post ?? gr.Pre;
 

@@ -22,39 +22,39 @@ namespace Discovery.NmosQueryClient
         /// </summary>
         public Task<(HttpStatusCode, List<string>?)> GetBaseAsync();
 
-        public Task<(HttpStatusCode, List<string>?)> GetAvailableNmosVersions();
+        public Task<(HttpStatusCode Status, List<string>? Versions)> GetAvailableNmosVersions();
 
         /// <summary>
         /// List queries take an optional template object to filter on and optional paging, and
         /// return the paging state with the items.
         /// </summary>
-        public Task<(HttpStatusCode, (List<NmosNode>, NmosPaging)?)> GetNodesAsync(NmosNode? node = null, NmosPaging? paging = null, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, (List<NmosNode> Nodes, NmosPaging Paging)?)> GetNodesAsync(NmosNode? node = null, NmosPaging? paging = null, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, NmosNode?)> GetNodeAsync(string nodeId, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, NmosNode? Node)> GetNodeAsync(string nodeId, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, (List<NmosFlow>, NmosPaging)?)> GetFlowsAsync(NmosFlow? flow = null, NmosPaging? paging = null, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, (List<NmosFlow> Flows, NmosPaging Paging)?)> GetFlowsAsync(NmosFlow? flow = null, NmosPaging? paging = null, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, NmosFlow?)> GetFlowAsync(string flowId, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, NmosFlow? Flow)> GetFlowAsync(string flowId, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, (List<NmosSource>, NmosPaging)?)> GetSourcesAsync(NmosSource? source = null, NmosPaging? paging = null, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, (List<NmosSource> Sources, NmosPaging Paging)?)> GetSourcesAsync(NmosSource? source = null, NmosPaging? paging = null, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, NmosSource?)> GetSourceAsync(string sourceId, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, NmosSource? Source)> GetSourceAsync(string sourceId, string? queryDowngrade = null);
 
         /// <summary>
         /// Unlike the other list queries, the result tuple here is not nullable, so a failed call
         /// still has to supply a value.
         /// </summary>
-        public Task<(HttpStatusCode, (List<NmosDevice>, NmosPaging))> GetDevicesAsync(NmosDevice? device = null, NmosPaging? paging = null, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, (List<NmosDevice> Devices, NmosPaging Paging) body)> GetDevicesAsync(NmosDevice? device = null, NmosPaging? paging = null, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, NmosDevice?)> GetDeviceAsync(string deviceId, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, NmosDevice? Device)> GetDeviceAsync(string deviceId, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, (List<NmosSender>, NmosPaging)?)> GetSendersAsync(NmosSender? sender = null, NmosPaging? paging = null, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, (List<NmosSender> Senders, NmosPaging Paging)?)> GetSendersAsync(NmosSender? sender = null, NmosPaging? paging = null, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, NmosSender?)> GetSenderAsync(string senderId, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, NmosSender? Sender)> GetSenderAsync(string senderId, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, (List<NmosReceiver>, NmosPaging)?)> GetReceiversAsync(NmosReceiver? receiver = null, NmosPaging? paging = null, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, (List<NmosReceiver> Receivers, NmosPaging Paging)?)> GetReceiversAsync(NmosReceiver? receiver = null, NmosPaging? paging = null, string? queryDowngrade = null);
 
-        public Task<(HttpStatusCode, NmosReceiver?)> GetReceiverAsync(string receiverId, string? queryDowngrade = null);
+        public Task<(HttpStatusCode Status, NmosReceiver? Receiver)> GetReceiverAsync(string receiverId, string? queryDowngrade = null);
 
         /// <summary>
         /// Post a subscription to the registry server asynchronously, and if done successfully return the new subscription
@@ -82,13 +82,13 @@ namespace Discovery.NmosQueryClient
         /// </summary>
         /// <param name="sub">The subscription to subscribe to from the registry server</param>
         /// <returns>null if an unhandled exception is raised, otherwise a tuple with 1) the response message containing information about subtype and so forth, and 2) the container used to hold data passing through the websocket</returns>
-        public Task<(HttpStatusCode, (NmosSubscription, string)?)> PostSubscriptionAsync(NmosSubscription sub);
+        public Task<(HttpStatusCode Status, (NmosSubscription? Subscription, string WebsocketLink)?)> PostSubscriptionAsync(NmosSubscription sub);
 
         /// <summary>
         /// Same as the overload above, but the token lets the caller cancel; on cancellation null
         /// is returned.
         /// </summary>
-        public Task<(HttpStatusCode, (NmosSubscription, string)?)> PostSubscriptionAsync(NmosSubscription sub, CancellationToken cancellationToken);
+        public Task<(HttpStatusCode Status, (NmosSubscription? Subscription, string WebsocketLink)?)> PostSubscriptionAsync(NmosSubscription sub, CancellationToken cancellationToken);
 
 #endregion
 
@@ -99,7 +99,7 @@ namespace Discovery.NmosQueryClient
         /// paginated and contain additional information about the next, last and first url's of the results.
         /// </summary>
         /// <typeparam name="T">The data transfer type to be used when casting the result</typeparam>
-        Task<(HttpStatusCode, (T, NmosPaging))> ExecuteGetAsync<T>(string url);
+        Task<(HttpStatusCode, (T?, NmosPaging))> ExecuteGetAsync<T>(string url);
 
         /// <summary>
         /// Evaluate and write to the object passed in as T. Also return request status.
@@ -109,6 +109,6 @@ namespace Discovery.NmosQueryClient
         /// </summary>
         /// <param name="cancellationToken">Cancellation token for the request, that will be honored until the wait for headers is completed</param>
         /// <typeparam name="T">The data transfer type to be used when casting the result</typeparam>
-        Task<(HttpStatusCode, (T, NmosPaging))> ExecuteGetAsync<T>(string url, CancellationToken cancellationToken);
+        Task<(HttpStatusCode, (T? dataStream, NmosPaging paging))> ExecuteGetAsync<T>(string url, CancellationToken cancellationToken);
     }
 }

@@ -56,12 +56,14 @@ namespace Discovery.NmosQueryClient
             return;
         }
 
-        internal static void AppendIfNotNull(this StringBuilder request, object value, string stringToConcat)
+        internal static StringBuilder AppendIfNotNull(this StringBuilder request, object value, string stringToConcat)
         {
             if (value != null)
             {
                 request.Append(stringToConcat);
             }
+
+            return request;
         }
 
         internal static Dictionary<string, object?> AddPagingAndDowngradeParams(this Dictionary<string, object?> parameters, NmosPaging? paging = null, string? queryDowngrade = null)

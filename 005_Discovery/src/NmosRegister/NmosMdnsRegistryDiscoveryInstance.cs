@@ -172,13 +172,13 @@ namespace Discovery.NmosRegister
                                     if (ip is not null)
                                     {
                                         var registryServer = new NmosRegistryServiceInformation(
-                                        method: NmosAnnouncementMethod.MulticastDns,
-                                        address: ip,
-                                        port: record.Port,
-                                        apiVersions: apiVersions,
-                                        priority: priority,
-                                        protocol: protocol,
-                                        secure: secure);
+                                        AnnouncementMethod: NmosAnnouncementMethod.Mdns,
+                                        Address: ip,
+                                        Port: record.Port,
+                                        SupportedVersions: apiVersions,
+                                        Priority: priority,
+                                        HttpProtocol: protocol,
+                                        AuthenticationRequired: secure);
 
                                         if (!existingServer || oldRegistryServer! != registryServer)
                                         {
@@ -191,13 +191,13 @@ namespace Discovery.NmosRegister
                                     {
                                         newChanges = true;
                                         var registryServer = new NmosRegistryServiceInformation(
-                                        method: NmosAnnouncementMethod.MulticastDns,
-                                        address: "UNKNOWN",
-                                        port: record.Port,
-                                        apiVersions: apiVersions,
-                                        priority: priority,
-                                        protocol: protocol,
-                                        secure: secure);
+                                        AnnouncementMethod: NmosAnnouncementMethod.Mdns,
+                                        Address: "UNKNOWN",
+                                        Port: record.Port,
+                                        SupportedVersions: apiVersions,
+                                        Priority: priority,
+                                        HttpProtocol: protocol,
+                                        AuthenticationRequired: secure);
 
                                         logger.LogWarning("{ProviderTag} Address was null for discovered server. Removing MDNS server: [{HostName}] = {RegistryServer}", ProviderTag, hostName, registryServer);
                                         this.discoveredServers.Remove(hostName);

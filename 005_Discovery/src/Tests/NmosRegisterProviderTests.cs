@@ -47,10 +47,10 @@ namespace Discovery.Tests
             var method = InternalTypes.Nmos.NmosAnnouncementMethod.Mdns;
             var address = NmosRegisterProviderTestsData.ServerAddress1.ToString();
             var port = 1;
-            var apis = new List<InternalTypes.Nmos.NmosApiVersion> { InternalTypes.Nmos.NmosApiVersion.v1_2 };
+            var apis = new List<InternalTypes.Nmos.NmosApiVersion> { InternalTypes.Nmos.NmosApiVersion.V1_2 };
             var priority = 100;
             var secure = false;
-            var protocol = InternalTypes.Nmos.NmosHttpProtocol.https;
+            var protocol = InternalTypes.Nmos.NmosHttpProtocol.Https;
             var registryInfo = new InternalTypes.Nmos.NmosRegistryServiceInformation(method, address, port, apis, priority, protocol, secure);
             // A record copy differing only in port, so the assertions can tell which service name
             // each entry was stored under.
@@ -81,7 +81,7 @@ namespace Discovery.Tests
             var settings = new InternalTypes.Nmos.NmosRegistryServerSettings
             {
                 DiscoveryMethod = InternalTypes.Nmos.NmosRegistryDiscoveryMethod.Manual,
-                ApiVersion = InternalTypes.Nmos.NmosApiVersion.v1_2,
+                ApiVersion = InternalTypes.Nmos.NmosApiVersion.V1_2,
                 ManualAddress = NmosRegisterProviderTestsData.ServerAddress1.ToString(),
                 ManualRegistrationPort = 1,
                 ManualQueryPort = 2,
@@ -114,7 +114,7 @@ namespace Discovery.Tests
             // The testable subclass is used so discovered servers can be set directly, with no DNS
             // or mDNS traffic.
             var provider = GetEditableProvider();
-            var dnsServer1 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.Unicast_DNS, NmosRegisterProviderTestsData.ServerAddress1.ToString(), 10);
+            var dnsServer1 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.DnsSd, NmosRegisterProviderTestsData.ServerAddress1.ToString(), 10);
             // Both servers have priority 10, so only the discovery method can decide their order.
             var mdnsServer1 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.Mdns, NmosRegisterProviderTestsData.ServerAddress2.ToString(), 10);
 
@@ -140,9 +140,9 @@ namespace Discovery.Tests
         {
             var provider = GetEditableProvider();
             // Priorities 10, 20 and 40 are expected to sort ascending, lowest value first.
-            var dnsServer1 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.Unicast_DNS, NmosRegisterProviderTestsData.ServerAddress1.ToString(), 10);
-            var dnsServer2 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.Unicast_DNS, NmosRegisterProviderTestsData.ServerAddress2.ToString(), 20);
-            var dnsServer3 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.Unicast_DNS, NmosRegisterProviderTestsData.ServerAddress3.ToString(), 40);
+            var dnsServer1 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.DnsSd, NmosRegisterProviderTestsData.ServerAddress1.ToString(), 10);
+            var dnsServer2 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.DnsSd, NmosRegisterProviderTestsData.ServerAddress2.ToString(), 20);
+            var dnsServer3 = NmosRegisterProviderTestsData.CreateRegistryInfo(InternalTypes.Nmos.NmosAnnouncementMethod.DnsSd, NmosRegisterProviderTestsData.ServerAddress3.ToString(), 40);
             // Entries are added out of priority order so the result cannot pass just by keeping
             // insertion order.
             var dnsServers = new Dictionary<string, InternalTypes.Nmos.NmosRegistryServerInformation>{
@@ -164,8 +164,8 @@ namespace Discovery.Tests
 
         NmosRegistryServerProvider GetProvider()
         {
-            var fauxMulticastService = Substitute.For<MulticastDns.Interfaces.IMulticastService>();
-            var fauxMdnsFactory = Substitute.For<MulticastDns.Interfaces.IMulticastServiceFactory>();
+            var fauxMulticastService = Substitute.For<Discovery.MulticastDns.Interfaces.IMulticastService>();
+            var fauxMdnsFactory = Substitute.For<Discovery.MulticastDns.Interfaces.IMulticastServiceFactory>();
             // ReturnsForAnyArgs means the null argument is only a placeholder; every
             // CreateInstance call returns the same substitute service.
             fauxMdnsFactory.CreateInstance(null)
@@ -179,8 +179,8 @@ namespace Discovery.Tests
 
         NmosRegistryServerProviderTestable GetEditableProvider()
         {
-            var fauxMulticastService = Substitute.For<MulticastDns.Interfaces.IMulticastService>();
-            var fauxMdnsFactory = Substitute.For<MulticastDns.Interfaces.IMulticastServiceFactory>();
+            var fauxMulticastService = Substitute.For<Discovery.MulticastDns.Interfaces.IMulticastService>();
+            var fauxMdnsFactory = Substitute.For<Discovery.MulticastDns.Interfaces.IMulticastServiceFactory>();
             fauxMdnsFactory.CreateInstance(null)
                 .ReturnsForAnyArgs(fauxMulticastService);
             var fauxHttpProvider = Substitute.For<IHttpClientProvider>();
@@ -192,7 +192,7 @@ namespace Discovery.Tests
         /// </summary>
         private class NmosRegistryServerProviderTestable : NmosRegistryServerProvider
         {
-            public NmosRegistryServerProviderTestable(ILogger<NmosRegistryServerProvider> logger, MulticastDns.Interfaces.IMulticastServiceFactory mdnsFactory, IHttpClientProvider httpProvider) : base(logger, mdnsFactory, httpProvider, true)
+            public NmosRegistryServerProviderTestable(ILogger<NmosRegistryServerProvider> logger, Discovery.MulticastDns.Interfaces.IMulticastServiceFactory mdnsFactory, IHttpClientProvider httpProvider) : base(logger, mdnsFactory, httpProvider, true)
             {
             }
 

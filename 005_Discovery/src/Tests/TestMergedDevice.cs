@@ -35,7 +35,7 @@ namespace Discovery.Tests
                             // param 3: device type.
                             DeviceType.Transmitter,
                             // param 4: initial values
-                            new Dictionary<IDeviceDiscoveryClient,Device?>{
+                            new Dictionary<IDeviceDiscoveryClient, Device>{
                             },
                             // expected output: expected output from MostUpToDateDevice
                             new Device("Test", new(), "Test", DeviceType.Transmitter, "TEST-FRIENDLY-NAME")
@@ -48,7 +48,7 @@ namespace Discovery.Tests
                             // param 3: device type.
                             DeviceType.Transmitter,
                             // param 4: initial values
-                            new Dictionary<IDeviceDiscoveryClient,Device?>{
+                            new Dictionary<IDeviceDiscoveryClient, Device>{
                                 {new MulticastDnsDiscoveryClient("TestClient",new MockMulticastServiceFactory(),new List<IDeviceDiscoveryClientSettings>{new MulticastDnsDiscoveryClientSettings()}),new Device("Test",new Dictionary<string, ValueTuple<bool, DateTimeOffset>>(){
                                     { "10.0.0.1",new ValueTuple<bool, DateTimeOffset>(true, DateTimeOffset.Parse("2023-09-14 15:00")) }
                                 },"Test", DeviceType.Transmitter,"TEST-FRIENDLY-NAME")}
@@ -63,7 +63,7 @@ namespace Discovery.Tests
                             // param 3: device type.
                             DeviceType.Transmitter,
                             // param 4: initial values
-                            new Dictionary<IDeviceDiscoveryClient,Device?>{
+                            new Dictionary<IDeviceDiscoveryClient, Device>{
                                 {new MulticastDnsDiscoveryClient("TestClient",new MockMulticastServiceFactory(),new List<IDeviceDiscoveryClientSettings>{new MulticastDnsDiscoveryClientSettings()}),new Device("Test",new Dictionary<string, ValueTuple<bool, DateTimeOffset>>(){
                                     { "10.0.0.1",new ValueTuple<bool, DateTimeOffset>(true, DateTimeOffset.Parse("2023-09-14 15:00")) }
                                 }, "Test", DeviceType.Transmitter,"TEST-FRIENDLY-NAME")},
@@ -83,7 +83,7 @@ namespace Discovery.Tests
                             // param 3: device type.
                             DeviceType.Transmitter,
                             // param 4: initial values
-                            new Dictionary<IDeviceDiscoveryClient,Device?>{
+                            new Dictionary<IDeviceDiscoveryClient, Device>{
                                 {new MulticastDnsDiscoveryClient("TestClient",new MockMulticastServiceFactory(),new List<IDeviceDiscoveryClientSettings>{new MulticastDnsDiscoveryClientSettings()}),new Device("Test",new Dictionary<string, ValueTuple<bool, DateTimeOffset>>(){
                                     { "10.0.0.1",new ValueTuple<bool, DateTimeOffset>(true, DateTimeOffset.Parse("2023-09-14 16:00")) },
                                     { "10.0.0.2",new ValueTuple<bool, DateTimeOffset>(true, DateTimeOffset.Parse("2023-09-14 15:00")) }
@@ -104,7 +104,7 @@ namespace Discovery.Tests
 
         [Theory]
         [MemberData(nameof(TestMergedDeviceDataSet.MostUpToDateDeviceTestDataSet), MemberType = typeof(TestMergedDeviceDataSet))]
-        public void TestMostUpToDateDevice(string hostName, string uuid, DeviceType deviceType, Dictionary<IDeviceDiscoveryClient, Device?> initialValues, Device? expectedOutput)
+        public void TestMostUpToDateDevice(string hostName, string uuid, DeviceType deviceType, Dictionary<IDeviceDiscoveryClient, Device> initialValues, Device? expectedOutput)
         {
             var unitUnderTest = new MergedDevice(hostName, uuid, deviceType, "TEST-FRIENDLY-NAME", initialValues);
 
@@ -231,7 +231,7 @@ namespace Discovery.Tests
             using var unitTestA = new MulticastDnsDiscoveryClient("TestClient", new MockMulticastServiceFactory(), new List<IDeviceDiscoveryClientSettings> { new MulticastDnsDiscoveryClientSettings() });
             using var unitTestB = new MulticastDnsDiscoveryClient("TestClient", new MockMulticastServiceFactory(), new List<IDeviceDiscoveryClientSettings> { new MulticastDnsDiscoveryClientSettings() });
 
-            var unitUnderTest = new MergedDevice("Test", "Test", DeviceType.Transmitter, "TEST-FRIENDLY-NAME", new Dictionary<IDeviceDiscoveryClient, Device?>(){
+            var unitUnderTest = new MergedDevice("Test", "Test", DeviceType.Transmitter, "TEST-FRIENDLY-NAME", new Dictionary<IDeviceDiscoveryClient, Device>(){
                 {unitTestA,new Device("Test",
                         new Dictionary<string, ValueTuple<bool, DateTimeOffset>>(){
                         { "IP1",new ValueTuple<bool, DateTimeOffset>(true, DateTimeOffset.Parse("2023-09-15 11:00")) },

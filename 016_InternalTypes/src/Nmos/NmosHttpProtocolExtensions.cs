@@ -24,7 +24,7 @@ public static class NmosHttpProtocolExtensions
     /// </summary>
     /// <param name="protocol">The protocol string.</param>
     /// <returns>An instance of the enum.</returns>
-    public static NmosHttpProtocol ParseAsProtocol(string protocol)
+    public static NmosHttpProtocol ParseAsProtocol(this string protocol)
     {
         // Case and surrounding whitespace are ignored; unrecognised text gives Unknown.
         return protocol.Trim().ToLowerInvariant() switch

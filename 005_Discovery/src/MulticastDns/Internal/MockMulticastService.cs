@@ -56,7 +56,7 @@ namespace Discovery.MulticastDns.Internal
                         new SRVRecord
                         {
                             Name = device.Hostname,
-                            TTL = deviceUpdateType == DeviceUpdateType.Update ? TimeSpan.FromSeconds(120) : TimeSpan.Zero // In the mDNS protocol, announcements about devices going away are designated by sending records with time-to-live of zero. See https://datatracker.ietf.org/doc/html/draft-cheshire-dnsext-multicastdns-04#section-8.4
+                            TTL = deviceUpdateType == DeviceUpdateType.AddedOrUpdated ? TimeSpan.FromSeconds(120) : TimeSpan.Zero // In the mDNS protocol, announcements about devices going away are designated by sending records with time-to-live of zero. See https://datatracker.ietf.org/doc/html/draft-cheshire-dnsext-multicastdns-04#section-8.4
                         },
                         new TXTRecord
                         {

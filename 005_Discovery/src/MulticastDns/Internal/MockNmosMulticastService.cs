@@ -11,7 +11,6 @@ namespace Discovery.MulticastDns.Internal
     using System.Collections.Generic;
     using Discovery.MulticastDns.Interfaces;
     using Makaretu.Dns;
-    using Microsoft.CodeAnalysis;
     using System.Net;
     using System.Net.NetworkInformation;
 

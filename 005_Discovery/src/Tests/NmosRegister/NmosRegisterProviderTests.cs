@@ -184,8 +184,8 @@ internal static class NmosRegisterProviderTestsData
         // and 2.
         return new NmosRegistryServerInformation
         {
-            Query = new NmosRegistryServiceInformation(method, ipAddress, 1, new List<NmosApiVersion> { NmosApiVersion.v1_3 }, priority, NmosHttpProtocol.http, false),
-            Registration = new NmosRegistryServiceInformation(method, ipAddress, 2, new List<NmosApiVersion> { NmosApiVersion.v1_3 }, priority, NmosHttpProtocol.http, false),
+            Query = new NmosRegistryServiceInformation(method, ipAddress, 1, new List<NmosApiVersion> { NmosApiVersion.V1_3 }, priority, NmosHttpProtocol.Http, false),
+            Registration = new NmosRegistryServiceInformation(method, ipAddress, 2, new List<NmosApiVersion> { NmosApiVersion.V1_3 }, priority, NmosHttpProtocol.Http, false),
         };
     }
 }
