@@ -1,5 +1,6 @@
 using System.Collections;
 using InternalTypes.Nmos;
+using FrameworkExt;
 using NmosTypes;
 using System.Collections.Generic;
 using System.Text;

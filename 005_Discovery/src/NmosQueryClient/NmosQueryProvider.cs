@@ -1,3 +1,4 @@
+using FrameworkExt;
 using Makaretu.Dns;
 using NmosTypes;
 using System;
