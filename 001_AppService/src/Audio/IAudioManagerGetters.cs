@@ -1,5 +1,4 @@
 using InternalTypes;
-using InternalTypes.Setup;
 using InternalTypes.Signal;
 
 using System.Collections.Generic;

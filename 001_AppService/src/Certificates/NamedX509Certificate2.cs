@@ -2,7 +2,6 @@ using System.Security.Cryptography.X509Certificates;
 using SignalR;
 using SignalR.Attributes;
 using SignalR.Events;
-using SignalR.Services;
 
 namespace AppService.Certificates;
 
