@@ -5,13 +5,19 @@
 # need, with a self-signed test certificate for the web server. Safe to run again.
 set -euo pipefail
 bin="$(cd "$(dirname "$0")/bin" && pwd)"
+src="$(cd "$(dirname "$0")/.." && pwd)"
+# Paths and names the code fixes, read from the code itself.
+validator=$(grep -rhoP 'UpdaterValidationPath = "\K[^"]+' "$src/019_MgmtService/src" | head -1)
+migration=$(grep -rhoP -- '--skip \K\w+' "$src/019_MgmtService/src" | head -1)
+certname=$(grep -hoP 'CertificatesPath, "\K[^"]+' "$src/018_LinuxExt/src/Providers/NginxProvider.cs" | head -1)
 
 place() {
   if [ -e "$2" ] || [ -L "$2" ]; then
     echo "kept      $2"
   else
     mkdir -p "$(dirname "$2")"
-    install -m 755 "$bin/$1" "$2"
+    sed "s/@MIGRATION_COMPONENT@/$migration/" "$bin/$1" > "$2"
+    chmod 755 "$2"
     echo "installed $2"
   fi
 }
@@ -21,7 +27,7 @@ place fsencrypted.sh /usr/local/bin/fsencrypted.sh
 place init-chromium.sh /usr/local/bin/init-chromium.sh
 place udevadm /bin/udevadm
 place setxkbmap /usr/bin/setxkbmap
-place validator_pkg.py /opt/matrox/updater/validator_pkg.py
+place validator_pkg.py "$validator"
 place local_updater.py /data/updater/store/pkg/local_updater.py
 
 # Folders the services write into and do not create themselves.
@@ -29,7 +35,7 @@ mkdir -p /data/updater/Sessions /data/logs /data/audits /rw/config/nginx /rw/edi
   /var/volatile/nginx /run/certs
 
 # NginxProvider takes the web server's default certificates from /run/certs (RSA and EC pairs).
-certs=/run/certs/MatroxDeviceServer
+certs=/run/certs/$certname
 if ! ls "$certs".* >/dev/null 2>&1; then
   openssl req -x509 -nodes -days 3650 -subj /CN=localhost -newkey rsa:2048 \
     -keyout "$certs.key" -out "$certs.pem" 2>/dev/null

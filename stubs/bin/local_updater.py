@@ -1,6 +1,7 @@
 #!/usr/bin/python3
 # Stand-in for the device's firmware updater (installed as /data/updater/store/pkg/local_updater.py
-# by stubs/install.sh when none is there). Run as "local_updater.py [-nr] [--skip COMPONENT]": goes
+# by stubs/install.sh when none is there, which writes in the data-migration component that
+# MgmtService names). Run as "local_updater.py [-nr] [--skip COMPONENT]": goes
 # through the update components, writing /data/updater/state.json {Version, State, CompletionPct,
 # CurrentComponent, NeedReboot} at each, and ends in State "Validate" (installed, to be validated
 # on the next boot) or "Error" when the validated package is gone. Installs nothing, never
@@ -16,7 +17,7 @@ with open(os.environ.get("STUBS_LOG", "/tmp/stubs-bin.log"), "a") as log:
 
 STATE_PATH = "/data/updater/state.json"
 PACKAGE_PATH = "/data/updater/Sessions/Update.pkg"
-COMPONENTS = [c for c in ["Prepare", "System", "SolvitraApps_Migration"] if c not in args.skip]
+COMPONENTS = [c for c in ["Prepare", "System", "@MIGRATION_COMPONENT@"] if c not in args.skip]
 STEP_SECONDS = float(os.environ.get("STUB_UPDATER_STEP_SECONDS", "2"))
 
 

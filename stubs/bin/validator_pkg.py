@@ -1,6 +1,6 @@
 #!/usr/bin/python3
-# Stand-in for the device's firmware package validator (installed as
-# /opt/matrox/updater/validator_pkg.py by stubs/install.sh when none is there). Run as
+# Stand-in for the device's firmware package validator (installed by stubs/install.sh at the
+# validator path that MgmtService names, when none is there). Run as
 # "validator_pkg.py -p <package>": the package is valid when it is a tar or zip archive that holds
 # a serviceapp.version file ("VERSION=x.y.z"). Writes /data/updater/validate.json
 # {PackageVersion, Version, IsValid}; exits 2 when the package cannot be read.
