@@ -16,6 +16,11 @@ public record EdidInfo
     public static readonly int MaxEdidBytes = 1024;
 
     /// <summary>
+    /// Size of an EDID base block (EDID 1.x), the buffer used when there is no display.
+    /// </summary>
+    public static readonly int StandardEdidLength = 128;
+
+    /// <summary>
     /// The strings start empty so GenerateFileName can call Replace on them. PreferredMode starts
     /// as the all-zero mode.
     /// </summary>
