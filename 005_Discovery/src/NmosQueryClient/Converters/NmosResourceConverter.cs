@@ -6,9 +6,8 @@ using System.Text.Json.Serialization;
 namespace Discovery.NmosQueryClient.Converters
 {
     /// <summary>
-    /// Reads a resource of unknown kind as the record its required properties belong to. Flows
-    /// come in several formats with no one record for them, and are read as null, as is anything
-    /// else that is not recognised.
+    /// Reads a resource of unknown kind as the record its required properties belong to; one
+    /// that is not recognised is read as null.
     /// </summary>
     internal class NmosResourceConverter : JsonConverter<NmosResource>
     {
@@ -17,18 +16,13 @@ namespace Discovery.NmosQueryClient.Converters
             using var document = JsonDocument.ParseValue(ref reader);
             var resource = document.RootElement;
 
-            if (resource.ValueKind != JsonValueKind.Object)
-            {
-                return null;
-            }
-
             bool Has(string property) => resource.TryGetProperty(property, out _);
 
             Type? resourceType =
                 Has("hostname") || Has("api") ? typeof(NmosNode)
                 : Has("node_id") ? typeof(NmosDevice)
                 : Has("flow_id") ? typeof(NmosSender)
-                : Has("source_id") ? null
+                : Has("source_id") ? typeof(NmosFlow)
                 : Has("transport") ? typeof(NmosReceiver)
                 : Has("device_id") ? typeof(NmosSource)
                 : null;
