@@ -180,13 +180,13 @@ namespace Discovery.MulticastDns
 
         private void MulticastService_AnswerReceived(object? sender, MessageEventArgs e)
         {
-            var records = e.Message.Answers.Concat(e.Message.AdditionalRecords).ToList();
-            var updates = new List<DeviceUpdatedEventArgs>();
-
             if (string.IsNullOrWhiteSpace(serviceName))
             {
                 return;
             }
+
+            var records = e.Message.Answers.Concat(e.Message.AdditionalRecords).ToList();
+            var updates = new List<DeviceUpdatedEventArgs>();
 
             lock (devicesLock)
             {
