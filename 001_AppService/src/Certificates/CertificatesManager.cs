@@ -11,7 +11,6 @@ using InternalTypes.Device;
 using AppService.Managers;
 using SignalR;
 using SignalR.Attributes;
-using SignalR.Services;
 using SignalR.Events;
 using LinuxExt.FileOperation;
 using LinuxExt.Interfaces;

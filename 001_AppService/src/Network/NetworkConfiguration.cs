@@ -33,7 +33,7 @@ namespace AppService.Network
         /// Find Ethernets Properties for a given interface in configuration
         /// </summary>
         public EthernetInterfaceConfig? GetEthernetProperties(string? interfaceName = null)
-            => this.Ethernets?.FirstOrDefault(p => p.Key == (interfaceName ?? DefaultInterfaceName))?.Value;
+            => this.Ethernets?.FirstOrDefault(p => p.Key == (interfaceName ?? DefaultInterfaceName)).Value;
 
         /// <summary>
         /// Returns the list of ethernet interfaces where NTP server is enabled (i.e. dhcp is enabled and usentp is true)

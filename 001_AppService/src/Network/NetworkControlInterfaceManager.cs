@@ -55,11 +55,11 @@ public class NetworkControlInterfaceManager : ManagerBase<NetworkControlInterfac
             // Read the settings from the persisted file store
             BaseObject = persistedSettings.Value;
 
-            // An unset connector (the enum default) falls back to EthNet and that default is
+            // An unset connector (the enum default) falls back to Control and that default is
             // written back to the store, so later starts read it directly.
             if (ControlInterface == default(NetworkConnector))
             {
-                var newSettings = persistedSettings.Value with { ControlConnector = NetworkConnector.EthNet };
+                var newSettings = persistedSettings.Value with { ControlConnector = NetworkConnector.Control };
                 persistedSettings.Value = newSettings;
                 BaseObject              = newSettings;
             }

@@ -808,7 +808,7 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
     private OperationOutcome ProcessSetIgmpSettings(IgmpControl control)
     {
         // A Transmitter refuses IGMPv3.
-        if (deviceStatus.OperationalModeStatus == OperationalMode.Transmitter && control == IgmpControl.UseIgmpV3)
+        if (deviceStatus.OperationalModeStatus == OperationalMode.Transmitter && control == IgmpControl.IGMPv3)
         {
             Logger.LogInformation("{ManagerTag} IGMPv3 can't be configured on a Transmitter device.", ManagerTag);
             return OperationOutcome.UnsupportedParameters;

@@ -327,9 +327,9 @@ public class NetworkStatusManager : ManagerBase<NetworkStatusData, NetworkStatus
 
     private bool InitSfpSpeed()
     {
-        // Only the entry at index 1 is checked: exactly 10000 gives Speed10G and any other value,
-        // including 0, gives Speed1G.
-        SfpModuleSpeed sfpSpeed = this.convertipStatus.SfpHardwareDetectedSpeeds[1] == 10000 ? SfpModuleSpeed.Speed10G : SfpModuleSpeed.Speed1G;
+        // Only the entry at index 1 is checked: exactly 10000 gives SFP_10GB and any other value,
+        // including 0, gives SFP_1GB.
+        SfpModuleSpeed sfpSpeed = this.convertipStatus.SfpHardwareDetectedSpeeds[1] == 10000 ? SfpModuleSpeed.SFP_10GB : SfpModuleSpeed.SFP_1GB;
         this.Logger.LogInformation("R5 SFP module speed is {LinkSpeed}.", sfpSpeed);
 
         this.BaseObject = this.BaseObject with { SfpModuleSpeed = sfpSpeed };
@@ -368,7 +368,7 @@ public class NetworkStatusManager : ManagerBase<NetworkStatusData, NetworkStatus
 
         // The hostname is borrowed from the first monitored local interface that has an IPv4
         // address; if none has one yet, the hostname stays empty.
-        foreach (string monitoringInterface in NetworkConnector.ConvertipLan1to9.InternalNetworkConnectorToInterfaceId().Where(NetworkConnectorUtils.IsNotR5InterfaceId))
+        foreach (string monitoringInterface in NetworkConnector.Control.InternalNetworkConnectorToInterfaceId().Where(NetworkConnectorUtils.IsNotR5InterfaceId))
         {
             if (this.BaseObject.NetworkInterfacesStatuses.TryGetValue(monitoringInterface, out EthernetInterfaceStatus? monitoringStatus))
             {

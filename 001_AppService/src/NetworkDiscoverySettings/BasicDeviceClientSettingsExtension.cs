@@ -23,12 +23,12 @@ public static class BasicDeviceClientSettingsExtension
     public static DeviceDiscoveryMethod ToDiscoveryMethod(this IDeviceDiscoveryBaseSettings settings)
     {
         // The first matching pattern wins, so a type implementing both interfaces maps to
-        // MDNSClient.
+        // MDNS.
         return settings switch
         {
-            IMulticastDnsDiscoveryClientSettings => DeviceDiscoveryMethod.MDNSClient,
-            ILinkLocalMulticastAnnouncerSettings => DeviceDiscoveryMethod.LLMNRClient,
-            _ => DeviceDiscoveryMethod.None
+            IMulticastDnsDiscoveryClientSettings => DeviceDiscoveryMethod.MDNS,
+            ILinkLocalMulticastAnnouncerSettings => DeviceDiscoveryMethod.LLMNR,
+            _ => DeviceDiscoveryMethod.Unknown
         };
     }
 }

@@ -28,7 +28,7 @@ public record NetworkDiscoverySettingsData
     {
         // True when either protocol uses the default method, so customizing only one still counts
         // as default. False only when both mDNS and LLMNR use a non-default method.
-        return MdnsSettings.Method == DeviceDiscoveryMethod.Default ||
-               LlmnrSettings.Method == DeviceDiscoveryMethod.Default;
+        return MdnsSettings.Method == DeviceDiscoveryMethod.Unknown ||
+               LlmnrSettings.Method == DeviceDiscoveryMethod.Unknown;
     }
 }

@@ -89,8 +89,8 @@ public class NetworkDiscoverySettingsManager
         // limited to Public.
         var accessibleModes = clientType switch
         {
-            DeviceDiscoveryMethod.MDNSClient => this.defaultNetworkDiscoveryModes,
-            DeviceDiscoveryMethod.LLMNRClient => new List<DiscoveryMode>
+            DeviceDiscoveryMethod.MDNS => this.defaultNetworkDiscoveryModes,
+            DeviceDiscoveryMethod.LLMNR => new List<DiscoveryMode>
                 { DiscoveryMode.Public, DiscoveryMode.LinkLocal },
             _ => new List<DiscoveryMode> { DiscoveryMode.Public }
         };
@@ -127,7 +127,7 @@ public class NetworkDiscoverySettingsManager
     {
         // These are flag checks, not equality checks. A Method with both flags runs both branches,
         // stores the same settings in both slots and sets the announcer mode twice.
-        if (newSettings.Method.HasFlag(DeviceDiscoveryMethod.MDNSClient))
+        if (newSettings.Method.HasFlag(DeviceDiscoveryMethod.MDNS))
         {
             this.ProcessSetAnnouncerMode(newSettings.Method, newSettings.Mode, newSettings.AllowedNetworkInterfaceNames);
 
@@ -143,7 +143,7 @@ public class NetworkDiscoverySettingsManager
             this.SignalInternalDataChanged(this, DataOperation.Modify, newSettings);
         }
 
-        if (newSettings.Method.HasFlag(DeviceDiscoveryMethod.LLMNRClient))
+        if (newSettings.Method.HasFlag(DeviceDiscoveryMethod.LLMNR))
         {
             this.ProcessSetAnnouncerMode(newSettings.Method, newSettings.Mode, newSettings.AllowedNetworkInterfaceNames);
 
@@ -156,7 +156,7 @@ public class NetworkDiscoverySettingsManager
             this.SignalInternalDataChanged(this, DataOperation.Modify, newSettings);
         }
 
-        return newSettings.Method != DeviceDiscoveryMethod.None;
+        return newSettings.Method != DeviceDiscoveryMethod.Unknown;
     }
 
     private bool ProcessSetAnnouncerMode(DeviceDiscoveryMethod deviceClient, DiscoveryMode newMode,
@@ -181,7 +181,7 @@ public class NetworkDiscoverySettingsManager
 
             var mdnsSettings = new DeviceDiscoverySettings
             {
-                Method = DeviceDiscoveryMethod.MDNSClient,
+                Method = DeviceDiscoveryMethod.MDNS,
                 Mode = DiscoveryMode.Private,
                 Active = true,
                 AllowedNetworkInterfaceNames = mdnsAllowedInterfaces
@@ -194,7 +194,7 @@ public class NetworkDiscoverySettingsManager
         // it.
         this.BaseObject = this.BaseObject with { MdnsSettings = this.persistedSettings.Value.MdnsSettings };
 
-        this.ProcessSetAnnouncerMode(DeviceDiscoveryMethod.MDNSClient,
+        this.ProcessSetAnnouncerMode(DeviceDiscoveryMethod.MDNS,
             this.BaseObject.MdnsSettings.Mode, this.BaseObject.MdnsSettings.AllowedNetworkInterfaceNames);
 
         var mDnsClient = deviceDiscoveryClientSettings.OfType<IMulticastDnsDiscoveryClientSettings>()
@@ -215,7 +215,7 @@ public class NetworkDiscoverySettingsManager
 
             var llmnrSettings = new DeviceDiscoverySettings
             {
-                Method = DeviceDiscoveryMethod.LLMNRClient,
+                Method = DeviceDiscoveryMethod.LLMNR,
                 Mode = DiscoveryMode.Public,
                 Active = false,
                 AllowedNetworkInterfaceNames = allowedInterfaces
@@ -226,7 +226,7 @@ public class NetworkDiscoverySettingsManager
 
         this.BaseObject = this.BaseObject with { LlmnrSettings = this.persistedSettings.Value.LlmnrSettings };
 
-        this.ProcessSetAnnouncerMode(DeviceDiscoveryMethod.LLMNRClient,
+        this.ProcessSetAnnouncerMode(DeviceDiscoveryMethod.LLMNR,
             this.BaseObject.LlmnrSettings.Mode, this.BaseObject.LlmnrSettings.AllowedNetworkInterfaceNames);
 
         var llmnrClient = deviceDiscoveryClientSettings.OfType<ILinkLocalMulticastAnnouncerSettings>()
@@ -240,13 +240,13 @@ public class NetworkDiscoverySettingsManager
     }
 
     /// <summary>
-    /// Returns the interface names of Connector3 that are currently listed in the network status
+    /// Returns the interface names of the Control connector that are currently listed in the network status
     /// and are not R5 interface ids. They keep the order of AllInterfaceStatuses.
     /// </summary>
     private List<string> GetNonR5ControlInterfaces()
     {
         var networkInterfaceNames = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(
-            NetworkConnector.Connector3);
+            NetworkConnector.Control);
 
         return this.networkStatus.AllInterfaceStatuses
             .Select(eth => eth.Key)

@@ -158,7 +158,7 @@ namespace AppService.Nmos
                 var nodeOutcome = ProcessSetNmosNodeSettings(newNodeSettings, newNodeSettings.ConnectorOverride ?? controlInterfaceManager.ControlInterface);
                 // The manual address is dropped whenever manual discovery is not selected, so a
                 // stale address is neither validated nor saved.
-                if (!newRegistrySettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.NmosRegistryManual))
+                if (!newRegistrySettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.Manual))
                 {
                     newRegistrySettings = newRegistrySettings with { ManualAddress = null, };
                 }
@@ -221,7 +221,7 @@ namespace AppService.Nmos
 
         private OperationOutcome ValidateRegistrySettings(NmosRegistryServerSettings newSettings)
         {
-            if (newSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.NmosRegistryManual))
+            if (newSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.Manual))
             {
                 // Manual discovery needs an address and both ports; any missing one rejects the
                 // whole registry setup.
@@ -235,7 +235,7 @@ namespace AppService.Nmos
 
             // Unknown is rejected along with 1.0 and 1.1, so an unset version never passes
             // validation.
-            if (newSettings.ApiVersion == NmosApiVersion.Version1_0 || newSettings.ApiVersion == NmosApiVersion.Version1_1 || newSettings.ApiVersion == NmosApiVersion.Unknown)
+            if (newSettings.ApiVersion == NmosApiVersion.V1_0 || newSettings.ApiVersion == NmosApiVersion.V1_1 || newSettings.ApiVersion == NmosApiVersion.UNKNOWN)
             {
                 Logger.LogError("{ManagerTag} NMOS API Version must be 1.2 or newer.", ManagerTag);
 
@@ -274,8 +274,8 @@ namespace AppService.Nmos
                 {
                     ManualRegistrationPort = 8235,
                     ManualQueryPort = 8870,
-                    DiscoveryMethod = NmosRegistryDiscoveryMethod.NmosRegistryMdns | NmosRegistryDiscoveryMethod.NmosRegistryUnicastDns,
-                    ApiVersion = NmosApiVersion.Version1_3,
+                    DiscoveryMethod = NmosRegistryDiscoveryMethod.Mdns | NmosRegistryDiscoveryMethod.DnsSd,
+                    ApiVersion = NmosApiVersion.V1_3,
                 };
             }
             else

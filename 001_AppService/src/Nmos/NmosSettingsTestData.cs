@@ -22,7 +22,7 @@ namespace AppService.Nmos
         /// </summary>
         public static readonly NmosRegistryServerSettings RegistryServerInvalidSettings1 = new()
         {
-            DiscoveryMethod = NmosRegistryDiscoveryMethod.All,
+            DiscoveryMethod = NmosRegistryDiscoveryMethod.Both | NmosRegistryDiscoveryMethod.Manual,
             ApiVersion = Version,
             ManualAddress = string.Empty,
             ManualRegistrationPort = -10
@@ -33,11 +33,11 @@ namespace AppService.Nmos
         /// sample settings.
         /// </summary>
         public const int Port1 = 5050;
-        public const NetworkConnector Connector1 = NetworkConnector.Primary;
+        public const NetworkConnector Connector1 = NetworkConnector.Control;
         public const string Eth1Name = "eth1";
         public const bool Enabled1 = true;
 
-        public const NmosRegistryDiscoveryMethod Method1 = NmosRegistryDiscoveryMethod.Auto;
+        public const NmosRegistryDiscoveryMethod Method1 = NmosRegistryDiscoveryMethod.Both;
         public const NmosApiVersion Version = NmosApiVersion.v1_3;
         public const string ManualAddress1 = "10.0.0.1";
     }

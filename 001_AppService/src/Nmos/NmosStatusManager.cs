@@ -8,7 +8,6 @@ using Discovery.Interfaces;
 using Discovery.Nmos;
 using Discovery.NmosRegister;
 using FrameworkExt;
-using InternalTypes.Common;
 using InternalTypes.Device;
 using InternalTypes.Network;
 using InternalTypes.Nmos;
@@ -142,8 +141,8 @@ namespace AppService.Nmos
 
             if (isNmosEnabled)
             {
-                bool isRegDiscoSupported = nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.DNSSD);
-                bool isSearchDomSupported = nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.SearchDomain);
+                bool isRegDiscoSupported = nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.DnsSd);
+                bool isSearchDomSupported = nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.Mdns);
                 // Search domains are merged from every network interface, and an interface with no
                 // nameserver search list adds none. Duplicates are kept.
                 var defaultSearchDomains = this.networkSettings.AllNetworkInterfaceSettings.SelectMany(x => x.Value.Nameservers?.Search ?? new List<string>()).ToList();
@@ -175,14 +174,14 @@ namespace AppService.Nmos
             NmosRegistryServerStatus status = new();
 
             // Management of the manual setting selection
-            if (nmosSettings.DiscoveryMethod != NmosRegistryDiscoveryMethod.None)
+            if (nmosSettings.DiscoveryMethod != NmosRegistryDiscoveryMethod.Unknown)
             {
                 if (isNmosEnabled)
                 {
                     // Manual configuration is matched by equality, while the automatic methods are
                     // matched by flag. A value combining manual with another flag is handled by
-                    // the automatic branch if it carries a DNSSD or SearchDomain flag.
-                    if (nmosSettings.DiscoveryMethod == NmosRegistryDiscoveryMethod.ManuallyConfigured)
+                    // the automatic branch if it carries a DnsSd or Mdns flag.
+                    if (nmosSettings.DiscoveryMethod == NmosRegistryDiscoveryMethod.Manual)
                     {
                         // Manual selection management
                         this.logger.LogTrace("{ManagerTag} Trying to contact NMOS server at address: {ServerAddress}...", this.ManagerTag, nmosSettings.ManualAddress);
@@ -201,8 +200,8 @@ namespace AppService.Nmos
                             status = status with { Registration = status.Registration with { ApiVersion = nmosSettings.ApiVersion } };
                         }
                     }
-                    else if (nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.DNSSD) ||
-                             nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.SearchDomain))
+                    else if (nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.DnsSd) ||
+                             nmosSettings.DiscoveryMethod.HasFlag(NmosRegistryDiscoveryMethod.Mdns))
                     {
                         // Automatic selection
                         var serverList = this.nmosRegistryProvider.ServerList;
@@ -240,7 +239,7 @@ namespace AppService.Nmos
                         // The selection type is always sent as manually configured, even for
                         // automatic discovery. This is because the chosen server's address and
                         // port are handed over directly.
-                        var success = convertIP.SetNmosRegistryServerSettings(GetConvertIpEnum(NmosRegistryDiscoveryMethod.ManuallyConfigured), GetConvertIpEnum(status.Registration.ApiVersion), status.Registration.AuthenticationRequired, status.Registration.Address, status.Registration.Port);
+                        var success = convertIP.SetNmosRegistryServerSettings(GetConvertIpEnum(NmosRegistryDiscoveryMethod.Manual), GetConvertIpEnum(status.Registration.ApiVersion), status.Registration.AuthenticationRequired, status.Registration.Address, status.Registration.Port);
 
                         if (success)
                         {
@@ -256,7 +255,7 @@ namespace AppService.Nmos
                 }
                 else
                 {
-                    this.convertIP.SetNmosRegistryServerSettings(GetConvertIpEnum(NmosRegistryDiscoveryMethod.ManuallyConfigured), GetConvertIpEnum(NmosApiVersion.None), false, "0.0.0.0", 0);
+                    this.convertIP.SetNmosRegistryServerSettings(GetConvertIpEnum(NmosRegistryDiscoveryMethod.Manual), GetConvertIpEnum(NmosApiVersion.UNKNOWN), false, "0.0.0.0", 0);
                     this.logger.LogWarning("{ManagerTag} NMOS is not enabled.", this.ManagerTag);
                     returnCode = OperationOutcome.NmosNotEnabled;
                 }
@@ -359,16 +358,16 @@ namespace AppService.Nmos
 
         private static NmosRegistryServerSelectionType GetConvertIpEnum(NmosRegistryDiscoveryMethod method)
         {
-            // DNSSD combined with SearchDomain maps to Automatic. Any other combination, including
-            // one with the manual flag, maps to None.
+            // DnsSd combined with Mdns maps to DnsMdns. Any other combination, including
+            // one with the manual flag, maps to Disabled.
             return method switch
             {
-                NmosRegistryDiscoveryMethod.ManuallyConfigured => NmosRegistryServerSelectionType.ManuallyConfigured,
-                NmosRegistryDiscoveryMethod.DNSSD | NmosRegistryDiscoveryMethod.SearchDomain => NmosRegistryServerSelectionType.Automatic,
-                NmosRegistryDiscoveryMethod.DNSSD => NmosRegistryServerSelectionType.DNSSD,
-                NmosRegistryDiscoveryMethod.SearchDomain => NmosRegistryServerSelectionType.SearchDomain,
-                NmosRegistryDiscoveryMethod.None => NmosRegistryServerSelectionType.None,
-                _ => NmosRegistryServerSelectionType.None,
+                NmosRegistryDiscoveryMethod.Manual => NmosRegistryServerSelectionType.Manual,
+                NmosRegistryDiscoveryMethod.DnsSd | NmosRegistryDiscoveryMethod.Mdns => NmosRegistryServerSelectionType.DnsMdns,
+                NmosRegistryDiscoveryMethod.DnsSd => NmosRegistryServerSelectionType.Dns,
+                NmosRegistryDiscoveryMethod.Mdns => NmosRegistryServerSelectionType.Mdns,
+                NmosRegistryDiscoveryMethod.Unknown => NmosRegistryServerSelectionType.Disabled,
+                _ => NmosRegistryServerSelectionType.Disabled,
             };
         }
 
@@ -376,10 +375,10 @@ namespace AppService.Nmos
         {
             return version switch
             {
-                NmosApiVersion.v1_3 => ConvertIpApiVersion.v1_3,
-                NmosApiVersion.v1_2 => ConvertIpApiVersion.v1_2,
-                NmosApiVersion.v1_1 => ConvertIpApiVersion.v1_1,
-                NmosApiVersion.None => ConvertIpApiVersion.None,
+                NmosApiVersion.v1_3 => ConvertIpApiVersion.V1_3,
+                NmosApiVersion.v1_2 => ConvertIpApiVersion.V1_2,
+                NmosApiVersion.V1_1 => ConvertIpApiVersion.V1_1,
+                NmosApiVersion.UNKNOWN => ConvertIpApiVersion.None,
                 _ => default,
             };
         }

@@ -24,8 +24,8 @@ public static class SourceInfoExtensions
         // Only addresses whose last presence was online become contacts, so an offline device
         // yields an empty contact list.
         var sourceInfo = new Controllers.SourceInfo(device.IPAddressesAndLastPresenceStatus
-            .Where(i => i.Value.IsOnline)
-            .Select(i => new Controllers.SourceContactInfo(i.Key, i.Value.When))
+            .Where(i => i.Value.IsPresent)
+            .Select(i => new Controllers.SourceContactInfo(i.Key, i.Value.LastDetectionTime))
             .ToList(),
             label,
             hostname,

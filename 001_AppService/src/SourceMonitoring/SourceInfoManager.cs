@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Diagnostics.CodeAnalysis;
 
 using AppService.Managers;
 
@@ -40,6 +41,12 @@ namespace AppService.SourceMonitoring
         }
 
         protected override string ManagerTag => "[Infos/Sources]";
+
+        public bool TryGetSource(string uuid, [NotNullWhen(true)] out Device? source)
+        {
+            source = Sources.TryGetValue(uuid, out var device) ? device : null;
+            return source.HasValue;
+        }
 
         public override Task<OperationOutcome> InitializeManagerAsync()
         {
@@ -87,7 +94,7 @@ namespace AppService.SourceMonitoring
                     // Subscribing before replaying the devices already known means no device is
                     // missed. Events raised meanwhile wait on the lock.
                     deviceDiscoveryClientTracker.DeviceUpdated += DeviceDiscoveryClientTracker_DeviceUpdated;
-                    deviceDiscoveryClientTracker.GetDevices().ForEach(device => DeviceDiscoveryClientTracker_DeviceUpdated(deviceDiscoveryClientTracker, new(device, DeviceUpdateType.AdditionUpdate)));
+                    deviceDiscoveryClientTracker.GetDevices().ForEach(device => DeviceDiscoveryClientTracker_DeviceUpdated(deviceDiscoveryClientTracker, new(device, DeviceUpdateType.AddedOrUpdated)));
                 }
             }
         }
@@ -101,7 +108,7 @@ namespace AppService.SourceMonitoring
                     deviceDiscoveryClientTracker.DeviceUpdated -= DeviceDiscoveryClientTracker_DeviceUpdated;
                     // Removals are replayed while isStarted is still true. If the flag were
                     // cleared first, the handler would drop them and the entries would stay.
-                    deviceDiscoveryClientTracker.GetDevices().ForEach(device => DeviceDiscoveryClientTracker_DeviceUpdated(deviceDiscoveryClientTracker, new(device, DeviceUpdateType.Removal)));
+                    deviceDiscoveryClientTracker.GetDevices().ForEach(device => DeviceDiscoveryClientTracker_DeviceUpdated(deviceDiscoveryClientTracker, new(device, DeviceUpdateType.Removed)));
 
                     isStarted = false;
                 }
@@ -121,7 +128,7 @@ namespace AppService.SourceMonitoring
 
                     switch (e.UpdateType)
                     {
-                        case DeviceUpdateType.AdditionUpdate:
+                        case DeviceUpdateType.AddedOrUpdated:
                             // An addition or update for a device that is not a transmitter removes
                             // any existing entry. This covers a known device whose type changed.
                             if (e.UpdatedDevice.DeviceType == DeviceType.Transmitter)
@@ -156,7 +163,7 @@ namespace AppService.SourceMonitoring
                                 }
                             }
                             break;
-                        case DeviceUpdateType.Removal:
+                        case DeviceUpdateType.Removed:
 
                             if (e.UpdatedDevice.DeviceType == DeviceType.Unknown)
                             {

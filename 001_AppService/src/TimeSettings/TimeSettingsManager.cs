@@ -16,7 +16,9 @@ using Microsoft.Extensions.Logging;
 using LinuxExt;
 using LinuxExt.Interfaces;
 using SignalR.Events;
+using LinuxExt.Types;
 using PtpMode = InternalTypes.Device.PtpMode;
+using PtpPriorityMode = InternalTypes.Device.PtpPriorityMode;
 using Timer = System.Timers.Timer;
 
 /// <inheritdoc cref="ITimeSettingsManager"/>
@@ -184,6 +186,61 @@ public partial class TimeSettingsManager : ManagerBase<TimeSettingsData, TimePri
         {
             return OperationOutcome.DeviceTimeChangeError;
         }
+        return OperationOutcome.Success;
+    }
+
+    /// <summary>
+    /// Validates the NTP settings, then applies them to the host: with NTP the servers are written
+    /// and synchronization is switched on; with free running it is switched off and the clock is
+    /// set to the given time. The settings are persisted only when every step succeeded.
+    /// </summary>
+    private OperationOutcome ProcessSetNtpSettings(DeviceTimeSettings deviceTimeSettings, DateTime dateTime)
+    {
+        if (!deviceTimeSettings.IsInitialized() || !Enum.IsDefined(deviceTimeSettings.Method))
+        {
+            Logger.LogError("{ManagerTag} Cannot set time settings: Method {Method} is not defined.", ManagerTag, deviceTimeSettings.Method);
+            return OperationOutcome.TimeMethodNotDefined;
+        }
+
+        if (deviceTimeSettings.Method == DeviceTimeMethod.NTP)
+        {
+            List<string> ntpServers = deviceTimeSettings.NtpServers?.Where(s => !string.IsNullOrWhiteSpace(s)).ToList() ?? new List<string>();
+            if (ntpServers.Count == 0)
+            {
+                Logger.LogError("{ManagerTag} Cannot enable NTP with an empty server list.", ManagerTag);
+                return OperationOutcome.MissingNtpServerList;
+            }
+            if (ntpServers.Any(server => server.Length >= 255 || NtpSettingsRegex().Match(server).Value != server))
+            {
+                Logger.LogError("{ManagerTag} Cannot set NTP servers: invalid address in {Servers}.", ManagerTag, string.Join(", ", ntpServers));
+                return OperationOutcome.InvalidArgument;
+            }
+            if (networkTimeProvider.UpdateNtpServers(ntpServers) != LinuxError.None || networkTimeProvider.EnableNtp() != LinuxError.None)
+            {
+                Logger.LogError("{ManagerTag} Error occurred while trying to enable NTP.", ManagerTag);
+                return OperationOutcome.Failure;
+            }
+            networkTimeProvider.RestartService();
+            deviceTimeSettings = deviceTimeSettings with { NtpServers = ntpServers };
+        }
+        else
+        {
+            if (networkTimeProvider.DisableNtp() != LinuxError.None)
+            {
+                Logger.LogError("{ManagerTag} Error occurred while trying to disable NTP.", ManagerTag);
+                return OperationOutcome.Failure;
+            }
+            OperationOutcome timeOutcome = ProcessSetDeviceTime(dateTime);
+            if (timeOutcome != OperationOutcome.Success)
+            {
+                Logger.LogError("{ManagerTag} Error occurred while trying to set the device time to {DateTime}.", ManagerTag, dateTime);
+                return timeOutcome;
+            }
+        }
+
+        persistedSettings.Value = BaseObject = BaseObject with { DeviceTimeSettings = deviceTimeSettings };
+        Logger.LogInformation("{ManagerTag} Time settings changed to {NewSettings}", ManagerTag, deviceTimeSettings);
+        SignalInternalDataChanged(this, DataOperation.Update, deviceTimeSettings);
         return OperationOutcome.Success;
     }
 
@@ -435,13 +492,13 @@ public partial class TimeSettingsManager : ManagerBase<TimeSettingsData, TimePri
         }
         if (mode is null)
         {
-            if (ptpPriority == PtpPriorityMode.Manual && priority is < 1 or > 255)
+            if (ptpPriority == PtpPriorityMode.Custom && priority is < 1 or > 255)
             {
                 Logger.LogError("{ManagerTag} Priority 1 input {Priority} out of range [1, 255].", ManagerTag, priority);
                 return false;
             }
         }
-        else if (ptpPriority == PtpPriorityMode.Manual && mode == PtpMode.Auto && priority is < 1 or > 255)
+        else if (ptpPriority == PtpPriorityMode.Custom && mode == PtpMode.BestMasterClock && priority is < 1 or > 255)
         {
             Logger.LogError("{ManagerTag} Priority 2 input {Priority} out of range [1, 255].", ManagerTag, priority);
             return false;
@@ -468,7 +525,7 @@ public partial class TimeSettingsManager : ManagerBase<TimeSettingsData, TimePri
 
             deviceTimeSettings = new DeviceTimeSettings
             {
-                Method = method,
+                Method = mapper.Map<DeviceTimeMethod>(method),
                 NtpServers = timeSettingServers
             };
         }

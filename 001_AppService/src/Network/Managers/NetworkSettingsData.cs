@@ -28,7 +28,7 @@ namespace AppService.Network.Managers
             // This instance takes the version 2 and "networkd" defaults from its own constructor.
             this.a53Configuration = new NetworkConfiguration();
             this.r5Configuration = new Dictionary<string, EthernetInterfaceConfig>();
-            this.igmpControl = IgmpControl.Disable;
+            this.igmpControl = IgmpControl.None;
         }
     }
 }

@@ -85,10 +85,10 @@ namespace AppService.Nmos.Tests
             // acceptance comes from canConnectToR5 for any arguments.
             mockConvertIp.SetNmosNodeInterface(0, 0).ReturnsForAnyArgs(canConnectToR5);
             mockConvertIp.GetNmosRegistryServerSettings().
-                ReturnsForAnyArgs((true, NmosRegistryServerSelectionType.Manual, NmosApiVersion.V4_0, "testname", 0));
-            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V4_0, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
+                ReturnsForAnyArgs((true, NmosRegistryServerSelectionType.Manual, NmosApiVersion.V1_3, "testname", 0));
+            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V1_3, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
             var networkControlInterfaceManager = Substitute.For<INetworkControlInterfaceManager>();
-            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Eno1);
+            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Control);
             return new NmosSettingsManager(loggerFactory, mockFileStoreFactory, mockConvertIp, networkControlInterfaceManager);
         }
     }

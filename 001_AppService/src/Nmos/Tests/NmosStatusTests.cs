@@ -115,13 +115,13 @@ namespace AppService.Nmos.Tests
             // ReturnsForAnyArgs ignores the sample arguments, so every node interface change
             // returns canConnectToR5 whatever index or port the manager sends.
             mockConvertIp.SetNmosNodeInterface(0, 0).ReturnsForAnyArgs(canConnectToR5);
-            mockConvertIp.GetNmosRegistryServerSettings().ReturnsForAnyArgs((EnableNmosRegistry: true, SelectionMethod: NmosRegistryServerSelectionType.Manual, NmosVersion: NmosApiVersion.V4_0, ManualAddress: "testname", ManualRegisterPort: 0));
+            mockConvertIp.GetNmosRegistryServerSettings().ReturnsForAnyArgs((EnableNmosRegistry: true, SelectionMethod: NmosRegistryServerSelectionType.Manual, NmosVersion: NmosApiVersion.V1_3, ManualAddress: "testname", ManualRegisterPort: 0));
             // Every registry change is accepted or refused as canConnectToR5 says, whatever
             // selection, version, address or port is passed; this is the only input that sets the
             // expected result.
-            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V4_0, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
+            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V1_3, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
             var networkControlInterfaceManager = Substitute.For<INetworkControlInterfaceManager>();
-            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Eno1);
+            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Control);
             var mockStatusProvider = Substitute.For<IR5StatusProvider>();
             var mockNetworkSettings = Substitute.For<INetworkSettingsManager>();
             // An empty, read-only interface map means no network interface settings are available
