@@ -1,11 +1,8 @@
 using AppService.DeviceData;
-using AppService.Encryption.Configuration;
 using AppService.Managers;
 using AppService.Reboot;
 using AutoMapper;
 using ConvertIP;
-using ConvertIP.Commands.Configuration;
-using ConvertIP.Responses.Configuration;
 using FileStore;
 using FrameworkExt;
 using InternalTypes.Device;
@@ -143,7 +140,7 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
 
         lock (this.syncLock)
         {
-            if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Reception && !pskdIdBySteamTypeToEncrypt.ContainsKey(StreamType.USB))
+            if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Reception && !pskdIdBySteamTypeToEncrypt.ContainsKey(StreamType.Usb))
             {
                 this.logger.LogError("USB stream must be encrypted.");
                 return OperationOutcome.FailedMissingMandatoryParameter;
@@ -237,7 +234,7 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
         if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Reception)
         {
             // encryption is allowed only on USB
-            this.encryptableStreamTypes.Add(StreamType.USB);
+            this.encryptableStreamTypes.Add(StreamType.Usb);
         }
         else if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Transmission)
         {
@@ -283,7 +280,7 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
                     }
                 }
 
-                encryptByStreamTypedPskToEncrypt[StreamType.USB] = defaultUsbPskId;
+                encryptByStreamTypedPskToEncrypt[StreamType.Usb] = defaultUsbPskId;
             }
             else // Tx
             {
@@ -310,7 +307,7 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
         else if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Reception)
         {
             // make sure that the PSK to encrypt/decrypt the USB stream exists in the collection of the PSK
-            this.persistedSettings.Value.EncryptByStreamType.TryGetValue(StreamType.USB, out ulong pskIdUsb);
+            this.persistedSettings.Value.EncryptByStreamType.TryGetValue(StreamType.Usb, out ulong pskIdUsb);
             if (!pskIds.ContainsKey(pskIdUsb))
             {
                 // the current PSK id to encrypt the uSB stream is not found in the list of PSK read from disk. Use the first PSK that works
@@ -339,7 +336,7 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
                     this.logger.LogDebug("The PSK list is empty. Reset to default PSK id {PSKid}.", fixedUsbPskId.ToString("X"));
                 }
 
-                encryptByStreamTypedPskToEncryptNew[StreamType.USB] = fixedUsbPskId;
+                encryptByStreamTypedPskToEncryptNew[StreamType.Usb] = fixedUsbPskId;
 
                 this.persistedSettings.Value = this.persistedSettings.Value with
                 {
@@ -363,14 +360,14 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
         if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Reception)
         {
             // encryption is allowed only on USB
-            effectiveStreamState[(ConvertIPTypes.StreamType.NDI, 0)] = false;
-            effectiveStreamState[(ConvertIPTypes.StreamType.USB, 0)] = false;
+            effectiveStreamState[(ConvertIPTypes.StreamType.Video, 0)] = false;
+            effectiveStreamState[(ConvertIPTypes.StreamType.Usb, 0)] = false;
         }
         else if (this.deviceStatusInfos.OperationalModeStatus == OperationalMode.Transmission)
         {
             // encryption is allowed only on A/V
-            effectiveStreamState[(ConvertIPTypes.StreamType.NDI, 1)] = false; // B
-            effectiveStreamState[(ConvertIPTypes.StreamType.USB, 0)] = false;
+            effectiveStreamState[(ConvertIPTypes.StreamType.Video, 1)] = false; // B
+            effectiveStreamState[(ConvertIPTypes.StreamType.Usb, 0)] = false;
         }
 
         // store the state of each stream
@@ -393,7 +390,7 @@ public class EncryptionManager : IEncryptionManager, IManager<OperationOutcome>,
 
         ReturnCode returnCode = this.convertIP.ConfigurePrivacy(pskIds, encryptByConvertIPStreamTypedPsk);
 
-        if (returnCode != ReturnCode.ExecutionSucceeded)
+        if (returnCode != ReturnCode.OK)
         {
             this.logger.LogError("Failed to configure the PSK.");
             return Task.FromResult(OperationOutcome.FailedModifyOperation);

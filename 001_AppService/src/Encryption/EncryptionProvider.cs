@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using AppService.Encryption.Configuration;
 using FileStore;
 using InternalTypes;
 using InternalTypes.Device;
@@ -31,7 +30,7 @@ public class EncryptionProvider : IEncryptionProvider
         this.persistedSettings = fileStoreFactory.CreateEncrypted<EncryptionProviderData>(
             Path.Combine(path),
             key: new byte[32], // array of 32 bytes used for the key
-            iv: new byte[16], // array of 16 bytes used for the IV (salt)
+            initVector: new byte[16], // array of 16 bytes used for the IV (salt)
             TimeSpan.FromMilliseconds(1500));
 
         // initialize the data

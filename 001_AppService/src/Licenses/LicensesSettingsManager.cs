@@ -40,7 +40,7 @@ public class LicensesSettingsManager : ManagerBase<object, DeviceEventsPriority,
     /// Read from the boot mode setting each time, so it reflects a change that has not taken effect
     /// until reboot.
     /// </summary>
-    public Codec CurrentCodecSettings => this.bootModeProvider.IsJpegXsCodecSetting ? Codec.JpegXs : Codec.H264;
+    public Codec CurrentCodecSettings => this.bootModeProvider.IsJpegXsCodecSetting ? Codec.JPEGXS : Codec.H264_HIGH_10;
 
     protected override string ManagerTag => "[Settings/Licenses]";
 
@@ -63,7 +63,7 @@ public class LicensesSettingsManager : ManagerBase<object, DeviceEventsPriority,
 
             // Kept as the codec the device booted with, so a change back to it clears the reboot
             // flag.
-            this.initialCodecSettings = this.bootModeProvider.IsJpegXsCodecSetting ? Codec.JpegXs : Codec.H264;
+            this.initialCodecSettings = this.bootModeProvider.IsJpegXsCodecSetting ? Codec.JPEGXS : Codec.H264_HIGH_10;
 
             this.InitDone = true;
             ret = OperationOutcome.Success;
@@ -107,13 +107,13 @@ public class LicensesSettingsManager : ManagerBase<object, DeviceEventsPriority,
             return OperationOutcome.AlreadyDone;
         }
 
-        if (newCodec == Codec.JpegXs && !this.isJpegXsInstalled)
+        if (newCodec == Codec.JPEGXS && !this.isJpegXsInstalled)
         {
             this.Logger.LogWarning("A license is required to enable JPEG XS codec.");
             return OperationOutcome.LicenseRequired;
         }
 
-        bool jpegXsMode = newCodec == Codec.JpegXs;
+        bool jpegXsMode = newCodec == Codec.JPEGXS;
         bool success = this.bootModeProvider.ChangeBootMode(jpegXsMode: jpegXsMode);
 
         // Signalled even when ChangeBootMode fails; true only while the requested codec differs
@@ -146,7 +146,7 @@ public class LicensesSettingsManager : ManagerBase<object, DeviceEventsPriority,
                 {
                     this.isJpegXsInstalled = true;
                     // Not awaited; once the license appears, JPEG XS is requested automatically.
-                    this.SetCodec(Codec.JpegXs);
+                    this.SetCodec(Codec.JPEGXS);
                 }
             }
         }

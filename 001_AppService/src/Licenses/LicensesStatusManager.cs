@@ -136,7 +136,7 @@ public override Task<OperationOutcome> InitializeManagerAsync()
 
     private void UpdateCodecStatus()
     {
-        this.currentCodec = this.r5StatusProvider.IsJpegXsMode ? Codec.JpegXs : Codec.H264;
+        this.currentCodec = this.r5StatusProvider.IsJpegXsMode ? Codec.JPEGXS : Codec.H264_HIGH_10;
         this.SignalInternalDataChanged(this, SignalR.Events.DataOperation.Modify, (CurrentCodecStatusSignalRKey, this.currentCodec), null);
     }
 }

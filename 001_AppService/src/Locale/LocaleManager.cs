@@ -61,6 +61,21 @@ public class LocaleManager : ManagerBase<LocaleData, DeviceEventsPriority, Manag
         public bool Reapply { get; init; }
     }
 
+    public LocaleManager(
+        ILoggerFactory loggerFactory,
+        IMapper mapper,
+        IFileStoreFactory fileStoreFactory,
+        IKeyboardLayoutProvider keyboardProvider,
+        IUsbReceiverProvider usbReceiverProvider)
+        : base(new DeviceQueue(loggerFactory), loggerFactory)
+    {
+        this.mapper = mapper;
+        this.keyboardProvider = keyboardProvider;
+        this.usbReceiverProvider = usbReceiverProvider;
+        this.fileStore = fileStoreFactory.Create<LocaleData>("locale-settings.json", System.TimeSpan.FromMilliseconds(1500));
+        this.availableLayouts = keyboardProvider.AvailableLayouts.Select(mapper.Map<KeyboardLayout>).ToList();
+    }
+
     /// <inheritdoc/>
     public List<KeyboardLayout> AvailableLayouts => this.availableLayouts;
 

@@ -1,4 +1,3 @@
-using DataLib;
 
 namespace AppService.PrivacySettings
 {

@@ -5,6 +5,6 @@ public interface IMemoryUsageProvider
     /// <summary>
     ///     Gets the used system memory.
     /// </summary>
-    /// <returns>The current used memory and total memory.</returns>
-    (long usedMemory, long totalMemory) RetrieveUsedSystemMemory();
+    /// <returns>The total memory and the current used memory.</returns>
+    (long totalMemory, long usedMemory) RetrieveUsedSystemMemory();
 }

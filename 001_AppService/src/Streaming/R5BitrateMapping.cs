@@ -12,15 +12,15 @@ namespace AppService.Streaming
         /// </summary>
         public static readonly Dictionary<(SfpModuleSpeed moduleSpeed, Codec codec, VideoBandwidthLevel level), (int lowRate, int midRate, bool bidirectional)> All = new()
         {
-            { (SfpModuleSpeed.Speed10G, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_3), (880, 880, true) },
-            { (SfpModuleSpeed.Speed10G, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_4), (1060, 2260, true) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_3), (880, 880, true) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_4), (1060, 2260, true) },
 
-            { (SfpModuleSpeed.Speed10G, Codec.H265, VideoBandwidthLevel.Level_3), (880, 880, true) },
-            { (SfpModuleSpeed.Speed10G, Codec.H265, VideoBandwidthLevel.Level_4), (1060, 2260, true) },
-            { (SfpModuleSpeed.Speed10G, Codec.H265, VideoBandwidthLevel.Level_5), (1550, 6440, true) },
-            { (SfpModuleSpeed.Speed10G, Codec.H265, VideoBandwidthLevel.Level_6), (0, 0, false) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H265, VideoBandwidthLevel.Level_3), (880, 880, true) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H265, VideoBandwidthLevel.Level_4), (1060, 2260, true) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H265, VideoBandwidthLevel.Level_5), (1550, 6440, true) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H265, VideoBandwidthLevel.Level_6), (0, 0, false) },
 
-            { (SfpModuleSpeed.Speed10G, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_6), (0, 0, false) },
+            { (SfpModuleSpeed.SFP_10GB, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_6), (0, 0, false) },
 
             { (SfpModuleSpeed.Speed25G, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_1), (105, 420, true) },
             { (SfpModuleSpeed.Speed25G, Codec.H264_HIGH_10, VideoBandwidthLevel.Level_2), (220, 650, true) },

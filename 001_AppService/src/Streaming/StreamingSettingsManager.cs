@@ -47,6 +47,22 @@ namespace AppService.Streaming
         private InternalTypes.Streaming.UsbStreamStatus usbStreamStatus;
         private readonly IMapper mapper;
 
+        public StreamingSettingsManager(ILoggerFactory loggerFactory,
+                                        IFileStoreFactory fileStoreFactory,
+                                        IDeviceStatusGetters deviceStatus,
+                                        IConvertIP convertIP,
+                                        IR5StatusProvider r5StatusProvider,
+                                        IMapper mapper)
+            : base(new DeviceQueue(loggerFactory), loggerFactory)
+        {
+            persistedSettings = fileStoreFactory.Create<StreamingSettingsData>("streaming-settings.json", TimeSpan.FromMilliseconds(1500));
+            this.deviceStatus = deviceStatus;
+            this.convertIP = convertIP;
+            this.r5StatusProvider = r5StatusProvider;
+            this.mapper = mapper;
+            r5StatusProvider.BaseStreamStatusChanged += R5StatusProvider_StreamStatusChanged;
+        }
+
         /// <inheritdoc />
         public ReadOnlyDictionary<(CommonStreamType, int), StreamRoutingSettings> AllStreamRoutingSettings => BaseObject.StreamRoutingSettings;
 
@@ -77,9 +93,9 @@ namespace AppService.Streaming
                 // The available levels depend on the live SFP speed and codec mode, so the result
                 // can change between calls.
                 var sfpSpeed = r5StatusProvider.SfpHardwareDetectedSpeeds[1] == 10000
-                                   ? SfpModuleSpeed.Hw10G
-                                   : SfpModuleSpeed.Hw1G;
-                var codec = r5StatusProvider.IsJpegXsMode ? Codec.JpegXS : Codec.HEVC;
+                                   ? SfpModuleSpeed.SFP_10GB
+                                   : SfpModuleSpeed.SFP_1GB;
+                var codec = r5StatusProvider.IsJpegXsMode ? Codec.JPEGXS : Codec.H265;
 
                 return R5BitrateMapping.GetVideoBandwidthLevelsForConfiguration(sfpSpeed, codec);
             }
@@ -294,7 +310,7 @@ namespace AppService.Streaming
                             ValidateAddress(redundancyMulticastAddress, true) &&
                             streamRoutingSettings.RedundancyPort != 0);
 
-                case RoutingScheme.Unicast:
+                case RoutingScheme.UnicastAuto:
 
                     return streamRoutingSettings != null &&
                            IPAddress.TryParse(streamRoutingSettings.Address, out var unicastAddress) &&
@@ -360,9 +376,9 @@ namespace AppService.Streaming
             // Speed is taken from the SFP at index 1. Only a reported 10000 counts as 10G, and any
             // other value, including 0, is treated as 1G.
             var sfpSpeed = r5StatusProvider.SfpHardwareDetectedSpeeds[1] == 10000
-                               ? SfpModuleSpeed.Hw10G
-                               : SfpModuleSpeed.Hw1G;
-            var codec = r5StatusProvider.IsJpegXsMode ? Codec.JpegXS : Codec.HEVC;
+                               ? SfpModuleSpeed.SFP_10GB
+                               : SfpModuleSpeed.SFP_1GB;
+            var codec = r5StatusProvider.IsJpegXsMode ? Codec.JPEGXS : Codec.H265;
 
             // First return the custom bandwidth values.
             if (bandwidthSettings.Level == VideoBandwidthLevel.Advanced)
@@ -382,7 +398,7 @@ namespace AppService.Streaming
                                 VideoBandwidthLevel.Highest, out bitrates))
             {
                 // Absolute fall back to 1Gbps SFP and HEVC compression.
-                TryFindBitrate(SfpModuleSpeed.Hw1G, Codec.HEVC,
+                TryFindBitrate(SfpModuleSpeed.SFP_1GB, Codec.H265,
                                VideoBandwidthLevel.Highest, out bitrates);
             }
 
@@ -476,7 +492,7 @@ namespace AppService.Streaming
                                                        newRoutingSettings.RedundancyPort);
 
                 // When switching from unicast to multicast, enable the stream, which will detect the correct stream type.
-                if (streamingSettingsChangeSucceeded && currentRoutingSettings.Scheme == RoutingScheme.Unicast)
+                if (streamingSettingsChangeSucceeded && currentRoutingSettings.Scheme == RoutingScheme.UnicastAuto)
                 {
                     convertIP.SetStreamState(mapper.Map<ConvertIPStreamType>(type), streamIndex, true);
                 }
@@ -484,7 +500,7 @@ namespace AppService.Streaming
 
             // Convert types and call the device.
             // Each stream set a valid dstip and port that the hardware will send out using the software default stream type.
-            else if (newRoutingSettings.Scheme == RoutingScheme.Unicast &&
+            else if (newRoutingSettings.Scheme == RoutingScheme.UnicastAuto &&
                      currentRoutingSettings.Scheme == RoutingScheme.Multicast)
             {
                 streamingSettingsChangeSucceeded = convertIP.SetStreamState(mapper.Map<ConvertIPStreamType>(type),
@@ -704,9 +720,9 @@ namespace AppService.Streaming
             {
                 Logger.LogInformation("{ControllerTag} Video bandwidth settings not specified or invalid, setting default values.", ManagerTag);
                 var sfpSpeed = r5StatusProvider.SfpHardwareDetectedSpeeds[1] == 10000
-                                   ? SfpModuleSpeed.Hw10G
-                                   : SfpModuleSpeed.Hw1G;
-                var codec = r5StatusProvider.IsJpegXsMode ? Codec.JpegXS : Codec.HEVC;
+                                   ? SfpModuleSpeed.SFP_10GB
+                                   : SfpModuleSpeed.SFP_1GB;
+                var codec = r5StatusProvider.IsJpegXsMode ? Codec.JPEGXS : Codec.H265;
 
                 R5BitrateMapping.All.TryGetValue((sfpSpeed, codec, VideoBandwidthLevel.Highest), out var bitrates);
                 (int tgtHd, int tgtUhd, _) = bitrates;
@@ -826,14 +842,14 @@ namespace AppService.Streaming
         {
             bool defaultSettingsPersisted = false;
 
-            if (BaseObject.AudioStreamInputSource == CommonAudioSource.Undefined)
+            if (BaseObject.AudioStreamInputSource == CommonAudioSource.Unknown)
             {
                 ConvertIPAudioSource currentAudioSource = convertIP.GetAudioSource();
 
                 // If not defined, set and persist using default NDI source.
                 if (currentAudioSource == ConvertIPAudioSource.Unknown)
                 {
-                    currentAudioSource = ConvertIPAudioSource.Ndi;
+                    currentAudioSource = ConvertIPAudioSource.Digital;
                 }
 
                 BaseObject = BaseObject with { AudioStreamInputSource = mapper.Map<CommonAudioSource>(currentAudioSource) };
@@ -901,7 +917,7 @@ namespace AppService.Streaming
                 StreamRoutingSettings audioStreamSettings = StreamingUtils.IsMulticastAddress(audioRoutingSettings.Value.audioAddress)
                                                                 ? new StreamRoutingSettings(RoutingScheme.Multicast, audioRoutingSettings.Value.audioAddress, audioRoutingSettings.Value.audioPort,
                                                                                             audioRoutingSettings.Value.redundancyAudioAddress, audioRoutingSettings.Value.redundancyAudioPort)
-                                                                : new StreamRoutingSettings(RoutingScheme.Unicast, audioRoutingSettings.Value.audioAddress, audioRoutingSettings.Value.audioPort,
+                                                                : new StreamRoutingSettings(RoutingScheme.UnicastAuto, audioRoutingSettings.Value.audioAddress, audioRoutingSettings.Value.audioPort,
                                                                                             audioRoutingSettings.Value.redundancyAudioAddress, audioRoutingSettings.Value.redundancyAudioPort);
 
                 defaultRoutingSettings.Add((CommonStreamType.Audio, 0), audioStreamSettings);
@@ -915,7 +931,7 @@ namespace AppService.Streaming
                 StreamRoutingSettings videoStreamSettings = StreamingUtils.IsMulticastAddress(videoRoutingSettings.Value.videoAddress)
                                                                 ? new StreamRoutingSettings(RoutingScheme.Multicast, videoRoutingSettings.Value.videoAddress, videoRoutingSettings.Value.videoPort,
                                                                                             videoRoutingSettings.Value.redundancyVideoAddress, videoRoutingSettings.Value.redundancyVideoPort)
-                                                                : new StreamRoutingSettings(RoutingScheme.Unicast, videoRoutingSettings.Value.videoAddress, videoRoutingSettings.Value.videoPort,
+                                                                : new StreamRoutingSettings(RoutingScheme.UnicastAuto, videoRoutingSettings.Value.videoAddress, videoRoutingSettings.Value.videoPort,
                                                                                             videoRoutingSettings.Value.redundancyVideoAddress, videoRoutingSettings.Value.redundancyVideoPort);
 
                 defaultRoutingSettings.Add((CommonStreamType.Video, 0), videoStreamSettings);
@@ -931,14 +947,14 @@ namespace AppService.Streaming
         /// </summary>
         private void InitializeBitrateBounds()
         {
-            List<SfpModuleSpeed> sfpSpeeds = new List<SfpModuleSpeed> { SfpModuleSpeed.Hw1G };
+            List<SfpModuleSpeed> sfpSpeeds = new List<SfpModuleSpeed> { SfpModuleSpeed.SFP_1GB };
 
             if (r5StatusProvider.SfpHardwareDetectedSpeeds[1] == 10000)
             {
-                sfpSpeeds.Add(SfpModuleSpeed.Hw10G);
+                sfpSpeeds.Add(SfpModuleSpeed.SFP_10GB);
             }
 
-            var codec = r5StatusProvider.IsJpegXsMode ? Codec.JpegXS : Codec.HEVC;
+            var codec = r5StatusProvider.IsJpegXsMode ? Codec.JPEGXS : Codec.H265;
 
             int minHdTarget = int.MaxValue;
             int maxHdTarget = int.MinValue;
@@ -1128,7 +1144,7 @@ namespace AppService.Streaming
             if (Enum.IsDefined(audioStreamInputSource))
             {
                 // It cannot be set.
-                if (audioStreamInputSource == CommonAudioSource.Undefined)
+                if (audioStreamInputSource == CommonAudioSource.Unknown)
                 {
                     return OperationOutcome.BadInputDevice;
                 }

@@ -337,7 +337,7 @@ public class VideoManager : ManagerBase<
         {
             DisplayConnectorId = connector,
             Edid               = edid,
-            Usage              = EdidUsage.UserOverride
+            Usage              = EdidUsage.Override
         };
         // Parsing happens before the hardware write, so an unparsable EDID is never applied or
         // saved.
@@ -452,8 +452,8 @@ public class VideoManager : ManagerBase<
                     Width = latestVideoSignalInfo.VideoMode.Width,
                     RefreshRate = latestVideoSignalInfo.VideoMode.RefreshRate,
                 },
-                PixelFormat     = latestVideoSignalInfo.PixelFormat,
-                ResolutionScan  = latestVideoSignalInfo.ResolutionScan
+                PixelFormat     = (InternalTypes.Streaming.PixelFormat)latestVideoSignalInfo.PixelFormat,
+                ResolutionScan  = (InternalTypes.Signal.ResolutionScan)latestVideoSignalInfo.ResolutionScan
             }
             : new VideoInfo();
 
@@ -534,7 +534,7 @@ public class VideoManager : ManagerBase<
                 ReturnCode returnCode = convertIP.SetPassThroughEnable(enable);
                 // The hardware is set before saving, so a rejected call leaves the stored
                 // preference untouched.
-                if (returnCode != ReturnCode.Success)
+                if (returnCode != ReturnCode.OK)
                 {
                     return OperationOutcome.FailureTechnical;
                 }
@@ -640,7 +640,7 @@ public class VideoManager : ManagerBase<
                     {
                         Edid = edid,
                         DisplayConnectorId = i,
-                        Usage = EdidUsage.UserOverride, 
+                        Usage = EdidUsage.Override, 
                     };
                     EdidParser.EdidParser edidObject = new EdidParser.EdidParser(edid);
                     if (!edidObject.InitializationFailed)
@@ -701,7 +701,7 @@ public class VideoManager : ManagerBase<
             // The device-wide call runs once per entry, so with several entries the last one wins.
             // Failures are only logged.
             ReturnCode returnCode = convertIP.SetPassThroughEnable(entry.Value);
-            if (returnCode != ReturnCode.Success)
+            if (returnCode != ReturnCode.OK)
             {
                 Logger.LogError(
                     "{ManagerTag} Error while setting pass through on connector {ConnectorId}.",ManagerTag,entry.Key);

@@ -6,6 +6,9 @@ internal static class VideoSettingsConstants
 {
     public static string EdidRootPath { get; } = "/rw/edid";
     public static string DefaultInputEdidPath { get; } = "/run/media/mmcblk0p1/SYSTEM/EDID.BIN";
+    public static int VideoConnectorCount { get; } = 2;
+    public static int DefaultStreamConnectorIndex { get; } = 0;
+    public static int DefaultDisplayConnectorIndex { get; } = 1;
 }
 
 internal static class VideoSettingsPath
