@@ -586,9 +586,9 @@ public class VideoManager : ManagerBase<
         {
             //Get default EDIDs
             byte[] inputEdid;
-            // The input default file is only read in Stream mode. Other modes use a zero-filled
+            // The input default file is only read in Transmitter mode. Other modes use a zero-filled
             // buffer, which GetEdidInfoFromBytes treats as no display.
-            if (deviceStatus.OperationalModeStatus == OperationalMode.Stream)
+            if (deviceStatus.OperationalModeStatus == OperationalMode.Transmitter)
             {
                 inputEdid = fileSystemOperationProvider.File.ReadAllBytes(VideoSettingsConstants.DefaultInputEdidPath);
             }

@@ -1,5 +1,4 @@
 using AppService.DeviceData;
-using AppService.ServicesSettings;
 using AppService.USB;
 using AutoMapper;
 using FileStore;
@@ -35,9 +34,9 @@ namespace AppService.DeviceData.Tests
         /// </summary>
         [Theory]
         [InlineData(OperationalMode.Receiver, OperationalMode.Receiver, true, false)] // Stream connect OK, CanChangeSku not needed
-        [InlineData(OperationalMode.Transceiver, OperationalMode.Receiver, true, true)] // Can change SKU
-        [InlineData(OperationalMode.Transceiver, OperationalMode.Transceiver, false, false)]
-        [InlineData(OperationalMode.Receiver, OperationalMode.Transceiver, false, false)] // Cannot change SKU
+        [InlineData(OperationalMode.Transmitter, OperationalMode.Receiver, true, true)] // Can change SKU
+        [InlineData(OperationalMode.Transmitter, OperationalMode.Transmitter, false, false)]
+        [InlineData(OperationalMode.Receiver, OperationalMode.Transmitter, false, false)] // Cannot change SKU
         public async void SetOperationalMode(
             OperationalMode expectedNewMode,
             OperationalMode currentMode,

@@ -15,7 +15,6 @@ using NSubstitute;
 using NSubstitute.Extensions;
 using Xunit;
 using SourceSettings = AppService.SourcesSettings.SourceSettings;
-using AppCacheSharedData;
 
 namespace AppService.Diagnostics.Tests
 {

@@ -55,13 +55,13 @@ namespace AppService.Locale.Tests
             KeyboardLayout keyboardLayout = KeyboardLayout.DefaultLayout;
 
             // The stored layout and the requested layout are both the default, so the manager
-            // should report None and not call the provider as a change.
+            // should report AlreadyDone and not call the provider as a change.
             LocaleManager manager = CreateManager(true, KeyboardLayout.DefaultLayout);
             await manager.InitializeManagerAsync();
 
             OperationOutcome result = await manager.SetKeyboardLayout(keyboardLayout);
 
-            Assert.Equal(actual: result, expected: OperationOutcome.None);
+            Assert.Equal(actual: result, expected: OperationOutcome.AlreadyDone);
         }
 
         [Fact]
@@ -82,7 +82,7 @@ namespace AppService.Locale.Tests
 
             OperationOutcome result = await manager.SetKeyboardLayout(keyboardLayout);
 
-            Assert.Equal(actual: result, expected: OperationOutcome.OperationFailed);
+            Assert.Equal(actual: result, expected: OperationOutcome.Failure);
         }
 
         private LocaleManager CreateManager(bool canChangeLayout, KeyboardLayout currentLayout)

@@ -34,7 +34,7 @@ namespace AppService.Streaming.Tests {
 
         [Fact]
         public async void SetStreamRoutingSettings_Valid() {
-            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Primary);
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Transmitter);
             await manager.InitializeManagerAsync();
 
             StreamRoutingSettings expectedRoutingSettings = new() {
@@ -42,20 +42,20 @@ namespace AppService.Streaming.Tests {
                 Port = 5050,
                 RedundancyAddress = "239.1.23.51",
                 RedundancyPort = 5051,
-                Scheme = RoutingScheme.RCast
+                Scheme = RoutingScheme.Multicast
             };
 
             // The outcome is discarded; the test checks only that a getter reads back equal
             // settings, which relies on StreamRoutingSettings comparing by value.
-            _ = await manager.SetStreamRoutingSettingsAsync(StreamType.Primary, 0, expectedRoutingSettings);
+            _ = await manager.SetStreamRoutingSettingsAsync(StreamType.Audio, 0, expectedRoutingSettings);
 
-            _ = manager.TryGetStreamRoutingSettings(StreamType.Primary, 0, out StreamRoutingSettings? actualSettings);
+            _ = manager.TryGetStreamRoutingSettings(StreamType.Audio, 0, out StreamRoutingSettings? actualSettings);
             Assert.Equal(expectedRoutingSettings, actualSettings);
         }
 
         [Fact]
         public async void SetStreamRoutingSettings_SettingsOutOfRange() {
-            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Primary);
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Transmitter);
             await manager.InitializeManagerAsync();
 
             StreamRoutingSettings expectedRoutingSettings = new() {
@@ -63,18 +63,18 @@ namespace AppService.Streaming.Tests {
                 Port = 5050,
                 RedundancyAddress = "239.1.23.51",
                 RedundancyPort = 5051,
-                Scheme = RoutingScheme.RCast
+                Scheme = RoutingScheme.Multicast
             };
 
-            // Index 1234 is refused, and the expected outcome is the general range error rather
+            // Index 1234 is refused, and the expected outcome is NotSupported (no such stream) rather
             // than a stream-index error.
-            OperationOutcome result = await manager.SetStreamRoutingSettingsAsync(StreamType.Primary, 1234, expectedRoutingSettings);
-            Assert.Equal(OperationOutcome.BadRequest_ValueOutOfAllowedRange, result);
+            OperationOutcome result = await manager.SetStreamRoutingSettingsAsync(StreamType.Audio, 1234, expectedRoutingSettings);
+            Assert.Equal(OperationOutcome.NotSupported, result);
         }
 
         [Fact]
         public async void SetStreamRoutingSettings_R5OperationFailed() {
-            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: false, OperationalMode.Primary);
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: false, OperationalMode.Transmitter);
             await manager.InitializeManagerAsync();
 
             StreamRoutingSettings expectedRoutingSettings = new() {
@@ -82,22 +82,22 @@ namespace AppService.Streaming.Tests {
                 Port = 5050,
                 RedundancyAddress = "239.1.23.51",
                 RedundancyPort = 5051,
-                Scheme = RoutingScheme.RCast
+                Scheme = RoutingScheme.Multicast
             };
 
             // The address differs from the valid test, but the result depends only on the
             // converter setter returning false.
-            OperationOutcome result = await manager.SetStreamRoutingSettingsAsync(StreamType.Primary, 0, expectedRoutingSettings);
-            Assert.Equal(OperationOutcome.InternalServerError_R5OperationFailed, result);
+            OperationOutcome result = await manager.SetStreamRoutingSettingsAsync(StreamType.Audio, 0, expectedRoutingSettings);
+            Assert.Equal(OperationOutcome.HardwareFailure, result);
         }
 
         [Fact]
         public async void SetVideoQuality_Valid() {
-            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Primary);
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Transmitter);
             await manager.InitializeManagerAsync();
 
             VideoBandwidthSettings expectedQualitySettings = new() {
-                Level = VideoBandwidthLevel.Level5,
+                Level = VideoBandwidthLevel.Level_5,
                 TargetBitrateHDInMbps = 1550,
                 TargetBitrateUHDInMbps = 6440,
             };
@@ -111,34 +111,34 @@ namespace AppService.Streaming.Tests {
 
         [Fact]
         public async void SetVideoQuality_SettingsOutOfRange() {
-            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Primary);
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Transmitter);
             await manager.InitializeManagerAsync();
 
             VideoBandwidthSettings expectedQualitySettings = new() {
-                Level = VideoBandwidthLevel.Level3,
+                Level = VideoBandwidthLevel.Level_3,
                 TargetBitrateHDInMbps = 1000,
                 TargetBitrateUHDInMbps = 1000,
             };
 
             // The video path reports a specific stream-index error, unlike the routing path above.
             OperationOutcome result = await manager.SetVideoStreamBandwidthSettingsAsync(1234, expectedQualitySettings);
-            Assert.Equal(OperationOutcome.BadRequest_VideoStreamIndexOutOfRange, result);
+            Assert.Equal(OperationOutcome.BadIndex, result);
         }
 
         [Fact]
         public async void SetVideoQuality_R5OperationFailed() {
-            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: false, OperationalMode.Primary);
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: false, OperationalMode.Transmitter);
             await manager.InitializeManagerAsync();
 
             VideoBandwidthSettings expectedQualitySettings = new() {
-                Level = VideoBandwidthLevel.Level3,
+                Level = VideoBandwidthLevel.Level_3,
                 TargetBitrateHDInMbps = 1000,
                 TargetBitrateUHDInMbps = 1000,
             };
 
             // Index 0 is in range, so the failure can only come from the converter quality setter.
             OperationOutcome result = await manager.SetVideoStreamBandwidthSettingsAsync(0, expectedQualitySettings);
-            Assert.Equal(OperationOutcome.InternalServerError_R5OperationFailed, result);
+            Assert.Equal(OperationOutcome.HardwareFailure, result);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace AppService.Streaming.Tests {
 
             // Routing the converter reports back during initialization. Only these two index pairs
             // are configured; any other query returns the substitute default.
-            _ = mockConvertIP.GetStreamRoutingSettings(ConvertIP.Types.StreamType.Primary, 1).Returns( ("239.1.23.45", 5050, "239.1.23.46", 5051) );
+            _ = mockConvertIP.GetStreamRoutingSettings(ConvertIP.Types.StreamType.Audio, 1).Returns( ("239.1.23.45", 5050, "239.1.23.46", 5051) );
             _ = mockConvertIP.GetStreamRoutingSettings(ConvertIP.Types.StreamType.Video, 0).Returns( ("239.1.23.48", 5050, "239.1.23.49", 5051) );
 
             _ = mockConvertIP.SetIgmpControl(Arg.Any<ConvertIP.Types.IgmpControl>()).Returns(convertIPCanBeReached);
