@@ -19,7 +19,8 @@ using System.Net.Sockets;
 using System.Security.Authentication;
 using AuthLocalClient;
 using AutoMapper;
-using ClientAudioFormat = PrivateService.Clients.NmosAudioFormat;
+using ClientAudioFormat = PrivateService.Controllers.NmosAudioFormat;
+using ErrorResponseStatus = PrivateService.Controllers.ErrorResponseStatus;
 using InternalTypes.Signal;
 using InternalTypes.Streaming;
 using Network = AppService.Network;
@@ -29,6 +30,8 @@ using VideoStreamDetails = InternalTypes.Streaming.VideoStreamDetails;
 using StreamType = InternalTypes.Streaming.StreamType;
 using StreamPrivacyData = InternalTypes.Streaming.StreamPrivacyData;
 using OperationOutcome = InternalTypes.Device.OperationOutcome;
+using StreamConnectionStatus = InternalTypes.Streaming.StreamConnectionStatus;
+using StreamStatusBase = InternalTypes.Streaming.StreamStatusBase;
 using AppService.Controllers.Extensions;
 using AppService.Encryption;
 using AppService.Hotkeys;
@@ -363,7 +366,7 @@ namespace AppService.Connection
             // Disconnect streams to existing connection.
             if (tobeRemovedUuids.Any())
             {
-                convertIP.SetStreamState(ConvertIP.Types.StreamType.Av, CardinalIndex.Primary, false);
+                convertIP.SetStreamState(ConvertIP.Types.StreamType.Video, CardinalIndex.Primary, false);
                 convertIP.SetStreamState(ConvertIP.Types.StreamType.Audio, CardinalIndex.Primary, false);
                 DisconnectTransmitters(tobeRemovedUuids);
             }
@@ -400,7 +403,7 @@ namespace AppService.Connection
 
             var encryptionKeysIds = encryptionManager.EffectivePskIds;
 
-            var expectedVideoCodec = statusProvider.IsJpegXsMode ? VideoCodec.Jpeg2000Subsets : VideoCodec.Mpeg4AvcHigh;
+            var expectedVideoCodec = statusProvider.IsJpegXsMode ? VideoCodec.JpegXS : VideoCodec.ProAV;
             var failedArgumentValidationDevices = new Dictionary<string, OperationOutcome>();
 
             foreach (var txUuid in newTransmitterUuidsToConnectTo.Keys)
@@ -438,16 +441,16 @@ namespace AppService.Connection
                             ManagerTag, txUuid);
                     }
                     
-                    if (streamDetails.VideoCodec != VideoCodec.Any && expectedVideoCodec != streamDetails.VideoCodec)
+                    if (streamDetails.VideoCodec != VideoCodec.Unknown && expectedVideoCodec != streamDetails.VideoCodec)
                     {
-                        if (expectedVideoCodec == VideoCodec.Jpeg2000Subsets)
+                        if (expectedVideoCodec == VideoCodec.JpegXS)
                         {
                             Logger.LogError("{Manager} Device is configured to decode JPEG XS, not the ProAV encoded stream from {TransmitterUuid}.",
                                 ManagerTag, txUuid);
                             failedArgumentValidationDevices[txUuid] = OperationOutcome.VideoStreamWithUnexpectedJpegXsCodec;
                             break;
                         }
-                        if (expectedVideoCodec == VideoCodec.Mpeg4AvcHigh)
+                        if (expectedVideoCodec == VideoCodec.ProAV)
                         {
                             Logger.LogError("{Manager} Device is configured to decode ProAV, not the JPEG XS encoded stream from {TransmitterUuid}.",
                                 ManagerTag, txUuid);
@@ -507,7 +510,7 @@ namespace AppService.Connection
                                          p.Value.KeepAliveToken == usbConnectionToken.Value.KeepAliveToken).Key;
                 if (currentOnUsb is not null && newTransmitterUuidsToConnectTo.TryGetValue(currentOnUsb, out var streamTypes))
                 {
-                    if (streamTypes.Contains(StreamType.Av))
+                    if (streamTypes.Contains(StreamType.Video))
                     {
                         anyOperationSucceeded = false;
                     }
@@ -516,7 +519,7 @@ namespace AppService.Connection
 
             if (anyOperationSucceeded)
             {
-                string? txUuidForUsb = newTransmitterUuidsToConnectTo.FirstOrDefault(p => p.Value.Contains(StreamType.Av)).Key;
+                string? txUuidForUsb = newTransmitterUuidsToConnectTo.FirstOrDefault(p => p.Value.Contains(StreamType.Video)).Key;
                 if (txUuidForUsb != null)
                 {
                     var oldConnectionStatus = connectionStatus;
@@ -528,7 +531,7 @@ namespace AppService.Connection
                         {
                             usbReceiverManager.DisconnectTx();
                             Logger.LogWarning("Failed to connect USB to transmitter {TransmitterUuid}", txUuidForUsb);
-                            var usbAllStreamsConnectionStatus = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.Failed);
+                            var usbAllStreamsConnectionStatus = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.ConnectionFailed);
                             connectionStatus = connectionStatus with
                             {
                                 IsActive = false,
@@ -555,7 +558,7 @@ namespace AppService.Connection
                     {
                         usbReceiverManager.DisconnectTx();
                         Logger.LogWarning("USB connection not allowed to transmitter {TransmitterUuid}", txUuidForUsb);
-                        var usbAllStreamsConnectionStatus = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.Disconnected);
+                        var usbAllStreamsConnectionStatus = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.NotConnected);
                         connectionStatus = connectionStatus with
                         {
                             IsActive = true,
@@ -597,7 +600,7 @@ namespace AppService.Connection
                     videoStreamConnectionToken = new ValueTuple<string, string>(state.ConnectionToken, state.KeepAliveToken);
                     Logger.LogInformation("{Manager} Connection to video stream was successful", ManagerTag);
 
-                    var videoAllStreamsConnectionStatus = UpdateStreamStatus(StreamType.Av, CardinalIndex.Primary, StreamConnectionStatus.Connected);
+                    var videoAllStreamsConnectionStatus = UpdateStreamStatus(StreamType.Video, CardinalIndex.Primary, StreamConnectionStatus.Connected);
                     hasAnyVideoStreamBeenConnected = true;
                     
                     connectionStatus = connectionStatus with
@@ -613,7 +616,7 @@ namespace AppService.Connection
                 Logger.LogWarning("{Manager} Failed to apply video stream settings to connect to {StreamingDeviceId}.",
                     ManagerTag, streamId.Uuid);
 
-                var errorConnectionStatus = UpdateStreamStatus(StreamType.Av, CardinalIndex.Primary, StreamConnectionStatus.Failed);
+                var errorConnectionStatus = UpdateStreamStatus(StreamType.Video, CardinalIndex.Primary, StreamConnectionStatus.ConnectionFailed);
                 hasAnErrorHappened = true;
                 connectionStatus = connectionStatus with
                 {
@@ -666,7 +669,7 @@ namespace AppService.Connection
                         }
                         else
                         {
-                            connectionStatusesAllStreams = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.Failed);
+                            connectionStatusesAllStreams = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.ConnectionFailed);
 
                             Logger.LogWarning("{Manager} Failed to apply audio stream settings to connect to {StreamingDeviceId}.",
                                 ManagerTag, streamId.Uuid);
@@ -680,7 +683,7 @@ namespace AppService.Connection
                 }
                 else
                 {
-                    connectionStatusesAllStreams = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.NoSetting);
+                    connectionStatusesAllStreams = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.Unused);
                 }
 
                 connectionStatus = connectionStatus with
@@ -803,18 +806,18 @@ namespace AppService.Connection
 
             if (currentVideoStreamIsConcerned)
             {
-                var isDisconnected = convertIP.SetStreamState(ConvertIP.Types.StreamType.Av, CardinalIndex.Primary, false);
+                var isDisconnected = convertIP.SetStreamState(ConvertIP.Types.StreamType.Video, CardinalIndex.Primary, false);
                 var oldConnectionStatus = connectionStatus;
                 List<StreamConnectionBase> encryptedStreamConnectionStatus;
                 if (isDisconnected)
                 {
                     Logger.LogInformation("{Manager} Successfully disconnected video stream from device.", ManagerTag);
-                    encryptedStreamConnectionStatus = UpdateStreamStatus(StreamType.Av, CardinalIndex.Primary, StreamConnectionStatus.Disconnected);
+                    encryptedStreamConnectionStatus = UpdateStreamStatus(StreamType.Video, CardinalIndex.Primary, StreamConnectionStatus.NotConnected);
                 }
                 else
                 {
                     Logger.LogWarning("{Manager} Failed to disconnect video stream from device.", ManagerTag);
-                    encryptedStreamConnectionStatus = UpdateStreamStatus(StreamType.Av, CardinalIndex.Primary, StreamConnectionStatus.Internal);
+                    encryptedStreamConnectionStatus = UpdateStreamStatus(StreamType.Video, CardinalIndex.Primary, StreamConnectionStatus.DisconnectionFailed);
                 }
 
                 connectionStatus = connectionStatus with
@@ -835,12 +838,12 @@ namespace AppService.Connection
                 if (isDisconnected)
                 {
                     Logger.LogInformation("{Manager} Successfully disconnected audio stream from device.", ManagerTag);
-                    audioAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.Disconnected);
+                    audioAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.NotConnected);
                 }
                 else
                 {
                     Logger.LogWarning("{Manager} Failed to disconnect audio stream from device.", ManagerTag);
-                    audioAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.Internal);
+                    audioAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Audio, CardinalIndex.Primary, StreamConnectionStatus.DisconnectionFailed);
                 }
                 connectionStatus = connectionStatus with
                 {
@@ -862,12 +865,12 @@ namespace AppService.Connection
                 if (usbReceiverManager.DisconnectTx().IsFailure())
                 {
                     Logger.LogWarning("Failed to disconnect USB from device");
-                    usbAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.Internal);
+                    usbAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.DisconnectionFailed);
                 }
                 else
                 {
                     Logger.LogInformation("Successfully disconnected USB from device");
-                    usbAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.Disconnected);
+                    usbAllStreamConnectionStatuses = UpdateStreamStatus(StreamType.Usb, CardinalIndex.Primary, StreamConnectionStatus.NotConnected);
                     isDisconnected = true;
                 }
 
@@ -1337,13 +1340,13 @@ namespace AppService.Connection
             string streamIpAddress = string.Empty;
             string streamIpAddressRedundancy = string.Empty;
 
-            var r5Port = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(NetworkConnector.Media)
+            var r5Port = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(NetworkConnector.SFP1)
                 .Where(NetworkConnectorUtils.IsR5InterfaceId).FirstOrDefault() ?? string.Empty;
             if (networkInfos.TryGetInterfaceStatus(r5Port, out var ethernetInterfaceStatus))
             {
                 ComputeStreamingAddress(ethernetInterfaceStatus, out streamIpAddress);
             }
-            var r5PortRedundancy = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(NetworkConnector.MediaRedundancy)
+            var r5PortRedundancy = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(NetworkConnector.SFP2)
                 .Where(NetworkConnectorUtils.IsR5InterfaceId).FirstOrDefault() ?? string.Empty;
             if (networkInfos.TryGetInterfaceStatus(r5PortRedundancy, out var ethernetInterfaceStatusRedundancy))
             {
@@ -1364,7 +1367,7 @@ namespace AppService.Connection
 
         private string DetermineAddressToReceiveUsb()
         {
-            var networkConnectorIds = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(NetworkConnector.Media);
+            var networkConnectorIds = NetworkConnectorUtils.InternalNetworkConnectorToInterfaceId(NetworkConnector.SFP1);
             foreach (var connectorInterfaceId in networkConnectorIds.Where(NetworkConnectorUtils.IsNotR5InterfaceId))
             {
                 if (networkInfos.TryGetInterfaceStatus(connectorInterfaceId, out var ethernetInterfaceStatus))
@@ -1419,19 +1422,19 @@ namespace AppService.Connection
                 foreach (var item in streamingInfos.AllStreamRoutingSettings)
                 {
                     allStreamConnectionStatuses.Add(new StreamConnectionBase()
-                        { StreamType = item.Key.StreamType, Index = item.Key.Index, StreamConnectionStatus = StreamConnectionStatus.Disconnected });
+                        { StreamType = item.Key.StreamType, Index = item.Key.Index, StreamConnectionStatus = StreamConnectionStatus.NotConnected });
                 }
             }
             else
             {
                 allStreamConnectionStatuses.Add(new StreamConnectionBase()
-                    { StreamType = StreamType.Audio, Index = CardinalIndex.Primary, StreamConnectionStatus = StreamConnectionStatus.Disconnected });
+                    { StreamType = StreamType.Audio, Index = CardinalIndex.Primary, StreamConnectionStatus = StreamConnectionStatus.NotConnected });
                 allStreamConnectionStatuses.Add(new StreamConnectionBase()
-                    { StreamType = StreamType.Av, Index = CardinalIndex.Primary, StreamConnectionStatus = StreamConnectionStatus.Disconnected });
+                    { StreamType = StreamType.Video, Index = CardinalIndex.Primary, StreamConnectionStatus = StreamConnectionStatus.NotConnected });
             }
 
             allStreamConnectionStatuses.Add(new StreamConnectionBase()
-                { StreamType = StreamType.Usb, Index = CardinalIndex.Primary, StreamConnectionStatus = StreamConnectionStatus.Disconnected });
+                { StreamType = StreamType.Usb, Index = CardinalIndex.Primary, StreamConnectionStatus = StreamConnectionStatus.NotConnected });
             connectionStatus = new ConnectionStatus { IsActive = false, AllStreamConnectionStatus = allStreamConnectionStatuses };
 
             ConnectionStatusChanged?.Invoke(this, connectionStatus);

@@ -25,7 +25,7 @@ namespace AppService.Connection
 		public OperationOutcome AddKeepAlive(string connectionToken, string keepAliveToken, string transmitterAddress, string transmitterHostname, TimeSpan timerInterval, IRxKeepAliveProcessor.ConnectionLostHandler handler)
 		{
 			(string connectionToken, string keepAliveToken) connIds = (connectionToken: connectionToken, keepAliveToken: keepAliveToken);
-			var info = new RxKeepAliveInfo(transmitterAddress: transmitterAddress, transmitterHostname: transmitterHostname, timerInterval: timerInterval, handler: handler);
+			var info = new RxKeepAliveInfo(TransmitterAddress: transmitterAddress, TransmitterHostname: transmitterHostname, Interval: timerInterval, Handler: handler);
 			return keepAliveManager.StartKeepAlive(connIds, info, KeepAliveExpiredHandler, dueTime: timerInterval, timerInterval) ? OperationOutcome.Success : OperationOutcome.UnexpectedError;
 		}
 
@@ -85,7 +85,7 @@ namespace AppService.Connection
 					List<Exception> exceptionList = ex is AggregateException aggEx ? aggEx.Flatten().InnerExceptions.ToList() : [ex];
 					foreach (var innerEx in exceptionList)
 					{
-						if (innerEx is PrivateService.Clients.ApiException<PrivateService.Clients.ErrorResponseStatus> apiException)
+						if (innerEx is PrivateService.Clients.ApiException<PrivateService.Controllers.ErrorResponseStatus> apiException)
 						{
 							// this means there was a connection failure
 							connectionLost = true;

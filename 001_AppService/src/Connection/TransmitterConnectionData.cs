@@ -1,5 +1,3 @@
-using InternalTypes;
-
 namespace AppService.Connection;
 
 public record TransmitterConnectionData
@@ -7,5 +5,5 @@ public record TransmitterConnectionData
   /// <summary>
   /// Init-only; when not set, this holds the enum's default value.
   /// </summary>
-  public Device.ConnectionSharing ConnectionSharing { get; init; }
+  public InternalTypes.Device.ConnectionSharing ConnectionSharing { get; init; }
 }

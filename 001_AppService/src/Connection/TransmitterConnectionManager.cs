@@ -5,7 +5,6 @@ using AppService.USB;
 using AutoMapper;
 using ConvertIP;
 using FileStore;
-using FrameworkExtensions;
 using InternalTypes.Device;
 using InternalTypes.Streaming;
 using Microsoft.Extensions.Logging;
@@ -189,7 +188,7 @@ namespace AppService.Connection
         {
             if (persistedSettings.Value.ConnectionSharing == ConnectionSharing.Invalid)
             {
-                persistedSettings.Value = persistedSettings.Value with { ConnectionSharing = ConnectionSharing.OneReceiver };
+                persistedSettings.Value = persistedSettings.Value with { ConnectionSharing = ConnectionSharing.ShareNone };
             }
 
             BaseObject = persistedSettings.Value;
@@ -298,7 +297,7 @@ namespace AppService.Connection
             // Under OneReceiver any request made while an owner connection exists is refused
             // before any stream or USB state is touched, so a rejected request leaves the device
             // unchanged.
-            if ((BaseObject.ConnectionSharing == ConnectionSharing.OneReceiver) && !isFirstConnection)
+            if ((BaseObject.ConnectionSharing == ConnectionSharing.ShareNone) && !isFirstConnection)
             {
                 LogWarning("{Manager} An exclusive connection is in progress.", ManagerTag);
                 return OperationOutcome.NotSharable;
@@ -308,8 +307,8 @@ namespace AppService.Connection
             _ = streamingSettingsInfos.TryGetStreamRoutingSettings(StreamType.Video, 0, out StreamRoutingSettings? videoSettings);
 
             var oldStatus = connectionStatus;
-            if ((videoSettings is not null && videoSettings.Scheme == RoutingScheme.Unicast)
-                || (audioSettings is not null && audioSettings.Scheme == RoutingScheme.Unicast))
+            if ((videoSettings is not null && videoSettings.Scheme == RoutingScheme.UnicastAuto)
+                || (audioSettings is not null && audioSettings.Scheme == RoutingScheme.UnicastAuto))
             {
                 // Unicast routing points the stream at one destination address, so only the owner
                 // connection may configure it; a guest request is refused while either video or
@@ -329,7 +328,7 @@ namespace AppService.Connection
 
                 // Unicast checks run per stream: a stream whose scheme is not unicast is neither
                 // validated nor reconfigured, even when the other stream is unicast.
-                if (videoSettings is not null && videoSettings.Scheme == RoutingScheme.Unicast)
+                if (videoSettings is not null && videoSettings.Scheme == RoutingScheme.UnicastAuto)
                 {
                     // Ports outside 0 to 65535 are rejected before the routing call; 0 and 65535
                     // themselves are accepted.
@@ -354,7 +353,7 @@ namespace AppService.Connection
                     LogInformation("{Manager} Video unicast stream configured.", ManagerTag);
                 }
 
-                if (audioSettings is not null && audioSettings.Scheme == RoutingScheme.Unicast)
+                if (audioSettings is not null && audioSettings.Scheme == RoutingScheme.UnicastAuto)
                 {
                     if (entry.In.UnicastAudioPort < 0 || entry.In.UnicastAudioPort > 65535)
                     {
@@ -384,7 +383,7 @@ namespace AppService.Connection
             // HDMI1 audio input maps to audio index 1 and every other source to 0; the index is
             // used only for the readiness wait and for reading audio details, not for enabling the
             // stream.
-            audioIndex = streamingSettingsInfos.AudioStreamInputSource == AudioSource.Hdmi1 ? 1 : 0;
+            audioIndex = streamingSettingsInfos.AudioStreamInputSource == AudioSource.Digital ? 1 : 0;
 
             // Every status change below reports against this snapshot, so observers see the state
             // from before this connect attempt as the previous value, not the state from the step
@@ -448,14 +447,14 @@ namespace AppService.Connection
                 true,
                 2500);
 
-            if (returnCodeVideo != ConvertIP.Types.ReturnCode.Ok)
+            if (returnCodeVideo != ConvertIP.Types.ReturnCode.OK)
             {
                 LogWarning("{Manager} Video stream is not ready {ReturnCodeStreamState}.",
                     ManagerTag,
                     returnCodeVideo);
             }
 
-            if (returnCodeAudio != ConvertIP.Types.ReturnCode.Ok)
+            if (returnCodeAudio != ConvertIP.Types.ReturnCode.OK)
             {
                 LogWarning("{Manager} Audio stream is not ready {ReturnCodeStreamState}.",
                     ManagerTag,
@@ -483,7 +482,7 @@ namespace AppService.Connection
             // USB is set up for the owner always and for a guest only under SharableMultiple; for
             // OneReceiver a guest cannot reach this point, and under SharableNoUsb the guest
             // connects with video and audio only.
-            if (isFirstConnection || (BaseObject.ConnectionSharing == ConnectionSharing.SharableMultiple))
+            if (isFirstConnection || (BaseObject.ConnectionSharing == ConnectionSharing.ShareAudioVideoUsb))
             {
                 LogInformation("{Manager} Connection request from {ReceiverUuid} with USB address {ReceiverUsbAddress}. Connection will be {FirstConnection}.",
                     ManagerTag,
@@ -535,7 +534,7 @@ namespace AppService.Connection
                     0,
                     StreamConnectionStatus.ConfigurationFailed,
                     isPresent: null,
-                    state: SignalState.Off);
+                    state: SignalState.Disabled);
 
                 connectionStatus = connectionStatus with { IsActive = false, AllStreamConnectionStatus = status };
                 SignalInternalDataChanged(this, DataOperation.Change, connectionStatus, oldStatus);
@@ -548,7 +547,7 @@ namespace AppService.Connection
                     0,
                     StreamConnectionStatus.Enabled,
                     isPresent: null,
-                    state: SignalState.Off);
+                    state: SignalState.Disabled);
 
                 connectionStatus = connectionStatus with { IsActive = true, AllStreamConnectionStatus = status };
                 SignalInternalDataChanged(this, DataOperation.Change, connectionStatus, oldStatus);
@@ -586,7 +585,7 @@ namespace AppService.Connection
 
             // Audio details are skipped only when the wait reported no signal; any other wait
             // failure still tries to read them.
-            if (returnCodeAudio != ConvertIP.Types.ReturnCode.WarningNoSignal)
+            if (returnCodeAudio != ConvertIP.Types.ReturnCode.FailNoSignal)
             {
                 if (convertIP.GetAudioStreamDetails(audioIndex, out ConvertIP.Types.AudioStreamDetails? audioStreamDetails)
                     || audioStreamDetails is not null)
@@ -612,8 +611,8 @@ namespace AppService.Connection
             {
                 ConnectionToken = connectionToken,
                 KeepAliveToken = keepAliveToken,
-                ExpectUnicastVideoStream = videoSettings is not null && videoSettings.Scheme == RoutingScheme.Unicast,
-                ExpectUnicastAudioStream = audioSettings is not null && audioSettings.Scheme == RoutingScheme.Unicast,
+                ExpectUnicastVideoStream = videoSettings is not null && videoSettings.Scheme == RoutingScheme.UnicastAuto,
+                ExpectUnicastAudioStream = audioSettings is not null && audioSettings.Scheme == RoutingScheme.UnicastAuto,
                 HeartbeatInterval = receiverInterval,
                 VideoStreamDetails = mapper.Map<VideoStreamDetails>(videoStreamDetails),
                 AllAudioStreamDetails = allAudioStreamDetails,
@@ -754,7 +753,7 @@ namespace AppService.Connection
                 SignalInternalDataChanged(this, DataOperation.Change, BaseObject.ConnectionSharing, previousValue);
 
                 // Discard guest if only one connection allowed
-                if (BaseObject.ConnectionSharing == ConnectionSharing.OneReceiver)
+                if (BaseObject.ConnectionSharing == ConnectionSharing.ShareNone)
                 {
                     // Matching guests are copied to a list first because ProcessDisconnect removes
                     // entries from the dictionary being searched.
@@ -775,7 +774,7 @@ namespace AppService.Connection
                     }
                 }
 
-                else if (BaseObject.ConnectionSharing == ConnectionSharing.SharableNoUsb)
+                else if (BaseObject.ConnectionSharing == ConnectionSharing.ShareAudioVideo)
                 {
                     // Under SharableNoUsb only guests holding USB are dropped; guests without USB
                     // stay connected.
@@ -867,13 +866,13 @@ namespace AppService.Connection
             _ = streamingSettingsInfos.TryGetStreamRoutingSettings(StreamType.Audio, 0, out StreamRoutingSettings? audioSettings);
             _ = streamingSettingsInfos.TryGetStreamRoutingSettings(StreamType.Video, 0, out StreamRoutingSettings? videoSettings);
             // Nothing is changed when neither stream uses unicast.
-            if ((videoSettings is not null && videoSettings.Scheme == RoutingScheme.Unicast)
-                || (audioSettings is not null && audioSettings.Scheme == RoutingScheme.Unicast))
+            if ((videoSettings is not null && videoSettings.Scheme == RoutingScheme.UnicastAuto)
+                || (audioSettings is not null && audioSettings.Scheme == RoutingScheme.UnicastAuto))
             {
                 var oldStatus = connectionStatus;
                 var status = new List<StreamConnectionBase>();
 
-                if (videoSettings is not null && videoSettings.Scheme == RoutingScheme.Unicast)
+                if (videoSettings is not null && videoSettings.Scheme == RoutingScheme.UnicastAuto)
                 {
                     var result = convertIP.SetStreamState(ConvertIP.Types.StreamType.Video, 0, false);
                     if (!result)
@@ -894,7 +893,7 @@ namespace AppService.Connection
                     oldStatus = connectionStatus;
                 }
 
-                if (audioSettings is not null && audioSettings.Scheme == RoutingScheme.Unicast)
+                if (audioSettings is not null && audioSettings.Scheme == RoutingScheme.UnicastAuto)
                 {
                     var result = convertIP.SetStreamState(ConvertIP.Types.StreamType.Audio, 0, false);
                     if (!result)
@@ -939,7 +938,7 @@ namespace AppService.Connection
             connectionStatus = connectionStatus with { AllStreamConnectionStatus = status };
             SignalInternalDataChanged(this, DataOperation.Change, connectionStatus, oldStatus);
 
-            status = UpdateStreamStatus(StreamType.Usb, 0, StreamConnectionStatus.Disabled, state: SignalState.Off);
+            status = UpdateStreamStatus(StreamType.Usb, 0, StreamConnectionStatus.Disabled, state: SignalState.Disabled);
             connectionStatus = connectionStatus with { AllStreamConnectionStatus = status };
             SignalInternalDataChanged(this, DataOperation.Change, connectionStatus, oldStatus);
         }
@@ -955,7 +954,7 @@ namespace AppService.Connection
             StreamConnectionStatus connectionStatus,
             int? bitrate = null,
             bool? isPresent = null,
-            SignalState state = SignalState.Off)
+            SignalState state = SignalState.Disabled)
         {
             var newStreamList = new List<StreamConnectionBase>();
             foreach (var stream in this.connectionStatus?.AllStreamConnectionStatus ??

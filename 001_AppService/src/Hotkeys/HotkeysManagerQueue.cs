@@ -19,21 +19,27 @@ internal sealed class HotkeysManagerQueue :
 	}
 
 	/// <summary>
-	/// Each priority gets its own slot count: Confirmation has four slots, Default and
-	/// FaderCalibration one each. A priority added to the enum but not listed here throws on
+	/// Each priority gets its own slot count: SettingsChanged has four slots, so no awaited
+	/// settings change replaces another; OsdPressed and SourcesPressed one each, so a newer press
+	/// replaces one still waiting. A priority added to the enum but not listed here throws on
 	/// construction, so it cannot go unconfigured.
 	/// </summary>
 	protected override void InitializeValueTypes()
 	{
 		foreach (var priority in Enum.GetValues<HotkeyPriority>())
 		{
-			_ = priority switch
+			switch (priority)
 			{
-				HotkeyPriority.Confirmation => InitializePriorityLists(priority, confirmationSlots),
-				HotkeyPriority.Default or
-				HotkeyPriority.FaderCalibration => InitializePriorityLists(priority, singleSlot),
-				_ => throw new NotImplementedException($"{priority} is not correctly initialized.")
-			};
+				case HotkeyPriority.SettingsChanged:
+					InitializePriorityLists(priority, confirmationSlots);
+					break;
+				case HotkeyPriority.OsdPressed:
+				case HotkeyPriority.SourcesPressed:
+					InitializePriorityLists(priority, singleSlot);
+					break;
+				default:
+					throw new NotImplementedException($"{priority} is not correctly initialized.");
+			}
 		}
 
 		return;
@@ -43,7 +49,7 @@ internal sealed class HotkeysManagerQueue :
 	/// Dequeueing runs under QueueLock so that taking an item from a priority slot cannot
 	/// interleave with other queue work that takes the same lock.
 	/// </summary>
-	protected override ReactiveQueueEntry<ManagerEntry<OperationOutcome>> DequeueItem((HotkeyPriority priority, int slot) item)
+	protected override ReactiveQueueEntry<ManagerEntry<OperationOutcome>> DequeueItem((HotkeyPriority Priority, int Index) item)
 	{
 		lock (QueueLock)
 		{

@@ -22,6 +22,9 @@ using Microsoft.Extensions.Logging;
 using SignalR.Events;
 
 using AudioStreamStatus = InternalTypes.Streaming.AudioStreamStatus;
+using AVStreamStatusBase = InternalTypes.Streaming.AVStreamStatusBase;
+using StreamConnectionStatus = InternalTypes.Streaming.StreamConnectionStatus;
+using StreamType = InternalTypes.Streaming.StreamType;
 using StreamStatusBase = InternalTypes.Streaming.StreamStatusBase;
 using UsbStreamStatus = InternalTypes.Streaming.UsbStreamStatus;
 using VideoStreamStatus = InternalTypes.Streaming.VideoStreamStatus;
@@ -106,15 +109,6 @@ internal sealed class OSDManager :
     /// <summary>
     /// Initializes a new instance of the <see cref="OSDManager"/> class.
     /// </summary>
-    /// <param name="settings">
-    /// The settings.
-    /// </param>
-    /// <param name="eventStorage">
-    /// The event storage.
-    /// </param>
-    /// <param name="eventAggregator">
-    /// The event aggregator.
-    /// </param>
     /// <param name="loggerFactory">
     /// The provider of <see cref="ILogger"/>s used for logging.
     /// </param>
@@ -143,9 +137,6 @@ internal sealed class OSDManager :
     /// Manager of core to internal object mappings.
     /// </param>
     public OSDManager(
-        IOSDManagerSettings settings,
-        IEventStorageManagerGetters eventStorage,
-        SignalR.Events.IEventAggregator eventAggregator,
         ILoggerFactory loggerFactory,
         IDeviceStatusGetters deviceInfos,
         IUsbReceiverProvider usbReceiverProvider,
@@ -155,10 +146,7 @@ internal sealed class OSDManager :
         IReceiverConnectionGetters receiverConnectionGetters,
         IRebootListenerProviderGetter rebootListenerProvider,
         IMapper mapper)
-    : base(settings,
-        eventStorage,
-        eventAggregator,
-        loggerFactory.CreateLogger<OSDManager>())
+    : base(new OSDManagerQueue(loggerFactory), loggerFactory)
     {
         this.deviceInfos = deviceInfos;
         this.usbReceiverProvider = usbReceiverProvider;
@@ -1343,12 +1331,14 @@ internal sealed class OSDManager :
     /// <summary>
     /// Represents OSD initialization entry that should be handled by the produce/consume method.
     /// </summary>
-    private sealed record class OSDInitialize : ManagerEntry<OperationOutcome>;
+    private sealed class OSDInitialize : ManagerEntry<OperationOutcome>
+    {
+    }
 
     /// <summary>
     /// Represents OSD request update entry that should be handled by the produce/consume method.
     /// </summary>
-    private sealed record class OSDRequestUpdateEntry : ManagerEntry<OperationOutcome>
+    private sealed class OSDRequestUpdateEntry : ManagerEntry<OperationOutcome>
     {
         /// <summary>
         /// Gets a value indicating whether the OSD should be shown or hidden.
@@ -1359,7 +1349,7 @@ internal sealed class OSDManager :
     /// <summary>
     /// Represents OSD visibility update entry that should be handled by the produce/consume method.
     /// </summary>
-    private sealed record class OSDVisibilityUpdateEntry : ManagerEntry<OperationOutcome>
+    private sealed class OSDVisibilityUpdateEntry : ManagerEntry<OperationOutcome>
     {
         /// <summary>
         /// Gets a value indicating whether the OSD should be shown or hidden.
@@ -1375,7 +1365,7 @@ internal sealed class OSDManager :
     /// <summary>
     /// Represents OSD message box settings update entry that should be handled by the produce/consume method.
     /// </summary>
-    private sealed record class OverlayMessageBoxUpdateEntry : ManagerEntry<OperationOutcome>
+    private sealed class OverlayMessageBoxUpdateEntry : ManagerEntry<OperationOutcome>
     {
         /// <summary>
         /// Gets a the OSD message box settings.
@@ -1386,7 +1376,7 @@ internal sealed class OSDManager :
     /// <summary>
     /// Represents OSD message update entry that should be handled by the produce/consume method.
     /// </summary>
-    private sealed record class OverlayMessageUpdateEntry : ManagerEntry<OperationOutcome>
+    private sealed class OverlayMessageUpdateEntry : ManagerEntry<OperationOutcome>
     {
         /// <summary>
         /// Gets a the OSD message.
@@ -1397,7 +1387,7 @@ internal sealed class OSDManager :
     /// <summary>
     /// Represents CiP overlay status update entry that should be handled by the produce/consume method.
     /// </summary>
-    private sealed record class OverlayStatusUpdateEntry : ManagerEntry<OperationOutcome>
+    private sealed class OverlayStatusUpdateEntry : ManagerEntry<OperationOutcome>
     {
         /// <summary>
         /// Gets a value indicating whether overlay is enabled.

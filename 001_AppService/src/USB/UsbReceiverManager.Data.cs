@@ -1,7 +1,4 @@
-using ConvertIP.Types.Enums;
 using InternalTypes.Device;
-using InternalTypes.Edid;
-using JsonExtLib.Attributes;
 
 namespace AppService.USB;
 

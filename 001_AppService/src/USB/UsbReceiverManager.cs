@@ -1,4 +1,3 @@
-using AppCache.Events;
 
 using AppService.Controllers.Extensions;
 using AppService.DeviceData;
@@ -9,7 +8,6 @@ using ConvertIP;
 using ConvertIP.Types;
 
 using FileStore;
-using FrameworkExtLib.ComponentModel.DataAnnotations;
 using InternalTypes.Device;
 using SignalR.Events;
 
@@ -77,6 +75,12 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 		new(BaseObject.DeviceStatusById);
 
 	protected override string ManagerTag => "[Settings/USB/RxManager]";
+
+	public bool TryGetDefaultUsbRuleForFamilyId(UsbFamilyId family, [NotNullWhen(true)] out UsbRule? defaultUsbRule) =>
+		(defaultUsbRule = UsbReceiverSavedSettingsData.DefaultRulesByFamilyId.TryGetValue(family, out var rule) ? rule : null) is not null;
+
+	public bool TryGetCurrentUsbRuleForFamilyId(UsbFamilyId family, [NotNullWhen(true)] out UsbRule? currentUsbRule) =>
+		(currentUsbRule = BaseObject.RulesByFamilyId.TryGetValue(family, out var rule) ? rule : null) is not null;
 
 	public bool TryGetDeviceSettings(string usbId, [NotNullWhen(true)] out UsbDeviceSettings? usbDeviceSettings) =>
 		(usbDeviceSettings = BaseObject.DeviceSettingsById.GetValueOrDefault(usbId)) is not null;
@@ -175,7 +179,7 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 					RulesByFamilyId = newRulesByFamilyId
 				};
 
-				SignalInternalDataChanged(sender: this, operation: DataOperation.Update, content: (familyId, rule));
+				SignalInternalDataChanged(sender: this, operation: DataOperation.Update, value: (familyId, rule));
 				persistedSettings.Value = BaseObject.ToSettingsDataOnly();
 				RefreshUsbDeviceStatusForUsbFamilyId(familyId);
 			}
@@ -217,7 +221,7 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 					}
 				};
 
-				SignalInternalDataChanged(sender: this, operation: DataOperation.Update, content: (usbId, settings));
+				SignalInternalDataChanged(sender: this, operation: DataOperation.Update, value: (usbId, settings));
 				persistedSettings.Value = BaseObject.ToSettingsDataOnly();
 				RefreshUsbDeviceStatusForUsbId(usbId);
 			}
@@ -257,7 +261,7 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 					DeviceSettingsById = newSettings
 				};
 
-				SignalInternalDataChanged(sender: this, operation: DataOperation.Delete, content: (usbId, usbDeviceSettings));
+				SignalInternalDataChanged(sender: this, operation: DataOperation.Delete, value: (usbId, usbDeviceSettings));
 				persistedSettings.Value = BaseObject.ToSettingsDataOnly();
 				RefreshUsbDeviceStatusForUsbId(usbId);
 			}
@@ -451,7 +455,7 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 							},
 						};
 
-						SignalInternalDataChanged(sender: this, operation: DataOperation.Update, content: (e.UsbDeviceStatus.Info.Id, usbDeviceStatus));
+						SignalInternalDataChanged(sender: this, operation: DataOperation.Update, value: (e.UsbDeviceStatus.Info.Id, usbDeviceStatus));
 					}
 					else
 						Logger.LogWarning("{ManagerTag} UsbDeviceStatus was null", ManagerTag);
@@ -488,7 +492,7 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 								DeviceStatusById = newDeviceStatuses,
 							};
 
-							SignalInternalDataChanged(sender: this, operation: DataOperation.Delete, content: (usbDeviceStatus.Info.Id, usbDeviceStatus));
+							SignalInternalDataChanged(sender: this, operation: DataOperation.Delete, value: (usbDeviceStatus.Info.Id, usbDeviceStatus));
 						}
 						else
 						{
@@ -500,7 +504,7 @@ internal class UsbReceiverManager : UsbBaseManager<UsbReceiverData>, IUsbReceive
 								},
 							};
 
-							SignalInternalDataChanged(sender: this, operation: DataOperation.Update, content: (usbDeviceStatus.Info.Id, usbDeviceStatus));
+							SignalInternalDataChanged(sender: this, operation: DataOperation.Update, value: (usbDeviceStatus.Info.Id, usbDeviceStatus));
 						}
 					}
 					else

@@ -17,7 +17,6 @@ namespace PrivateService.Controllers
     using System.Text.Json;
     using System.Text.Json.Serialization;
     using System.Threading;
-    using InternalTypes.Config.Essentials;
     using SignalR.Attributes;
     using System.Runtime.Serialization;
     using InternalTypes.Device;

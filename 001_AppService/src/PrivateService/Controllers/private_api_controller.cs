@@ -150,7 +150,7 @@ public class PrivateApiController : PrivateControllerBase
         {
             return this.StatusCode(StatusCodes.Status424FailedDependency, new ErrorResponseStatus()
             {
-                ErrorCause = InternalTypes.Device.OperationOutcomeExtensions.ExtractOperationOutcome(outcome),
+                ErrorCause = (ErrorCause)InternalTypes.Device.OperationOutcomeExtensions.ExtractOperationOutcome(outcome),
                 ErrorLocation = ErrorLocation.Remote,
                 Message = "Error with the other device involved with the operation."
             });
@@ -224,7 +224,7 @@ public class PrivateApiController : PrivateControllerBase
                 string message = $"Unexpected error {outcome}.";
                 return this.StatusCode(StatusCodes.Status500InternalServerError, new ErrorResponseStatus()
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     ErrorLocation = ErrorLocation.Local,
                     Message = message
                 });
@@ -289,7 +289,7 @@ public class PrivateApiController : PrivateControllerBase
             default:
                 return this.StatusCode(StatusCodes.Status500InternalServerError, new ErrorResponseStatus()
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     ErrorLocation = ErrorLocation.Local,
                     Message = $"Unexpected error {outcome}."
                 });
@@ -360,7 +360,7 @@ public class PrivateApiController : PrivateControllerBase
             default:
                 return this.StatusCode(StatusCodes.Status500InternalServerError, new ErrorResponseStatus()
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     ErrorLocation = ErrorLocation.Local,
                     Message = $"Unexpected error {outcome}."
                 });
