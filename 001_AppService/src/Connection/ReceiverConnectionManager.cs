@@ -26,6 +26,11 @@ using InternalTypes.Streaming;
 using Network = AppService.Network;
 using AudioStreamDetails = InternalTypes.Streaming.AudioStreamDetails;
 using VideoCodec = InternalTypes.Streaming.VideoCodec;
+using PixelFormat = InternalTypes.Streaming.PixelFormat;
+using ColorSpace = InternalTypes.Streaming.ColorSpace;
+using ColorTcs = InternalTypes.Streaming.ColorTcs;
+using AudioMode = InternalTypes.Signal.AudioMode;
+using UsbStreamStatus = InternalTypes.Streaming.UsbStreamStatus;
 using VideoStreamDetails = InternalTypes.Streaming.VideoStreamDetails;
 using StreamType = InternalTypes.Streaming.StreamType;
 using StreamPrivacyData = InternalTypes.Streaming.StreamPrivacyData;
@@ -1168,10 +1173,10 @@ namespace AppService.Connection
                             Height = connectionGrant.VideoStreamDetails.Height,
                             RefreshRateNumerator = connectionGrant.VideoStreamDetails.RefreshRateNumerator,
                             RefreshRateDenominator = connectionGrant.VideoStreamDetails.RefreshRateDenominator,
-                            PixelFormat = connectionGrant.VideoStreamDetails.PixelFormat,
-                            ColorSpace = connectionGrant.VideoStreamDetails.ColorSpace,
-                            ColorTcs = connectionGrant.VideoStreamDetails.ColorTcs,
-                            VideoCodec = connectionGrant.VideoStreamDetails.VideoCodec
+                            PixelFormat = (PixelFormat)connectionGrant.VideoStreamDetails.PixelFormat,
+                            ColorSpace = (ColorSpace)connectionGrant.VideoStreamDetails.ColorSpace,
+                            ColorTcs = (ColorTcs)connectionGrant.VideoStreamDetails.ColorTcs,
+                            VideoCodec = (VideoCodec)connectionGrant.VideoStreamDetails.VideoCodec
                         };
 
                         var audioStreamDetails = new List<AudioStreamDetails>();
@@ -1193,7 +1198,7 @@ namespace AppService.Connection
                                 IsIpmxMode = connectionGrantAudioStreamDetails?.IsIpmxMode ?? false,
                                 LinkOffset = connectionGrantAudioStreamDetails?.LinkOffset ?? 0,
                                 PrivacyData = mapper.Map<StreamPrivacyData>(connectionGrantAudioStreamDetails?.PrivacyData),
-                                AudioFormat = connectionGrantAudioStreamDetails?.AudioFormat ?? ClientAudioFormat.NMOS_AUDIO_FMT_L16,
+                                AudioFormat = (InternalTypes.Nmos.NmosAudioFormat)(connectionGrantAudioStreamDetails?.AudioFormat ?? ClientAudioFormat.NMOS_AUDIO_FMT_L16),
                                 AudioMode = new AudioMode
                                 {
                                     BitDepth = (uint)(connectionGrantAudioStreamDetails?.BitDepth ?? 0),
@@ -1422,7 +1427,7 @@ namespace AppService.Connection
                 foreach (var item in streamingInfos.AllStreamRoutingSettings)
                 {
                     allStreamConnectionStatuses.Add(new StreamConnectionBase()
-                        { StreamType = item.Key.StreamType, Index = item.Key.Index, StreamConnectionStatus = StreamConnectionStatus.NotConnected });
+                        { StreamType = item.Key.Item1, Index = item.Key.Item2, StreamConnectionStatus = StreamConnectionStatus.NotConnected });
                 }
             }
             else

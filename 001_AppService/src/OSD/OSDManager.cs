@@ -22,9 +22,9 @@ using Microsoft.Extensions.Logging;
 using SignalR.Events;
 
 using AudioStreamStatus = InternalTypes.Streaming.AudioStreamStatus;
-using AVStreamStatusBase = InternalTypes.Streaming.AVStreamStatusBase;
+using AVStreamStatusBase = ConvertIP.Types.AVStreamStatusBase;
 using StreamConnectionStatus = InternalTypes.Streaming.StreamConnectionStatus;
-using StreamType = InternalTypes.Streaming.StreamType;
+using StreamType = ConvertIP.Types.StreamType;
 using StreamStatusBase = InternalTypes.Streaming.StreamStatusBase;
 using UsbStreamStatus = InternalTypes.Streaming.UsbStreamStatus;
 using VideoStreamStatus = InternalTypes.Streaming.VideoStreamStatus;
@@ -1167,7 +1167,7 @@ internal sealed class OSDManager :
             // Any stream that is negotiating or streaming allows hiding. The OSD returns only once
             // every stream is idle or has no peripheral. Mixed states change nothing.
             if (streamStatuses.Any(i =>
-                    i.StreamConnectionStatus == StreamConnectionStatus.Negotiating ||
+                    i.StreamConnectionStatus == StreamConnectionStatus.Connected ||
                     i.StreamConnectionStatus == StreamConnectionStatus.Streaming))
             {
                 this.canHideOsd = true;
@@ -1183,8 +1183,8 @@ internal sealed class OSDManager :
                     });
             }
             else if (streamStatuses.All(i =>
-                    i.StreamConnectionStatus == StreamConnectionStatus.Idle ||
-                    i.StreamConnectionStatus == StreamConnectionStatus.NoPeripheral))
+                    i.StreamConnectionStatus == StreamConnectionStatus.NotConnected ||
+                    i.StreamConnectionStatus == StreamConnectionStatus.Unused))
             {
                 // canHideOsd is cleared before the synthetic Disconnected event, so a pending hide
                 // will not take effect, while showing is still allowed.

@@ -231,7 +231,7 @@ internal class UsbTransmitterManager : UsbBaseManager<UsbTransmitterData>, IUsbT
         LogServerUpdatedStatus(e.EventType, receiverUuid, receiverIpAddress);
 
         // None events are logged as unexpected but change no state and release no waiter.
-        if (eventType != UsbServerUpdateEventType.None)
+        if (eventType != UsbServerUpdateEventType.Unknown)
         {
             // The server list is updated before waiters are released, so a woken caller sees the
             // new state.
@@ -497,7 +497,7 @@ internal class UsbTransmitterManager : UsbBaseManager<UsbTransmitterData>, IUsbT
 
     private bool AddEventRequired(UsbServerUpdateEventType eventType, string? receiverUuid, string? receiverIpAddress, ManualResetEventSlim mres)
     {
-        if (eventType == UsbServerUpdateEventType.None)
+        if (eventType == UsbServerUpdateEventType.Unknown)
         {
             Logger.LogError("{ManagerTag} Cannot add event required for unknown event type.", ManagerTag);
             return false;
@@ -524,7 +524,7 @@ internal class UsbTransmitterManager : UsbBaseManager<UsbTransmitterData>, IUsbT
     private bool RemoveEventRequired(UsbServerUpdateEventType eventType, string? receiverUuid, string? receiverIpAddress, out ManualResetEventSlim? mres)
     {
         mres = null;
-        if (eventType == UsbServerUpdateEventType.None)
+        if (eventType == UsbServerUpdateEventType.Unknown)
         {
             Logger.LogError("{ManagerTag} Cannot remove event required for unknown event type.", ManagerTag);
             return false;

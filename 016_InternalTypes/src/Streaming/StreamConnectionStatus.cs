@@ -34,6 +34,7 @@ namespace InternalTypes.Streaming
       ConfigurationFailed = 7,
       Disabled = 8,
       Enabled = 9,
-      Error = 10
+      Error = 10,
+      Streaming = 11
    }
 }

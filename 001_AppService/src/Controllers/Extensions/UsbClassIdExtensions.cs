@@ -59,13 +59,13 @@ public static class UsbClassIdExtensions
         {
             RxMgrClass.None => USB.UsbClassId.Custom,
             RxMgrClass.Audio => USB.UsbClassId.Audio,
-            RxMgrClass.HID => USB.UsbClassId.HumanInterfaceDevice,
+            RxMgrClass.Hid => USB.UsbClassId.HumanInterfaceDevice,
             RxMgrClass.Printer => USB.UsbClassId.Printer,
             RxMgrClass.Storage => USB.UsbClassId.Storage,
             RxMgrClass.Composite => USB.UsbClassId.Composite,
             RxMgrClass.Mouse => USB.UsbClassId.Mouse,
             RxMgrClass.Keyboard => USB.UsbClassId.Keyboard,
-            RxMgrClass.TabletOrDigitizer => USB.UsbClassId.Digitizer,
+            RxMgrClass.Digitizer => USB.UsbClassId.Digitizer,
             _ => USB.UsbClassId.Custom
         };
     }

@@ -84,3 +84,14 @@ namespace PrivateService.Clients
         public TResult Result { get; }
     }
 }
+
+namespace PrivateService.Clients
+{
+    /// <summary>
+    /// The client's form of the USB key material: the private API's own, so the receiver sends what
+    /// the transmitter's controller reads.
+    /// </summary>
+    public class UsbEncryptionData : PrivateService.Controllers.UsbEncryptionData
+    {
+    }
+}
