@@ -65,7 +65,7 @@ namespace AppService.Nmos.Tests
             // Node settings are left at their defaults so that the returned outcome depends only
             // on the registry settings and the device's answer.
             var result = await manager.SetNmosSettingsAsync(true, new NmosNodeSettings(), expectedNewSettings);
-            var isSucess = result == InternalTypes.Device.OperationOutcome.Success;
+            var isSucess = result == InternalTypes.Device.OperationOutcome.Ok;
 
             Assert.Equal(expectedToBeSuccess, isSucess);
         }
@@ -80,6 +80,7 @@ namespace AppService.Nmos.Tests
             mockFileStoreFactory.Create<NmosSettingsData>(Arg.Any<string>(), Arg.Any<TimeSpan>()).ReturnsForAnyArgs(mockFileStore);
             mockFileStore.Value.Returns(new NmosSettingsData());
             var mockConvertIp = Substitute.For<IConvertIP>();
+            mockConvertIp.SetNmosEnabled(default).ReturnsForAnyArgs(true);
             mockConvertIp.GetNmosNodeSettings().ReturnsForAnyArgs(("testname", "testname", "testname", 0));
             // The same sample-argument pattern as in the status tests applies: the device's
             // acceptance comes from canConnectToR5 for any arguments.

@@ -76,10 +76,10 @@ namespace AppService.Nmos.Tests
             var serverInformation = serverSettings.ManualAddress != string.Empty
                 ? new NmosRegistryServerInformation
                 {
-                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, "100.100.100.100", 5050,
+                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, "100.100.100.100", 5050,
                         new List<InternalTypes.Nmos.NmosApiVersion>{InternalTypes.Nmos.NmosApiVersion.V1_2, InternalTypes.Nmos.NmosApiVersion.V1_3},
                         130, NmosHttpProtocol.Http, false),
-                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, "100.100.100.100", 5055,
+                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, "100.100.100.100", 5055,
                         new List<InternalTypes.Nmos.NmosApiVersion>{InternalTypes.Nmos.NmosApiVersion.V1_2, InternalTypes.Nmos.NmosApiVersion.V1_3},
                         130, NmosHttpProtocol.Http, false)
                 }
@@ -92,10 +92,10 @@ namespace AppService.Nmos.Tests
                 .TryGetManualServerAddress(serverSettings)
                 .Returns(Task.FromResult(new NmosRegistryServerInformation
                 {
-                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, serverSettings.ManualAddress ?? string.Empty,
+                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, serverSettings.ManualAddress ?? string.Empty,
                         serverSettings.ManualQueryPort.GetValueOrDefault(),
                         new List<InternalTypes.Nmos.NmosApiVersion>{serverSettings.ApiVersion}, null, null, null),
-                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, serverSettings.ManualAddress ?? string.Empty,
+                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, serverSettings.ManualAddress ?? string.Empty,
                         serverSettings.ManualRegistrationPort.GetValueOrDefault(),
                         new List<InternalTypes.Nmos.NmosApiVersion>{serverSettings.ApiVersion}, null, null, null)
                 }));

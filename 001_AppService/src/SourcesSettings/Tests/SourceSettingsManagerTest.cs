@@ -43,7 +43,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Set(new Dictionary<string, SourceSettings>(data.Settings));
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             // Assert.Equivalent compares contents rather than references, so this passes even
             // though the manager may hold its own copy of the dictionary.
             Assert.Equivalent(data.Settings, manager.AllSourceSettings);
@@ -76,7 +76,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Set(new Dictionary<string, SourceSettings>());
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             // An empty dictionary replaces the whole map rather than merging into it, so every
             // previously stored source disappears.
             Assert.Empty(manager.AllSourceSettings);
@@ -100,7 +100,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Set(new Dictionary<string, SourceSettings>());
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoChange, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Redundant, errorCode);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Set(newData);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoChange, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Redundant, errorCode);
             // A NoChange result must also leave the stored entries exactly as they were loaded.
             Assert.Equivalent(data.Settings, manager.AllSourceSettings);
         }
@@ -169,7 +169,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Set(newData);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
 
             // All new values are present
             foreach (var (key, value) in newData)
@@ -217,7 +217,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Add(sourceId, data);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             Assert.True(manager.TryGetSourceSettings(sourceId, out var settings));
             Assert.Equal(data, settings);
         }
@@ -254,7 +254,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Add(sourceId, sourceSettings);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoChange, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Redundant, errorCode);
             Assert.True(manager.TryGetSourceSettings(sourceId, out var settings));
             // After a NoChange the stored value must still compare equal to the one that was
             // offered.
@@ -291,7 +291,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Add(sourceId, newSettings);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             Assert.True(manager.TryGetSourceSettings(sourceId, out var settings));
             Assert.Equal(newSettings, settings);
         }
@@ -324,7 +324,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Remove(sourceId);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             // After removal the lookup must fail just as it does for a key that was never added.
             Assert.False(manager.TryGetSourceSettings(sourceId, out var settings));
             Assert.Null(settings);
@@ -350,7 +350,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.Remove(sourceId);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoChange, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Redundant, errorCode);
             Assert.False(manager.TryGetSourceSettings(sourceId, out var settings));
             Assert.Null(settings);
         }
@@ -374,7 +374,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.SetDefault(data);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             // DefaultSettings is read back to confirm that SetDefault replaced the stored default
             // and did not just report success.
             var settings = manager.DefaultSettings;
@@ -407,7 +407,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.SetDefault(newSettings);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoError, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Success, errorCode);
             var settings = manager.DefaultSettings;
             Assert.NotNull(settings);
             Assert.Equal(newSettings, settings);
@@ -439,7 +439,7 @@ namespace AppService.SourcesSettings.Tests
             var errorCode = manager.SetDefault(newSettings);
 
             // Assert
-            Assert.Equal(InternalTypes.Device.OperationOutcome.NoChange, errorCode);
+            Assert.Equal(InternalTypes.Device.OperationOutcome.Redundant, errorCode);
             var settings = manager.DefaultSettings;
             Assert.NotNull(settings);
             Assert.Equal(newSettings, settings);
