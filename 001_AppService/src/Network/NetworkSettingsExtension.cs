@@ -305,7 +305,7 @@ namespace AppService.Network
             if (cipSettings.IPv4SearchDomain.Any())
             {
                 nameServers ??= new();
-                nameServers.Search ??= new List<string>();
+                nameServers = nameServers with { Search = nameServers.Search ?? new List<string>() };
                 foreach (var item in cipSettings.IPv4SearchDomain)
                 {
                     nameServers.Search?.Add(item);
@@ -315,7 +315,7 @@ namespace AppService.Network
             if (cipSettings.IPv6SearchDomain.Any())
             {
                 nameServers ??= new();
-                nameServers.Search ??= new List<string>();
+                nameServers = nameServers with { Search = nameServers.Search ?? new List<string>() };
                 foreach (var item in cipSettings.IPv6SearchDomain)
                 {
                     nameServers.Search?.Add(item);
@@ -325,14 +325,14 @@ namespace AppService.Network
             if (!string.IsNullOrEmpty(cipSettings.IPv4Dns) && cipSettings.IPv4Dns != "0.0.0.0")
             {
                 nameServers ??= new();
-                nameServers.Addresses ??= new();
+                nameServers = nameServers with { Addresses = nameServers.Addresses ?? new() };
                 nameServers.Addresses?.Add(cipSettings.IPv4Dns);
             }
 
             if (!string.IsNullOrEmpty(cipSettings.IPv6Dns) && cipSettings.IPv6Dns != "::")
             {
                 nameServers ??= new();
-                nameServers.Addresses ??= new();
+                nameServers = nameServers with { Addresses = nameServers.Addresses ?? new() };
                 nameServers.Addresses?.Add(cipSettings.IPv6Dns);
             }
             #endregion

@@ -42,7 +42,7 @@ namespace AppService.Controllers.Network
         /// </summary>
         /// <param name="publicName">the public name to map</param>
         /// <returns>the internal id of that interface</returns>
-        public static string ToInternal(string publicName)
+        public static string ToInternal(this string publicName)
         {
             // This is the exact inverse of ToPublic; a pair added to one must also be added to the
             // other.
