@@ -72,4 +72,10 @@ public abstract class AuthenticationHandlerBase : AuthenticationHandler<Authenti
         Logger.LogError("{AuthenticationTag} {Message}", AuthenticationTag, message);
         return AuthenticateResult.Fail(message);
     }
+
+    /// <summary>
+    /// Failure without redirect whose reason number becomes the Internal-Error-Code header.
+    /// </summary>
+    protected AuthenticateResult CreateFailure(string message, FailureReason authFailure) =>
+        CreateFailure(message, false, (int)authFailure);
 }

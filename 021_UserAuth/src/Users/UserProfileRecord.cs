@@ -58,6 +58,9 @@ public sealed record UserProfileRecord
     /// </summary>
     public string AdditionalData { get; init; } = string.Empty;
 
+    /// <param name="username">Used for user id; the other members keep their defaults</param>
+    public UserProfileRecord(string username) => UserId = username;
+
     /// <param name="username">Used for user id</param>
     /// <param name="role"><see cref="UserRole"/></param>
     /// <param name="source"><see cref="AccountSource"/></param>
