@@ -45,8 +45,6 @@ using AutoMapper;
 
 using JsonExt;
 
-using FrameworkExt.Profiling;
-
 using ILogger = NLog.ILogger;
 
 
@@ -156,6 +154,9 @@ namespace AuthService
 
                 // Add services to the container.
                 builder.Services.AddControllers();
+
+                // Services of the UseHttpLogging middleware below.
+                builder.Services.AddHttpLogging(_ => { });
 
                 // Learn more about configuring Swagger/OpenAPI at https://aka.ms/aspnetcore/swashbuckle
                 builder.Services.AddEndpointsApiExplorer();

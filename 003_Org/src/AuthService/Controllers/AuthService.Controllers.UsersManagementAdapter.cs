@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using UserAuth.Authentication;
 
-using AuthService.SignalR.Events;
+using SignalR.Events;
 
 namespace AuthService.Controllers
 {

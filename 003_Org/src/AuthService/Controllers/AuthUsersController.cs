@@ -1,5 +1,4 @@
-using AuthService.Adapters;
-using AuthService.Extensions;
+using AuthLocalService.Controllers;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -228,9 +227,10 @@ namespace AuthService.Controllers
             // A NoChange result is still answered with 204 and audited as a success.
             var userError = usersAdapter.ModifyLocalUserRole(body, username);
 
-            // The check relies on the enum order: every value ordered at or below NoChange counts
-            // as success. Reordering UsersManagementError would change which results return 204.
-            if (userError <= UsersManagementError.NoChange)
+            // The check relies on the enum order: NoChange (-1) and None (0), the values at or
+            // below None, count as success. Reordering UsersManagementError would change which
+            // results return 204.
+            if (userError <= UsersManagementError.None)
             {
                 logger.LogOperationSuccessAuditMessage("modify", "User role", sessionUsername, hostName, $"{body.Role}");
                 return NoContent();
@@ -284,7 +284,7 @@ namespace AuthService.Controllers
 
             var userError = usersAdapter.ModifyLocalUserProfileName(body, username);
 
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 logger.LogOperationSuccessAuditMessage("modify", "User profile name", sessionUsername, hostName,
                     $"{body.FirstName} {body.LastName}");
@@ -359,7 +359,7 @@ namespace AuthService.Controllers
 
             var userError = usersAdapter.ModifyLocalUserProfile(body, username);
 
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 logger.LogOperationSuccessAuditMessage("modify", "User profile", loginProfile.UserId, hostName, username);
                 return NoContent();
@@ -483,7 +483,7 @@ namespace AuthService.Controllers
 
             var userError = usersAdapter.DeleteLocalUserProfile(username);
 
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 logger.LogOperationSuccessAuditMessage("delete", "Username", sessionUsername, hostName, username
                     );
@@ -715,7 +715,7 @@ namespace AuthService.Controllers
             // follow different rules there, for example PasswordChangedNotAllowed.
             var userError = usersAdapter.ChangeLocalUserPassword(body, username, loggedUserIsTargetUser);
 
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 // The success audit records the caller as the subject, not the target username.
                 logger.LogOperationSuccessAuditMessage("change", "Password",
@@ -749,7 +749,7 @@ namespace AuthService.Controllers
                     UserId = loginProfile.UserId,
                     FirstName = loginProfile.FirstName,
                     LastName = loginProfile.LastName,
-                    Role = UserRole.Admin, // all default accounts are Admins
+                    Role = mapper.Map<UserRole>(loginProfile.Role),
                     Type = Enum.Parse<AuthenticationMode>(loginProfile.LoginType, ignoreCase: true)
                 };
 
@@ -1012,7 +1012,7 @@ namespace AuthService.Controllers
             var userError = usersAdapter.RemoveLdapAccount(accountName);
 
             // A NoChange result, for example when nothing is removed, still returns 204.
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 logger.LogOperationSuccessAuditMessage("delete", "Username",
                     sessionUsername, hostName, string.Concat(accountName, " has been deleted."));
@@ -1084,7 +1084,7 @@ namespace AuthService.Controllers
 
             // As with local users, an admin cannot change the role of the LDAP account whose name
             // matches their own session name. That check above runs before this call.
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 logger.LogOperationSuccessAuditMessage("modify", "User role",
                     sessionUsername, hostName, $"{body.Role}");
@@ -1151,7 +1151,7 @@ namespace AuthService.Controllers
 
             var userError = usersAdapter.BeginLdapServerConnection(body, out var ldapResponse);
 
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 if (ldapResponse == null)
                 {
@@ -1223,7 +1223,7 @@ namespace AuthService.Controllers
 
             var userError = usersAdapter.EndLdapServerConnection(ldapConnectionToken);
 
-            if (userError <= UsersManagementError.NoChange)
+            if (userError <= UsersManagementError.None)
             {
                 // The audit labels reuse "modify"/"User role"; only the detail text names the LDAP
                 // disconnect.
@@ -1286,7 +1286,7 @@ namespace AuthService.Controllers
             switch (error)
             {
                 // NoChange and None are mapped here only for completeness. The callers treat every
-                // value ordered at or below NoChange as success and never pass these two.
+                // value ordered at or below None as success and never pass these two.
                 case UsersManagementError.NoChange:
                     // A NoChange result passed here would produce a 200 with a body, not the 204
                     // the success branches return.

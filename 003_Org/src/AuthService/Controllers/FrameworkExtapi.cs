@@ -223,4 +223,62 @@ namespace AuthService.Controllers
             return result;
         }
     }
+
+    /// <summary>
+    /// Role of an account; mapped by number to UserAuth.Users.UserRole.
+    /// </summary>
+    public enum UserRole
+    {
+        Admin = 0,
+        User = 1,
+    }
+
+    /// <summary>
+    /// Kind of LDAP account; mapped by number to UserAuth.Users.AccountType.
+    /// </summary>
+    public enum LdapAccountType
+    {
+        User = 0,
+        Group = 1,
+    }
+
+    /// <summary>
+    /// Why an access token stopped being valid; mapped by number to UserAuth.Authentication.TokenRevocation.
+    /// </summary>
+    public enum AccessTokenRevocation
+    {
+        Logout = 0,
+        AccountRemoved = 1,
+        Expired = 2,
+    }
+
+    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
+    public class UserRoleEdition
+    {
+        [System.Text.Json.Serialization.JsonPropertyName("role")]
+        public UserRole Role { get; init; } = default!;
+    }
+
+    /// <summary>
+    /// Profile of the logged-in user, local or LDAP.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
+    public class GenericUserProfile
+    {
+        [System.Text.Json.Serialization.JsonPropertyName("userId")]
+        [System.ComponentModel.DataAnnotations.Required(AllowEmptyStrings = true)]
+        public string UserId { get; init; } = default!;
+
+        [System.Text.Json.Serialization.JsonPropertyName("firstName")]
+        public string FirstName { get; init; } = default!;
+
+        [System.Text.Json.Serialization.JsonPropertyName("lastName")]
+        public string LastName { get; init; } = default!;
+
+        [System.Text.Json.Serialization.JsonPropertyName("role")]
+        public UserRole Role { get; init; } = default!;
+
+        [System.Text.Json.Serialization.JsonPropertyName("type")]
+        public AuthenticationMode Type { get; init; } = default!;
+    }
 }

@@ -5,8 +5,6 @@ using NLog;
 
 using AutoMapper;
 using UserAuth.Users;
-using SignalRLib;
-using ServiceCommon.Models;
 using SignalR.Attributes;
 
 namespace AuthService.Controllers

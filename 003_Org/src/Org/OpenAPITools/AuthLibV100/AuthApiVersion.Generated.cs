@@ -22,5 +22,12 @@ namespace Org.OpenAPITools.AuthLibV100 {
         {
         }
     }
+    /// <summary>
+    /// Versions of the API, oldest first; the names appear in the routes (auth/v1).
+    /// </summary>
+    public enum AuthApiVersion
+    {
+        v1 = 0,
+    }
 #pragma warning restore 1591
 }

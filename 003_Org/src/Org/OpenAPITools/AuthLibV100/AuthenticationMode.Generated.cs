@@ -1,7 +1,7 @@
 using System = global::System;
 
 
-namespace Org.OpenAPITools.AuthLibV100 {
+namespace AuthService.Controllers {
     using System = global::System;
 
 
@@ -12,7 +12,7 @@ namespace Org.OpenAPITools.AuthLibV100 {
     #pragma warning disable 1591
 
     [global::System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
-    public class AllAuthenticationMode : global::System.Collections.ObjectModel.Collection<Org.OpenAPITools.AuthLibV100.AuthenticationMode>
+    public class AllAuthenticationMode : global::System.Collections.ObjectModel.Collection<AuthenticationMode>
     {
         /// <summary>
         /// Deserialised as a JSON array of AuthenticationMode values.
@@ -21,6 +21,14 @@ namespace Org.OpenAPITools.AuthLibV100 {
         public AllAuthenticationMode() : base()
         {
         }
+    }
+    /// <summary>
+    /// Way a user logs in; the claim values "local" and "ldap" parse to it ignoring case.
+    /// </summary>
+    public enum AuthenticationMode
+    {
+        Local = 0,
+        Ldap = 1,
     }
 #pragma warning restore 1591
 }

@@ -1,7 +1,7 @@
 using System = global::System;
 
 
-namespace Org.OpenAPITools.AuthLibV100 {
+namespace AuthService.Controllers {
     using System = global::System;
 
 
