@@ -22,12 +22,7 @@ public sealed class RunningService : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "AVDevice.slnx")))
-        {
-            root = Path.GetDirectoryName(root)!;
-        }
-
+        var root = Service.Repository;
         foreach (var file in Directory.GetFiles(Path.Combine(root, "run/AuthService/windows-dev-config"), "UsersDb.json*"))
         {
             File.Delete(file);
@@ -78,12 +73,18 @@ public class ClientsTests : IClassFixture<RunningService>
 
         var services = new ServiceCollection().AddLogging().AddSingleton<IAuthRequestsProvider>(provider);
         services.AddAuthentication().AddScheme<AuthenticationSchemeOptions, ExternalAuthenticationHandler>("Bearer", null);
-        context.RequestServices = services.BuildServiceProvider();
-        var result = await context.AuthenticateAsync("Bearer");
+        var serviceProvider = services.BuildServiceProvider();
+        async Task<AuthenticateResult> Authenticate(string token)
+        {
+            var request = new DefaultHttpContext { RequestServices = serviceProvider.CreateScope().ServiceProvider };
+            request.Request.Headers.Authorization = "Bearer " + token;
+            return await request.AuthenticateAsync("Bearer");
+        }
+
+        var result = await Authenticate(login.AccessToken);
         Assert.True(result.Principal!.IsInRole("Admin"));
         Assert.Equal("local", result.Principal.FindFirst(System.Security.Claims.ClaimTypes.AuthenticationMethod)!.Value);
-        context.Request.Headers.Authorization = "Bearer unknown";
-        Assert.False((await context.AuthenticateAsync("Bearer")).Succeeded);
+        Assert.False((await Authenticate("unknown")).Succeeded);
 
         Assert.False(await new AuthLocalRequestsProvider(NullLoggerFactory.Instance).AnyOsdUserConnectedAsync());
     }

@@ -20,8 +20,12 @@ public static class Service
     public const string AdminPassword = "Adm1n-Passw0rd";
     private static readonly string WorkingFolder = Path.Combine(Path.GetTempPath(), $"authservice-tests-{Environment.ProcessId}");
 
+    public static readonly string Repository = FindRepository(AppContext.BaseDirectory);
+
     public static WebApplicationFactory<Program> Start()
     {
+        // The factory looks for its content root from the working folder, which is changed below.
+        Environment.SetEnvironmentVariable("ASPNETCORE_TEST_CONTENTROOT_AUTHSERVICE", Path.Combine(Repository, "003_Org"));
         var configDirectory = Path.Combine(WorkingFolder, "windows-dev-config");
         if (Directory.Exists(configDirectory))
         {
@@ -32,6 +36,9 @@ public static class Service
         Directory.SetCurrentDirectory(WorkingFolder);
         return new WebApplicationFactory<Program>();
     }
+
+    private static string FindRepository(string folder) =>
+        File.Exists(Path.Combine(folder, "AVDevice.slnx")) ? folder : FindRepository(Path.GetDirectoryName(folder)!);
 
     public static string Credentials(string user, string password) =>
         Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}"));
