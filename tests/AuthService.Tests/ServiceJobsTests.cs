@@ -64,6 +64,7 @@ public class ServiceJobsTests
         using var service = Service.Start();
         var admin = await service.FirstAdmin();
 
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsJsonAsync("auth/v1/users/local", new { username = "bob", password = "password12", firstName = "Bob", lastName = "Last", role = "User" })).StatusCode);
         Assert.Equal(HttpStatusCode.Created, (await admin.PostAsJsonAsync("auth/v1/users/local", Service.NewUser("bob", "User"))).StatusCode);
         var list = await (await admin.GetAsync("auth/v1/users/local")).Json();
         Assert.Equal(["admin", "bob"], list.EnumerateArray().Select(u => u.GetProperty("username").GetString()).Order());
