@@ -1,5 +1,6 @@
 using System.Collections;
 using InternalTypes.Nmos;
+using FrameworkExt;
 using NmosTypes;
 using System.Collections.Generic;
 using System.Text;
@@ -56,12 +57,14 @@ namespace Discovery.NmosQueryClient
             return;
         }
 
-        internal static void AppendIfNotNull(this StringBuilder request, object value, string stringToConcat)
+        internal static StringBuilder AppendIfNotNull(this StringBuilder request, object value, string stringToConcat)
         {
             if (value != null)
             {
                 request.Append(stringToConcat);
             }
+
+            return request;
         }
 
         internal static Dictionary<string, object?> AddPagingAndDowngradeParams(this Dictionary<string, object?> parameters, NmosPaging? paging = null, string? queryDowngrade = null)

@@ -1,6 +1,5 @@
 namespace InternalTypes.VideoSettings;
 
-using InternalTypes.Properties;
 using SignalR.Attributes;
 using System.Diagnostics.CodeAnalysis;
 
@@ -15,6 +14,11 @@ public record EdidInfo
     public static readonly byte[] FixedHeaderPattern = new byte[] { 0x00, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0x00 };
 
     public static readonly int MaxEdidBytes = 1024;
+
+    /// <summary>
+    /// Size of an EDID base block (EDID 1.x), the buffer used when there is no display.
+    /// </summary>
+    public static readonly int StandardEdidLength = 128;
 
     /// <summary>
     /// The strings start empty so GenerateFileName can call Replace on them. PreferredMode starts
