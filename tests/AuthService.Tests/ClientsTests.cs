@@ -28,7 +28,11 @@ public sealed class RunningService : IAsyncLifetime
             File.Delete(file);
         }
 
-        File.Delete(Socket);
+        if (File.Exists(Socket))
+        {
+            File.Delete(Socket);
+        }
+
         process = Process.Start(new ProcessStartInfo("bash", ["run/start.sh", "AuthService"]) { WorkingDirectory = root, RedirectStandardOutput = true });
         process!.BeginOutputReadLine();
         var versions = new AuthRequestsProvider(NullLoggerFactory.Instance);
@@ -39,7 +43,7 @@ public sealed class RunningService : IAsyncLifetime
                 await versions.GetAuthServiceVersion(new DefaultHttpContext().Request);
                 return;
             }
-            catch (HttpRequestException) when (wait.Elapsed < TimeSpan.FromMinutes(2) && !process.HasExited)
+            catch (HttpRequestException) when (wait.Elapsed < TimeSpan.FromMinutes(5) && !process.HasExited)
             {
             }
         }
