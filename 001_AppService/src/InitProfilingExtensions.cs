@@ -5,6 +5,10 @@ using NLog;
 using System;
 using System.Diagnostics;
 
+using Microsoft.Extensions.DependencyInjection;
+
+using IConfigurationProvider = AutoMapper.IConfigurationProvider;
+
 namespace AppService
 {
     /// <summary>
@@ -22,6 +26,37 @@ namespace AppService
         /// logging.
         /// </summary>
         internal static NLog.ILogger? Logger { get; set; }
+
+        /// <summary>
+        /// Profiled call to <see cref="Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetService(IServiceProvider)"/>.
+        /// </summary>
+        /// <typeparam name="TReturn">The type of the service.</typeparam>
+        /// <param name="serviceProvider"><see cref="IServiceProvider"/> to retrieve the service object</param>
+        /// <returns>A service object of type <typeparamref name="TReturn"/>.</returns>
+        internal static TReturn? LogGetService<TReturn>(this IServiceProvider serviceProvider)
+        {
+            // Each wrapper times only the wrapped call, logs the duration at Trace level, and adds
+            // a Warn when it exceeds LongTimeThreshold. For example, 612.345 ms is logged as
+            // "612.345ms" and warned on with the default 500 ms.
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            Logger?.Trace("[INIT] Getting service {TypeName}...", typeof(TReturn).Name);
+            // Returns default when the service is not registered; absence is not treated as an
+            // error here.
+            TReturn? service = serviceProvider.GetService<TReturn>();
+            var elapsed = stopwatch.Elapsed;
+            Logger?.Trace("[INIT] Got {TypeName} service in {Time:N3}ms", typeof(TReturn).Name, elapsed.TotalMilliseconds);
+            // The comparison is strict, so a call that takes exactly the threshold is not warned
+            // about.
+            if (elapsed > LongTimeThreshold)
+            {
+                Logger?.Warn("[INIT] Getting {TypeName} service took a long time: {Time:N3}ms", typeof(TReturn).Name, elapsed.TotalMilliseconds);
+            }
+
+            // Elapsed has already been read, so stopping here has no effect on the logged time.
+            stopwatch.Stop();
+
+            return service;
+        }
 
         /// <summary>
         /// Profiled call to <see cref="Profile.CreateMap"/>
@@ -71,6 +106,27 @@ namespace AppService
 
             stopwatch.Stop();
             return map;
+        }
+
+        /// <summary>
+        /// Profiled call to <see cref="IConfigurationProvider.AssertConfigurationIsValid"/>.
+        /// </summary>
+        /// <param name="configurationProvider"><see cref="IConfigurationProvider"/> configuration to assert if it is valid</param>
+        internal static void LogAssertConfigurationIsValid(this IConfigurationProvider configurationProvider)
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            Logger?.Trace("[INIT] Asserting if configuration is valid...");
+            // Exceptions from an invalid configuration propagate without the completion or
+            // slow-call messages being logged.
+            configurationProvider.AssertConfigurationIsValid();
+            var elapsed = stopwatch.Elapsed;
+            Logger?.Trace("[INIT] Asserting if configuration is valid completed in {Time:N3}ms", elapsed.TotalMilliseconds);
+            if (elapsed > LongTimeThreshold)
+            {
+                Logger?.Warn("[INIT] Asserting if configuration is valid took a long time: {Time:N3}ms", elapsed.TotalMilliseconds);
+            }
+
+            stopwatch.Stop();
         }
 
         /// <summary>

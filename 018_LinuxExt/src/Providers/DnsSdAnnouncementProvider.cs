@@ -13,6 +13,10 @@ namespace LinuxExt.Providers
     /// </summary>
     public class DnsSdAnnouncementProvider : IDnsSdAnnouncementProvider
     {
+        /// <summary>
+        /// The DNS-SD service type this device announces, and under which it discovers the others.
+        /// </summary>
+        public const string ServiceType = "_matrox-netapi-avio2._tcp";
         private const string DnssdAvahiServiceFilePath = "/etc/avahi/services/matrox-netapi-avio2.service";
         private readonly ILogger logger;
 
@@ -56,7 +60,7 @@ namespace LinuxExt.Providers
                     {
                         // A record is added only to a service of this exact type; if there is
                         // none, nothing is written and nothing is logged.
-                        var dnssdServiceType = dnssdServiceFile.XPathSelectElements("/service-group/service/type").Where(c => c.Value.Equals("_matrox-netapi-avio2._tcp", StringComparison.InvariantCultureIgnoreCase)).SingleOrDefault();
+                        var dnssdServiceType = dnssdServiceFile.XPathSelectElements("/service-group/service/type").Where(c => c.Value.Equals(ServiceType, StringComparison.InvariantCultureIgnoreCase)).SingleOrDefault();
                         if (dnssdServiceType != null)
                         {
                             // Add a new 'txt-record' element to the service.
