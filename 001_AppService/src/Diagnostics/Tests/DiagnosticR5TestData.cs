@@ -86,7 +86,7 @@ public class DiagnosticR5TestData
             {
                 Id = 2,
                 Timestamp = 4002,
-                Service = ServiceType.ServiceNmos,
+                Service = ServiceType.NmosServer,
                 Code = 2,
                 Param0 = 3,
                 Param1 = 5,
