@@ -19,7 +19,8 @@ public class ConvertIPMappingProfile : Profile
 {
     /// <summary>
     /// VideoCodec maps enum members by numeric value, so the two enums must keep matching numbers.
-    /// AudioIndex maps by name, so its members must keep matching names. The other enums use the
+    /// AudioIndex, SelectPrivateKey and ServiceType map by name, so their members must keep matching
+    /// names (the internal ones hold members the library lacks). The other enums use the
     /// default mapping. Adding a type means adding its own create/reverse pair. The diagnostics
     /// pairs map to differently named types, so they will not be found by name.
     /// </summary>
@@ -131,10 +132,12 @@ public class ConvertIPMappingProfile : Profile
         //Diagnostics SelectPrivateKey
         this
         .LogCreateMap<ConvertIPLibTypes.SelectPrivateKey, InternalTypesDiagnostics.SelectPrivateKey>()
+        .ConvertUsingEnumMapping(opt => opt.MapByName())
         .LogReverseMap<ConvertIPLibTypes.SelectPrivateKey, InternalTypesDiagnostics.SelectPrivateKey>();
         //Diagnostics ServiceType
         this
         .LogCreateMap<ConvertIPLibTypes.ServiceType, InternalTypesDiagnostics.ServiceType>()
+        .ConvertUsingEnumMapping(opt => opt.MapByName())
         .LogReverseMap<ConvertIPLibTypes.ServiceType, InternalTypesDiagnostics.ServiceType>();
         //Diagnostics ServerStatus
         this
