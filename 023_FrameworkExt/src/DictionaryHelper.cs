@@ -27,7 +27,7 @@ public static class DictionaryHelper
     /// <summary>
     /// Adds every pair of <paramref name="source"/> to <paramref name="target"/>.
     /// </summary>
-    public static void AddRange<TKey, TValue>(IDictionary<TKey, TValue> target, IEnumerable<KeyValuePair<TKey, TValue>> source)
+    public static void AddRange<TKey, TValue>(this IDictionary<TKey, TValue> target, IEnumerable<KeyValuePair<TKey, TValue>> source)
     {
         foreach (KeyValuePair<TKey, TValue> pair in source)
         {

@@ -1,4 +1,3 @@
-using AppService.Exceptions;
 
 using Microsoft.AspNetCore.Mvc;
 

@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Mvc;
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
 
-using SignalR.Shared.Types;
 
 namespace AppService.Controllers;
 

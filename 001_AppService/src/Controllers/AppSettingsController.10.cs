@@ -1,17 +1,13 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Options;
 using System;
-using System.Net.Mime;
 using System.Threading.Tasks;
 using ServiceCommon;
 using ServiceCommon.AuditLogging;
-using InternalTypes.Software;
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
 using InternalTypes.Device;
-using InternalTypes.Device.JsonConverters;
 using Microsoft.Extensions.Logging;
 
 namespace AppService.Controllers
@@ -63,15 +59,7 @@ namespace AppService.Controllers
         /// (c) There are not enough available stream slots to satisfy requested parameters</response>
         /// <response code="404">Stream type or index was not found.</response>
         /// <response code="500">Unknown failure, see logs for more details</response>
-        [HttpPost]
-        [Authorize(Policy = Authorization.MAINTENANCE)]
-        [Route(Routes.StreamsStreamTypeStreamIndexRoutingRoute)]
-        [ProducesResponseType(204)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 400)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 409)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 404)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 500)]
-        public async Task<IActionResult> SetStreamRoutingSettings(StreamType streamType, int streamIndex, RoutingSettings? body)
+        private async Task<IActionResult> SetStreamRoutingSettings(StreamType streamType, int streamIndex, RoutingSettings? body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
 
@@ -131,7 +119,7 @@ namespace AppService.Controllers
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.BadRequest(new LocalErrorResponseStatus
                         {
-                            ErrorCause = operationResult,
+                            ErrorCause = (ErrorCause)operationResult,
                             Message = message
                         });
                     case OperationOutcome.MatchingStreamNotFound:
@@ -139,7 +127,7 @@ namespace AppService.Controllers
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.NotFound(new LocalErrorResponseStatus
                         {
-                            ErrorCause = operationResult,
+                            ErrorCause = (ErrorCause)operationResult,
                             Message = message
                         });
                     case OperationOutcome.RedundancyConfigurationMissing:
@@ -147,7 +135,7 @@ namespace AppService.Controllers
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.BadRequest(new LocalErrorResponseStatus
                         {
-                            ErrorCause = operationResult,
+                            ErrorCause = (ErrorCause)operationResult,
                             Message = message
                         });
                     // Any outcome not matched above becomes a 500 that carries the raw outcome as
@@ -158,7 +146,7 @@ namespace AppService.Controllers
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                         {
-                            ErrorCause = operationResult,
+                            ErrorCause = (ErrorCause)operationResult,
                             Message = message
                         });
                 }
@@ -201,14 +189,7 @@ namespace AppService.Controllers
         /// <response code="403">Software package does not include a valid license for this feature.</response>
         /// <response code="409">ProductType is Tx.</response>
         /// <response code="500">Unknown failure, see logs for more details.</response>  
-        [HttpPost]
-        [Authorize(Policy = Authorization.MAINTENANCE)]
-        [Route(Routes.StreamRedundancyRoute)]
-        [ProducesResponseType(204)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 400)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 409)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 500)]
-        public async Task<IActionResult> SetStreamRedundancy(EnableSetting? body)
+        private async Task<IActionResult> SetStreamRedundancy(EnableSetting? body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
             var username = this.GetAuthenticatedUsername();
@@ -291,7 +272,7 @@ namespace AppService.Controllers
                         this.logger.LogFailureAuditMessage(Events.Redundancy, username, hostname, body.ToString(), message);
                         return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                         {
-                            ErrorCause = rv,
+                            ErrorCause = (ErrorCause)rv,
                             Message = message
                         });
                 }
@@ -328,13 +309,7 @@ namespace AppService.Controllers
         /// <response code="204">Time setting successfully updated.</response>
         /// <response code="400">Time setting request malformed please refer to documentation.</response>
         /// <response code="500">An error occurred while processing the request. Refer to logs for full error description.</response>  
-        [HttpPost]
-        [Authorize(Policy = Authorization.MAINTENANCE)]
-        [Route(Routes.TimeRoute)]
-        [ProducesResponseType(204)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 400)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 500)]
-        public async Task<IActionResult> SetTimeSettings(TimeSettingsChanges? body)
+        private async Task<IActionResult> SetTimeSettings(TimeSettingsChanges? body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
             var username = this.GetAuthenticatedUsername();
@@ -414,7 +389,7 @@ namespace AppService.Controllers
                 if(operationOutcome.IsFailure()) 
                 {
                     return this.StatusCode((int)status, new LocalErrorResponseStatus{
-                            ErrorCause = operationOutcome,
+                            ErrorCause = (ErrorCause)operationOutcome,
                             Message = message,
                             ExceptionType = "result",
                         });
@@ -427,159 +402,5 @@ namespace AppService.Controllers
             }
         }
 
-        /// <summary>
-        /// Configure Video Codec settings.
-        /// </summary>
-        /// <param name="body">Codec settings</param>
-        /// <remarks>
-        /// <para>The following table captures the possible values for ErrorCause for this route</para>
-        /// <style>
-        ///   table, th, td {
-        ///     border: 1px solid black;
-        ///     border-collapse: collapse;
-        ///   }
-        /// </style>
-        /// <table>
-        ///   <tr>
-        ///     <th>ErrorCause Value</th>
-        ///     <th>Status Code</th>
-        ///     <th>Description</th>
-        ///   </tr>
-        ///   <tr>
-        ///     <td>403 notAllowed</td>
-        ///     <td>Forbidden</td>
-        ///     <td>Requested codec requires a license.</td>
-        ///   </tr>
-        /// </table>
-        /// <para>Note that any other unhandled ErrorCause returned by InternalTypes can also be returned by this endpoint.</para>
-        /// </remarks>
-        /// <response code="204">Settings applied successfully.</response>
-        /// <response code="400">Video Codec setting request malformed, refer to documentation.</response>
-        /// <response code="403">Software package does not include a valid license for this feature.</response>
-        /// <response code="500">Internal server error.</response>
-        [HttpPost]
-        [Authorize(Policy = Authorization.MAINTENANCE)]
-        [Route(Routes.VideoSettingsCodecRoute)]
-        [ProducesResponseType(204)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 400)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 403)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 500)]
-        public async Task<IActionResult> SetVideoCodecSettings(Codec body)
-        {
-            var username = this.GetAuthenticatedUsername();
-            var hostname = this.GetHostName();
-
-            // The codec comes straight from the body as a non-nullable enum. Numbers that are not
-            // named members are rejected here, so the license adapter only ever sees defined
-            // codecs.
-            if (!Enum.IsDefined(typeof(Codec), body))
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest(Events.Video_Codec_Settings, username, hostname, $"Codec {body} is undefined.");
-                return this.BadRequest(new LocalErrorResponseStatus
-                {
-                    ErrorCause = ErrorCause.NotDefined,
-                    Message = $"Codec {body} is undefined.",
-                });
-            }
-
-            // Licensing is checked inside the adapter. Whether a codec needs a license is not
-            // known in this controller.
-            var operationResult = await this.licenseAdapter.SetCodecSettings(body);
-            switch (operationResult)
-            {
-                case OperationOutcome.Success:
-                    this.logger.LogSuccessAuditMessage("Codec", username, hostname, body);
-                    return this.NoContent();
-                // LicenseRequired is translated to ErrorCause NotAllowed with a 403, matching the
-                // remarks table. It is not passed through like other outcomes.
-                case OperationOutcome.LicenseRequired:
-                    string errorMessage = $"Requested codec requires a license.";
-                    this.logger.LogFailureAuditMessage("Codec", username, hostname, body, errorMessage);
-                    return this.StatusCode(StatusCodes.Status403Forbidden, new LocalErrorResponseStatus
-                    {
-                        ErrorCause = ErrorCause.NotAllowed,
-                        Message = errorMessage
-                    });
-                // Every other outcome is returned as-is in ErrorCause with a 500.
-                default:
-                    errorMessage = $"Failed to change the codec settings.";
-                    this.logger.LogFailureAuditMessage("Codec", username, hostname, body, errorMessage);
-                    return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
-                    {
-                        ErrorCause = operationResult,
-                        Message = errorMessage
-                    });
-            }
-        }
-
-        /// <summary>
-        /// Set HDCP settings
-        /// </summary>
-        /// <remarks>
-        /// <para>This route enables or disables HDCP for the selected video connector.</para>
-        /// </remarks>
-        /// <param name="videoConnectorId">The video connector the setting is associated with</param>
-        /// <param name="body">The HDCP setting</param>
-        /// <response code="204">Settings applied successfully.</response>
-        /// <response code="400">Video Codec setting request malformed, refer to documentation.</response>
-        /// <response code="403">Software package does not include a valid license for this feature.</response>
-        /// <response code="500">Internal server error.</response>
-        [Authorize(Policy = Authorization.MAINTENANCE)]
-        [Route(Routes.VideoSettingsConnectorsStreamTypesVideoConnectorIdHdcpRoute)]
-        [ProducesResponseType(204)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 400)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 403)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 404)]
-        [ProducesResponseType(typeof(LocalErrorResponseStatus), 500)]
-        public async Task<IActionResult> SetStreamEncryptionSettings(int videoConnectorId, EnableSetting? body)
-        {
-            var username = this.GetAuthenticatedUsername();
-            var hostname = this.GetHostName();
-
-            // A missing or unbindable body is rejected before the connector id is used, so the
-            // adapter never receives a null setting.
-            if (body == null)
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest(Events.Video_Encryption_Settings, username, hostname);
-                return this.BadRequest(new LocalErrorResponseStatus
-                {
-                    ErrorCause = ErrorCause.MalformedBody,
-                    Message = "The HDCP enable settings are missing or badly formatted."
-                });
-            }
-
-            // The connector id is not range-checked here. An unknown or negative id is left to the
-            // adapter, which reports VideoConnectorNotFound.
-            var result = await this.deviceAdapter.SetHdcpSettings(videoConnectorId, body).ConfigureAwait(false);
-
-            switch (result)
-            {
-                case OperationOutcome.Success:
-                    // The audit text records both the setting and the connector, so entries for
-                    // different connectors can be told apart.
-                    this.logger.LogSuccessAuditMessage(Events.Video_Encryption_Settings, username, hostname, $"HDCP setting set to {body} for connector {videoConnectorId}.");
-                    return this.NoContent();
-                // An unknown connector is reported as 404 with the adapter's outcome as
-                // ErrorCause.
-                case OperationOutcome.VideoConnectorNotFound:
-                    var errorMessage = $"Failed to set the HDCP setting, video connector {videoConnectorId} not found.";
-                    this.logger.LogFailureAuditMessage(Events.Video_Encryption_Settings, username, hostname, body, errorMessage);
-                    return this.StatusCode(StatusCodes.Status404NotFound, new LocalErrorResponseStatus
-                    {
-                        ErrorCause = result,
-                        Message = errorMessage
-                    });
-                // The outcome code is included in the message, and any other outcome becomes a
-                // 500.
-                default:
-                    errorMessage = $"Failed to set the HDCP setting; code: {result}.";
-                    this.logger.LogFailureAuditMessage(Events.Video_Encryption_Settings, username, hostname, body, errorMessage);
-                    return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
-                    {
-                        ErrorCause = result,
-                        Message = errorMessage
-                    });
-            }
-        }
     }
 }

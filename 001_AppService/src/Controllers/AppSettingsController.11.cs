@@ -4,13 +4,11 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using AppService.InternalDataTypes.Database;
 using InternalTypes.Device;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon.Extensions.AuditLogging;
-using AuthorizationPolicies = AppService.Authorization.AuthorizationPolicies;
 using ServiceCommon.Extensions;
 
 namespace AppService.Controllers;
@@ -18,92 +16,8 @@ namespace AppService.Controllers;
 /// <summary>
 /// Holds all API calls related to the settings of the application which go beyond the device.
 /// </summary>
-[Consumes("application/json")]
-[Produces("application/json")]
-public class AppSettingsController : SettingsControllerBase
+public partial class AppSettingsController : SettingsControllerBase
 {
-    /// <summary>
-    /// Sets then configuration of the video pass through.
-    /// </summary>
-    /// <param name="body">New configuration of the pass through</param>
-    /// <param name="videoConnectorId">The video connector to enable or disable</param>
-    /// <returns>Nothing on sucess, error otherwise</returns>
-    /// <response code="204">On success.</response>
-    /// <response code="400">Error in the body.</response>
-    /// <response code="401">Unauthorized.</response>
-    /// <response code="409">Conflict: video passthrough available only for Tx mode.</response>
-    /// <response code="500">Other errors</response>
-    [Authorize(Policy = AuthorizationPolicies.RequireAdministratorRole)]
-    [Route("PassThrough/{videoConnectorId:int}")]
-    [HttpPut]
-    [ProducesResponseType((int)HttpStatusCode.NoContent)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.BadRequest)]
-    [ProducesResponseType((int)HttpStatusCode.Unauthorized)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.Conflict)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.InternalServerError)]
-    public async Task<IActionResult> SetVideoPassThroughSettings([FromBody] EnableSetting body, [FromRoute] int videoConnectorId)
-    {
-        var username = this.GetAuthenticatedUsername();
-        var remoteIpAddress = this.GetHostName();
-        // The device mode check runs before the body is inspected, so a device outside Tx mode
-        // answers with the conflict result even for a malformed request.
-        if (ControllerUtils.CheckForConflictWithDeviceMode(deviceAdapter, OperationalMode.Tx, out var conflictResult))
-        {
-            // The denial message interpolates the device's current mode settings, not the required
-            // Tx mode.
-            this.logger.LogOperationDenialAuditMessage("set", "PassThrough", username, remoteIpAddress, $"Pass through is only for {deviceAdapter.OperationalModeSettings} operational mode");
-            return conflictResult;
-        }
-
-        if (body == null)
-        {
-            this.logger.LogDenialAuditMessageForInvalidRequest("PassThrough", username, remoteIpAddress);
-            return BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is empty or badly formatted." });
-        }
-
-        // ConnectorIdIsValid rejects unknown ids with 400 and an audit entry; the lookup below can
-        // still miss, in which case 404 is returned without an audit entry.
-        if (!videoSettingsAdapter.ConnectorIdIsValid(videoConnectorId))
-        {
-            this.logger.LogDenialAuditMessageForInvalidRequest("PassThrough", username, remoteIpAddress, $"The video connector id {videoConnectorId} is not defined.");
-            return BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.ParameterInvalid, Message = $"The video connector id {videoConnectorId} is not defined." });
-        }
-
-        if (!videoSettingsAdapter.ConnectorInfos.TryGetValue(videoConnectorId, out var connectorInfo))
-        {
-            return NotFound();
-        }
-
-        // Only output connectors accept pass-through; input connectors are rejected with 400 and
-        // no audit entry.
-        if (connectorInfo.Direction != IoConnectorDirection.Output)
-        {
-            return BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.ParameterInvalid, Message = $"The video connector id {videoConnectorId} is not an output connector." });
-        }
-
-        var hidSettings = this.usbTransmitterAdapter.HostHidEnableSettings;
-        // Disabling pass-through is refused while the USB host HID setting is enabled, so HID has
-        // to be turned off before pass-through can be switched off; enabling is never blocked by
-        // this check.
-        if (hidSettings.Enable && !body.Enable)
-        {
-            return BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.InvalidOperation, Message = "The USB host HID device must be disable first." });
-        }
-
-        // The adapter receives the body unchanged; only a success outcome leads to 204, and every
-        // other outcome, including validation-like ones, becomes 500 carrying the adapter's
-        // outcome as the error cause.
-        var status = await videoSettingsAdapter.SetVideoPassThroughSettings(videoConnectorId, body).ConfigureAwait(false);
-
-        if (status.IsSuccess())
-        {
-            this.logger.LogOperationSuccessAuditMessage($"Set video pass through on video connector id {videoConnectorId}", "PassThrough", username, remoteIpAddress);
-            return NoContent();
-        }
-
-        this.logger.LogDenialAuditMessageForInvalidRequest("PassThrough", username, remoteIpAddress, $"Encountered error {status} when trying to update the video passs through.");
-        return StatusCode(500, new LocalErrorResponseStatus { ErrorCause = status, Message = $"Encountered error {status} when trying to update the video passs through." });
-    }
 
     /// <summary>
     /// Set the video stream bitrate.
@@ -115,16 +29,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <response code="403">The operation is denied because of business logic like more privilege is needed to run it.</response>
     /// <response code="409">Conflict of the action. Probably the device is working as receiver.</response>
     /// <response code="500">Unexpected error.</response>
-    [Authorize(Policy = AuthorizationPolicies.RequireAdministratorRole)]
-    [Route("BandwidthControl/{index:int}")]
-    [HttpPut]
-    [ProducesResponseType((int)HttpStatusCode.NoContent)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.BadRequest)]
-    [ProducesResponseType((int)HttpStatusCode.Unauthorized)]
-    [ProducesResponseType((int)HttpStatusCode.Forbidden)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.Conflict)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.InternalServerError)]
-    public async Task<IActionResult> SetVideoBandwidthSettings([FromBody] VideoBandwidthSettings body, [FromRoute] int index)
+    private async Task<IActionResult> SetVideoBandwidthSettings([FromBody] VideoBandwidthSettings body, [FromRoute] int index)
     {
         // In this method the mode conflict is returned before the username and host are read, so
         // it leaves no audit entry.
@@ -190,7 +95,7 @@ public class AppSettingsController : SettingsControllerBase
                 {
                     var errorMessage = $"Failed to set the video bandwidth settings.";
                     this.logger.LogFailureAuditMessage("Video bandwidth settings", username, remoteIpAddress, body.ToString(), errorMessage);
-                    return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus { ErrorCause = result, Message = errorMessage });
+                    return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus { ErrorCause = (ErrorCause)result, Message = errorMessage });
                 }
         }
     }
@@ -199,14 +104,7 @@ public class AppSettingsController : SettingsControllerBase
     /// Sets the volume of the device.
     /// </summary>
     /// <param name="body">The volume to set. From 0-100.</param>
-    [Authorize(Policy = AuthorizationPolicies.RequireAdministratorRole)]
-    [Authorize(Policy = AuthorizationPolicies.DenyLockedUserAccess)]
-    [Route("Volume")]
-    [HttpPut]
-    [ProducesResponseType((int)HttpStatusCode.NoContent)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.BadRequest)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.InternalServerError)]
-    public async Task<IActionResult> SetVolume([Required][FromBody] int body)
+    private async Task<IActionResult> SetVolume([Required][FromBody] int body)
     {
         var username = this.GetAuthenticatedUsername();
         var remoteIpAddress = this.GetHostName();
@@ -228,7 +126,7 @@ public class AppSettingsController : SettingsControllerBase
         }
 
         this.logger.LogFailureAuditMessage("Set Volume", username, remoteIpAddress, body);
-        return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus { ErrorCause = result, Message = "Failed to change the volume." });
+        return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus { ErrorCause = (ErrorCause)result, Message = "Failed to change the volume." });
     }
 
     /// <summary>
@@ -239,14 +137,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <response code="400">The name of the certificate is null or empty.</response>
     /// <response code="404">The name was not found on the device.</response>
     /// <response code="500">Internal error prevented to set the webserver certificate.</response>
-    [Authorize(Policy = AuthorizationPolicies.RequireAdministratorRole)]
-    [Route("WebserverCertificate")]
-    [HttpPut]
-    [ProducesResponseType((int)HttpStatusCode.NoContent)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.BadRequest)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.NotFound)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.InternalServerError)]
-    public async Task<IActionResult> SetWebserverCertificate([FromBody] string body)
+    private async Task<IActionResult> SetWebserverCertificate([FromBody] string body)
     {
         // Awaiting the completed task adds no delay; the method continues synchronously up to the
         // real adapter call.
@@ -283,7 +174,7 @@ public class AppSettingsController : SettingsControllerBase
             // request, even when the response is 500.
             default:
                 this.logger.LogDenialAuditMessageForInvalidRequest("Set web server certificate", username, remoteIpAddress);
-                return StatusCode(500, new LocalErrorResponseStatus(null, result, HttpStatusCode.InternalServerError.ToString(), "Failed to set the web server certificate."));
+                return StatusCode(500, new LocalErrorResponseStatus(null, (ErrorCause)result, HttpStatusCode.InternalServerError.ToString(), "Failed to set the web server certificate."));
         }
     }
 
@@ -297,14 +188,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <response code="400">The name of the certificate is missing or the certificate itself is not provided.</response>
     /// <response code="404">The name was not found on the device.</response>
     /// <response code="500">Internal error prevented to add the certificate.</response>
-    [Authorize(Policy = AuthorizationPolicies.RequireAdministratorRole)]
-    [Route("AddCaCertificate")]
-    [HttpPost]
-    [ProducesResponseType((int)HttpStatusCode.NoContent)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.BadRequest)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.NotFound)]
-    [ProducesResponseType(typeof(LocalErrorResponseStatus), (int)HttpStatusCode.InternalServerError)]
-    public async Task<IActionResult> UploadCaCertificate(string certificateName, IFormFile? certFile, CancellationToken cancellationToken)
+    private async Task<IActionResult> UploadCaCertificate(string certificateName, IFormFile? certFile, CancellationToken cancellationToken)
     {
         var username = this.GetAuthenticatedUsername();
         var remoteIpAddress = this.GetHostName();
@@ -357,7 +241,7 @@ public class AppSettingsController : SettingsControllerBase
 
             default:
                 this.logger.LogDenialAuditMessageForInvalidRequest("Add certificate authority", username, remoteIpAddress);
-                return StatusCode(500, new LocalErrorResponseStatus(null, result, HttpStatusCode.InternalServerError.ToString(), "Failed to add the certificate to the certificate authority list."));
+                return StatusCode(500, new LocalErrorResponseStatus(null, (ErrorCause)result, HttpStatusCode.InternalServerError.ToString(), "Failed to add the certificate to the certificate authority list."));
         }
     }
 }

@@ -2,22 +2,12 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using AppService.Exceptions.Diagnostic;
-using AppService.Exceptions.Dps;
 using InternalTypes.Device;
-using AppService.LocalServices.AppSettingsAdapters;
-using AppService.Model;
-using AppService.RemoteServices;
-using FrameworkExt.Json;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.StaticFiles;
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
-using AppService.Model.Certificates;
-using AutoMapper;
-using FileStore;
 using System;
 
 namespace AppService.Controllers
@@ -30,7 +20,7 @@ namespace AppService.Controllers
         /// <summary>
         /// Upload a certificate
         /// </summary>
-        public async Task<IActionResult> PostCertificateFormAsync(string certificateName, IFormFile certFile, IFormFile keyFile, CancellationToken cancellationToken)
+        private async Task<IActionResult> PostCertificateFormAsync(string certificateName, IFormFile certFile, IFormFile keyFile, CancellationToken cancellationToken)
         {
             // The user and host are read up front so that every audit entry, including the early
             // rejections below, carries them.
@@ -44,7 +34,7 @@ namespace AppService.Controllers
 
                 return this.StatusCode(
                     (int)HttpStatusCode.BadRequest,
-                    new LocalErrorResponseStatus(null, ErrorCause.APPEXT_INVALID_JSON, HttpStatusCode.BadRequest.ToString(), "Certificate name was empty or could not be parsed."));
+                    new LocalErrorResponseStatus(null, ErrorCause.MalformedBody, HttpStatusCode.BadRequest.ToString(), "Certificate name was empty or could not be parsed."));
             }
 
             // The certificate file is required, but the key file is optional.
@@ -54,7 +44,7 @@ namespace AppService.Controllers
 
                 return this.StatusCode(
                     (int)HttpStatusCode.BadRequest,
-                    new LocalErrorResponseStatus(null, ErrorCause.APPEXT_INVALID_JSON, HttpStatusCode.BadRequest.ToString(), "Certificate could not be found in form body. Ensure to identify the certificate with \"certificate\" and the private key with \"key\" in the form body."));
+                    new LocalErrorResponseStatus(null, ErrorCause.MalformedBody, HttpStatusCode.BadRequest.ToString(), "Certificate could not be found in form body. Ensure to identify the certificate with \"certificate\" and the private key with \"key\" in the form body."));
             }
 
             MemoryStream certStream = new MemoryStream();
@@ -86,14 +76,14 @@ namespace AppService.Controllers
 
                     return this.StatusCode(
                         (int)HttpStatusCode.BadRequest,
-                        new LocalErrorResponseStatus(null, ErrorCause.APPEXT_INVALID_JSON, HttpStatusCode.BadRequest.ToString(), "Error while parsing certificate. N.B. Certificates must use the the RFC 7468 PEM-encoded format."));
+                        new LocalErrorResponseStatus(null, ErrorCause.MalformedBody, HttpStatusCode.BadRequest.ToString(), "Error while parsing certificate. N.B. Certificates must use the the RFC 7468 PEM-encoded format."));
                 // The name passed validation above but matches a reserved default name.
                 case OperationOutcome.ReservedKeyword:
                     this.logger.LogDenialAuditMessageForInvalidRequest("Upload certificate", userName, hostName);
 
                     return this.StatusCode(
                         (int)HttpStatusCode.BadRequest,
-                        new LocalErrorResponseStatus(null, ErrorCause.APPEXT_CERT_DEFAULT_RESERVED, HttpStatusCode.BadRequest.ToString(), "Cannot use default name for a certificate."));
+                        new LocalErrorResponseStatus(null, ErrorCause.ReservedKeyword, HttpStatusCode.BadRequest.ToString(), "Cannot use default name for a certificate."));
 
                 // A full certificate store is reported as 409 Conflict, because the request itself
                 // was well formed.
@@ -102,7 +92,7 @@ namespace AppService.Controllers
 
                     return this.StatusCode(
                         (int)HttpStatusCode.Conflict,
-                        new LocalErrorResponseStatus(null, ErrorCause.APPEXT_CERTIFICATES_LIMIT_REACHED, HttpStatusCode.BadRequest.ToString(), "Cannot upload certificate: device certificates limit reached."));
+                        new LocalErrorResponseStatus(null, ErrorCause.NotAllowedOverLimit, HttpStatusCode.BadRequest.ToString(), "Cannot upload certificate: device certificates limit reached."));
 
                 // Any other outcome becomes a 500, and the outcome value itself is passed as the
                 // error cause so the client can tell the failures apart.
@@ -111,7 +101,7 @@ namespace AppService.Controllers
 
                     return this.StatusCode(
                         (int)HttpStatusCode.InternalServerError,
-                        new LocalErrorResponseStatus(null, result, HttpStatusCode.InternalServerError.ToString(), "Failed to upload the certificate."));
+                        new LocalErrorResponseStatus(null, (ErrorCause)result, HttpStatusCode.InternalServerError.ToString(), "Failed to upload the certificate."));
             }
         }
     }

@@ -1,9 +1,5 @@
-using System.Net.Mime;
 using AppService.Controllers.PublicDataAdapters.Locale;
-using AppService.Models.Extensions;
-using AppService.Models.Integration.OpenApi;
-using AppService.Models.OpenApiAttributes;
-using AppService.Models.Services;
+using FrameworkExt;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon.Extensions;
@@ -14,8 +10,6 @@ namespace AppService.Controllers
     /// <summary>
     ///     Private controller with support for updating certain public settings.
     /// </summary>
-    [Produces(MediaTypeNames.Application.Json)]
-    [Consumes(MediaTypeNames.Application.Json)]
     public partial class AppSettingsController : SettingsControllerBase
     {
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -69,8 +63,7 @@ namespace AppService.Controllers
                 return BadRequest("The request object is empty.");
             }
 
-            await networkSettingsAdapter.SetNetworkDiscoverySettingsAsync(body, discoMethod);
-            return Ok();
+            return await ConfigureNetworkDiscoveryAsync(body, discoMethod);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
@@ -85,8 +78,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetPepSettings([FromBody] PepSettings body, CancellationToken cancellationToken = default)
         {
-            await encryptionAdapter.SetPepSettingsAsync(body);
-            return NoContent();
+            return await SetEncryptionAdapterAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -119,8 +111,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetOsdHotkey([FromBody] HotkeysCombination body, CancellationToken cancellationToken = default)
         {
-            await hotkeysAdapter.SetOsdHotkeyAsync(body);
-            return NoContent();
+            return await SetOsdHotkeyAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -150,7 +141,9 @@ namespace AppService.Controllers
         {
             // Setting all sources and clearing them are Admin-only. Unlike the reads, they are not
             // subject to the Rx mode check.
-            await hotkeysAdapter.SetAllSourcesHotkeyAsync(body);
+            var sourcesHotkeys = new HotkeysCombinations();
+            DictionaryHelper.AddRange(sourcesHotkeys, body);
+            await hotkeysAdapter.SetAllSourcesHotkeysAsync(sourcesHotkeys);
             return NoContent();
         }
 
@@ -199,14 +192,13 @@ namespace AppService.Controllers
         {
             // The source ID is passed on unchecked here, unlike in GetSourceHotkey. Empty or
             // unknown IDs are handled by the adapter.
-            await hotkeysAdapter.SetSourceIdHotkeyAsync(sourceId, body);
-            return NoContent();
+            return await SetSourceHotkeyAsync(sourceId, body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> DeleteSourceHotkey(string sourceId, CancellationToken cancellationToken = default)
         {
-            await hotkeysAdapter.DeleteSourceIdHotkeyAsync(sourceId);
+            await hotkeysAdapter.RemoveSourceHotkeyAsync(sourceId);
             return NoContent();
         }
 
@@ -225,7 +217,7 @@ namespace AppService.Controllers
         {
             // Changing the codec requires the Admin role. The body is passed to the license
             // adapter without checks here.
-            await licenseAdapter.SetCodecSettingsAsync(body);
+            await licenseAdapter.SetCodecSettings(body);
             return NoContent();
         }
 
@@ -280,15 +272,7 @@ namespace AppService.Controllers
             {
                 return StatusCode(StatusCodes.Status403Forbidden, new LocalErrorResponseStatus { ErrorCause = ErrorCause.NotAllowed, Message = "Keyboard operations are not allowed from outside the device." });
             }
-            // The layout name is looked up from the code. If the code matches no entry in
-            // LayoutsList, First throws InvalidOperationException and no layout is set.
-            var setKeyboardLayout = localeAdapter.SetKeyboardLayoutAsync(new KeyboardLayout {Code = body, Name = LayoutsList.First(km => km.Value.Equals(body)).Key});
-
-            await setKeyboardLayout.ConfigureAwait(false);
-
-            return setKeyboardLayout.Status == TaskStatus.RanToCompletion
-                   ? NoContent()
-                   : StatusCode(StatusCodes.Status500InternalServerError);
+            return await ConfigureKeyboardLayoutAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -375,8 +359,7 @@ namespace AppService.Controllers
                 return BadRequest("NetworkSettings object is empty.");
             }
 
-            await networkSettingsAdapter.SetPublicNetworkSettingsAsync(body);
-            return Ok();
+            return await SetNetworkSettings(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]

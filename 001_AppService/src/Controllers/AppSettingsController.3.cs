@@ -5,21 +5,15 @@ using System.Linq;
 using System.Net.Mime;
 using System.Threading;
 using System.Threading.Tasks;
-using AppCacheSharedData.EventArguments;
-using AppService.Hubs;
 using FrameworkExt;
 using InternalTypes;
 using InternalTypes.Device;
-using InternalTypes.MiscTypes;
-using InternalTypes.Network;
-using InternalTypes.OperationStatus;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
-using Unit = InternalTypes.Network.Unit;
 
 namespace AppService.Controllers;
 
@@ -29,7 +23,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// Only bearer-authenticated users in the admin role may delete a rule. Every exit below writes
     /// an audit entry with the caller and host, whether the request is denied, succeeds or fails.
     /// </summary>
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<IActionResult> DeleteUsbOverrideRule(string? usbId, 
                                                               CancellationToken cancellationToken = new CancellationToken())
     {
@@ -76,34 +70,34 @@ public partial class AppSettingsController : SettingsControllerBase
         {
             case OperationOutcome.Success:
                 logger.LogOperationSuccessAuditMessage("delete",
-                    propertyName: "Usb device Id",
-                    actor: actor,
-                    hostName: hostName,
+                    settingsName: "Usb device Id",
+                    username: actor,
+                    origin: hostName,
                     $"for device {usbId}");
             
                 return Task.FromResult<IActionResult>(NoContent());
 
             case OperationOutcome.NoUsbOverrideRuleForDevice:
                 logger.LogOperationFailureAuditMessage("delete",
-                    propertyName: "Usb device Id",
-                    actor: actor,
-                    hostName: hostName,
-                    reason: $"The usb device {usbId} has no override rule to delete.");
+                    settingsName: "Usb device Id",
+                    username: actor,
+                    origin: hostName,
+                    info: $"The usb device {usbId} has no override rule to delete.");
                 return Task.FromResult<IActionResult>(NotFound(new LocalErrorResponseStatus
                 {
-                    ErrorCause = result,
+                    ErrorCause = (ErrorCause)result,
                     Message = "The passed-in USB ID currently has no override rule.",
                 }));
 
             default:
                 logger.LogOperationFailureAuditMessage("delete",
-                    propertyName: "Usb device Id",
-                    actor: actor,
-                    hostName: hostName,
-                    reason: $"Unable to process the request to delete {usbId}.");
+                    settingsName: "Usb device Id",
+                    username: actor,
+                    origin: hostName,
+                    info: $"Unable to process the request to delete {usbId}.");
                 return Task.FromResult<IActionResult>(StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                 {
-                    ErrorCause = result,
+                    ErrorCause = (ErrorCause)result,
                     Message = "Unable to process the request.",
                 }));
         }
@@ -113,7 +107,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// The USB host settings only apply in Tx mode. In any other mode the response is 409 rather
     /// than the stored setting.
     /// </summary>
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<ActionResult<EnableSetting>> GetUsbHostSettings(CancellationToken cancellationToken = new CancellationToken())
     {
         if (ControllerUtils.CheckForConflictWithDeviceMode(
@@ -130,7 +124,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// Changing the USB HID host setting requires admin rights and Tx mode. Denials, successes and
     /// failures are all audited.
     /// </summary>
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<IActionResult> SetUsbHostSettings([FromBody] EnableSetting? body, CancellationToken cancellationToken = new CancellationToken())
     {
         string actor = this.GetAuthenticatedUsername();
@@ -188,7 +182,7 @@ public partial class AppSettingsController : SettingsControllerBase
             actor, hostname,
             body.ToString(), message);
         return Task.FromResult<IActionResult>(StatusCode(StatusCodes.Status500InternalServerError,
-            new LocalErrorResponseStatus { ErrorCause = setResult, Message = message}));
+            new LocalErrorResponseStatus { ErrorCause = (ErrorCause)setResult, Message = message}));
     }
 
     public static bool EnablePassThrough { get; private set; } = false;
@@ -266,7 +260,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// returned as JSON error objects.
     /// </summary>
     [Produces(MediaTypeNames.Application.Octet)]
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<IActionResult> GetDefaultEdid(int videoConnectorId, 
         CancellationToken cancellationToken = new CancellationToken())
     {
@@ -291,7 +285,7 @@ public partial class AppSettingsController : SettingsControllerBase
     }
 
     [Produces(MediaTypeNames.Application.Octet)]
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<IActionResult> GetEdidOverride(int videoConnectorId, 
         CancellationToken cancellationToken = new CancellationToken())
     {
@@ -319,7 +313,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// The upload is accepted either as a multipart form or as a raw octet stream.
     /// </summary>
     [Consumes("multipart/form-data", MediaTypeNames.Application.Octet)]
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override async Task<IActionResult> OverrideEdid(IFormFile? body, int videoConnectorId, CancellationToken cancellationToken = new CancellationToken())
     {
         string actor = this.GetAuthenticatedUsername();
@@ -333,9 +327,7 @@ public partial class AppSettingsController : SettingsControllerBase
             return BadRequest(new LocalErrorResponseStatus
                 {ErrorCause = ErrorCause.ParameterInvalid, Message = $"Video connector {videoConnectorId} is not defined."});
         }
-        // A missing file and a connector that does not support overrides share one 400 response.
-        // The client cannot tell the two cases apart.
-        if (body is null || videoSettingsAdapter.EdidOverrideIsNotSupported(videoConnectorId))
+        if (body is null)
         {
             logger.LogOperationDenialAuditMessage("set",
                 $"Video connector {videoConnectorId} EDID",
@@ -345,14 +337,14 @@ public partial class AppSettingsController : SettingsControllerBase
                 {ErrorCause = ErrorCause.MalformedBody, Message = $"Video connector {videoConnectorId} EDID management is not supported or EDID is missing."});
         }
 
-        // The payload must be exactly Edid.EdidSize bytes long. The stream is read in chunks and
-        // only their lengths are added up; the buffer is reused for every chunk and its contents
-        // are never kept.
+        // The payload must be exactly InternalTypes.VideoSettings.EdidInfo.MaxEdidBytes bytes long. The stream is read in chunks
+        // into one buffer that is kept for the adapter.
         int totalBytes = 0;
+        using var edid = new MemoryStream();
         // "await using" disposes the upload stream on every return path, including the size
         // rejections below.
         await using var stream = body.OpenReadStream();
-        var localBuffer = new byte[Edid.EdidSize];
+        var localBuffer = new byte[InternalTypes.VideoSettings.EdidInfo.MaxEdidBytes];
         int bytesRead;
         // ReadAsync can return fewer bytes than the buffer holds, so the loop runs until it
         // returns 0. The request's cancellation token stops a slow upload.
@@ -361,31 +353,31 @@ public partial class AppSettingsController : SettingsControllerBase
             // Oversize input is rejected on the read that crosses the limit, without reading the
             // rest. If EdidSize were N, a file of N+1 bytes would fail on the read that brings the
             // total past N.
-            if (totalBytes + bytesRead > Edid.EdidSize)
+            if (totalBytes + bytesRead > InternalTypes.VideoSettings.EdidInfo.MaxEdidBytes)
             {
                 logger.LogOperationDenialAuditMessage("set",
                     $"Video connector {videoConnectorId} EDID",
                     actor, hostName, "invalid size");
                 return BadRequest(new LocalErrorResponseStatus
-                    {ErrorCause = ErrorCause.MalformedBody, Message = $"Video connector {videoConnectorId} EDID payload is invalid because it is more than the required {Edid.EdidSize} bytes."});
+                    {ErrorCause = ErrorCause.MalformedBody, Message = $"Video connector {videoConnectorId} EDID payload is invalid because it is more than the required {InternalTypes.VideoSettings.EdidInfo.MaxEdidBytes} bytes."});
             }
             totalBytes += bytesRead;
+            edid.Write(localBuffer, 0, bytesRead);
         }
         
         // After the stream is exhausted, a short file is rejected. Together with the check above,
         // this makes exactly EdidSize the only accepted length.
-        if (totalBytes < Edid.EdidSize)
+        if (totalBytes < InternalTypes.VideoSettings.EdidInfo.MaxEdidBytes)
         {
             logger.LogOperationDenialAuditMessage("set",
                 $"Video connector {videoConnectorId} EDID",
                 actor, hostName, "invalid size");
             return BadRequest(new LocalErrorResponseStatus
-                {ErrorCause = ErrorCause.MalformedBody, Message = $"Video connector {videoConnectorId} EDID payload is invalid because it is less than the required {Edid.EdidSize} bytes."});
+                {ErrorCause = ErrorCause.MalformedBody, Message = $"Video connector {videoConnectorId} EDID payload is invalid because it is less than the required {InternalTypes.VideoSettings.EdidInfo.MaxEdidBytes} bytes."});
         }
 
-        // Only the length was checked here. The adapter receives the connector ID and the uploaded
-        // file's name.
-        var tableResult = await videoSettingsAdapter.UploadAndUpdateEdidAsync(videoConnectorId, body.FileName, cancellationToken);
+        // Only the length was checked here. The adapter receives the connector ID and the EDID bytes.
+        var tableResult = await videoSettingsAdapter.SetEdidOverride(videoConnectorId, edid.ToArray());
         switch (tableResult)
         {
             case OperationOutcome.Success:
@@ -406,16 +398,16 @@ public partial class AppSettingsController : SettingsControllerBase
                 logger.LogOperationFailureAuditMessage("set",
                     $"Video connector {videoConnectorId} EDID",
                     actor, hostName,
-                    reason:"Unable to set EDID override");
+                    info: "Unable to set EDID override");
                 return StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                 {
-                    ErrorCause = tableResult,
+                    ErrorCause = (ErrorCause)tableResult,
                     Message = "Unable to set table.",
                 }); 
         }     
     }
 
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override async Task<IActionResult> RemoveEdidOverride(int videoConnectorId, CancellationToken cancellationToken = new CancellationToken())
     {
         string actor = this.GetAuthenticatedUsername();
@@ -427,12 +419,12 @@ public partial class AppSettingsController : SettingsControllerBase
         {
             logger.LogOperationFailureAuditMessage("remove",
                 $"Video connector {videoConnectorId} EDID",
-                actor, hostName, reason:$"VideoId:= {videoConnectorId}");
+                actor, hostName, info: $"VideoId:= {videoConnectorId}");
             return BadRequest(new LocalErrorResponseStatus
             {ErrorCause = ErrorCause.ParameterInvalid, Message = $"The video connector id {videoConnectorId} is not defined."});
         }
 
-        var outcome = await videoSettingsAdapter.RemoveEdidOverrideAsync(videoConnectorId);
+        var outcome = await videoSettingsAdapter.DeleteEdidOverride(videoConnectorId);
         switch (outcome)
         {
             case OperationOutcome.Success:
@@ -458,7 +450,7 @@ public partial class AppSettingsController : SettingsControllerBase
                     actor, hostName);
                 return StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Unable to remove EDID."
                 });
         }
@@ -471,7 +463,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// Pass-through settings apply only in Tx mode. The mode check comes before the connector ID is
     /// validated.
     /// </summary>
-    [Authorize(AuthenticationSchemes = "Bearer", Roles = Roles.Admin)]
+    [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<ActionResult<EnableSetting>> GetVideoPassThroughSettings(int videoConnectorId, CancellationToken cancellationToken = new CancellationToken())
     {
         if (ControllerUtils.CheckForConflictWithDeviceMode(
@@ -517,7 +509,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// This setter does not check that the connector is an output. That rule, if any, is left to
     /// SetVideoPassThroughSettings.
     /// </summary>
-    [Authorize(AuthenticationSchemes= "Bearer", Roles= Roles.Admin)]
+    [Authorize(AuthenticationSchemes= "Bearer", Roles= UserRoles.Admin)]
     public override async Task<IActionResult> SetVideoPassThroughSettings([FromBody] EnableSetting? body, int videoConnectorId, CancellationToken cancellationToken = new CancellationToken())
     {
         string actor = this.GetAuthenticatedUsername();
@@ -556,7 +548,7 @@ public partial class AppSettingsController : SettingsControllerBase
 
         // The HID host setter reads IsPassThroughEnabled. Changing pass-through here can therefore
         // decide whether a later request to enable USB HID host is accepted.
-        var outcome = videoSettingsAdapter.SetVideoPassThroughSettings(videoConnectorId, body);
+        var outcome = await videoSettingsAdapter.SetVideoPassThroughSettings(videoConnectorId, body);
         switch (outcome)
         {
             // Success returns 200 with no body, while NoChange returns 204. Clients that expect
@@ -580,10 +572,10 @@ public partial class AppSettingsController : SettingsControllerBase
                 logger.LogOperationFailureAuditMessage("set",
                     $"Video connector {videoConnectorId} pass through setting",
                     actor, hostName,
-                    reason:$"Unable to set the new setting {body} on video connector id {videoConnectorId}");
+                    info: $"Unable to set the new setting {body} on video connector id {videoConnectorId}");
                 return StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = $"Unable to set new video pass through settings on video connector id {videoConnectorId}"
                 }); ;
         }

@@ -5,12 +5,9 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace AppService.Controllers
 {
-    [Consumes(Application.Json)]
-    [Produces(Application.Json)]
     public partial class AppSettingsController : SettingsControllerBase
     {
         /// <summary>
@@ -32,7 +29,7 @@ namespace AppService.Controllers
         /// <response code="5xx">Unexpected Error</response>
         /// <response code="204">Audio Stream Input Source set.</response>
         /// <response code="400">Validation error due to issues such as missing mandatory field.</response>
-        public async Task<IActionResult> SetAudioStreamInputSource([FromBody] AudioStreamInputSourceSettings body)
+        private async Task<IActionResult> SetAudioStreamInputSource([FromBody] AudioStreamInputSourceSettings body)
         {
             // Awaiting an already completed task adds no delay; the method continues synchronously
             // up to the adapter call.
@@ -130,7 +127,7 @@ namespace AppService.Controllers
                         AuditLogsExtensions.LogFailureAuditMessage(this.logger, "Audio stream input source", username, hostname, body.Selection, message);
                         return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus()
                         {
-                            ErrorCause = operationOutcome,
+                            ErrorCause = (ErrorCause)operationOutcome,
                             Message = message,
                         });
                     }
@@ -153,7 +150,7 @@ namespace AppService.Controllers
         /// <response code="5xx">Unexpected Error</response>
         /// <response code="204">Hardware button setting set.</response>
         /// <response code="400">Validation error due to issues such as missing mandatory field.</response>
-        public async Task<IActionResult> SetHardwareButtonsSetting([FromBody] HardwareButtons body)
+        private async Task<IActionResult> SetHardwareButtonsSetting([FromBody] HardwareButtons body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
 
@@ -183,7 +180,7 @@ namespace AppService.Controllers
                 AuditLogsExtensions.LogFailureAuditMessage(this.logger, "Hardware buttons", username, hostname, body.ToString(), "Internal error when processing the request.");
                 return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                 {
-                    ErrorCause = result,
+                    ErrorCause = (ErrorCause)result,
                     Message = "Internal error when processing the request.",
                 });
             }
@@ -215,7 +212,7 @@ namespace AppService.Controllers
         /// <response code="404">Source Not Found.</response>
         /// <response code="424">Remote Error Status.</response>
         /// <response code="503">Receiver not ready for operation.</response>
-        public async Task<IActionResult> SetConnectionSettings([FromBody] ConnectionSettings body)
+        private async Task<IActionResult> SetConnectionSettings([FromBody] ConnectionSettings body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
 
@@ -303,19 +300,19 @@ namespace AppService.Controllers
                     case InternalTypes.Device.OperationOutcome.AuthenticationFailed:
                         return this.StatusCode(StatusCodes.Status424FailedDependency, new RemoteErrorResponseStatus()
                         {
-                            ErrorCause = extensionOutcome,
+                            ErrorCause = (ErrorCause)extensionOutcome,
                             Message = "Other device involved with the operation doesn't know the USB PSK identifier.",
                         });
                     case InternalTypes.Device.OperationOutcome.AuthenticatedConfigurationFailed:
                         return this.StatusCode(StatusCodes.Status424FailedDependency, new RemoteErrorResponseStatus()
                         {
-                            ErrorCause = extensionOutcome,
+                            ErrorCause = (ErrorCause)extensionOutcome,
                             Message = "Other device involved with the operation failed to configure USB.",
                         });
                     default:
                         return this.StatusCode(StatusCodes.Status424FailedDependency, new RemoteErrorResponseStatus()
                         {
-                            ErrorCause = extensionOutcome,
+                            ErrorCause = (ErrorCause)extensionOutcome,
                             Message = "Error with the other device involved with the operation.",
                         });
                 }
@@ -336,25 +333,25 @@ namespace AppService.Controllers
                 case InternalTypes.Device.OperationOutcome.AllPortsUnavailable:
                     return this.StatusCode(StatusCodes.Status424FailedDependency, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Unable to obtain a port to establish the connection.",
                     });
                 case InternalTypes.Device.OperationOutcome.Failure:
                     return this.StatusCode(StatusCodes.Status424FailedDependency, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Error while connecting to transmitter.",
                     });
                 case InternalTypes.Device.OperationOutcome.FileNotFound:
                     return this.NotFound(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Source not found.",
                     });
                 case InternalTypes.Device.OperationOutcome.InvalidOperation:
                     return this.Conflict(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Conflict: the device is configured as a transmitter and thus doesn't support this operation.",
                     });
                 // InvalidArgument and ParameterHasNullValue both answer 400 but come from separate
@@ -363,13 +360,13 @@ namespace AppService.Controllers
                 case InternalTypes.Device.OperationOutcome.InvalidArgument:
                     return this.BadRequest(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Connection mode not defined.",
                     });
                 case InternalTypes.Device.OperationOutcome.ParameterHasNullValue:
                     return this.BadRequest(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Connection device id is null, empty or contains only white space.",
                     });
                 // OperationNotAllowed answers 404 rather than 403, so to the caller a disallowed
@@ -377,7 +374,7 @@ namespace AppService.Controllers
                 case InternalTypes.Device.OperationOutcome.OperationNotAllowed:
                     return this.NotFound(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Source not allowed.",
                     });
                 // A timeout while contacting the other device answers 500, unlike Failure and
@@ -385,25 +382,25 @@ namespace AppService.Controllers
                 case InternalTypes.Device.OperationOutcome.Timeout:
                     return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "A time out has occurred while contacting the other device involved with the operation.",
                     });
                 case InternalTypes.Device.OperationOutcome.UriNotFoundStreamIdInExplicitConnection:
                     return this.BadRequest(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Invalid stream id in explicit connection.",
                     });
                 case InternalTypes.Device.OperationOutcome.UriNotFoundDisplayRegionInExplicitConnection:
                     return this.BadRequest(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Invalid display region in explicit connection.",
                     });
                 case InternalTypes.Device.OperationOutcome.UriNotFoundUndefinedStreamOutputInExplicitConnection:
                     return this.BadRequest(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Undefined stream output in explicit connection.",
                     });
                 // Both display-pipeline-not-ready outcomes answer 409 even though their names read
@@ -411,92 +408,23 @@ namespace AppService.Controllers
                 case InternalTypes.Device.OperationOutcome.UriNotFoundJpegXSDisplayPipelineNotReady:
                     return this.StatusCode(StatusCodes.Status409Conflict, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "JPEG XS stream cannot be decoded.",
                     });
                 case InternalTypes.Device.OperationOutcome.UriNotFoundProAvDisplayPipelineNotReady:
                     return this.StatusCode(StatusCodes.Status409Conflict, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "ProAV stream cannot be decoded.",
                     });
                 default:
                     return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = $"Failed to set connection {operationOutcome}.",
                     });
             }
         }
 
-        /// <summary>
-        /// Set Connection sharing settings.
-        ///
-        /// Set receiver sharability and USB PSK.
-        /// </summary>
-        /// <param name="body">ConnectionSharingSettings object.</param>
-        /// <response code="401">Unauthorized.</response>
-        /// <response code="403">Forbidden.</response>
-        /// <response code="5xx">Unexpected Error</response>
-        /// <response code="204">Connection Sharing Settings set.</response>
-        /// <response code="400">Validation error due to issues such as missing mandatory field.</response>
-        public async Task<IActionResult> SetConnectionSharingSettings([FromBody] ConnectionSharingSettings body)
-        {
-            await Task.CompletedTask.ConfigureAwait(false);
-
-            string username = this.GetAuthenticatedUsername();
-            string hostname = this.GetHostName();
-
-            // A null body is reported with ParameterHasNullValue here, where the other endpoints
-            // use MalformedBody.
-            if (body == null)
-            {
-                AuditLogsExtensions.LogDenialAuditMessageForInvalidRequest(this.logger, "Connection Sharing Settings", username, hostname);
-
-                return this.BadRequest(
-                    new LocalErrorResponseStatus()
-                    {
-                        ErrorCause = ErrorCause.ParameterHasNullValue,
-                        Message = "The connection sharing settings are null.",
-                    });
-            }
-
-            // Private sharing must not carry a USB PSK; a null or empty PSK passes with any
-            // sharability. This rejection answers 500 and is logged as a denial, not a failure.
-            if (!string.IsNullOrEmpty(body.UsbPsk) && body.Sharability == AccessPermission.Private)
-            {
-                AuditLogsExtensions.LogDenialAuditMessageForInvalidRequest(this.logger, "Connection Sharing Settings", username, hostname);
-
-                const string message = "The USB PSK is being set for Private sharing.";
-                return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus()
-                {
-                    Message = message,
-                    ErrorCause = InternalTypes.Device.OperationOutcome.ParameterHasNullValue,
-                });
-            }
-
-            // Only this endpoint's adapter await uses ConfigureAwait(false); the others resume on
-            // the captured context.
-            InternalTypes.Device.OperationOutcome operationOutcome = await this.rxConnectionAdapter.SetConnectionSharingSettingsAsync(body).ConfigureAwait(false);
-
-            if (operationOutcome.IsSuccess())
-            {
-                AuditLogsExtensions.LogSuccessAuditMessage(this.logger, "Connection Sharing Settings", username, hostname, body.ToString());
-                return this.NoContent();
-            }
-            else
-            {
-                AuditLogsExtensions.LogFailureAuditMessage(this.logger, "Connection Sharing Settings", username, hostname, body.ToString(), $"Error {operationOutcome}");
-            }
-
-            // Every non-success outcome from the adapter becomes 500, with the outcome value
-            // embedded in the message.
-            string message2 = $"Failed to set connection sharing settings {operationOutcome}.";
-            return this.StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus()
-            {
-                Message = message2,
-                ErrorCause = operationOutcome,
-            });
-        }
     }
 }

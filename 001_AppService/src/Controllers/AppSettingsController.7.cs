@@ -1,13 +1,10 @@
-using AutoMapper;
 using InternalTypes.Device;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon;
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
-using ServiceLib;
 using System.Net;
-using System.Net.Mime;
 
 namespace AppService.Controllers;
 
@@ -16,9 +13,7 @@ namespace AppService.Controllers;
 /// before any check, so denial, failure and success audit entries all carry both. Input or mode
 /// rejections are logged as denials; adapter outcomes other than success are logged as failures.
 /// </summary>
-[Consumes(MediaTypeNames.Application.Json)]
-[Produces(MediaTypeNames.Application.Json)]
-public class AppSettingsController : SettingsControllerBase
+public partial class AppSettingsController : SettingsControllerBase
 {
     /// <summary>
     /// PUT method to set the connection sharing mode and settings.
@@ -27,14 +22,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <responsecode name="400">Returns information it is a bad request (e.g. invalid sharing mode, not all parameters are present or request body is empty etc</responsecode>
     /// <responsecode name="409">Operation not supported. <see href="https://en.wikipedia.org/wiki/List_of_HTTP_status_codes"/> </responsecode>
     /// <responsecode name="500">Internal/unknown error while processing the request <see href="https://en.wikipedia.org/wiki/List_of_HTTP_status_codes"/> </responsecode>
-    [HttpPut(Name = nameof(ConfigureConnectionSharingSettingsAsync))]
-    [Produces("application/json")]
-    [Consumes("application/json")]
-    [OllaRequiresRoleCheck(
-        Description = "Sets a new operational mode for the device. Used to change or retrieve connection sharing settings",
-        UnitTestPolicy = OllaRolePolicy.AdministratorOrElevate,
-        FunctionalTestPolicy = OllaRolePolicy.AdministratorOrElevate)]
-    public async Task<IActionResult> ConfigureConnectionSharingSettingsAsync([FromBody] ConnectionSharingSettings? body)
+    private async Task<IActionResult> ConfigureConnectionSharingSettingsAsync([FromBody] ConnectionSharingSettings? body)
     {
         await Task.CompletedTask.ConfigureAwait(false);
 
@@ -94,7 +82,7 @@ public class AppSettingsController : SettingsControllerBase
                 // An Undefined outcome is a client-side 400, not 500.
                 return BadRequest(new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Connection sharing not defined."
                 });
             case OperationOutcome.ExceptionOccured:
@@ -106,7 +94,7 @@ public class AppSettingsController : SettingsControllerBase
                     "An error occurred while processing this request.");
                 return StatusCode(500, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Internal error when processing the request."
                 });
             case OperationOutcome.InitializationIncomplete:
@@ -118,7 +106,7 @@ public class AppSettingsController : SettingsControllerBase
                     "Initialization Incomplete.");
                 return StatusCode(500, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Initialization incomplete."
                 });
             // Outcomes not handled above give 500 with the raw outcome as ErrorCause, so the
@@ -132,7 +120,7 @@ public class AppSettingsController : SettingsControllerBase
                     "An error occurred while processing this request.");
                 return StatusCode(500, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Unknown error while processing the request."
                 });
         }
@@ -145,14 +133,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <responsecode name="204">no content if the settings are successfully updated</responsecode>
     /// <responsecode name="400">if the request body is null, or bad request (e.g. no name or label is supplied, code is supplied but frame enrollment code is not, etc.)</responsecode>
     /// <responsecode name="500">Internal error while processing the request <see href="https://en.wikipedia.org/wiki/List_of_HTTP_status_codes"/> </responsecode>
-    [HttpPut(Name = nameof(ConfigureDeviceIdentityAsync))]
-    [Produces("application/json")]
-    [Consumes("application/json")]
-    [OllaRequiresRoleCheck(
-        Description = "Sets a new device identity. Used to set the device name and label",
-        UnitTestPolicy = OllaRolePolicy.AdministratorOrElevate,
-        FunctionalTestPolicy = OllaRolePolicy.AdministratorOrElevate)]
-    public async Task<IActionResult> ConfigureDeviceIdentityAsync(
+    private async Task<IActionResult> ConfigureDeviceIdentityAsync(
         [FromBody] DeviceIdentity? body)
     {
         await Task.CompletedTask.ConfigureAwait(false);
@@ -196,7 +177,7 @@ public class AppSettingsController : SettingsControllerBase
                     "Initialization Incomplete.");
                 return StatusCode(500, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Initialization incomplete."
                 });
             case OperationOutcome.ExceptionOccured:
@@ -208,7 +189,7 @@ public class AppSettingsController : SettingsControllerBase
                     "An error occurred while processing this request.");
                 return StatusCode(500, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Internal error when processing the request."
                 });
             // Any outcome not listed above, including one added to the enum later, lands here as
@@ -222,7 +203,7 @@ public class AppSettingsController : SettingsControllerBase
                     "An error occurred while processing this request.");
                 return StatusCode(500, new LocalErrorResponseStatus
                 {
-                    ErrorCause = outcome,
+                    ErrorCause = (ErrorCause)outcome,
                     Message = "Unknown error while processing the request."
                 });
         }
@@ -236,14 +217,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <responsecode name="403">if the request is from a remote device</responsecode>
     /// <responsecode name="409">if there's a conflict with device mode</responsecode>
     /// <responsecode name="500">if the keyboard layout could not be changed</responsecode>
-    [HttpPut(Name = nameof(ConfigureKeyboardLayoutAsync))]
-    [Consumes("application/json")]
-    [Produces("application/json")]
-    [OllaRequiresRoleCheck(
-        Description = "Sets the keyboard layout",
-        UnitTestPolicy = OllaRolePolicy.AdministratorOrElevate,
-        FunctionalTestPolicy = OllaRolePolicy.AdministratorOrElevate)]
-    public async Task<IActionResult> ConfigureKeyboardLayoutAsync([FromBody] KeyboardCode? body)
+    private async Task<IActionResult> ConfigureKeyboardLayoutAsync([FromBody] KeyboardCode? body)
     {
         // A missing remote address becomes an empty string, which matches neither loopback form,
         // so the request gets 403.
@@ -305,7 +279,7 @@ public class AppSettingsController : SettingsControllerBase
             logger.LogFailureAuditMessage("Keyboard layout", user, hostName, body, message);
             return StatusCode(500, new LocalErrorResponseStatus
             {
-                ErrorCause = outcome,
+                ErrorCause = (ErrorCause)outcome,
                 Message = message
             });
         }
@@ -317,14 +291,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <responsecode name="204">No content if the settings are successfully set</responsecode>
     /// <responsecode name="400">Returns information to indicate the operation is a bad request</responsecode>
     /// <responsecode name="500">Internal/unknown error while processing the request <see href="https://en.wikipedia.org/wiki/List_of_HTTP_status_codes"/> </responsecode>
-    [HttpPut(Name = nameof(ConfigureLocateDevice))]
-    [Produces("application/json")]
-    [Consumes("application/json")]
-    [OllaRequiresRoleCheck(
-        Description = "Sets the device to locate.",
-        UnitTestPolicy = OllaRolePolicy.AdministratorOrElevate,
-        FunctionalTestPolicy = OllaRolePolicy.AdministratorOrElevate)]
-    public async Task<IActionResult> ConfigureLocateDevice([FromBody] LocateDevice? body)
+    private async Task<IActionResult> ConfigureLocateDevice([FromBody] LocateDevice? body)
     {
         var user = ControllerExtensions.GetAuthenticatedUsername(this);
         var hostName = this.GetHostName();
@@ -358,7 +325,7 @@ public class AppSettingsController : SettingsControllerBase
                 "Internal error when processing the request.");
             return StatusCode(500, new LocalErrorResponseStatus()
             {
-                ErrorCause = outcome,
+                ErrorCause = (ErrorCause)outcome,
                 Message = "Internal error when processing the request."
             });
         }
@@ -379,14 +346,7 @@ public class AppSettingsController : SettingsControllerBase
     /// <responsecode name="204">Successfully changed.</responsecode>
     /// <responsecode name="400">When the discovery method or mode the parameter body has malformed.</responsecode>
     /// <responsecode name="403">When the device is in a mode that the request doesn't allow.<see href="https://en.wikipedia.org/wiki/List_of_HTTP_status_codes"/> </responsecode>
-    [HttpPut(Name = nameof(ConfigureNetworkDiscoveryAsync))]
-    [OllaRequiresRoleCheck(
-        Description = "Sets the network discovery method. Used to change both network discovery settings and client settings",
-        UnitTestPolicy = OllaRolePolicy.AdministratorOrElevate,
-        FunctionalTestPolicy = OllaRolePolicy.AdministratorOrElevate)]    
-    [Produces("application/json")]
-    [Consumes("application/json")]
-    public async Task<IActionResult> ConfigureNetworkDiscoveryAsync(
+    private async Task<IActionResult> ConfigureNetworkDiscoveryAsync(
         [FromBody] NetworkDiscoverySettings? body,
         NetworkDiscoveryMethod discoMethod)
     {
@@ -483,7 +443,7 @@ public class AppSettingsController : SettingsControllerBase
                 StatusCodes.Status500InternalServerError,
                 new LocalErrorResponseStatus
                 {
-                    ErrorCause = result,
+                    ErrorCause = (ErrorCause)result,
                     Message = "Failed to update discovery client settings"
                 });
         }

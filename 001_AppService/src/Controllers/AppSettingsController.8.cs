@@ -25,15 +25,7 @@ namespace AppService.Controllers
         /// <response code="409">Bad request due to exclusivity of control interfaces.</response>
         /// <response code="500">Internal failure.</response>
         /// <response code="503">Resource busy.</response>
-        [HttpPatch("/app/settings/network")]
-        [ProducesResponseType((int)HttpStatusCode.NoContent)]
-        [ProducesResponseType((int)HttpStatusCode.BadRequest)]
-        [ProducesResponseType((int)HttpStatusCode.Conflict)]
-        [ProducesResponseType((int)HttpStatusCode.Forbidden)]
-        [ProducesResponseType((int)HttpStatusCode.InternalServerError)]
-        [ProducesResponseType((int)HttpStatusCode.NotFound)]
-        [ProducesResponseType((int)HttpStatusCode.ServiceUnavailable)]
-        public async Task<IActionResult> SetNetworkSettings(NetworkSettings body)
+        private async Task<IActionResult> SetNetworkSettings(NetworkSettings body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
 
@@ -132,7 +124,7 @@ namespace AppService.Controllers
 
                             result = this.StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                             {
-                                ErrorCause = hostnameOutcome,
+                                ErrorCause = (ErrorCause)hostnameOutcome,
                                 Message = message,
                             });
                         }
@@ -191,7 +183,7 @@ namespace AppService.Controllers
 
                                 result = StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                                 {
-                                    ErrorCause = ncci,
+                                    ErrorCause = (ErrorCause)ncci,
                                     Message = message,
                                 });
                                 break;
@@ -248,7 +240,7 @@ namespace AppService.Controllers
 
                                 result = StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                                 {
-                                    ErrorCause = igmpo,
+                                    ErrorCause = (ErrorCause)igmpo,
                                     Message = message,
                                 });
                                 break;
@@ -291,14 +283,7 @@ namespace AppService.Controllers
         /// <response code="500">Internal failure.</response>
         /// <response code="501">Feature not supported.</response>
         /// <response code="503">Resource busy.</response>
-        [HttpPatch("/app/settings/nmos")]
-        [ProducesResponseType((int)HttpStatusCode.NoContent)]
-        [ProducesResponseType((int)HttpStatusCode.BadRequest)]
-        [ProducesResponseType((int)HttpStatusCode.Forbidden)]
-        [ProducesResponseType((int)HttpStatusCode.InternalServerError)]
-        [ProducesResponseType((int)HttpStatusCode.NotImplemented)]
-        [ProducesResponseType((int)HttpStatusCode.ServiceUnavailable)]
-        public async Task<IActionResult> SetNmosSettings(NmosSettings body)
+        private async Task<IActionResult> SetNmosSettings(NmosSettings body)
         {
             var username = this.GetAuthenticatedUsername();
             var device = this.GetHostName();
@@ -373,7 +358,7 @@ namespace AppService.Controllers
 
                     return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                     {
-                        ErrorCause = outcomes,
+                        ErrorCause = (ErrorCause)outcomes,
                         Message = message,
                     });
                 }
@@ -385,7 +370,7 @@ namespace AppService.Controllers
 
                     return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                     {
-                        ErrorCause = outcomes,
+                        ErrorCause = (ErrorCause)outcomes,
                         Message = message,
                     });
                 }
@@ -400,13 +385,7 @@ namespace AppService.Controllers
         /// <response code="403">The device is licensed but cannot be manually configured due to integration limitations.</response>
         /// <response code="500">An internal error occured while processing the request.</response>
         /// <response code="503">Service Unavailable.</response>
-        [HttpPatch("/app/setting/system/operational-mode")]
-        [ProducesResponseType((int)HttpStatusCode.NoContent)]
-        [ProducesResponseType((int)HttpStatusCode.BadRequest)]
-        [ProducesResponseType((int)HttpStatusCode.Forbidden)]
-        [ProducesResponseType((int)HttpStatusCode.InternalServerError)]
-        [ProducesResponseType((int)HttpStatusCode.ServiceUnavailable)]
-        public async Task<IActionResult> SetOperationalModeAsync(OperationalModeValue body)
+        private async Task<IActionResult> SetOperationalModeAsync(OperationalModeValue body)
         {
             await Task.CompletedTask.ConfigureAwait(false);
 
@@ -446,7 +425,7 @@ namespace AppService.Controllers
             this.logger.LogFailureAuditMessage("Operational mode", username, device, body.Mode);
             return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
             {
-                ErrorCause = outcome,
+                ErrorCause = (ErrorCause)outcome,
                 Message = "Failed to change the operational mode.",
             });
         }

@@ -1,15 +1,10 @@
 using Microsoft.AspNetCore.Mvc;
 using System.Net;
 
-using AppService.Filter;
-using AppService.Interface;
-using AppService.Model;
 
 using InternalTypes;
 using InternalTypes.Device;
-using InternalTypes.Encryption;
 
-using JsonExtLib.PtpSettings;
 
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
@@ -19,8 +14,6 @@ namespace AppService.Controllers;
 /// <summary>
 /// Represents the service Settings API controller.
 /// </summary>
-[Consumes("application/json")]
-[Produces("application/json")]
 public partial class AppSettingsController : SettingsControllerBase
 {
     /// <summary>
@@ -92,17 +85,17 @@ public partial class AppSettingsController : SettingsControllerBase
                 {
                     OperationOutcome.HotkeysConflict => Conflict(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Failed to set OSD hotkey because one or more hotkeys would be used for more than one action."
                     }),
                     OperationOutcome.HotkeysUnsupportedOperation => StatusCode((int)HttpStatusCode.FailedDependency, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = $"Hotkey manager is not initialized."
                     }),
                     _ => StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = $"Failed to set OSD hotkey ({operationOutcome})."
                     }),
                 };
@@ -151,32 +144,32 @@ public partial class AppSettingsController : SettingsControllerBase
             {
                 OperationOutcome.OnlyHexadecimalValuesAllowed => BadRequest(new LocalErrorResponseStatus()
                 {
-                    ErrorCause = operationOutcome,
+                    ErrorCause = (ErrorCause)operationOutcome,
                     Message = $"The configuration contains at least one invalid hexadecimal string."
                 }),
                 OperationOutcome.MissingPreSharedKeyIdentifier => BadRequest(new LocalErrorResponseStatus()
                 {
-                    ErrorCause = operationOutcome,
+                    ErrorCause = (ErrorCause)operationOutcome,
                     Message = $"At least one pre-shared key identifier to encrypt a stream is not found in the configured pre-shared keys or the pre-shared key identifier is not already configured; the pre-shared key must be provided."
                 }),
                 OperationOutcome.StreamTypeIsNotDefined => BadRequest(new LocalErrorResponseStatus()
                 {
-                    ErrorCause = operationOutcome,
+                    ErrorCause = (ErrorCause)operationOutcome,
                     Message = $"Stream type to encrypt is not a defined value."
                 }),
                 OperationOutcome.NumberOfPreSharedKeysHasBeenReached => BadRequest(new LocalErrorResponseStatus()
                 {
-                    ErrorCause = operationOutcome,
+                    ErrorCause = (ErrorCause)operationOutcome,
                     Message = "A maximum of four pre-shared keys can be configured."
                 }),
                 OperationOutcome.UdpStreamMustBeSetToNoEncryption => BadRequest(new LocalErrorResponseStatus()
                 {
-                    ErrorCause = operationOutcome,
+                    ErrorCause = (ErrorCause)operationOutcome,
                     Message = "The USB stream must be encrypted."
                 }),
                 _ => StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus()
                 {
-                    ErrorCause = operationOutcome,
+                    ErrorCause = (ErrorCause)operationOutcome,
                     Message = $"Error {operationOutcome}"
                 })
             };
@@ -223,7 +216,7 @@ public partial class AppSettingsController : SettingsControllerBase
 
             return this.StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus()
             {
-                ErrorCause = operationOutcome,
+                ErrorCause = (ErrorCause)operationOutcome,
                 Message = "Failed to set Ptp settings",
                 ExceptionType = "InternalServerError"
             });
@@ -240,7 +233,7 @@ public partial class AppSettingsController : SettingsControllerBase
 
             return this.StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus()
             {
-                ErrorCause = operationOutcome,
+                ErrorCause = (ErrorCause)operationOutcome,
                 Message = $"The specified PTP mode {body.Settings?.Mode.ToString() ?? "(null settings)"} is not allowed.",
                 ExceptionType = "Forbidden"
             });
@@ -255,7 +248,7 @@ public partial class AppSettingsController : SettingsControllerBase
 
             return this.StatusCode((int)HttpStatusCode.UnprocessableEntity, new LocalErrorResponseStatus()
             {
-                ErrorCause = operationOutcome,
+                ErrorCause = (ErrorCause)operationOutcome,
                 Message = "Invalid parameters for Log Intervals. Values must be an integer between -1 and 1 (Sync), 0 and 4 (Announce) or 0 and 5 (DelayReq).",
                 ExceptionType = "UnprocessableEntity"
             });
@@ -333,17 +326,17 @@ public partial class AppSettingsController : SettingsControllerBase
                 {
                     OperationOutcome.HotkeysConflict => Conflict(new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = "Failed to set source hotkey because one or more hotkeys would be used for more than one action."
                     }),
                     OperationOutcome.HotkeysUnsupportedOperation => StatusCode((int)HttpStatusCode.FailedDependency, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = $"Hotkey manager is not initialized."
                     }),
                     _ => StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus()
                     {
-                        ErrorCause = operationOutcome,
+                        ErrorCause = (ErrorCause)operationOutcome,
                         Message = $"Failed to set source hotkey ({operationOutcome})."
                     }),
                 };

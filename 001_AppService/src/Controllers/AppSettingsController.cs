@@ -6,12 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using AppService.Controllers.PublicDataAdapters;
-using AppService.Controllers.PublicDataAdapters.Dispatchers;
-using AppService.Controllers.PublicDataAdapters.GenericDataExtenders;
 using AppService.Controllers.PublicDataAdapters.Locale;
-using AppService.RequestProcessors;
-
-using FileStoreLib;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -21,7 +16,6 @@ using Microsoft.Extensions.Primitives;
 
 using ServiceCommon.Extensions;
 using ServiceCommon.Extensions.AuditLogging;
-using ServiceCommon.Interfaces;
 
 namespace AppService.Controllers
 {
@@ -140,7 +134,7 @@ namespace AppService.Controllers
 
             // The route name is passed on unchanged. Whether the name may create a new certificate
             // depends on the route template check in the shared helper.
-            IActionResult result = await UpdateCertificate(certificateName, certFile, keyFile, cancellationToken);
+            IActionResult result = await PostCertificateFormAsync(certificateName, certFile, keyFile, cancellationToken);
 
             return result;
         }
@@ -157,7 +151,7 @@ namespace AppService.Controllers
             IFormFile certFile = formFiles.GetFile("certificate") ?? formFiles.GetFile("cert") ?? formFiles.GetFile("crt");
             IFormFile keyFile = formFiles.GetFile("key") ?? formFiles.GetFile("privatekey") ?? formFiles.GetFile("private");
 
-            IActionResult result = await UpdateCertificate(certificateName, certFile, keyFile, cancellationToken);
+            IActionResult result = await PostCertificateFormAsync(certificateName, certFile, keyFile, cancellationToken);
 
             return result;
         }
@@ -181,13 +175,7 @@ namespace AppService.Controllers
                 });
             }
 
-            // ConfigureAwait(false) means the audit log and the response below may run without the
-            // request context.
-            await certificatesAdapter.DeleteCertificateAsync(certificateName).ConfigureAwait(false);
-
-            logger.LogOperationSuccessAuditMessage("Delete certificate " + certificateName, AuditOperation.ServerAccess, user, host);
-
-            return NoContent();
+            return await DeleteUserCertificate(certificateName).ConfigureAwait(false);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -203,48 +191,7 @@ namespace AppService.Controllers
         [Authorize(Roles = "Admin", AuthenticationSchemes = "Bearer")]
         public override async Task<IActionResult> SetWebServerCertificate([FromBody] string body, CancellationToken cancellationToken)
         {
-            string user = this.GetAuthenticatedUsername();
-            string host = this.GetHostName();
-
-            // A null body is rejected before any lookup, so ContainsKey is never called with null.
-            if (body == null)
-                return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterInvalid, ParameterName.Body));
-
-            // Only names already in the certificate store can be chosen. Others get 404 and an
-            // audit denial, and nothing is reloaded.
-            if(!certificatesAdapter.Certificates.ContainsKey(body))
-            {
-                logger.LogDenialAuditMessageForInvalidRequest("Spefified certificate can not be used as server certificate", user, host, "No certificate found with name :" + body );
-
-                return NotFound(new ErrorResponseStatus(ErrorCause.NotFound, ParameterName.Body, "Specified certificate can not be used as the Server Certificate as no certificate with that name is found on this device"));
-            }
-            else
-            {
-                //In future when we are allowing different certificate names, we need to load those when the name selected is not default.
-                certificatesAdapter.LoadDefaultCertificate();
-                // Clears cached certificate data, if a handler is set, so later requests see the
-                // certificate loaded above.
-                expireCertificateCache?.Invoke();
-
-                var result = NoContent();
-                
-                // Updating settings is skipped when no settings adapter or no
-                // WebServerCertificateSettings object is available. The call still returns 204 and
-                // is audited as a success.
-                if (settingsAdapter != null)
-                {
-                    var webServerCertificateSettings = settingsAdapter.GetSettingsWithReflection(SettingsIds.WebServerCertificate, deviceAdapter) as WebServerCertificateSettings;
-
-                    if (webServerCertificateSettings != null)
-                    {
-                        webServerCertificateSettings.CommonName = body;
-                    }
-                }
-
-                logger.LogOperationSuccessAuditMessage("Set WebServer certificate to :" + body, AuditOperation.WebServerCertificateChange, user, host);
-
-                return result;
-            }
+            return await SetWebserverCertificate(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -266,7 +213,7 @@ namespace AppService.Controllers
             // CA uploads have no key part, so only the certificate field names are read.
             IFormFile certFile = formFiles.GetFile("certificate") ?? formFiles.GetFile("cert") ?? formFiles.GetFile("crt");
 
-            IActionResult result = await UpdateCACertificate(certificateName, certFile, cancellationToken);
+            IActionResult result = await UploadCaCertificate(certificateName, certFile, cancellationToken);
 
             return result;
         }
@@ -277,186 +224,16 @@ namespace AppService.Controllers
             string user = this.GetAuthenticatedUsername();
             string host = this.GetHostName();
 
-            //Regardless of whether the file exists or not set Certificate setting's credential to empty.
-            SetCACertificateCredentialToEmpty(certificateName);
-
             // A missing CA name still returns 204 after being audited as a denial, so removing the
             // same name twice gives the same answer both times.
             if (!certificatesAdapter.CertificateAuthorities.ContainsKey(certificateName))
             {
                 logger.LogDenialAuditMessageForInvalidRequest("Remove certificate authoriry", user, host, $"CA Certificate '{certificateName}' not found");
 
-                //In case of CA Certificate remove, we are setting the credential to empty.
                 return NoContent();
             }
 
-            // Removal runs on a pool thread and the request waits for it. It returns 204 once the
-            // audit entry is written.
-            return await Task.Factory.StartNew(() =>
-            {
-                certificatesAdapter.RemoveCACertificate(certificateName);
-
-                logger.LogOperationSuccessAuditMessage("Removed authority certificate " + certificateName, AuditOperation.ServerAccess, user, host);
-
-                return NoContent();
-
-            });
-        }
-
-        private async Task<IActionResult> UpdateCertificate(string certificateName, IFormFile certFile, IFormFile keyFile, CancellationToken cancellationToken)
-        {
-            string user = this.GetAuthenticatedUsername();
-            string host = this.GetHostName();
-
-            // A name and at least one file part are both required. Otherwise the request is
-            // audited as a denial and answered with ParameterMissing.
-            if (!string.IsNullOrWhiteSpace(certificateName) && (certFile != null || keyFile != null))
-            {
-                // Defaults to 204, and is replaced with 201 only when a new certificate is
-                // created.
-                IActionResult result = NoContent();
-
-                string certContent = null;
-                string keyContent = null;
-
-                if (certFile != null)
-                {
-                    using StreamReader sr = new StreamReader(certFile.OpenReadStream());
-                    certContent = await sr.ReadToEndAsync(); // We shouldn't need to explicitly cancel this
-                }
-
-                if (keyFile != null)
-                {
-                    using StreamReader sr = new StreamReader(keyFile.OpenReadStream());
-                    keyContent = await sr.ReadToEndAsync(); // We shouldn't need to explicitly cancel this
-                }
-
-                if (!certificatesAdapter.Certificates.TryGetValue(certificateName, out Certificate certificateToUpdate))
-                {
-                    // Only reached when no certificate with this name exists yet. A new
-                    // certificate may only be created through the route whose template, without
-                    // its trailing separator, equals parentPath; any other route gets 400 before
-                    // anything is added.
-                    var childFrom = this.ControllerContext.ActionDescriptor.AttributeRouteInfo.Template.TrimEnd(RestConstants.PathSeparatorChar);
-                    var parentFrom = parentPath;
-
-                    if (childFrom != parentFrom)
-                    {
-                        logger.LogDenialAuditMessageForInvalidRequest("UpdateCertificate as " + certificateName, user, host, "Certificate name does not match the one used to GET");
-
-                        return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterInvalid, ParameterName.Name, "Certificate name does not match the one used to GET"));
-                    }
-
-                    // The new certificate takes both uploaded parts as they are, even empty or
-                    // null ones, because the whitespace checks below only apply when updating an
-                    // existing certificate.
-                    certificateToUpdate = certificatesAdapter.AddCertificate(new Certificate(certificateName, certificatesAdapter) { Credential = certContent, PrivateKey = keyContent });
-                    // A newly created certificate returns 201 pointing at GetCertificate, with the
-                    // name URL-encoded as a single path segment so names containing separators
-                    // still resolve.
-                    result = CreatedAtAction("GetCertificate", new { certificateName = certificateName.UrlEncodeSegment() }, "");
-                }
-                else
-                {
-                    // An existing certificate is updated part by part. A blank upload leaves that
-                    // part unchanged, so a request can replace only the key or only the
-                    // certificate.
-                    if (!string.IsNullOrWhiteSpace(certContent))
-                    {
-                        if (certContent.Contains("Name=MN"))
-                        {
-                            logger.LogDenialAuditMessageForInvalidRequest("UpdateCertificate Failed to update/upload " + certificateName, user, host, "Expected certificate but was provided a private key");
-
-                            return BadRequest("Expected certificate but was provided a private key");
-                        }
-
-                        certificateToUpdate.Credential = certContent;
-
-                        logger.LogOperationSuccessAuditMessage("UpdateCertificate (crt upload) for " + certificateName, AuditOperation.ServerAccess, user, host);
-                    }
-
-                    if (!string.IsNullOrWhiteSpace(keyContent))
-                    {
-                        if (keyContent.Contains("Name=MN"))
-                        {
-                            logger.LogDenialAuditMessageForInvalidRequest("UpdateCertificate Failed to update/upload " + certificateName, user, host, "Expected private key but was provided certificate");
-                            return BadRequest("Expected private key but was provided certificate");
-                        }
-
-                        certificateToUpdate.PrivateKey = keyContent;
-
-                        logger.LogOperationSuccessAuditMessage("UpdateCertificate (key upload) for " + certificateName, AuditOperation.ServerAccess, user, host);
-                    }
-                }
-
-                return result;
-            }
-            else
-            {
-                logger.LogDenialAuditMessageForInvalidRequest("Update/upload of certificate",
-                    user,
-                    host,
-                    "BadRequest Either we have no name, or we have no certificate parts to update");
-
-                // Either we have no name, or we have no certificate parts to update
-                return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterMissing, ParameterName.Body));
-            }
-        }
-
-        private async Task<IActionResult> UpdateCACertificate(string certificateName, IFormFile certFile, CancellationToken cancellationToken)
-        {
-            // The whole body runs on a pool thread. The returned action result is what the outer
-            // await hands back.
-            return await Task.Factory.StartNew(() =>
-            {
-                string user = this.GetAuthenticatedUsername();
-                string host = this.GetHostName();
-
-                if (!string.IsNullOrWhiteSpace(certificateName))
-                {
-                    IActionResult result = NoContent();
-
-                    // Stays null when no file is sent, so a CA entry can be added with no
-                    // credential.
-                    string certContent = null;
-
-                    if (certFile != null)
-                    {
-                        using StreamReader s = new StreamReader(certFile.OpenReadStream());
-                        // This reads synchronously, which blocks only the pool thread started by
-                        // StartNew and not the request thread.
-                        certContent = s.ReadToEnd();
-                    }
-
-                    // A CA certificate is always added, never updated in place, so the route check
-                    // runs on every call, not only for unknown names.
-                    var childFrom = this.ControllerContext.ActionDescriptor.AttributeRouteInfo.Template.TrimEnd(RestConstants.PathSeparatorChar);
-                    var parentFrom = parentPath;
-
-                    if (childFrom != parentFrom)
-                    {
-                        logger.LogDenialAuditMessageForInvalidRequest("UpdateCertificate as " + certificateName, user, host, "Certificate name does not match the one used to GET");
-
-                        return BadRequest(nameof(certificateName) + ": Certificate name does not match the one used to GET");
-                    }
-
-                    certificatesAdapter.AddCertificateAuthority(new Certificate(certificateName, certificatesAdapter) { Credential = certContent});
-
-                    result = CreatedAtAction("GetAuthoritiesCertificates", new { certificateName = certificateName.UrlEncodeSegment() }, "");
-
-                    return result;
-                }
-                else
-                {
-                    logger.LogDenialAuditMessageForInvalidRequest("Update/upload of CA certificate",
-                        user,
-                        host,
-                        "BadRequest Either we have no name, or we have no certificate parts to update");
-
-                    // Either we have no name, or we have no certificate parts to update
-                    return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterMissing, ParameterName.Body));
-                }
-            });
+            return await DeleteCertificateAuthority(certificateName);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -482,43 +259,13 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override Task<IActionResult> SetConnectionSettings([FromBody] ConnectionSettings body, CancellationToken cancellationToken = default)
         {
-            // The mode check comes before the body checks, so a device in the wrong mode answers
-            // 409 even for a missing or invalid body.
-            if (ControllerUtils.CheckForConflictWithDeviceMode(deviceAdapter, OperationalMode.Rx, out ConflictObjectResult err))
-            {
-                return Task.FromResult<IActionResult>(err);
-            }
-
-            if (body is null)
-            {
-                return Task.FromResult<IActionResult>(BadRequest(new ErrorResponseStatus(ErrorCause.ParameterMissing, ParameterName.Body)));
-            }
-
-            // Validation names the failing property so the 400 response can point the client at
-            // it.
-            if (!body.TryValidate(out string propertyName, out string validationMessage))
-            {
-                return Task.FromResult<IActionResult>(BadRequest(new ErrorResponseStatus(ErrorCause.ParameterInvalid, propertyName, validationMessage)));
-            }
-
-            // The whole settings object is replaced. Fields left out of the body are not merged
-            // with the stored ones.
-            rxConnectionAdapter.ConnectionSettings = body;
-            return Task.FromResult<IActionResult>(NoContent());
+            return SetConnectionSettings(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override Task<IActionResult> DeleteConnectionSettings(CancellationToken cancellationToken = default)
         {
-            // Deleting is also limited to Rx mode, and returns 204 whether or not settings were
-            // stored.
-            if (ControllerUtils.CheckForConflictWithDeviceMode(deviceAdapter, OperationalMode.Rx, out ConflictObjectResult err))
-            {
-                return Task.FromResult<IActionResult>(err);
-            }
-
-            rxConnectionAdapter.DeleteConnectionSettings();
-            return Task.FromResult<IActionResult>(NoContent());
+            return DeleteRxConnectionSettings();
         }
 
 
@@ -546,29 +293,7 @@ namespace AppService.Controllers
         [Authorize(Roles = "Admin", AuthenticationSchemes = "Bearer")]
         public override Task<IActionResult> SetConnectionSharingSettings([FromBody] ConnectionSharingSettings body, CancellationToken cancellationToken = default)
         {
-            string user = this.GetAuthenticatedUsername();
-            string host = this.GetHostName();
-
-            // The mode is checked before the body, so 409 wins over 400 for a wrong-mode request.
-            if (ControllerUtils.CheckForConflictWithDeviceMode(deviceAdapter, OperationalMode.Tx, out ConflictObjectResult err))
-            {
-                logger.LogDenialAuditMessageForInvalidRequest("Attempt to set Connection sharing settings", user, host, $"Operation not supported - device is configured as {deviceAdapter.OperationalModeStatus}.");
-                return Task.FromResult<IActionResult>(err);
-            }
-
-            if (body is null)
-            {
-                logger.LogDenialAuditMessageForInvalidRequest("Attempt to set Connection sharing settings", user, host, $"Request body is missing a valid object.");
-                return Task.FromResult<IActionResult>(BadRequest(new ErrorResponseStatus(ErrorCause.ParameterMissing, ParameterName.Body)));
-            }
-
-            // The whole sharing settings object is replaced without validation beyond the null
-            // check.
-            txConnectionAdapter.ConnectionSharingSettings = body;
-
-            logger.LogOperationSuccessAuditMessage($"Set Connection sharing settings", AuditOperation.ConfigurationChange, user, host);
-
-            return Task.FromResult<IActionResult>(NoContent());
+            return ConfigureConnectionSharingSettingsAsync(body);
         }
 
         public AppSettingsController(ILoggerFactory loggerFactory, INetworkSettingsAdapter networkSettingsAdapter, IDevicePublicDataAdapter deviceAdapter,
@@ -610,22 +335,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override async Task<IActionResult> SetOperationalModeSettings([FromBody] OperationalModeValue body, CancellationToken cancellationToken = default)
         {
-            return await Task.Factory.StartNew(() =>
-            {
-                // body is used without a null check here, so a null body fails inside the task
-                // instead of returning ParameterMissing.
-                if (!body.TryValidate(out string propertyName, out string validationMessage))
-                {
-                    return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterInvalid, propertyName, validationMessage));
-                }
-
-                // The adapter decides whether the mode can be applied. Its result is turned into
-                // the HTTP response by CheckAndHandleInvalidValue, with the setting name and the
-                // rejected value for the message.
-                var result = deviceAdapter.SetOperationalMode(body.Value);
-
-                return (IActionResult)ControllerUtils.CheckAndHandleInvalidValue(result, "OperationalModeSettings", body.Value);
-            });
+            return await SetOperationalModeAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -637,14 +347,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override async Task<IActionResult> SetVolume([FromBody] int body, CancellationToken cancellationToken = default)
         {
-            return await Task.Factory.StartNew(() =>
-            {
-                // No range check is done here. The adapter's result decides whether the value is
-                // rejected, for example an out-of-range volume.
-                var result = deviceAdapter.SetVolume(body);
-
-                return ControllerUtils.CheckAndHandleInvalidValue(result, "Volume", body);
-            });
+            return await SetVolume(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -671,37 +374,13 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override async Task<IActionResult> SetDeviceIdentity([FromBody] DeviceIdentity body, CancellationToken cancellationToken = default)
         {
-            return await Task.Factory.StartNew(() =>
-            {
-                // The identity is passed to the adapter without a null check or TryValidate, so
-                // the adapter's result is the only check.
-                var result = deviceAdapter.SetDeviceIdentity(body);
-
-                return ControllerUtils.CheckAndHandleInvalidValue(result, "DeviceIdentity", body);
-            });
+            return await ConfigureDeviceIdentityAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override async Task<IActionResult> SetButtonSettings([FromBody] HardwareButtons body, CancellationToken cancellationToken = default)
         {
-            return await Task.Factory.StartNew(() =>
-            {
-                // Null and invalid bodies are rejected before the adapter is called, so the
-                // adapter only ever sees validated button settings.
-                if (body is null)
-                {
-                    return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterMissing, ParameterName.Body));
-                }
-
-                if (!body.TryValidate(out string propertyName, out string validationMessage))
-                {
-                    return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterInvalid, propertyName, validationMessage));
-                }
-
-                var result = deviceAdapter.SetButtonSettings(body);
-
-                return ControllerUtils.CheckAndHandleInvalidValue(result, nameof(HardwareButtons), body);
-            });
+            return await SetHardwareButtonsSetting(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -713,24 +392,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer")]
         public override async Task<IActionResult> SetLocateDevice([FromBody] LocateDevice body, CancellationToken cancellationToken = default)
         {
-            return await Task.Factory.StartNew(() =>
-            {
-                // Same order as the button settings: null check, then validation, then apply
-                // through the adapter.
-                if (body is null)
-                {
-                    return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterMissing, ParameterName.Body));
-                }
-
-                if (!body.TryValidate(out string propertyName, out string validationMessage))
-                {
-                    return BadRequest(new ErrorResponseStatus(ErrorCause.ParameterInvalid, propertyName, validationMessage));
-                }
-
-                var result = deviceAdapter.SetLocateDevice(body);
-
-                return ControllerUtils.CheckAndHandleInvalidValue(result, nameof(LocateDevice), body);
-            });
+            return await ConfigureLocateDevice(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -739,6 +401,206 @@ namespace AppService.Controllers
             // Lists only the discovery methods the adapter reports as valid, not every defined
             // method.
             return Task.FromResult<ActionResult<IList<NetworkDiscoveryMethod>>>(Ok(networkDiscoveryAdapter.ValidDiscoveryMethods));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IDictionary<string, SourceSettings>>> GetSourcesSettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<IDictionary<string, SourceSettings>>>(Ok(sourceSettingsAdapter.AllSourceSettings));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetSourcesSettings([FromBody] IDictionary<string, SourceSettings> body, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Set(body), "SourcesSettings", body));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<SourceSettings>> GetDefaultSourceSettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<SourceSettings>>(Ok(sourceSettingsAdapter.DefaultSettings));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetDefaultSourceSettings([FromBody] SourceSettings body, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.SetDefault(body), "DefaultSourceSettings", body));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<SourceSettings>> GetSourceSettings(string sourceId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<SourceSettings>>(sourceSettingsAdapter.TryGetSourceSettings(sourceId, out var settings) ? Ok(settings) : NotFound());
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetSourceSettings([FromBody] SourceSettings body, string sourceId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Add(sourceId, body), "SourceSettings", body));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> DeleteSourceSettings(string sourceId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Remove(sourceId), "SourceSettings", sourceId));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IList<string>>> GetUsbChildrenUrls(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<IList<string>>>(Ok(new List<string> { "rulefamilies", "overrides", "hosthid" }));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IList<UsbFamilyId>>> GetUsbRuleFamilies(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<IList<UsbFamilyId>>>(Ok(usbReceiverAdapter.AllCurrentUsbRulesById.Keys.ToList()));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<UsbRuleHolder>> GetUsbFamilyRule(UsbFamilyId usbFamilyId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<UsbRuleHolder>>(usbReceiverAdapter.TryGetCurrentUsbRule(usbFamilyId, out var rule) ? Ok(new UsbRuleHolder(rule.Rule)) : NotFound());
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetUsbFamilyRule([FromBody] UsbRuleHolder body, UsbFamilyId usbFamilyId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbFamilyRule(usbFamilyId, body.UsbRule), "UsbFamilyRule", body.UsbRule));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<UsbRuleHolder>> GetUsbFamilyRuleDefault(UsbFamilyId usbFamilyId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<UsbRuleHolder>>(usbReceiverAdapter.TryGetDefaultUsbRule(usbFamilyId, out var rule) ? Ok(new UsbRuleHolder(rule.Rule)) : NotFound());
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IList<string>>> GetUsbIdsWithRuleOverride(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<IList<string>>>(Ok(usbReceiverAdapter.AllUsbDeviceSettingsById.Keys.ToList()));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<UsbDeviceSettings>> GetUsbOverrideRule(string usbId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<UsbDeviceSettings>>(usbReceiverAdapter.TryGetUsbDeviceSettings(usbId, out var settings) ? Ok(settings) : NotFound());
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetUsbOverrideRule([FromBody] UsbDeviceSettings body, string usbId, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbOverrideRule(usbId, body), "UsbOverrideRule", body));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IList<StreamType>>> GetStreamTypes(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<IList<StreamType>>>(Ok(streamingAdapter.AllStreamTypes));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IList<int>>> GetStreamIndexes(StreamType streamType, CancellationToken cancellationToken = default)
+        {
+            int[] indexes = streamType switch
+            {
+                StreamType.Video => streamingAdapter.VideoStreamIds,
+                StreamType.Audio => streamingAdapter.AudioStreamIndices,
+                StreamType.Usb => streamingAdapter.UsbStreamIds,
+                _ => null
+            };
+
+            return Task.FromResult<ActionResult<IList<int>>>(indexes is null ? NotFound() : Ok(indexes));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<RoutingSettings>> GetStreamRoutingSettings(StreamType streamType, int streamIndex, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<RoutingSettings>>(streamingAdapter.TryGetRoutingSettings(streamType, streamIndex, out var settings) ? Ok(settings) : NotFound());
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetStreamRoutingSettings(StreamType streamType, int streamIndex, [FromBody] RoutingSettings body, CancellationToken cancellationToken = default)
+        {
+            return SetStreamRoutingSettings(streamType, streamIndex, body);
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<EnableSetting>> GetStreamsRedundancySettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<EnableSetting>>(Ok(streamingAdapter.StreamRedundancyEnableSetting));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetStreamsRedundancySettings([FromBody] EnableSetting body, CancellationToken cancellationToken = default)
+        {
+            return SetStreamRedundancy(body);
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<AudioStreamInputSourceSettings>> GetAudioStreamInputSourceSettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<AudioStreamInputSourceSettings>>(Ok(streamingAdapter.AudioStreamInputSourceSettings));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetAudioStreamInputSourceSettings([FromBody] AudioStreamInputSourceSettings body, CancellationToken cancellationToken = default)
+        {
+            return SetAudioStreamInputSource(body);
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<IList<VideoBandwidthLevel>>> GetAvailableBandwidthLevels(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<IList<VideoBandwidthLevel>>>(Ok(streamingAdapter.AvailableVideoBandwidthLevels));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<VideoBandwidthSettings>> GetVideoStreamBandwidth(int streamIndex, CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<VideoBandwidthSettings>>(streamingAdapter.TryGetVideoBandwidthSettings(streamIndex, out var settings) ? Ok(settings) : NotFound());
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetVideoStreamBandwidth(int streamIndex, [FromBody] VideoBandwidthSettings body, CancellationToken cancellationToken = default)
+        {
+            return SetVideoBandwidthSettings(body, streamIndex);
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<TimeSettings>> GetTimeSettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<TimeSettings>>(Ok(timeAdapter.TimeSettings));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetTimeSettings([FromBody] TimeSettingsChanges body, CancellationToken cancellationToken = default)
+        {
+            return SetTimeSettings(body);
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<PtpGlobalSettings>> GetPtpSettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<PtpGlobalSettings>>(Ok(timeAdapter.PtpSettings));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetPtpSettings([FromBody] PtpGlobalSettings body, CancellationToken cancellationToken = default)
+        {
+            return SetPtpSettingsAsync(body);
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer")]
+        public override Task<ActionResult<NmosSettings>> GetNmosSettings(CancellationToken cancellationToken = default)
+        {
+            return Task.FromResult<ActionResult<NmosSettings>>(Ok(nmosAdapter.GlobalSettings));
+        }
+
+        [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
+        public override Task<IActionResult> SetNmosSettings([FromBody] NmosSettings body, CancellationToken cancellationToken = default)
+        {
+            return SetNmosSettings(body);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text.RegularExpressions;
+using InternalTypes.Device;
 using Microsoft.AspNetCore.Mvc;
 
 namespace AppService.Controllers
@@ -9,9 +10,9 @@ namespace AppService.Controllers
         /// <summary>
         /// Returns true and a 409 result when the device is not in the required mode; callers
         /// return the conflict as is. The error cause follows the required mode: Rx yields
-        /// NotAllowedInRxMode, anything else NotAllowedInTxMode.
+        /// OperationNotSupportedOnTx, anything else OperationNotSupportedOnRx.
         /// </summary>
-        public static bool CheckForConflictWithDeviceMode(IDevicePublicDataAdapter adapter, OperationalMode requiredMode, [NotNullWhen(true)] out ConflictObjectResult? conflict)
+        public static bool CheckForConflictWithDeviceMode(this IDevicePublicDataAdapter adapter, OperationalMode requiredMode, [NotNullWhen(true)] out ConflictObjectResult? conflict)
         {
             if (adapter.OperationalModeStatus == requiredMode)
             {
@@ -22,13 +23,31 @@ namespace AppService.Controllers
             conflict = new ConflictObjectResult(
                            new LocalErrorResponseStatus()
                            {
-                               ErrorCause = requiredMode == OperationalMode.Rx ? ErrorCause.NotAllowedInRxMode : ErrorCause.NotAllowedInTxMode, 
+                               ErrorCause = requiredMode == OperationalMode.Rx ? ErrorCause.OperationNotSupportedOnTx : ErrorCause.OperationNotSupportedOnRx, 
                                Message = $"Operation invalid on {adapter.OperationalModeStatus}."
                            });
 
             return true;
         }
         
+        /// <summary>
+        /// Turns a setter's outcome into the response: 204 on success, else 400 with the outcome as
+        /// error cause and the setting and rejected value in the message.
+        /// </summary>
+        public static IActionResult CheckAndHandleInvalidValue(OperationOutcome result, string settingName, object? value)
+        {
+            if (result.IsSuccess())
+            {
+                return new NoContentResult();
+            }
+
+            return new BadRequestObjectResult(new LocalErrorResponseStatus
+            {
+                ErrorCause = (ErrorCause)result,
+                Message = $"{settingName} could not be set to {value} ({result})."
+            });
+        }
+
         /// <summary>
         /// Four octets from 0 to 255 without leading zeros; the optional dot plus word boundary
         /// means a trailing dot is accepted, as in "10.0.0.1.".

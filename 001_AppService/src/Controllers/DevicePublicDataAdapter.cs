@@ -4,7 +4,6 @@ using AppService.Reboot;
 using AutoMapper;
 using FrameworkExt;
 using InternalTypes.Device;
-using InternalTypes.Cache;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;
 

@@ -6,7 +6,6 @@
 
 #pragma warning disable 1591 // Missing XML comment for publicly visible type or member 'Type_or_Member'
 
-using System = global::System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

@@ -1,7 +1,6 @@
 using AppService.Diagnostics;
 using AutoMapper;
 using FrameworkExt;
-using InternalTypes.Cache;
 using InternalTypes.Device;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;

@@ -34,6 +34,9 @@ public enum PtpState
 [GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
 public enum NmosApiVersion
 {
+    [EnumMember(Value = @"Unknown")]
+    Unknown = 0,
+
     /// <summary>
     /// NMOS API v1.0
     /// </summary>

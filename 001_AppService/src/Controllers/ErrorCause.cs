@@ -201,7 +201,16 @@ namespace AppService.Controllers
         ProAVStreamNotSupported = 7509,
 
         [System.Runtime.Serialization.EnumMember(Value = @"SSLConnectionError")]
-        SSLConnectionError = 7510
+        SSLConnectionError = 7510,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"CertificateNeedsPrivateKey")]
+        CertificateNeedsPrivateKey = 7614,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"ReservedKeyword")]
+        ReservedKeyword = 7739,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"Undefined")]
+        Undefined = 7753
     }
 
 }

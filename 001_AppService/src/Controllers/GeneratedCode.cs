@@ -16,7 +16,6 @@
 
 #pragma warning restore 1591
 
-using System = global::System;
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using AppService.Hotkeys;
+using AppService.Controllers.Extensions;
 using AppService.Hotkeys.Types;
 using FrameworkExt;
 using InternalTypes.Device;

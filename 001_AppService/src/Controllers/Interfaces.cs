@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;
 using InternalTypes.Device;
 using InternalTypes.Streaming;
-using AppService.SignalR.Events;
+using SignalR.Events;
 using AppService.Controllers.PublicDataAdapters.Network;
 using LocalService.Controllers;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AppService.Controllers;
 using LocalService.Controllers;
-using LocalService.Controllers.Attributes;
 
 namespace AppService.Controllers
 {

@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using AppService.Reboot;
-using InternalTypes.Src;
 using LocalService.Controllers;
 using Microsoft.AspNetCore.Mvc;
 

@@ -144,11 +144,11 @@ public class NetworkDiscoverySettingsAdapter : INetworkDiscoverySettingsAdapter,
                 return;
 
             // Mdns is tested first, so settings carrying both flags update only the mDNS cache.
-            if (newRawValue.Method.HasFlag(DeviceDiscoveryMethod.Mdns))
+            if (newRawValue.Method.HasFlag(DeviceDiscoveryMethod.MDNS))
             {
                 mdnsDiscoverySettings = newRawValue.ToDTO();
             }
-            else if (newRawValue.Method.HasFlag(DeviceDiscoveryMethod.Llmnr))
+            else if (newRawValue.Method.HasFlag(DeviceDiscoveryMethod.LLMNR))
             {
                 llmnrDiscoverySettings = newRawValue.ToDTO();
             }
@@ -178,13 +178,13 @@ public class NetworkDiscoverySettingsAdapter : INetworkDiscoverySettingsAdapter,
 
         // Same flag order as UpdatePublicData, so the event carries the same cache entry that was
         // just written.
-        if (newDiscoSettingsMethod.Method.HasFlag(DeviceDiscoveryMethod.Mdns))
+        if (newDiscoSettingsMethod.Method.HasFlag(DeviceDiscoveryMethod.MDNS))
         {
             // The cached field is read outside the lock and may already be replaced by a
             // concurrent update.
             PublicDataChanged?.Invoke(this, new EventArgs<(DataOperation op, object rawData)>((op, mdnsDiscoverySettings)));
         }
-        else if (newDiscoSettingsMethod.Method.HasFlag(DeviceDiscoveryMethod.Llmnr))
+        else if (newDiscoSettingsMethod.Method.HasFlag(DeviceDiscoveryMethod.LLMNR))
         {
             PublicDataChanged?.Invoke(this, new EventArgs<(DataOperation op, object rawData)>((op, llmnrDiscoverySettings)));
         }

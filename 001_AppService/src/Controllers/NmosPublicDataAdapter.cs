@@ -1,5 +1,6 @@
 using FrameworkExt;
 using AppService.Nmos;
+using InternalTypes.Device;
 using InternalTypes.Nmos;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;

@@ -117,11 +117,11 @@ namespace AppService.Controllers
 
         private static NetworkConnectorId ToPublic(this InternalTypes.Network.NetworkConnector connector)
         {
-            // Primary maps to the public Control connector; any other internal value, including
+            // Control maps to the public Control connector; any other internal value, including
             // new ones, is reported as Unknown.
             return connector switch
             {
-                InternalTypes.Network.NetworkConnector.Primary => NetworkConnectorId.Control,
+                InternalTypes.Network.NetworkConnector.Control => NetworkConnectorId.Control,
                 InternalTypes.Network.NetworkConnector.SFP1 => NetworkConnectorId.SFP1,
                 InternalTypes.Network.NetworkConnector.SFP2 => NetworkConnectorId.SFP2,
                 _ => NetworkConnectorId.Unknown
@@ -130,11 +130,11 @@ namespace AppService.Controllers
 
         private static InternalTypes.Network.NetworkConnector ToInternal(this NetworkConnectorId connector)
         {
-            // Control maps back to Primary; Unknown or any unlisted public value becomes internal
+            // Control maps back to Control; Unknown or any unlisted public value becomes internal
             // Unknown.
             return connector switch
             {
-                NetworkConnectorId.Control => InternalTypes.Network.NetworkConnector.Primary,
+                NetworkConnectorId.Control => InternalTypes.Network.NetworkConnector.Control,
                 NetworkConnectorId.SFP1 => InternalTypes.Network.NetworkConnector.SFP1,
                 NetworkConnectorId.SFP2 => InternalTypes.Network.NetworkConnector.SFP2,
                 _ => InternalTypes.Network.NetworkConnector.Unknown
@@ -190,8 +190,8 @@ namespace AppService.Controllers
         {
             return httpProtocol switch
             {
-                InternalTypes.Nmos.NmosHttpProtocol.HTTP => NmosHttpProtocol.HTTP,
-                InternalTypes.Nmos.NmosHttpProtocol.HTTPS => NmosHttpProtocol.HTTPS,
+                InternalTypes.Nmos.NmosHttpProtocol.Http => NmosHttpProtocol.HTTP,
+                InternalTypes.Nmos.NmosHttpProtocol.Https => NmosHttpProtocol.HTTPS,
                 _ => NmosHttpProtocol.Unknown
             };
         }
@@ -204,7 +204,7 @@ namespace AppService.Controllers
                 NmosApiVersion.V1_2 => InternalTypes.Nmos.NmosApiVersion.V1_2,
                 NmosApiVersion.V1_1 => InternalTypes.Nmos.NmosApiVersion.V1_1,
                 NmosApiVersion.V1_0 => InternalTypes.Nmos.NmosApiVersion.V1_0,
-                _ => InternalTypes.Nmos.NmosApiVersion.Unknown
+                _ => InternalTypes.Nmos.NmosApiVersion.UNKNOWN
             };
         }
 

@@ -2,10 +2,7 @@ using System.CodeDom.Compiler;
 using System.ComponentModel.DataAnnotations;
 using System.Text;
 using System.Text.Json.Serialization;
-using AppCacheSharedData.Attributes;
 using FrameworkExt;
-using FrameworkExt.JsonSerialization;
-using JsonExtLib.JsonFile;
 using SignalR.Attributes;
 
 namespace AppService.Controllers;

@@ -81,7 +81,7 @@ public class StreamingAdapter : IStreamingAdapter, IPublicDataEventSource
 
         // Only the connection manager for the current operational mode feeds USB status; the mode
         // is read once, at construction.
-        if (deviceStatus.OperationalModeStatus == OperationalMode.Transmitter)
+        if (deviceStatus.OperationalModeStatus == InternalTypes.Device.OperationalMode.Tx)
         {
             this.transmitterConnectionManager.UsbStreamStatusChanged += ConnectionManager_UsbStreamStatusChanged;
         }
@@ -613,7 +613,7 @@ public class StreamingAdapter : IStreamingAdapter, IPublicDataEventSource
             {
                 if (connectionStatus.AllStreamConnectionStatus is not null)
                 {
-                    foreach (StreamConnectionBase status in connectionStatus.AllStreamConnectionStatus)
+                    foreach (InternalTypes.Streaming.StreamConnectionBase status in connectionStatus.AllStreamConnectionStatus)
                     {
                         // Connection entries are matched by index alone: the video table is tried
                         // first, then audio. If a video and an audio stream share an index, only

@@ -114,6 +114,18 @@ namespace AppService.Controllers
             }
         }
 
+        public bool TryGetEdidDefault(int connector, [NotNullWhen(true)] out (string name, byte[] data)? edid)
+        {
+            edid = videoInformationManager.GetEdidDefault(connector, out var edidInfo) ? (edidInfo.GenerateFileName(), edidInfo.Edid) : null;
+            return edid != null;
+        }
+
+        public bool TryGetEdidOverride(int connector, [NotNullWhen(true)] out (string name, byte[] data)? edid)
+        {
+            edid = videoInformationManager.GetEdidOverride(connector, out var edidInfo) ? (edidInfo.GenerateFileName(), edidInfo.Edid) : null;
+            return edid != null;
+        }
+
         public Task<OperationOutcome> SetEdidOverride(int connector, byte[] edid)
         {
             return ((IVideoSettingsManagerSetters)videoInformationManager).SetEdidOverride(connector, edid);
@@ -179,7 +191,7 @@ namespace AppService.Controllers
                 return;
             }
 
-            if (data is EdidInfo edidInfo)
+            if (data is InternalTypes.VideoSettings.EdidInfo edidInfo)
             {
                 var edidStatus = mapper.Map<EdidStatus>(edidInfo);
 
@@ -340,7 +352,7 @@ namespace AppService.Controllers
                 foreach (var pair in videoInformationManager.GetAllEdidsInfos())
                 {
                     // An override EDID takes precedence over the probed one.
-                    edidStatus[pair.Key] = mapper.Map<EdidStatus>(pair.Value.Override ?? pair.Value.Probed);
+                    edidStatus[pair.Key] = mapper.Map<EdidStatus>(pair.Value.Override ?? pair.Value.Default);
                 }
 
                 // Seeds the enable setting and status for each connector the manager reports.

@@ -126,7 +126,7 @@ namespace AppService.Controllers
                 return Task.FromResult<IActionResult>(
                     StatusCode(StatusCodes.Status404NotFound, new LocalErrorResponseStatus
                     {
-                        ErrorCause = operationStatus,
+                        ErrorCause = (ErrorCause)operationStatus,
                         Message = "Failed to set source settings, no corresponding folder found retaining source."
                     }));
             }
@@ -139,7 +139,7 @@ namespace AppService.Controllers
                 return Task.FromResult<IActionResult>(
                     StatusCode(StatusCodes.Status304NotModified, new LocalErrorResponseStatus
                     {
-                        ErrorCause = operationStatus,
+                        ErrorCause = (ErrorCause)operationStatus,
                         Message = "No changes were set to source settings."
                     }));
             }
@@ -151,7 +151,7 @@ namespace AppService.Controllers
                 return Task.FromResult<IActionResult>(
                     StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                     {
-                        ErrorCause = operationStatus,
+                        ErrorCause = (ErrorCause)operationStatus,
                         Message = "Failed to set source settings."
                     }));
             }
@@ -185,7 +185,7 @@ namespace AppService.Controllers
                 return Task.FromResult<IActionResult>(
                     StatusCode(StatusCodes.Status404NotFound, new LocalErrorResponseStatus
                     {
-                        ErrorCause = operationStatus,
+                        ErrorCause = (ErrorCause)operationStatus,
                         Message = $"Source {sourceId} does not exist."
                     }));
             }
@@ -307,7 +307,7 @@ namespace AppService.Controllers
                 return Task.FromResult<IActionResult>(
                     StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
                     {
-                        ErrorCause = operationStatus,
+                        ErrorCause = (ErrorCause)operationStatus,
                         Message = "Failed to set folder settings."
                     }));
             }
@@ -346,7 +346,7 @@ namespace AppService.Controllers
                     return Task.FromResult<IActionResult>(
                         StatusCode(StatusCodes.Status404NotFound, new LocalErrorResponseStatus
                         {
-                            ErrorCause = operationStatus,
+                            ErrorCause = (ErrorCause)operationStatus,
                             Message = "Failed to delete folder settings."
                         }));
                 }
@@ -495,7 +495,7 @@ namespace AppService.Controllers
                 return Task.FromResult<IActionResult>(
                     BadRequest(new LocalErrorResponseStatus 
                     { 
-                        ErrorCause = operationStatus,
+                        ErrorCause = (ErrorCause)operationStatus,
                         Message = "The provided Id is empty."
                     }));
             }

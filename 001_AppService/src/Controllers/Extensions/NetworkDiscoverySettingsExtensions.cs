@@ -31,7 +31,7 @@ namespace AppService.Controllers.Extensions
             {
                 NetworkDiscoveryMethod.MDNS => DeviceDiscoveryMethod.MDNS,
                 NetworkDiscoveryMethod.LLMNR => DeviceDiscoveryMethod.LLMNR,
-                _ => DeviceDiscoveryMethod.None,
+                _ => DeviceDiscoveryMethod.Unknown,
             };
 
         public static NetworkDiscoveryMethod ToPublicDeviceClientType(this DeviceDiscoveryMethod method) =>

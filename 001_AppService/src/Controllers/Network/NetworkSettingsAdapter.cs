@@ -8,7 +8,7 @@ using InternalTypes.Device;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;
 using DataOperation = SignalR.Events.DataOperation;
-using IgmpControl = AppService.Controllers.Network.IgmpControl;
+using IgmpControl = AppService.Controllers.IgmpControl;
 
 namespace AppService.Controllers.Network
 {

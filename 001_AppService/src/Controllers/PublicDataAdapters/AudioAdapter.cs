@@ -7,7 +7,6 @@ using FrameworkExt;
 using InternalTypes.Signal;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;
-using static LocalService.Controllers.PublicModel.Audio;
 
 namespace AppService.Controllers.PublicDataAdapters
 {
@@ -84,7 +83,7 @@ namespace AppService.Controllers.PublicDataAdapters
 
             if (data is InternalTypes.Signal.AudioSignalInfo audioSignalInfo)
             {
-                AppService.Controllers.PublicModel.Settings.AudioSignalInfo publicAudioSignalInfo = this.mapper.Map<AppService.Controllers.PublicModel.Settings.AudioSignalInfo>(audioSignalInfo);
+                AppService.Controllers.AudioSignalInfo publicAudioSignalInfo = this.mapper.Map<AppService.Controllers.AudioSignalInfo>(audioSignalInfo);
                 // The cache is keyed by AudioIndex, so a later signal for the same index replaces
                 // the earlier entry. This write does not take adapterLock.
                 this.publicAudioSignalInfo[audioSignalInfo.AudioIndex] = publicAudioSignalInfo.AudioInfo;
@@ -105,7 +104,7 @@ namespace AppService.Controllers.PublicDataAdapters
             {
                 foreach (KeyValuePair<int, InternalTypes.Signal.AudioSignalInfo> audioSignal in this.audioSettingsManager.AudioSignalInfoList)
                 {
-                    this.publicAudioSignalInfo[audioSignal.Key] = this.mapper.Map<AppService.Controllers.PublicModel.Settings.AudioSignalInfo>(audioSignal.Value).AudioInfo;
+                    this.publicAudioSignalInfo[audioSignal.Key] = this.mapper.Map<AppService.Controllers.AudioSignalInfo>(audioSignal.Value).AudioInfo;
                 }
             }
 

@@ -7,9 +7,9 @@ using FrameworkExt;
 using InternalTypes.Device;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;
-using ConnectionSettings = LocalService.Controllers.PublicModel.Connection.ConnectionSettings;
-using ConnectionType = AppService.Controllers.PublicDataAdapters.Model.ConnectionType;
-using ConnectedDevice = LocalService.Controllers.PublicModel.Connection.ConnectedDevice;
+using ConnectionSettings = AppService.Controllers.ConnectionSettings;
+using ConnectionType = AppService.Controllers.ConnectionType;
+using ConnectedDevice = AppService.Controllers.ConnectedDevice;
 
 namespace AppService.Controllers.PublicDataAdapters
 {
@@ -111,6 +111,26 @@ namespace AppService.Controllers.PublicDataAdapters
             }
         }
 
+        /// <summary>
+        /// A deleted connection settings object clears the cached settings; a device list replaces
+        /// the cached list.
+        /// </summary>
+        private void UpdatePublicData(bool isDelete, object data)
+        {
+            lock (this.adapterLock)
+            {
+                switch (data)
+                {
+                    case InternalTypes.Device.ConnectionSettings settings:
+                        this.publicConnectionSettings = isDelete ? null : this.mapper.Map<ConnectionSettings>(settings);
+                        break;
+                    case List<InternalTypes.Streaming.ConnectedDevice> devices:
+                        this.allConnectedDevices = this.mapper.Map<List<ConnectedDevice>>(devices);
+                        break;
+                }
+            }
+        }
+
         private void InternalDataChangedHandler(object? sender, EventArgs<(DataOperation Op, object? data)> args)
         {
             var (op, data) = args.Value;
@@ -123,7 +143,7 @@ namespace AppService.Controllers.PublicDataAdapters
 
             // The cache is updated before the event is raised so subscribers that read back
             // through the properties see the new values.
-            this.UpdatePublicData(op == DataOperation.Remove, data);
+            this.UpdatePublicData(op == DataOperation.Delete, data);
 
             switch (data)
             {

@@ -8,7 +8,7 @@ using FrameworkExt;
 using InternalTypes.Device;
 using Microsoft.Extensions.Logging;
 using SignalR.Events;
-using ConnectionSharingSettings = LocalService.Controllers.PublicModel.Connection.ConnectionSharingSettings;
+using ConnectionSharingSettings = AppService.Controllers.ConnectionSharingSettings;
 
 namespace AppService.Controllers.PublicDataAdapters
 {
@@ -34,15 +34,15 @@ namespace AppService.Controllers.PublicDataAdapters
         public event EventHandler<EventArgs<(DataOperation, object?)>>? PublicDataChanged;
 
         /// <summary>
-        /// Starts as Exclusive, and InitCache replaces it with the manager's value during
+        /// Starts as ShareNone, and InitCache replaces it with the manager's value during
         /// construction.
         /// </summary>
         public ConnectionSharingSettings? ConnectionSharingSettings { get; private set; } = new()
         {
-            Mode = LocalService.Controllers.PublicModel.Connection.ConnectionSharingMode.Exclusive,
+            Mode = ConnectionSharingMode.ShareNone,
         };
 
-        public List<Model.ConnectedDevice> AllConnectedDevices
+        public List<ConnectedDevice> AllConnectedDevices
         {
             get
             {
@@ -53,7 +53,7 @@ namespace AppService.Controllers.PublicDataAdapters
             }
         }
 
-        private List<Model.ConnectedDevice> allConnectedDevices = new();
+        private List<ConnectedDevice> allConnectedDevices = new();
 
         public Task<OperationOutcome> SetConnectionSharingSettingsAsync(ConnectionSharingSettings? newSettings)
         {
@@ -68,9 +68,25 @@ namespace AppService.Controllers.PublicDataAdapters
             {
                 this.ConnectionSharingSettings = new ConnectionSharingSettings
                 {
-                    Mode = this.mapper.Map<LocalService.Controllers.PublicModel.Connection.ConnectionSharingMode>(this.transmitterConnectionManager.ConnectionSharing)
+                    Mode = this.mapper.Map<ConnectionSharingMode>(this.transmitterConnectionManager.ConnectionSharing)
                 };
-                this.allConnectedDevices = this.mapper.Map<List<Model.ConnectedDevice>>(this.transmitterConnectionManager.AllConnectedDevices);
+                this.allConnectedDevices = this.mapper.Map<List<ConnectedDevice>>(this.transmitterConnectionManager.AllConnectedDevices);
+            }
+        }
+
+        private void UpdatePublicData(object data)
+        {
+            lock (this.adapterLock)
+            {
+                switch (data)
+                {
+                    case InternalTypes.Device.ConnectionSharing sharing:
+                        this.ConnectionSharingSettings = new ConnectionSharingSettings { Mode = this.mapper.Map<ConnectionSharingMode>(sharing) };
+                        break;
+                    case List<InternalTypes.Streaming.ConnectedDevice> devices:
+                        this.allConnectedDevices = this.mapper.Map<List<ConnectedDevice>>(devices);
+                        break;
+                }
             }
         }
 

@@ -41,9 +41,9 @@ public static class NetworkSettingsAdapterExtensions
             ipv4Settings = new IPv4Settings
             {
                 Address = ipv4Address?.Address ?? string.Empty,
-                NetMask = ipv4Address?.PrefixLength.GetNetmaskFromPrefixLen() ?? string.Empty,
+                NetMask = IPv4Address.GetNetmaskFromPrefixLen(ipv4Address?.PrefixLength) ?? string.Empty,
                 Gateway = ipv4Gateway ?? string.Empty,
-                AddressAssignmentMethod = (currentConfig.Dhcp4 ?? true) ? AssignmentMethod.Automatic : AssignmentMethod.Static,
+                AddressAssignmentMethod = (currentConfig.Dhcp4 ?? true) ? AssignmentMethod.Automatic : AssignmentMethod.Manual,
                 DnsServers = currentConfig.Nameservers?.Addresses?.Where(x => x.Contains('.')).ToList()
             };
         }
@@ -74,7 +74,7 @@ public static class NetworkSettingsAdapterExtensions
                 Address = ipv6Address?.Address,
                 PrefixLength = ipv6Address?.PrefixLength == null ? null : int.Parse(ipv6Address?.PrefixLength ?? "64"),
                 Gateway = ipv6Gateway,
-                AddressAssignmentMethod = (currentConfig.Dhcp6 ?? true) ? AssignmentMethod.Automatic : AssignmentMethod.Static,
+                AddressAssignmentMethod = (currentConfig.Dhcp6 ?? true) ? AssignmentMethod.Automatic : AssignmentMethod.Manual,
                 DnsServers = currentConfig.Nameservers?.Addresses?.Where(x => x.Contains(':')).ToList()
             };
         }
