@@ -47,7 +47,7 @@ namespace AppService.Connection.Tests
             var manager = CreateManager(OperationalMode.Transceiver);
             var error = await manager.InitializeManagerAsync();
 
-            Assert.Equal(OperationOutcome.FailedInvalidOperationModeSettings, error);
+            Assert.Equal(OperationOutcome.ConnectionFailureAsNotReceiver, error);
         }
 
         [Fact]
@@ -70,7 +70,7 @@ namespace AppService.Connection.Tests
             // it.
             var connectSettings = new AutomaticConnectionSettings() { DeviceId = "TEST1234" };
             var error = await manager.SetConnectionSettingsAsync(connectSettings);
-            Assert.Equal(OperationOutcome.FailedSourceNotAllowed, error);
+            Assert.Equal(OperationOutcome.OperationNotAllowed, error);
         }
 
         private ReceiverConnectionManager CreateManager(OperationalMode currentMode)
@@ -116,7 +116,7 @@ namespace AppService.Connection.Tests
             // Mock ISourceSettingsManager
             ISourceSettingsManager sourceSettingsManagerMock = Substitute.For<ISourceSettingsManager>();
             // The default source settings mark sources as not allowed. The connect test relies on
-            // this to get FailedSourceNotAllowed.
+            // this to get OperationNotAllowed.
             sourceSettingsManagerMock.DefaultSettings.Returns(new SourceSettings() { Uuid = "default", IsAllowed = false });
             // Every lookup reports that no per-source settings exist, so any device id counts as
             // unknown here.

@@ -13,6 +13,13 @@ using NSubstitute;
 using Xunit;
 using ConvertIP;
 using ConvertIP.Types;
+using AudioStreamDetails = ConvertIP.Types.AudioStreamDetails;
+using ColorSpace = ConvertIP.Types.ColorSpace;
+using ColorTcs = ConvertIP.Types.ColorTcs;
+using PixelFormat = ConvertIP.Types.PixelFormat;
+using StreamPrivacyData = ConvertIP.Types.StreamPrivacyData;
+using VideoCodec = ConvertIP.Types.VideoCodec;
+using VideoStreamDetails = ConvertIP.Types.VideoStreamDetails;
 
 namespace AppService.Connection.Tests
 {
@@ -65,7 +72,7 @@ namespace AppService.Connection.Tests
         [Fact]
         public async void Connect_InvalidOperationalMode()
         {
-            // Everything succeeds except the mode, so FailureUnsupported can only come from the
+            // Everything succeeds except the mode, so WrongConfiguration can only come from the
             // manager refusing to connect outside Tx mode.
             var manager = CreateManager(OperationalMode.Rx, true, (OperationOutcome.Success, "test_valid_token"), false);
             await manager.InitializeManagerAsync();
@@ -90,7 +97,7 @@ namespace AppService.Connection.Tests
                         }
                 };
             var result = await manager.Connect(connectRequest);
-            Assert.Equal(OperationOutcome.FailureUnsupported, result.Item1);
+            Assert.Equal(OperationOutcome.WrongConfiguration, result.Item1);
         }
 
         [Fact]
@@ -100,7 +107,7 @@ namespace AppService.Connection.Tests
             await manager.InitializeManagerAsync();
 
             // The first connection uses the same request as the second, so the rejection with
-            // FailureSessionActivelyRejected is for a second link while one is active.
+            // NotSharable is for a second link while one is active.
             await CreateValidTestConnection(manager);
 
             var connectRequest = new ConnectRequest
@@ -123,7 +130,7 @@ namespace AppService.Connection.Tests
                         }
                 };
             var result = await manager.Connect(connectRequest);
-            Assert.Equal(OperationOutcome.FailureSessionActivelyRejected, result.Item1);
+            Assert.Equal(OperationOutcome.NotSharable, result.Item1);
         }
 
         [Fact]
@@ -152,7 +159,7 @@ namespace AppService.Connection.Tests
                         }
                 };
             var result = await manager.Connect(connectRequest);
-            Assert.Equal(OperationOutcome.FailureR5Error, result.Item1);
+            Assert.Equal(OperationOutcome.VideoStreamFailure, result.Item1);
         }
         [Fact]
         public async void Connect_InvalidCannotConnectUsb()
@@ -180,7 +187,7 @@ namespace AppService.Connection.Tests
                         }
                 };
             var result = await manager.Connect(connectRequest);
-            Assert.Equal(OperationOutcome.FailureUsbError, result.Item1);
+            Assert.Equal(OperationOutcome.UsbFailure, result.Item1);
         }
 
         [Fact]
@@ -206,7 +213,7 @@ namespace AppService.Connection.Tests
             // Any token other than the one from AddKeepAlive is rejected, even though the
             // keep-alive processor itself would report Success.
             var (errorResult, _) = await manager.HandleHeartbeat(connectionResult.ConnectionToken, "test_invalid_token");
-            Assert.Equal(OperationOutcome.FailureAuthenticationRejected, errorResult);
+            Assert.Equal(OperationOutcome.UnknownConnection, errorResult);
         }
 
         [Fact]
@@ -228,9 +235,9 @@ namespace AppService.Connection.Tests
             var connectionResult = await CreateValidTestConnection(manager);
 
             // Disconnect applies the same keep-alive token check as heartbeats and rejects a
-            // mismatch with FailureAuthenticationRejected.
+            // mismatch with UnknownConnection.
             var error = await manager.Disconnect(connectionResult.ConnectionToken, "test_invalid_token");
-            Assert.Equal(OperationOutcome.FailureAuthenticationRejected, error);
+            Assert.Equal(OperationOutcome.UnknownConnection, error);
         }
 
         /// <summary>
@@ -284,12 +291,12 @@ namespace AppService.Connection.Tests
             {
                 x[0] = new VideoStreamDetails
                 {
-                    ColorSpace = ColorSpace.Bt2020,
+                    ColorSpace = ColorSpace.YUV_2020,
                     SdpUrl = "http://localhost:8080",
                     Source = "192.168.1.23",
                     Height = 1080,
                     Width = 1920,
-                    ColorTcs = ColorTcs.Sdr,
+                    ColorTcs = ColorTcs.SDR,
                     Destination = "192.168.3.21",
                     RedundancySource = "test2",
                     DestinationPort = 5050,
@@ -308,12 +315,12 @@ namespace AppService.Connection.Tests
                             PepFullRefreshId = 1,
                             PepShortRefreshId = 2
                         },
-                    PixelFormat = PixelFormat.Yuv444_10,
+                    PixelFormat = PixelFormat.YUV_10_444,
                     RedundancyDestination = "192.168.3.22",
                     RedundancyDestinationPort = 5050,
                     RefreshRateNumerator = 60,
                     RefreshRateDenominator = 1,
-                    VideoCodec = VideoCodec.Hevc,
+                    VideoCodec = VideoCodec.Colibri,
                     RtpPayloadType = 112
                 };
                 return true;
@@ -348,7 +355,7 @@ namespace AppService.Connection.Tests
                     RedundancyDestination = "192.168.3.22",
                     RedundancyDestinationPort = 5051,
                     RtpPayloadType = 97,
-                    AudioFormat = NmosAudioFormat.L16,
+                    AudioFormat = NmosAudioFormat.NMOS_AUDIO_FMT_L16,
                     AudioMode = new AudioMode
                         {
                             BitDepth = 0x2D,
@@ -363,7 +370,7 @@ namespace AppService.Connection.Tests
 
             // Both ConvertIP setters return the same flag, so with false the manager meets a
             // stream-routing failure, which Connect_InvalidCannotConnectR5 expects to surface as
-            // FailureR5Error.
+            // VideoStreamFailure.
             convertIpGetters
                 .SetStreamState(Arg.Any<ConvertIP.Types.StreamType>(), Arg.Any<int>(), Arg.Any<bool>())
                 .ReturnsForAnyArgs(_ => canConnectToConvertIP);
@@ -380,7 +387,7 @@ namespace AppService.Connection.Tests
             keepAliveProcessor.AddKeepAlive(Arg.Any<string>(), Arg.Any<ITxKeepAliveProcessor.ConnectionExpiredHandler>())
                 .ReturnsForAnyArgs(_ => addKeepAliveResult);
 
-            // OnHeartbeatReceived always reports Success, so a FailureAuthenticationRejected in
+            // OnHeartbeatReceived always reports Success, so an UnknownConnection in
             // the heartbeat tests must come from the manager's own token check, not from this
             // substitute.
             keepAliveProcessor.OnHeartbeatReceived(Arg.Any<string>(), Arg.Any<string>()).ReturnsForAnyArgs(_ => OperationOutcome.Success);
@@ -388,7 +395,7 @@ namespace AppService.Connection.Tests
             var usbTransmitterManager = Substitute.For<IUsbTransmitterManager>();
 
             // A failing USB manager returns FailureRm2TxManagerError from set-up.
-            // Connect_InvalidCannotConnectUsb expects Connect to report that as FailureUsbError.
+            // Connect_InvalidCannotConnectUsb expects Connect to report that as UsbFailure.
             usbTransmitterManager.SetupTxForRx(Arg.Any<string>(), Arg.Any<string>(), Arg.Any<UsbEncryptionData>()).ReturnsForAnyArgs(_ => usbTxManagerIsFailing
                 ? OperationOutcome.FailureRm2TxManagerError
                 : OperationOutcome.Success);
@@ -413,7 +420,7 @@ namespace AppService.Connection.Tests
                 {
                     Address = "192.168.154.1.23",
                     Port = 5050,
-                    Scheme = RoutingScheme.Unicast
+                    Scheme = RoutingScheme.UnicastAuto
                 };
                 return true;
             });
@@ -423,7 +430,7 @@ namespace AppService.Connection.Tests
                 {
                     Address = "192.168.154.3.21",
                     Port = 5050,
-                    Scheme = RoutingScheme.Unicast
+                    Scheme = RoutingScheme.UnicastAuto
                 };
                 return true;
             });

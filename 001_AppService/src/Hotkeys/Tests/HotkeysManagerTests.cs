@@ -48,13 +48,13 @@ namespace AppService.Hotkeys.Tests
         [Fact]
         public async void DeviceIsTX_InitShouldReturnNotSupported()
         {
-            // Only Receiver mode is supported; Switch must make initialization return
-            // NotSupported.
+            // Only Receiver mode is supported; Switch must make initialization fail with the
+            // invalid device state outcome.
             HotkeysManager manager = CreateManager(initialFileStoreData: null, out _, OperationalMode.Switch);
 
             OperationOutcome initResult = await manager.InitializeManagerAsync();
 
-            Assert.Equal(actual: initResult, expected: OperationOutcome.NotSupported);
+            Assert.Equal(actual: initResult, expected: OperationOutcome.Operation_Failure_Invalid_Device_State);
         }
 
         [Fact]
@@ -110,7 +110,7 @@ namespace AppService.Hotkeys.Tests
                 key = keyArg;
                 osdHotkey = osdHotkeyArg;
 
-                Assert.Equal(actual: operation, expected: DataOperation.Change);
+                Assert.Equal(actual: operation, expected: DataOperation.Update);
                 Assert.Equal(actual: key, expected: HotkeysManagerTestData.InternalDataChangedOsdKey);
                 Assert.Equal(actual: osdHotkey, expected: expectedOsdHotkey);
             }
@@ -118,7 +118,7 @@ namespace AppService.Hotkeys.Tests
             {
                 // Reached only when the payload shape is wrong; this assertion is expected to fail
                 // and report the actual type.
-                Assert.IsType<(DataOperation op, (string id, KeyCombination hk))>(actual: eventCalled.Arguments.Value);
+                Assert.IsType<(DataOperation op, (string id, KeyCombination hk))>(eventCalled.Arguments.Value);
             }
 
             Assert.Equal(actual: manager.OsdHotkey, expected: expectedOsdHotkey);
@@ -167,14 +167,14 @@ namespace AppService.Hotkeys.Tests
                 sourceId = sourceIdArg;
                 sourceHotkeyArg = sourceHotkeyArgTmp;
 
-                Assert.Equal(actual: operation, expected: DataOperation.Change);
+                Assert.Equal(actual: operation, expected: DataOperation.Update);
                 Assert.Equal(actual: key, expected: HotkeysManagerTestData.InternalDataChangedSourcesKey);
                 Assert.Equal(actual: sourceId, expected: expectedNewSourceId);
                 Assert.Equal(actual: sourceHotkeyArg, expected: expectedNewSourceHotkey);
             }
             else
             {
-                Assert.IsType<(DataOperation op, (string key, (string id, KeyCombination hk) source))>(actual: eventCalled.Arguments.Value);
+                Assert.IsType<(DataOperation op, (string key, (string id, KeyCombination hk) source))>(eventCalled.Arguments.Value);
             }
 
             // The store maps hotkey to source id, so it is inverted to look up by id; duplicate
@@ -206,14 +206,14 @@ namespace AppService.Hotkeys.Tests
             // A refused update must not raise InternalDataChanged.
             await AssertExtensions.NotRaisesAsync<EventArgs<(DataOperation operation, object arg)>>(
                 attach: handler => manager.InternalDataChanged += handler,
-                remove: handler => manager.InternalDataChanged -= handler,
+                detach: handler => manager.InternalDataChanged -= handler,
                 testCode: async () =>
                 {
                     result = await manager.UpdateSourceHotkeyAsync(expectedNewSourceId, expectedNewSourceHotkey);
                 });
 
             Assert.True(initResult.IsSuccess());
-            Assert.Equal(actual: result, expected: OperationOutcome.NotSupported);
+            Assert.Equal(actual: result, expected: OperationOutcome.Operation_Failure_Invalid_Device_State);
         }
 
         [Fact]
@@ -272,14 +272,14 @@ namespace AppService.Hotkeys.Tests
 
                 // Removal is reported as Clear, with KeyCombination.None in place of the old
                 // hotkey.
-                Assert.Equal(actual: operation, expected: DataOperation.Clear);
+                Assert.Equal(actual: operation, expected: DataOperation.Remove);
                 Assert.Equal(actual: key, expected: HotkeysManagerTestData.InternalDataChangedSourcesKey);
                 Assert.Equal(actual: sourceId, expected: expectedNewSourceId);
                 Assert.Equal(actual: sourceHotkeyArg, expected: KeyCombination.None);
             }
             else
             {
-                Assert.IsType<(DataOperation op, (string key, (string id, KeyCombination hk) source))>(actual: eventCalled.Arguments.Value);
+                Assert.IsType<(DataOperation op, (string key, (string id, KeyCombination hk) source))>(eventCalled.Arguments.Value);
             }
 
             // The source must be gone both from the manager and from the store.
@@ -299,18 +299,18 @@ namespace AppService.Hotkeys.Tests
             OperationOutcome initResult = await manager.InitializeManagerAsync();
 
             OperationOutcome result = OperationOutcome.OperationFailed;
-            // Removing an unknown source must neither raise the event nor succeed; it reports
-            // NotFound.
+            // Removing an unknown source must not raise the event; it reports that there was
+            // nothing to do.
             await AssertExtensions.NotRaisesAsync<EventArgs<(DataOperation operation, object arg)>>(
                 attach: handler => manager.InternalDataChanged += handler,
-                remove: handler => manager.InternalDataChanged -= handler,
+                detach: handler => manager.InternalDataChanged -= handler,
                 testCode: async () =>
                 {
                     result = await manager.RemoveSourceHotkeyAsync(expectedNewSourceId);
                 });
 
             Assert.True(initResult.IsSuccess());
-            Assert.Equal(actual: result, expected: OperationOutcome.NotFound);
+            Assert.Equal(actual: result, expected: OperationOutcome.Operation_Bypassed_Nothing_To_Be_Performed);
         }
 
         private static IFileStoreFactory CreateFileStoreFactory(

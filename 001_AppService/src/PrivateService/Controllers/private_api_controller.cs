@@ -171,49 +171,49 @@ public class PrivateApiController : PrivateControllerBase
                 StringBuilder sb = new StringBuilder();
                 sb.Append(Request.Path.ToString().TrimEnd('/')).Append('/').Append(connectResult.ConnectionToken);
                 return Created(sb.ToString(), connectionGrant); // 201.
-            case InternalTypes.Device.OperationOutcome.CommandOrNullParameter: // connection request is null or one of its required elements is null.
+            case InternalTypes.Device.OperationOutcome.InvalidParameter: // connection request is null or one of its required elements is null.
                 return this.BadRequest(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.ParameterHasNullValue,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "The connection request is null or elements are missing."
                 });
-            case InternalTypes.Device.OperationOutcome.PortOutOfRange: // one of the requested port is not within a valid range
+            case InternalTypes.Device.OperationOutcome.InvalidPort: // one of the requested port is not within a valid range
                 return this.BadRequest(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.OutOfRange,
                     ErrorLocation = ErrorLocation.Local,
                     Message = $"One of the provided port is outside of the [{ushort.MinValue}, {ushort.MaxValue}] range."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureAudioStream: // unable to configure audio stream
+            case InternalTypes.Device.OperationOutcome.AudioStreamFailure: // unable to configure audio stream
                 return this.StatusCode(StatusCodes.Status500InternalServerError, new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.FailureAudioStream,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Audio stream configuration related failure."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureVideoStream: // unable to configure video stream
+            case InternalTypes.Device.OperationOutcome.VideoStreamFailure: // unable to configure video stream
                 return this.StatusCode(StatusCodes.Status500InternalServerError, new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.FailureVideoStream,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Video stream configuration related failure"
                 });
-            case InternalTypes.Device.OperationOutcome.FailureWrongDeviceMode: // the device is configured as a receiver.
+            case InternalTypes.Device.OperationOutcome.WrongConfiguration: // the device is configured as a receiver.
                 return this.Conflict(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.OperationNotSupportedOnRx,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Conflict: the device is configured as a receiver and thus doesn't support this operation."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureExclusiveConnectionInProgress: // Another connection out of our control is in place, that prevent us to connect.
+            case InternalTypes.Device.OperationOutcome.NotSharable: // Another connection out of our control is in place, that prevent us to connect.
                 return this.Conflict(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.ExclusiveConnectionInProgress,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Conflict: an exclusive connection already exists."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureSwitchToExclusive: // Unable to switch the current connection to be exclusive.
+            case InternalTypes.Device.OperationOutcome.UnicastGuestNotSupported: // Unable to switch the current connection to be exclusive.
                 return this.Conflict(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.NoGuestWithUnicastStream,
@@ -272,14 +272,14 @@ public class PrivateApiController : PrivateControllerBase
         {
             case InternalTypes.Device.OperationOutcome.Success:
                 return this.Ok(new ConnectionKeepAliveStatus(connectionStillExists ?? false));
-            case InternalTypes.Device.OperationOutcome.FailureTokenNotFound:
+            case InternalTypes.Device.OperationOutcome.UnknownConnection:
                 return this.NotFound(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.NotFound,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Connection token or keep-alive token either invalid or no longer valid. No such connection still exists."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureWrongDeviceMode:
+            case InternalTypes.Device.OperationOutcome.WrongOpeationMode:
                 return this.Conflict(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.OperationNotSupportedOnRx,
@@ -336,21 +336,21 @@ public class PrivateApiController : PrivateControllerBase
         {
             case InternalTypes.Device.OperationOutcome.Success:
                 return this.NoContent();
-            case InternalTypes.Device.OperationOutcome.CommandOrNullParameter:
+            case InternalTypes.Device.OperationOutcome.InvalidParameter:
                 return this.BadRequest(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.ParameterHasNullOrWhiteSpaceString,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Connection token or keep-alive token either null, empty or has only white-space."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureTokenNotFound:
+            case InternalTypes.Device.OperationOutcome.UnknownConnection:
                 return this.NotFound(new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.NotFound,
                     ErrorLocation = ErrorLocation.Local,
                     Message = "Connection token or keep-alive token either invalid or no longer valid. No connection found to disconnect."
                 });
-            case InternalTypes.Device.OperationOutcome.FailureWrongDeviceMode:
+            case InternalTypes.Device.OperationOutcome.WrongOpeationMode:
                 return this.StatusCode(StatusCodes.Status409Conflict, new ErrorResponseStatus()
                 {
                     ErrorCause = ErrorCause.OperationNotSupportedOnRx,
