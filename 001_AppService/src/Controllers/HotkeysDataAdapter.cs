@@ -184,7 +184,7 @@ public class HotkeysDataAdapter : IHotkeysDataAdapter, IPublicDataEventSource
         }
 
         // Update public data
-        this.UpdatePublicSettingsData((type == DataOperation.Delete), value, out var oldValue);
+        this.UpdatePublicSettingsData((type == DataOperation.Remove), value, out var oldValue);
 
         // Notify event
         if (value is (string, KeyCombination internalOsdHotkey)) // OSD

@@ -188,14 +188,14 @@ public class SourceSettingsAdapter : ISourceSettingsAdapter, IPublicDataEventSou
         // If the data was deleted, make a personal copy of it before updating
         // public data, as the personal copy would otherwise get overwritten with the next event.
         SourceSettings? deletedSettingsCopy = null;
-        if (newValue is AppService.SourcesSettings.SourceSettings settings && op == DataOperation.Delete)
+        if (newValue is AppService.SourcesSettings.SourceSettings settings && op == DataOperation.Remove)
         {
             TryGetSourceSettings(settings.Uuid, out deletedSettingsCopy);
         }
 
         // The cache is updated before the event is built, so subscribers receive the value now
         // held in the cache rather than the manager's internal object.
-        UpdatePublicData(op == DataOperation.Delete, newValue);
+        UpdatePublicData(op == DataOperation.Remove, newValue);
 
         if (newValue is ITuple tuple
             // ReSharper disable once UseIsOperatorInsteadOfIs

@@ -283,7 +283,7 @@ namespace AppService.Controllers
             }
 
             // Only OBJECT_REMOVED deletes an entry; every other operation writes into the cache.
-            UpdatePublicSettingsData(operation == DataOperation.OBJECT_REMOVED, newValue, out var removedValue);
+            UpdatePublicSettingsData(operation == DataOperation.Delete, newValue, out var removedValue);
 
             if ( newValue is (USB.UsbFamilyId familyId, USB.UsbRule) )
             {

@@ -258,7 +258,7 @@ namespace WebAppService.Controllers
 
             // The cache is updated before the event is raised, so front-end handlers that read
             // back through the adapter see the new state.
-            UpdatePublicData((newOperation == DataOperation.Delete), newValue);
+            UpdatePublicData((newOperation == DataOperation.Remove), newValue);
 
             switch (newValue)
             {

@@ -40,6 +40,17 @@ namespace AppService.Controllers.PublicDataAdapters.Locale
 
         private static string AdapterTag => "[Adapter/Settings/KeyboardLayout]";
 
+        public LocaleAdapter(ILogger<LocaleAdapter> logger, IMapper mapper, ILocaleManager localeManager)
+        {
+            this.logger = logger;
+            this.mapper = mapper;
+            this.localeManager = localeManager;
+            localeManager.InternalDataChanged += InternalSettingsDataChangedHandler;
+            availableLayouts = mapper.Map<List<KeyboardLayout>>(localeManager.AvailableLayouts);
+            currentLayout = mapper.Map<KeyboardLayout>(localeManager.CurrentKeyboardLayout);
+            logger.LogInformation("{AdapterTag} Finished initialization.", AdapterTag);
+        }
+
         /// <summary>
         /// The public code is mapped to the internal layout before it is passed on. currentLayout
         /// is updated only when the change event arrives, not here.

@@ -31,8 +31,8 @@ namespace WebAppService.WebSettings.Tests
             {
                 var outcome = manager.SetUsbId(data);
                 // Each id in the test data must be new, because the first add of a value is
-                // expected to report Equal.
-                Assert.Equal(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                // expected to report SUCCESS.
+                Assert.Equal(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
             }
 
             // The stored ids must match the test data in both content and order, so SetUsbId has
@@ -102,7 +102,7 @@ namespace WebAppService.WebSettings.Tests
             if (data.FolderId is not null)
             {
                 var outcome = manager.SetFolder(data.FolderId, data);
-                Assert.Equal(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                Assert.Equal(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
                 var result = manager.AllFolderSettings["black"];
                 Assert.Equal(data, result);
             }
@@ -122,11 +122,11 @@ namespace WebAppService.WebSettings.Tests
             if (data.FolderId is not null)
             {
                 var outcome = manager.SetFolder(data.FolderId, data);
-                Assert.Equal(InternalTypes.Device.OperationOutcome.Equal, outcome);
-                // Setting the same folder a second time must report something other than Equal, so
+                Assert.Equal(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
+                // Setting the same folder a second time must report something other than SUCCESS, so
                 // a repeated add is not treated as a fresh insert.
                 outcome = manager.SetFolder(data.FolderId, data);
-                Assert.NotEqual(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                Assert.NotEqual(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
             }
             else
             {
@@ -171,10 +171,10 @@ namespace WebAppService.WebSettings.Tests
             if ((data.FolderId is not null) && (data2.FolderId is not null))
             {
                 manager.SetFolder(data2.FolderId, data2);
-                // Deleting a folder that was never added must report something other than Equal
+                // Deleting a folder that was never added must report something other than SUCCESS
                 // and leave the existing entry in place.
                 var outcome = manager.DeleteFolder(data.FolderId, data);
-                Assert.NotEqual(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                Assert.NotEqual(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
                 Assert.Equal(1, manager.AllFolderSettings.Count);
             }
         }
@@ -250,7 +250,7 @@ namespace WebAppService.WebSettings.Tests
                 manager.SetFolder(data2.FolderId, data2);
                 manager.SetFolder(data3.FolderId, data3);
                 var outcome = manager.SetSourceWebAppSettings(data.Uuid, data);
-                Assert.Equal(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                Assert.Equal(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
                 var sources = manager.AllSourceSettings["test1"];
                 Assert.Equal(data, sources);
             }
@@ -278,10 +278,10 @@ namespace WebAppService.WebSettings.Tests
                 manager.SetFolder(data3.FolderId, data3);
                 manager.SetFolder(data4.FolderId, data4);
                 var outcome = manager.SetSourceWebAppSettings(data.Uuid, data);
-                Assert.Equal(InternalTypes.Device.OperationOutcome.Equal, outcome);
-                // Adding the same source a second time must report something other than Equal.
+                Assert.Equal(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
+                // Adding the same source a second time must report something other than SUCCESS.
                 outcome = manager.SetSourceWebAppSettings(data.Uuid, data);
-                Assert.NotEqual(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                Assert.NotEqual(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
             }
             else
             {
@@ -344,7 +344,7 @@ namespace WebAppService.WebSettings.Tests
                 // Deleting an id that was never added must fail without removing the stored
                 // "test1".
                 var outcome = manager.DeleteSourceWebAppSettings("test2");
-                Assert.NotEqual(InternalTypes.Device.OperationOutcome.Equal, outcome);
+                Assert.NotEqual(InternalTypes.Device.OperationOutcome.SUCCESS, outcome);
                 Assert.Equal(1, manager.AllSourceSettings.Count);
             }
         }
