@@ -4,15 +4,16 @@
  * no USB hardware and no network link here: it keeps the receiver settings, the sender key
  * material and the connection target that are set.
  *
- * The callback given to TxMgr_StartReceiver is called on a native thread (events.h), with szParams:
- *   ServerConnected (4)     after TxMgr_Connect                        the server address
- *   ServerDisconnected (5)  after TxMgr_Disconnect of that server      the server address
+ * The callback given to TxMgr_StartReceiver is called on a native thread (events.h), with szParams
+ * the server address:
+ *   ServerAdd (2), then ServerConnected (4)        after TxMgr_Connect
+ *   ServerDisconnected (5), then ServerRemove (3)  after TxMgr_Disconnect of that server
  */
 #include <stdint.h>
 #include "events.h"
 
 enum { Ok = 0, Fail = -1, InvalidParameter = -2, DeviceBusy = -7 };
-enum { EV_SERVER_CONNECTED = 4, EV_SERVER_DISCONNECTED = 5 };
+enum { EV_SERVER_ADD = 2, EV_SERVER_REMOVE = 3, EV_SERVER_CONNECTED = 4, EV_SERVER_DISCONNECTED = 5 };
 
 #define TXMGR_BUILD 7
 #define TEXT_SIZE 64
@@ -102,6 +103,7 @@ EXPORT int TxMgr_Connect(const char *szIP, uint32_t uiHeartBeatCode)
     pthread_mutex_unlock(&lock);
     if (!started)
         return Fail;
+    events_post(EV_SERVER_ADD, szIP);
     events_post(EV_SERVER_CONNECTED, szIP);
     return Ok;
 }
@@ -113,8 +115,10 @@ EXPORT void TxMgr_Disconnect(const char *szRxServer)
     if (connected)
         st.server[0] = 0;
     pthread_mutex_unlock(&lock);
-    if (connected)
+    if (connected) {
         events_post(EV_SERVER_DISCONNECTED, szRxServer);
+        events_post(EV_SERVER_REMOVE, szRxServer);
+    }
 }
 
 EXPORT void TxMgr_CaptureAndForwardHIDDevices(void) { st.hid_captured = 1; }

@@ -38,45 +38,45 @@ namespace AppService.Controllers.Extensions
 
         /// <summary>
         /// Several native rules collapse into one managed rule, so converting back with ToNative
-        /// does not always give the starting value. For example, Rx_Allow_None becomes Block, which
-        /// becomes Rx_Allow_Encrypted.
+        /// does not always give the starting value. For example, None becomes Block, which becomes
+        /// Unbind.
         /// </summary>
         public static USB.UsbRule ToManaged(this RxMgrUsbRule rule)
         {
             return rule switch
             {
-                RxMgrUsbRule.Rx_Allow_None => USB.UsbRule.Block,
-                RxMgrUsbRule.Rx_Allow_Encrypted => USB.UsbRule.Block,
-                RxMgrUsbRule.Rx_Allow_Unencrypted => USB.UsbRule.Block,
-                RxMgrUsbRule.Rx_Follow_Focused_Ctrl_and_OSD => USB.UsbRule.FollowFocusAndOsd,
-                RxMgrUsbRule.Rx_Follow_Focused => USB.UsbRule.FollowFocus,
-                RxMgrUsbRule.Rx_Follow_Focused_Ctrl => USB.UsbRule.FollowFocusAndOsd,
-                RxMgrUsbRule.Rx_Lock_Rx_Ctrl => USB.UsbRule.LockedToTx,
-                RxMgrUsbRule.Rx_Lock_Rx_Ctrl_and_OSD => USB.UsbRule.LockedToTx,
-                RxMgrUsbRule.Rx_Lock_Tx_Ctrl => USB.UsbRule.LockedToTx,
+                RxMgrUsbRule.None => USB.UsbRule.Block,
+                RxMgrUsbRule.Unbind => USB.UsbRule.Block,
+                RxMgrUsbRule.USBStream => USB.UsbRule.Block,
+                RxMgrUsbRule.FollowOSD => USB.UsbRule.FollowFocusAndOsd,
+                RxMgrUsbRule.Follow => USB.UsbRule.FollowFocus,
+                RxMgrUsbRule.FirstSelect => USB.UsbRule.FollowFocusAndOsd,
+                RxMgrUsbRule.Capture => USB.UsbRule.LockedToTx,
+                RxMgrUsbRule.OnConnect => USB.UsbRule.LockedToTx,
+                RxMgrUsbRule.Bind => USB.UsbRule.LockedToTx,
                 _ => USB.UsbRule.Block,
             };
         }
 
         /// <summary>
         /// The USB class matters only for FollowFocusAndOsd. Mouse, keyboard and composite devices
-        /// get the OSD variant, and other classes get Rx_Follow_Focused_Ctrl.
+        /// get the OSD variant, and other classes get FirstSelect.
         /// </summary>
         public static RxMgrUsbRule ToNative(this USB.UsbRule rule, USB.UsbClassId usbClassId)
         {
             return rule switch
             {
-                USB.UsbRule.FollowFocus => RxMgrUsbRule.Rx_Follow_Focused,
+                USB.UsbRule.FollowFocus => RxMgrUsbRule.Follow,
                 USB.UsbRule.FollowFocusAndOsd => usbClassId switch
                 {
-                    USB.UsbClassId.Mouse => RxMgrUsbRule.Rx_Follow_Focused_Ctrl_and_OSD,
-                    USB.UsbClassId.Keyboard => RxMgrUsbRule.Rx_Follow_Focused_Ctrl_and_OSD,
-                    USB.UsbClassId.Composite => RxMgrUsbRule.Rx_Follow_Focused_Ctrl_and_OSD,
-                    _ => RxMgrUsbRule.Rx_Follow_Focused_Ctrl,
+                    USB.UsbClassId.Mouse => RxMgrUsbRule.FollowOSD,
+                    USB.UsbClassId.Keyboard => RxMgrUsbRule.FollowOSD,
+                    USB.UsbClassId.Composite => RxMgrUsbRule.FollowOSD,
+                    _ => RxMgrUsbRule.FirstSelect,
                 },
-                USB.UsbRule.LockedToTx => RxMgrUsbRule.Rx_Lock_Tx_Ctrl,
-                USB.UsbRule.Block => RxMgrUsbRule.Rx_Allow_Encrypted,
-                _ => RxMgrUsbRule.Rx_Allow_Encrypted,
+                USB.UsbRule.LockedToTx => RxMgrUsbRule.Bind,
+                USB.UsbRule.Block => RxMgrUsbRule.Unbind,
+                _ => RxMgrUsbRule.Unbind,
             };
         }
     }
