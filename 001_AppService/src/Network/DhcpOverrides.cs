@@ -9,10 +9,10 @@ public sealed record DhcpOverrides
 {
     /// <summary>
     /// Gets whether or not to use NTP servers that are provided
-    /// by the interface based off of the configuration
+    /// by the interface based off of the configuration (on unless set, as in netplan)
     /// </summary>
     public bool UseNtp
-    { get; init; }
+    { get; init; } = true;
 
     /// <summary>
     /// Gets whether or not to use DNS servers that are provided

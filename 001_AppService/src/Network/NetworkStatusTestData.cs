@@ -116,7 +116,7 @@ namespace AppService.Network
                 LinkSpeed = LinkSpeed.ToString(),
                 OperationalStatus = OperationalStatus.Up,
                 MTU = Mtu,
-                IpConfig = IpConfiguration.IPv4AndIPv6,
+                IpConfig = IpConfiguration.Both,
                 IPv4Address = new IPv4Address()
                 {
                     Address = Addr1Address.ToString(),
@@ -224,7 +224,7 @@ namespace AppService.Network
                 LinkSpeed = LinkSpeed.ToString(),
                 OperationalStatus = OperationalStatus.Up,
                 MTU = Mtu,
-                IpConfig = IpConfiguration.IPv4Only,
+                IpConfig = IpConfiguration.IPv4,
                 IPv4Address = new IPv4Address()
                 {
                     Address = Addr1Address.ToString(),
@@ -311,7 +311,7 @@ namespace AppService.Network
                 LinkSpeed = LinkSpeed.ToString(),
                 OperationalStatus = OperationalStatus.Up,
                 MTU = Mtu,
-                IpConfig = IpConfiguration.IPv6Only,
+                IpConfig = IpConfiguration.IPv6,
                 IPv6Addresses = new System.Collections.Generic.List<IPv6Address>()
                 {
                     new IPv6Address()
@@ -390,7 +390,7 @@ namespace AppService.Network
                 LinkSpeed = LinkSpeed.ToString(),
                 OperationalStatus = OperationalStatus.Down,
                 MTU = Mtu,
-                IpConfig = IpConfiguration.IPv4AndIPv6,
+                IpConfig = IpConfiguration.Both,
                 Hostname = Hostname,
             };
         }
@@ -461,7 +461,7 @@ namespace AppService.Network
                 LinkSpeed = LinkSpeed.ToString(),
                 OperationalStatus = OperationalStatus.Up,
                 MTU = Mtu,
-                IpConfig = IpConfiguration.IPv4AndIPv6,
+                IpConfig = IpConfiguration.Both,
                 IPv4Address = new IPv4Address()
                 {
                     Address = Addr1Address.ToString(),

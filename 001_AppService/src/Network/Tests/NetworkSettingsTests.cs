@@ -11,7 +11,6 @@ using AutoMapper;
 using ConvertIP;
 using FrameworkExt;
 using InternalTypes.Device;
-using InternalTypes.TransceiverManager;
 using LinuxExt;
 using LinuxExt.FileOperation;
 using LinuxExt.Interfaces;
