@@ -207,31 +207,6 @@ namespace AppService
                 AddShared<WebSettingsManager>(services);
                 AddShared<StatsManager>(services);
 
-                // Adapters between the managers and the REST and SignalR API
-                AddShared<AudioAdapter>(services);
-                AddShared<CertificatesAdapter>(services);
-                AddShared<DevicePublicDataAdapter>(services);
-                AddShared<DiagnosticsR5Adapter>(services);
-                AddShared<EncryptionAdapter>(services);
-                AddShared<HotkeysDataAdapter>(services);
-                AddShared<LicensesAdapter>(services);
-                AddShared<LocaleAdapter>(services);
-                AddShared<NetworkDiscoverySettingsAdapter>(services);
-                AddShared<NetworkSettingsAdapter>(services);
-                AddShared<NetworkStatusAdapter>(services);
-                AddShared<NmosPublicDataAdapter>(services);
-                AddShared<OSDDataAdapter>(services);
-                AddShared<ReceiverConnectionAdapter>(services);
-                AddShared<SourceInfoAdapter>(services);
-                AddShared<SourceSettingsAdapter>(services);
-                AddShared<StreamingAdapter>(services);
-                AddShared<TimeSettingsAdapter>(services);
-                AddShared<TransmitterConnectionAdapter>(services);
-                AddShared<UsbReceiverDataAdapter>(services);
-                AddShared<UsbTransmitterDataAdapter>(services);
-                AddShared<VideoAdapter>(services);
-                AddShared<WebSettingsAdapter>(services);
-
                 services.AddControllers();
                 services.AddEndpointsApiExplorer();
 
