@@ -17,7 +17,9 @@ namespace AuthService.Tests;
 /// </summary>
 public sealed class RunningService : IAsyncLifetime
 {
-    public const string Socket = "/var/lib/SolvitraAuth/REST.sock";
+    /// <summary>The socket that the clients call, as AuthRequestsProvider names it.</summary>
+    public static readonly string Socket = (string)typeof(AuthRequestsProvider)
+        .GetField("SocketPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
     private Process? process;
 
     public async Task InitializeAsync()
