@@ -104,7 +104,7 @@ public class NetworkDiscoverySettingsManager
         {
             case UpdateClientSettingsEntry newEntry:
                 var success = this.ProcessUpdateClientSettings(newEntry.Settings);
-                // Only a Method of None reports InvalidValue. Any other value reports Success,
+                // Only a Method of Unknown reports InvalidValue. Any other value reports Success,
                 // even when neither branch ran.
                 newEntry.TaskCompletionSource.SetResult(success ? OperationOutcome.Success : OperationOutcome.InvalidValue);
                 break;

@@ -273,15 +273,15 @@ public partial class TimeSettingsManager : ManagerBase<TimeSettingsData, TimePri
             Logger.LogError("{ManagerTag} Cannot set PTP settings: Log intervals out of range.", ManagerTag);
             return OperationOutcome.PtpLogIntervalsOutOfRange;
         }
-        // Priority 1 is range-checked for Manual mode in every PTP mode; no mode is passed, which
+        // Priority 1 is range-checked for Custom mode in every PTP mode; no mode is passed, which
         // selects that branch.
         if (!ArePriorityInputsValid(localPtpSettings.Priority1, localPtpSettings.Priority1Mode))
         {
             Logger.LogError("{ManagerTag} Cannot set PTP settings: Priority 1 value is out of range.", ManagerTag);
             return OperationOutcome.PtpLogIntervalsOutOfRange;
         }
-        // Priority 2 passes the mode, so its range is enforced only when the mode is Auto; in
-        // other modes any Manual value is accepted.
+        // Priority 2 passes the mode, so its range is enforced only when the mode is BestMasterClock; in
+        // other modes any Custom value is accepted.
         if (!ArePriorityInputsValid(localPtpSettings.Priority2, localPtpSettings.Priority2Mode, localPtpSettings.Mode))
         {
             Logger.LogError("{ManagerTag} Cannot set PTP settings: Priority 2 value is out of range.", ManagerTag);
@@ -481,7 +481,7 @@ public partial class TimeSettingsManager : ManagerBase<TimeSettingsData, TimePri
 
     /// <summary>
     /// With mode null this applies the Priority 1 rule; with a mode it applies the Priority 2 rule,
-    /// which checks the range only for Auto. Automatic priority mode is never range-checked.
+    /// which checks the range only for BestMasterClock. Automatic priority mode is never range-checked.
     /// </summary>
     private bool ArePriorityInputsValid(int priority, PtpPriorityMode ptpPriority, PtpMode? mode = null)
     {
