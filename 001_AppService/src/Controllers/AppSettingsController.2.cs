@@ -140,7 +140,7 @@ namespace AppService.Controllers
         public override async Task<IActionResult> SetAllSourcesHotkeys([FromBody] IDictionary<string, HotkeysCombination> body, CancellationToken cancellationToken = default)
         {
             // Setting all sources and clearing them are Admin-only. Unlike the reads, they are not
-            // subject to the Rx mode check.
+            // subject to the Rx mode check. The dictionary is copied into the adapter's collection.
             var sourcesHotkeys = new HotkeysCombinations();
             DictionaryHelper.AddRange(sourcesHotkeys, body);
             await hotkeysAdapter.SetAllSourcesHotkeysAsync(sourcesHotkeys);
@@ -190,8 +190,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetSourceHotkey([FromBody] HotkeysCombination body, string sourceId, CancellationToken cancellationToken = default)
         {
-            // The source ID is passed on unchecked here, unlike in GetSourceHotkey. Empty or
-            // unknown IDs are handled by the adapter.
+            // The mode, source ID and body checks and the outcome mapping are in SetSourceHotkeyAsync.
             return await SetSourceHotkeyAsync(sourceId, body);
         }
 
@@ -265,8 +264,8 @@ namespace AppService.Controllers
             [FromBody] KeyboardCode body,
             CancellationToken cancellationToken)
         {
-            // The same local-only rule as the reads applies, but no device-mode check follows, so
-            // a layout can be set in Rx mode.
+            // The same local-only rule as the reads applies; ConfigureKeyboardLayoutAsync repeats it
+            // and checks the body and the device mode.
             var remoteIpAddress = HttpContext.Connection.RemoteIpAddress?.ToString() ?? string.Empty;
             if (!remoteIpAddress.Contains("127.0.0.1") && !remoteIpAddress.Equals("::1") && !remoteIpAddress.Equals("::1"))
             {
@@ -352,8 +351,8 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetNetworkSettings([FromBody] NetworkSettings body, CancellationToken cancellationToken = default)
         {
-            // A null body gets 400 without calling the adapter, and a successful update answers
-            // 200 with no content.
+            // A null body gets 400 without calling the adapter; the validation and the outcome
+            // mapping of the update are in SetNetworkSettings(NetworkSettings).
             if (body == null)
             {
                 return BadRequest("NetworkSettings object is empty.");
