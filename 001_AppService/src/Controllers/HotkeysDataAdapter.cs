@@ -1,4 +1,5 @@
 using AppService.Hotkeys;
+using AppService.Controllers.Extensions;
 using AppService.Hotkeys.Types;
 using FrameworkExt;
 using InternalTypes.Device;
@@ -183,7 +184,7 @@ public class HotkeysDataAdapter : IHotkeysDataAdapter, IPublicDataEventSource
         }
 
         // Update public data
-        this.UpdatePublicSettingsData((type == DataOperation.Delete), value, out var oldValue);
+        this.UpdatePublicSettingsData((type == DataOperation.Remove), value, out var oldValue);
 
         // Notify event
         if (value is (string, KeyCombination internalOsdHotkey)) // OSD

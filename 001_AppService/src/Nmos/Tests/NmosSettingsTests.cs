@@ -65,7 +65,7 @@ namespace AppService.Nmos.Tests
             // Node settings are left at their defaults so that the returned outcome depends only
             // on the registry settings and the device's answer.
             var result = await manager.SetNmosSettingsAsync(true, new NmosNodeSettings(), expectedNewSettings);
-            var isSucess = result == InternalTypes.Device.OperationOutcome.Success;
+            var isSucess = result == InternalTypes.Device.OperationOutcome.Ok;
 
             Assert.Equal(expectedToBeSuccess, isSucess);
         }
@@ -80,15 +80,16 @@ namespace AppService.Nmos.Tests
             mockFileStoreFactory.Create<NmosSettingsData>(Arg.Any<string>(), Arg.Any<TimeSpan>()).ReturnsForAnyArgs(mockFileStore);
             mockFileStore.Value.Returns(new NmosSettingsData());
             var mockConvertIp = Substitute.For<IConvertIP>();
+            mockConvertIp.SetNmosEnabled(default).ReturnsForAnyArgs(true);
             mockConvertIp.GetNmosNodeSettings().ReturnsForAnyArgs(("testname", "testname", "testname", 0));
             // The same sample-argument pattern as in the status tests applies: the device's
             // acceptance comes from canConnectToR5 for any arguments.
             mockConvertIp.SetNmosNodeInterface(0, 0).ReturnsForAnyArgs(canConnectToR5);
             mockConvertIp.GetNmosRegistryServerSettings().
-                ReturnsForAnyArgs((true, NmosRegistryServerSelectionType.Manual, NmosApiVersion.V4_0, "testname", 0));
-            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V4_0, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
+                ReturnsForAnyArgs((true, NmosRegistryServerSelectionType.Manual, NmosApiVersion.V1_3, "testname", 0));
+            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V1_3, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
             var networkControlInterfaceManager = Substitute.For<INetworkControlInterfaceManager>();
-            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Eno1);
+            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Control);
             return new NmosSettingsManager(loggerFactory, mockFileStoreFactory, mockConvertIp, networkControlInterfaceManager);
         }
     }
