@@ -11,6 +11,6 @@ namespace ConvertIP.Types
         NmosConnected,
         ConnectionFailed,
         DisconnectionFailed,
-        Streaming
+        Streaming = 11
     }
 }
