@@ -19,9 +19,9 @@ public class ConvertIPMappingProfile : Profile
 {
     /// <summary>
     /// VideoCodec maps enum members by numeric value, so the two enums must keep matching numbers.
-    /// AudioIndex, SelectPrivateKey and ServiceType map by name, so their members must keep matching
-    /// names (the internal ones hold members the library lacks). The other enums use the
-    /// default mapping. Adding a type means adding its own create/reverse pair. The diagnostics
+    /// AudioIndex, StreamConnectionStatus, SelectPrivateKey and ServiceType map by name, so their
+    /// members must keep matching names (the internal ones hold members the library lacks). The
+    /// other enums use the default mapping. Adding a type means adding its own create/reverse pair. The diagnostics
     /// pairs map to differently named types, so they will not be found by name.
     /// </summary>
     public ConvertIPMappingProfile()
@@ -104,6 +104,7 @@ public class ConvertIPMappingProfile : Profile
         // Streaming StreamConnectionStatus
         this
         .LogCreateMap<ConvertIPLibTypes.StreamConnectionStatus, InternalTypesStreaming.StreamConnectionStatus>()
+        .ConvertUsingEnumMapping(opt => opt.MapByName())
         .LogReverseMap<ConvertIPLibTypes.StreamConnectionStatus, InternalTypesStreaming.StreamConnectionStatus>();
         //Streaming AudioStreamDetails
         this

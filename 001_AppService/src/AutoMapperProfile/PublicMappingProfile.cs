@@ -14,6 +14,9 @@ using InternalTypes.Diagnostics;
 using InternalTypes.Network;
 using InternalTypes.Streaming;
 using InternalTypes.VideoSettings;
+using OperationalMode = AppService.Controllers.OperationalMode;
+using SfpModuleSpeed = AppService.Controllers.SfpModuleSpeed;
+using VideoBandwidthSettings = AppService.Controllers.VideoBandwidthSettings;
 
 namespace AppService.AutoMapperProfile;
 
@@ -126,16 +129,16 @@ public class PublicMappingProfile : Profile
         this.LogCreateMap<TimeSettings.PtpSettings, Controllers.PtpSettings>();
         // The public PTP settings carry no protocol, so InternetProtocol is always set to Ipv4
         // whatever the internal value was before.
-        this.LogCreateMap<Controllers.PtpSettings, TimeSettings.PtpSettings>().ForMember(dest => dest.InternetProtocol, opt => opt.MapFrom(_ => IpConfiguration.Ipv4));
+        this.LogCreateMap<Controllers.PtpSettings, TimeSettings.PtpSettings>().ForMember(dest => dest.InternetProtocol, opt => opt.MapFrom(_ => IpConfiguration.IPv4));
         this.LogCreateMap<GlobalPtpSettings, PtpGlobalSettings>().LogReverseMap();
 
         // Diagnostic settings
         this.LogCreateMap<R5DiagnosticControlSettings, AppService.Diagnostics.R5.ControlSettings>().LogReverseMap();
         this.LogCreateMap<R5DiagnosticStreamingData, AppService.Diagnostics.R5.StreamingConfig>().LogReverseMap();
         this.LogCreateMap<R5OtherSettings, AppService.Diagnostics.R5.OtherSettings>().LogReverseMap();
-        this.LogCreateMap<R5ServerStatusSelectPrivateKey, InternalTypes.Diagnostics.SelectPrivateKey>().LogReverseMap();
+        this.LogCreateMap<R5ServerStatusSelectPrivateKey, InternalTypes.Diagnostics.SelectPrivateKey>().ConvertUsingEnumMapping(opt => opt.MapByName()).LogReverseMap();
         this.LogCreateMap<R5DiagnosticControlSettingsCaptureRejectedPackets, AppService.Diagnostics.R5.PacketResolution>().LogReverseMap();
-        this.LogCreateMap<R5ServiceStatusService, InternalTypes.Diagnostics.ServiceType>().LogReverseMap();
+        this.LogCreateMap<R5ServiceStatusService, InternalTypes.Diagnostics.ServiceType>().ConvertUsingEnumMapping(opt => opt.MapByName()).LogReverseMap();
         this.LogCreateMap<R5ServerStatus, InternalTypes.Diagnostics.ServerStatus>().LogReverseMap();
         this.LogCreateMap<R5ServiceStatus, InternalTypes.Diagnostics.ServiceStatus>().LogReverseMap();
         this.LogCreateMap<R5Status, AppService.Diagnostics.R5.DeviceStatus>().LogReverseMap();
@@ -148,7 +151,7 @@ public class PublicMappingProfile : Profile
         // added to either enum must also be paired here, or the enum mapping validation will fail
         // for the unmatched value.
         this.LogCreateMap<InternalTypes.Nmos.NmosRegistryDiscoveryMethod, NmosRegistryDiscoveryMethod>().ConvertUsingEnumMapping(opt =>
-            opt.MapValue(InternalTypes.Nmos.NmosRegistryDiscoveryMethod.BothMdnsAndDnsSd, NmosRegistryDiscoveryMethod.BothMdnsAndDnsSd)
+            opt.MapValue(InternalTypes.Nmos.NmosRegistryDiscoveryMethod.Both, NmosRegistryDiscoveryMethod.BothMdnsAndDnsSd)
                 .MapValue(InternalTypes.Nmos.NmosRegistryDiscoveryMethod.Invalid, NmosRegistryDiscoveryMethod.Automatic)).LogReverseMap();
 
         // UI settings
@@ -212,7 +215,7 @@ public class PublicMappingProfile : Profile
             .ForMember(dest => dest.VideoConnectorId, opt => opt.MapFrom(src => src.DisplayConnectorId));
 
         // Generic settings
-        this.LogCreateMap<InternalTypes.Network.NetworkConnector, NetworkConnectorId>().ConvertUsingEnumMapping(opt => opt.MapValue(InternalTypes.Network.NetworkConnector.Sfp, NetworkConnectorId.SFP1)).LogReverseMap();
+        this.LogCreateMap<InternalTypes.Network.NetworkConnector, NetworkConnectorId>().ConvertUsingEnumMapping(opt => opt.MapValue(InternalTypes.Network.NetworkConnector.SFP1, NetworkConnectorId.SFP1)).LogReverseMap();
         this.LogCreateMap<InternalTypes.Locale.KeyboardLayout, KeyboardLayout>()
             .ForMember(dest => dest.Code, opt => opt.MapFrom(src => new KeyboardCode
             {
@@ -266,7 +269,7 @@ public class PublicMappingProfile : Profile
         this.LogCreateMap<PrivateService.Controllers.VideoCodec, InternalTypes.Streaming.VideoCodec>().ConvertUsingEnumMapping(opt => opt.MapByValue()).LogReverseMap();
 
         this.LogCreateMap<StreamPrivacyData, PrivateService.Controllers.StreamPrivacyData>().ConvertUsing(new InternalToPrivateStreamPrivacyDataConverter());
-        this.LogCreateMap<PrivateService.Clients.StreamPrivacyData, StreamPrivacyData>().ConvertUsing(new PrivateToInternalStreamPrivacyDataConverter());
+        this.LogCreateMap<PrivateService.Controllers.StreamPrivacyData, StreamPrivacyData>().ConvertUsing(new PrivateToInternalStreamPrivacyDataConverter());
         this.LogCreateMap<VideoStreamDetails, PrivateService.Controllers.VideoStreamDetails>();
         // Audio mode fields are read through dto.AudioMode and cast to int. If AudioMode is null,
         // the expression-based MapFrom calls will leave these values at their defaults.

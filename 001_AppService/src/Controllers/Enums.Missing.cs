@@ -776,6 +776,16 @@ public enum SourceType
 }
 
 [GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
+public enum StreamOutputDestination
+{
+    [EnumMember(Value = @"AnalogAudio")]
+    AnalogAudio = 1,
+
+    [EnumMember(Value = @"DigitalVideo1")]
+    DigitalVideo1 = 2,
+}
+
+[GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
 public enum StreamSharingMode
 {
     [EnumMember(Value = @"Exclusive")]
