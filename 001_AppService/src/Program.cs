@@ -111,7 +111,7 @@ namespace AppService
                 builder.Host.UseNLog();
                 builder.Host.UseSystemd();
 
-                services.AddAutoMapper(typeof(ConvertIPMappingProfile));
+                services.AddAutoMapper(typeof(PublicMappingProfile));
 
                 services.AddSingleton<IStorePersisterFactory>(provider => new StorePersisterFactory(provider.GetRequiredService<ILoggerFactory>(), ConfigDirectory));
                 services.AddSingleton<IStoreTimerFactory, StoreTimerFactory>();
@@ -207,6 +207,31 @@ namespace AppService
                 AddShared<WebSettingsManager>(services);
                 AddShared<StatsManager>(services);
 
+                // Adapters between the managers and the REST and SignalR API
+                AddShared<AudioAdapter>(services);
+                AddShared<CertificatesAdapter>(services);
+                AddShared<DevicePublicDataAdapter>(services);
+                AddShared<DiagnosticsR5Adapter>(services);
+                AddShared<EncryptionAdapter>(services);
+                AddShared<HotkeysDataAdapter>(services);
+                AddShared<LicensesAdapter>(services);
+                AddShared<LocaleAdapter>(services);
+                AddShared<NetworkDiscoverySettingsAdapter>(services);
+                AddShared<NetworkSettingsAdapter>(services);
+                AddShared<NetworkStatusAdapter>(services);
+                AddShared<NmosPublicDataAdapter>(services);
+                AddShared<OSDDataAdapter>(services);
+                AddShared<ReceiverConnectionAdapter>(services);
+                AddShared<SourceInfoAdapter>(services);
+                AddShared<SourceSettingsAdapter>(services);
+                AddShared<StreamingAdapter>(services);
+                AddShared<TimeSettingsAdapter>(services);
+                AddShared<TransmitterConnectionAdapter>(services);
+                AddShared<UsbReceiverDataAdapter>(services);
+                AddShared<UsbTransmitterDataAdapter>(services);
+                AddShared<VideoAdapter>(services);
+                AddShared<WebSettingsAdapter>(services);
+
                 services.AddControllers();
                 services.AddEndpointsApiExplorer();
 
@@ -288,19 +313,21 @@ namespace AppService
 
                 Logger.Info("[INIT] Instantiating services of AppService...");
 
-                // The device first: the managers read its state when they are created and
+                // Every manager is created, and so subscribed to the device and to the others,
+                // before the device's first status poll, and all before the first one is
                 // initialised.
+                IManager<OperationOutcome>[] managers = app.Services.GetServices<IManager<OperationOutcome>>().ToArray();
                 bool deviceInitialized = app.Services.LogGetService<IConvertIP>()?.Initialize() ?? false;
                 Logger.Info("[INIT] Device initialized: {Result}", deviceInitialized);
-
-                // The tracker takes every event source, so creating it creates every manager and
-                // adapter and makes their subscriptions before the managers push their first values.
-                _ = app.Services.LogGetService<ISignalRConnectionsTracker>();
-                foreach (IManager<OperationOutcome> manager in app.Services.GetServices<IManager<OperationOutcome>>())
+                foreach (IManager<OperationOutcome> manager in managers)
                 {
                     OperationOutcome outcome = manager.InitializeManagerAsync().GetAwaiter().GetResult();
                     Logger.Info("[INIT] {Manager} initialized: {Outcome}", manager.GetType().Name, outcome);
                 }
+
+                // The tracker takes every event source, so creating it creates the adapters, which
+                // read their first values from the initialised managers.
+                _ = app.Services.LogGetService<ISignalRConnectionsTracker>();
 
                 app.Services.LogGetService<IBootState>()?.ConformToState();
                 _ = app.Services.LogGetService<SystemdWatchdogHandler>();

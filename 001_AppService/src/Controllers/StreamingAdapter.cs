@@ -417,9 +417,11 @@ public class StreamingAdapter : IStreamingAdapter, IPublicDataEventSource
             audioStreamStatusByIndex[audioStreamStatus.Index] = mapper.Map<AudioStreamStatus>(audioStreamStatus);
 
             InternalTypes.Streaming.UsbStreamStatus? usbStreamStatus = streamingManager.UsbStreamStatus;
-            // No null check here even though the value is declared nullable; a null status throws
-            // NullReferenceException while the constructor runs.
-            usbStreamStatusByIndex[usbStreamStatus.Index] = mapper.Map<UsbStreamStatus>(usbStreamStatus);
+            // The device reports a USB status only once it changes; until then none is listed.
+            if (usbStreamStatus != null)
+            {
+                usbStreamStatusByIndex[usbStreamStatus.Index] = mapper.Map<UsbStreamStatus>(usbStreamStatus);
+            }
 
             audioStreamSourceSettings = new()
             {
