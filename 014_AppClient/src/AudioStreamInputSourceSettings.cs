@@ -1,4 +1,3 @@
-using AppClient.Converters;
 using System.Text.Json.Serialization;
 using System.ComponentModel.DataAnnotations;
 using Microsoft = global::Microsoft;

@@ -4,7 +4,6 @@ namespace AppClient {
     using System = global::System;
     using System.ComponentModel.DataAnnotations;
     using Microsoft = global::Microsoft;
-    using AppClient.Converters;
     /// <summary>
     /// Stream routing settings
     /// </summary>

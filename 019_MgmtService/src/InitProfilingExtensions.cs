@@ -7,7 +7,7 @@ namespace MgmtService
 {
     internal static class InitProfilingExtensions
     {
-        internal static ILogger Logger { get; set; }
+        internal static NLog.ILogger Logger { get; set; }
         
         internal static TimeSpan LongTimeThreshold { get; set; } = TimeSpan.FromMilliseconds(500.0);
 

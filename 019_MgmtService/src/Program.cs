@@ -123,6 +123,7 @@ namespace MgmtService
                                 .AddNewtonsoftJsonProtocol(options => options.PayloadSerializerSettings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter()));
 
                 builder.Services.AddSwaggerGen();
+                builder.Services.AddHttpLogging(_ => { });
                 
                 if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                 {

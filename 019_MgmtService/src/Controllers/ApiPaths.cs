@@ -3,7 +3,6 @@ using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon;
-using ServiceCommon.Definitions;
 
 #pragma warning disable NUD001
 

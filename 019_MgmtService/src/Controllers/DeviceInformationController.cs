@@ -143,17 +143,17 @@ namespace MgmtService.Controllers
 
             return Ok(
                 new ProductInformation(
-                    ManufacturingDate: staticInfo.ManufactureTime,
-                    HardwareRevision: staticInfo.PCBRevision,
-                    ProductFamily: staticInfo.ProductFamily,
-                    ProductVariant: staticInfo.ProductSku,
-                    PackageVersion: staticInfo.PackageVersion,
-                    VendorId: staticInfo.VendorId,
-                    ProductModel: staticInfo.DeviceId,
-                    RevisionId: (int)staticInfo.RevisionId,
-                    SerialNumberStr: staticInfo.SerialNumber,
-                    SubProductModel: staticInfo.SubDeviceId,
-                    SubVendorId: staticInfo.SubVendorId
+                    manufactured: staticInfo.ManufactureTime,
+                    pcbRevision: staticInfo.PCBRevision,
+                    productFamily: staticInfo.ProductFamily,
+                    productSku: staticInfo.ProductSku,
+                    packageVersion: staticInfo.PackageVersion,
+                    vendorId: staticInfo.VendorId,
+                    deviceId: staticInfo.DeviceId,
+                    revisionId: (int)staticInfo.RevisionId,
+                    serialNumber: staticInfo.SerialNumber,
+                    subDeviceId: staticInfo.SubDeviceId,
+                    subVendorId: staticInfo.SubVendorId
                 )
             );
         }

@@ -1,5 +1,4 @@
 using ServiceCommon;
-using ServiceCommon.Definitions;
 
 #pragma warning disable NUD001
 

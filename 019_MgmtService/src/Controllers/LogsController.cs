@@ -1,7 +1,6 @@
 using LinuxExt.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon;
-using ServiceCommon.Utils;
 
 #pragma warning disable NUD001
 
@@ -23,7 +22,7 @@ namespace MgmtService.Controllers
         {
             // A null stream means the zip could not be prepared, and the provider's error text
             // becomes a 500 body; a missing message is sent as empty rather than null.
-            return GetFileStream(provider.ZipGenericLogFolder, diagnosticLogsArgs, out string? error) is SelfDeletingFileStream fileStream ? await Task.FromResult<IActionResult>(File(fileStream, fileStream.MimeType, fileStream.FileName)) : StatusCode(500, new ErrorResponseStatus { Message = error ?? string.Empty });
+            return GetFileStream(provider.ZipGenericLogFolder, diagnosticLogsArgs, out string? error) is SelfDeletingFileStream fileStream ? await Task.FromResult<IActionResult>(fileStream) : StatusCode(500, new ErrorResponseStatus { Message = error ?? string.Empty });
         }
 
         [Microsoft.AspNetCore.Authorization.Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
@@ -37,7 +36,7 @@ namespace MgmtService.Controllers
         [Microsoft.AspNetCore.Authorization.Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> GetAuditLogs([FromQuery] string password, CancellationToken cancellationToken = default) {
             // The password query value is accepted but not passed to the zip step.
-            return GetFileStream(provider.ZipAuditsFolder, auditLogsArgs, out string? error) is SelfDeletingFileStream fileStream ? await Task.FromResult<IActionResult>(File(fileStream, fileStream.MimeType, fileStream.FileName)) : StatusCode(500, new ErrorResponseStatus { Message = error ?? string.Empty });
+            return GetFileStream(provider.ZipAuditsFolder, auditLogsArgs, out string? error) is SelfDeletingFileStream fileStream ? await Task.FromResult<IActionResult>(fileStream) : StatusCode(500, new ErrorResponseStatus { Message = error ?? string.Empty });
         }
 
         [Microsoft.AspNetCore.Authorization.Authorize(AuthenticationSchemes = "Bearer")]

@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 
-using FirmwareUpdated = System.EventHandler<FrameworkExt.EventArgs<(SignalR.Events.DataOperation op, object data)>>;
+using FirmwareUpdated = System.EventHandler<FrameworkExt.EventArgs<(SignalR.Events.DataOperation, object)>>;
 
 namespace MgmtService.FirmwareUpdate
 {
