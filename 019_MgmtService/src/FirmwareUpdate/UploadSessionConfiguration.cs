@@ -246,9 +246,10 @@ namespace MgmtService.FirmwareUpdate
             semaphore.Wait();
             try
             {
-                // The update runs in the background. Update returns once the task has been handed
-                // to the task manager.
-                Task retTask = UpdateAsync(migrateData);
+                // The update runs in the background, off this thread: an update that fails at once
+                // completes the session, which waits for the semaphore held here. Update returns
+                // once the task has been handed to the task manager.
+                Task retTask = Task.Run(() => UpdateAsync(migrateData));
                 backGroundTaskManager.WaitAndAdd(retTask, 10);
                 semaphore.Release();
             }

@@ -1,0 +1,201 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Formats.Tar;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Xunit;
+
+// One MgmtService, one AuthService and the device folders are shared by every test.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MgmtService.Tests;
+
+/// <summary>
+/// MgmtService as Program.Main joins it, in this process, behind the real AuthService that
+/// run/start.sh starts on its socket (fresh user store: "admin" replaces the default admin, "bob"
+/// is a User), with a stand-in of AppService on the App socket. The host commands run from
+/// stubs/bin, which record what they are asked in <see cref="StubsState"/>.
+/// </summary>
+public sealed class Mgmt : IAsyncLifetime
+{
+    public const string Password = "Adm1n-Passw0rd";
+    public static readonly string Root = FindRoot();
+    public static readonly string StubsState = Directory.CreateTempSubdirectory("mgmt-tests-stubs").FullName;
+
+    private Process? auth;
+    private WebApplication? app;
+    private FileStream? authLock;
+
+    public WebApplicationFactory<Program> Service { get; } = new();
+    public ConcurrentQueue<string> AppSignals { get; } = new();
+    public string AdminToken { get; private set; } = "";
+    public string UserToken { get; private set; } = "";
+
+    /// <summary>The host's PATH starts with stubs/bin before anything here starts a command.</summary>
+    [ModuleInitializer]
+    internal static void UseStubs()
+    {
+        Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs/bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        Environment.SetEnvironmentVariable("STUBS_STATE_DIR", StubsState);
+        Environment.SetEnvironmentVariable("STUBS_LOG", Path.Combine(StubsState, "stubs-bin.log"));
+        Environment.SetEnvironmentVariable("STUB_UPDATER_STEP_SECONDS", "4");
+    }
+
+    public async Task InitializeAsync()
+    {
+        // AuthService.Tests uses the same socket and user store: one test assembly at a time.
+        while (authLock == null)
+        {
+            try
+            {
+                authLock = new FileStream(Path.Combine(Path.GetTempPath(), "AuthService.socket.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+            }
+            catch (IOException)
+            {
+                await Task.Delay(500);
+            }
+        }
+
+        foreach (var file in Directory.GetFiles(Path.Combine(Root, "run/AuthService/windows-dev-config"), "UsersDb.json*"))
+        {
+            File.Delete(file);
+        }
+
+        auth = Process.Start(new ProcessStartInfo("bash", ["run/start.sh", "AuthService"]) { WorkingDirectory = Root, RedirectStandardOutput = true });
+        auth!.BeginOutputReadLine();
+        using var authClient = new HttpClient(new SocketsHttpHandler { ConnectCallback = (_, token) => Connect("/var/lib/SolvitraAuth/REST.sock", token) }) { BaseAddress = new Uri("http://localhost/auth/v1/users/") };
+        await Until(async () => (await authClient.GetAsync("firstlogin")).IsSuccessStatusCode, TimeSpan.FromMinutes(2));
+        authClient.DefaultRequestHeaders.Authorization = Basic("defaultadmin", "no_password");
+        Assert.True((await authClient.PostAsJsonAsync("factoryinit", NewUser("admin", "Admin"))).IsSuccessStatusCode);
+        AdminToken = await Login(authClient, "admin");
+        authClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", AdminToken);
+        Assert.True((await authClient.PostAsJsonAsync("local", NewUser("bob", "User"))).IsSuccessStatusCode);
+        UserToken = await Login(authClient, "bob");
+
+        await StartAppStandIn();
+        _ = Service.Server;
+    }
+
+    public async Task DisposeAsync()
+    {
+        await Service.DisposeAsync();
+        if (app != null)
+        {
+            await app.DisposeAsync();
+        }
+
+        auth?.Kill(entireProcessTree: true);
+        auth?.WaitForExit();
+        authLock?.Dispose();
+    }
+
+    public HttpClient Client(string? token = null)
+    {
+        var client = Service.CreateClient();
+        client.Timeout = TimeSpan.FromSeconds(30);
+        client.DefaultRequestHeaders.Authorization = token == null ? null : new AuthenticationHeaderValue("Bearer", token);
+        return client;
+    }
+
+    public static async Task Until(Func<Task<bool>> condition, TimeSpan timeout)
+    {
+        for (var wait = Stopwatch.StartNew(); !await Safe(condition); await Task.Delay(250))
+        {
+            Assert.True(wait.Elapsed < timeout, "timed out");
+        }
+    }
+
+    /// <summary>A tar package holding the serviceapp.version that the validator reads.</summary>
+    public static byte[] Package(string version)
+    {
+        using var stream = new MemoryStream();
+        using (var tar = new TarWriter(stream, TarEntryFormat.Pax, leaveOpen: true))
+        {
+            tar.WriteEntry(new PaxTarEntry(TarEntryType.RegularFile, "serviceapp.version") { DataStream = new MemoryStream(Encoding.UTF8.GetBytes($"VERSION={version}\n")) });
+            tar.WriteEntry(new PaxTarEntry(TarEntryType.RegularFile, "image.bin") { DataStream = new MemoryStream(new byte[5000]) });
+        }
+
+        return stream.ToArray();
+    }
+
+    private static async Task<bool> Safe(Func<Task<bool>> condition)
+    {
+        try
+        {
+            return await condition();
+        }
+        catch (HttpRequestException)
+        {
+            return false;
+        }
+    }
+
+    private async Task StartAppStandIn()
+    {
+        const string socket = "/var/lib/SolvitraApp/REST.sock";
+        Directory.CreateDirectory(Path.GetDirectoryName(socket)!);
+        File.Delete(socket);
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.ConfigureKestrel(options => options.ListenUnixSocket(socket));
+        app = builder.Build();
+        app.MapGet("/app", () => new[] { "v1" });
+        app.MapGet("/local/device/mgmt/information", () => new { deviceName = "Studio TX", hostname = "studio-tx", controlIpAddress = "192.0.2.7" });
+        app.MapPost("/local/device/signal/{name}", (string name) =>
+        {
+            AppSignals.Enqueue(name);
+            return Results.Ok();
+        });
+        await app.StartAsync();
+    }
+
+    private static async Task<string> Login(HttpClient authClient, string user)
+    {
+        using var request = new HttpRequestMessage(HttpMethod.Post, "login") { Headers = { Authorization = Basic(user, Password) } };
+        var response = await authClient.SendAsync(request);
+        return (await response.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("accessToken").GetString()!;
+    }
+
+    private static object NewUser(string username, string role) =>
+        new { username, password = Password, firstName = "First", lastName = "Last", role };
+
+    private static AuthenticationHeaderValue Basic(string user, string password) =>
+        new("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
+
+    private static async ValueTask<Stream> Connect(string socketPath, CancellationToken token)
+    {
+        var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
+        try
+        {
+            await socket.ConnectAsync(new UnixDomainSocketEndPoint(socketPath), token);
+            return new NetworkStream(socket, true);
+        }
+        catch
+        {
+            socket.Dispose();
+            throw;
+        }
+    }
+
+    private static string FindRoot()
+    {
+        var root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "AVDevice.slnx")))
+        {
+            root = Path.GetDirectoryName(root)!;
+        }
+
+        return root;
+    }
+}
+
+[CollectionDefinition(nameof(Mgmt))]
+public class MgmtCollection : ICollectionFixture<Mgmt>
+{
+}
