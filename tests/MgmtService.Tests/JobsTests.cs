@@ -90,7 +90,7 @@ public class JobsTests(Mgmt mgmt)
         Assert.Equal(("ReadyToUpdate", "2.1.0"), (update.GetProperty("currentState").GetString(), update.GetProperty("versionReadyToUpdate").GetString()));
 
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync("mgmt/v1/uploadfirmware")).StatusCode);
-        Assert.False((await admin.GetAsync($"mgmt/v1/uploadfirmware?firmwareUploadSessionId={session}")).IsSuccessStatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"mgmt/v1/uploadfirmware?firmwareUploadSessionId={session}")).StatusCode);
         Assert.Empty(Directory.GetFileSystemEntries("/data/updater/Sessions"));
     }
 
@@ -99,6 +99,9 @@ public class JobsTests(Mgmt mgmt)
     {
         var session = await Firmware.Uploaded(admin, Mgmt.Package("2.2.0"));
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"mgmt/v1/updatefirmware?firmwareUploadSessionId={session}&migrateData=false", null)).StatusCode);
+
+        await Mgmt.Until(async () => (await admin.GetFromJsonAsync<JsonElement>("mgmt/v1/updatefirmware")).GetProperty("currentState").GetString() == "UpdateInProgress", TimeSpan.FromSeconds(10));
+        Assert.Equal(HttpStatusCode.Conflict, (await admin.PostAsync($"mgmt/v1/updatefirmware?firmwareUploadSessionId={session}", null)).StatusCode);
 
         var progress = new List<int>();
         await Mgmt.Until(async () =>

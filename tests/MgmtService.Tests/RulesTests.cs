@@ -20,9 +20,10 @@ public class RulesTests(Mgmt mgmt)
     {
         var session = await Firmware.Start(admin, 100);
 
-        Assert.False((await admin.PostAsJsonAsync("mgmt/v1/uploadfirmware", new { fileSize = 100 })).IsSuccessStatusCode);
-        Assert.False((await admin.GetAsync("mgmt/v1/uploadfirmware?firmwareUploadSessionId=0123456789ABCDEF0123456789ABCDEF")).IsSuccessStatusCode);
-        Assert.False((await Firmware.Upload(admin, "0123456789ABCDEF0123456789ABCDEF", new byte[100], 0, 100, true)).IsSuccessStatusCode);
+        Assert.Equal(HttpStatusCode.Conflict, (await admin.PostAsJsonAsync("mgmt/v1/uploadfirmware", new { fileSize = 100 })).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("mgmt/v1/uploadfirmware?firmwareUploadSessionId=0123456789ABCDEF0123456789ABCDEF")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await Firmware.Upload(admin, "0123456789ABCDEF0123456789ABCDEF", new byte[100], 0, 100, true)).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.PostAsync("mgmt/v1/updatefirmware?firmwareUploadSessionId=0123456789ABCDEF0123456789ABCDEF", null)).StatusCode);
         Assert.Equal("UploadInProgress", (await Firmware.UploadStatus(admin, session)).GetProperty("state").GetString());
         await admin.DeleteAsync("mgmt/v1/uploadfirmware");
     }
@@ -71,7 +72,7 @@ public class RulesTests(Mgmt mgmt)
         JsonElement update = default;
         await Mgmt.Until(async () => (update = await admin.GetFromJsonAsync<JsonElement>("mgmt/v1/updatefirmware")).GetProperty("currentState").GetString() == "Ready", TimeSpan.FromSeconds(10));
         Assert.Equal("UpdateFailure", update.GetProperty("lastUpdateState").GetString());
-        Assert.False((await admin.GetAsync($"mgmt/v1/uploadfirmware?firmwareUploadSessionId={session}")).IsSuccessStatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"mgmt/v1/uploadfirmware?firmwareUploadSessionId={session}")).StatusCode);
     }
 
     [Fact]

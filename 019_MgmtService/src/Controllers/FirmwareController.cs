@@ -53,7 +53,7 @@ public class FirmwareController : FirmwareControllerBase
         }
 
         var message = "A session ID was already allocated to another user.";
-        throw new HttpRequestException(message, null, HttpStatusCode.Conflict);
+        return Conflict(message);
     }
 
     [Authorize(Roles = "Admin", AuthenticationSchemes = "Bearer")]
@@ -82,7 +82,7 @@ public class FirmwareController : FirmwareControllerBase
         if (!firmwareUpdate.TryGetSession(firmwareUploadSessionId, out var uploadSessionConfig))
         {
             var message = $"The session ID '{firmwareUploadSessionId}' is invalid or expired.";
-            throw new HttpRequestException(message, null, HttpStatusCode.NotFound);
+            return NotFound(message);
         }
 
         await uploadSessionConfig.UploadAsync(startOffset, partSize, lastPart ?? false, stream, cancellationToken).ConfigureAwait(false);
@@ -101,7 +101,7 @@ public class FirmwareController : FirmwareControllerBase
         if (!firmwareUpdate.TryGetSession(firmwareUploadSessionId, out var uploadSessionConfig))
         {
             var message = $"The session ID '{firmwareUploadSessionId}' is invalid or expired.";
-            throw new HttpRequestException(message, null, HttpStatusCode.NotFound);
+            return NotFound(message);
         }
 
         return Ok(uploadSessionConfig.FirmwareUploadStatus);
@@ -131,7 +131,7 @@ public class FirmwareController : FirmwareControllerBase
         if (!firmwareUpdate.TryGetSession(firmwareUploadSessionId, out var uploadSessionConfig))
         {
             var message = $"The session ID '{firmwareUploadSessionId}' is invalid or expired.";
-            throw new HttpRequestException(message, null, HttpStatusCode.NotFound);
+            return NotFound(message);
         }
 
         // Rejects a second update call while one is running. Data migration defaults to on when
@@ -139,7 +139,7 @@ public class FirmwareController : FirmwareControllerBase
         if (uploadSessionConfig.FirmwareUpdateStatus.CurrentState == FirmwareUpdateStatusCurrentState.UpdateInProgress)
         {
             var message = $"A firmware update has been launched.";
-            throw new HttpRequestException(message, null, HttpStatusCode.Conflict);
+            return Conflict(message);
         }
 
         uploadSessionConfig.Update(migrateData ?? true);
