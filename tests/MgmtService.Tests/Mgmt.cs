@@ -31,7 +31,7 @@ public sealed class Mgmt : IAsyncLifetime
 
     private Process? auth;
     private WebApplication? app;
-    private FileStream? authLock;
+    private static FileStream? authLock;
 
     public WebApplicationFactory<Program> Service { get; } = new();
     public ConcurrentQueue<string> AppSignals { get; } = new();
@@ -42,15 +42,8 @@ public sealed class Mgmt : IAsyncLifetime
     [ModuleInitializer]
     internal static void UseStubs()
     {
-        Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs/bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-        Environment.SetEnvironmentVariable("STUBS_STATE_DIR", StubsState);
-        Environment.SetEnvironmentVariable("STUBS_LOG", Path.Combine(StubsState, "stubs-bin.log"));
-        Environment.SetEnvironmentVariable("STUB_UPDATER_STEP_SECONDS", "4");
-    }
-
-    public async Task InitializeAsync()
-    {
-        // AuthService.Tests uses the same socket and user store: one test assembly at a time.
+        // Another test assembly that starts AuthService on the same socket and user store waits
+        // for this one to end (and this one for it), through this lock held by the process.
         while (authLock == null)
         {
             try
@@ -59,10 +52,18 @@ public sealed class Mgmt : IAsyncLifetime
             }
             catch (IOException)
             {
-                await Task.Delay(500);
+                Thread.Sleep(500);
             }
         }
 
+        Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs/bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        Environment.SetEnvironmentVariable("STUBS_STATE_DIR", StubsState);
+        Environment.SetEnvironmentVariable("STUBS_LOG", Path.Combine(StubsState, "stubs-bin.log"));
+        Environment.SetEnvironmentVariable("STUB_UPDATER_STEP_SECONDS", "4");
+    }
+
+    public async Task InitializeAsync()
+    {
         foreach (var file in Directory.GetFiles(Path.Combine(Root, "run/AuthService/windows-dev-config"), "UsersDb.json*"))
         {
             File.Delete(file);
@@ -93,7 +94,6 @@ public sealed class Mgmt : IAsyncLifetime
 
         auth?.Kill(entireProcessTree: true);
         auth?.WaitForExit();
-        authLock?.Dispose();
     }
 
     public HttpClient Client(string? token = null)
