@@ -95,9 +95,9 @@ public class JobsTests(Mgmt mgmt)
     }
 
     [Fact]
-    public async Task AValidatedPackageIsInstalledByTheUpdaterWithItsProgress()
+    public async Task AValidatedLicensePackageIsInstalledByTheUpdaterWithItsProgress()
     {
-        var session = await Firmware.Uploaded(admin, Mgmt.Package("2.2.0"));
+        var session = await Firmware.Uploaded(admin, Mgmt.Package("2.2.0"), "License");
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"mgmt/v1/updatefirmware?firmwareUploadSessionId={session}&migrateData=false", null)).StatusCode);
 
         await Mgmt.Until(async () => (await admin.GetFromJsonAsync<JsonElement>("mgmt/v1/updatefirmware")).GetProperty("currentState").GetString() == "UpdateInProgress", TimeSpan.FromSeconds(10));
@@ -112,7 +112,8 @@ public class JobsTests(Mgmt mgmt)
         }, TimeSpan.FromSeconds(40));
 
         Assert.Contains(progress, p => p > 0 && p < 100);
-        Assert.Contains("local_updater.py --skip SolvitraApps_Migration", File.ReadAllText(Path.Combine(Mgmt.StubsState, "stubs-bin.log")));
+        Assert.Contains("local_updater.py -nr --skip SolvitraApps_Migration", File.ReadAllText(Path.Combine(Mgmt.StubsState, "stubs-bin.log")));
+        await Mgmt.Until(() => Task.FromResult(mgmt.AppSignals.Contains("license")), TimeSpan.FromSeconds(10));
         Assert.Equal("Validate", JsonDocument.Parse(File.ReadAllText("/data/updater/state.json")).RootElement.GetProperty("State").GetString());
         Assert.Equal("Ok", (await admin.GetFromJsonAsync<JsonElement>("mgmt/v1/updatefirmware")).GetProperty("lastUpdateState").GetString());
     }
@@ -133,6 +134,8 @@ public class JobsTests(Mgmt mgmt)
         {
             Assert.Contains(audits.Entries, entry => entry.Name == "tests.audit");
         }
+
+        File.Delete("/data/audits/tests.audit");
 
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync("mgmt/v1/logs")).StatusCode);
         Assert.False(File.Exists("/data/logs/tests.log"));

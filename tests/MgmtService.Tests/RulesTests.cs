@@ -99,10 +99,10 @@ public class RulesTests(Mgmt mgmt)
 /// <summary>Calls of the firmware upload API.</summary>
 public static class Firmware
 {
-    public static async Task<string> Start(HttpClient client, long fileSize)
+    public static async Task<string> Start(HttpClient client, long fileSize, string firmwareType = "FirmwareUpdate")
     {
         await client.DeleteAsync("mgmt/v1/uploadfirmware");
-        var response = await client.PostAsJsonAsync("mgmt/v1/uploadfirmware", new { fileSize });
+        var response = await client.PostAsJsonAsync("mgmt/v1/uploadfirmware", new { fileSize, firmwareType });
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         return (await response.Content.ReadFromJsonAsync<string>())!;
     }
@@ -124,9 +124,9 @@ public static class Firmware
         return status;
     }
 
-    public static async Task<string> Uploaded(HttpClient client, byte[] package)
+    public static async Task<string> Uploaded(HttpClient client, byte[] package, string firmwareType)
     {
-        var session = await Start(client, package.Length);
+        var session = await Start(client, package.Length, firmwareType);
         Assert.Equal(HttpStatusCode.NoContent, (await Upload(client, session, package, 0, package.Length, true)).StatusCode);
         await UntilUploadState(client, session, "UploadSucceeded");
         return session;
