@@ -1,9 +1,5 @@
-using System.Net.Mime;
 using AppService.Controllers.PublicDataAdapters.Locale;
-using AppService.Models.Extensions;
-using AppService.Models.Integration.OpenApi;
-using AppService.Models.OpenApiAttributes;
-using AppService.Models.Services;
+using FrameworkExt;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon.Extensions;
@@ -14,8 +10,6 @@ namespace AppService.Controllers
     /// <summary>
     ///     Private controller with support for updating certain public settings.
     /// </summary>
-    [Produces(MediaTypeNames.Application.Json)]
-    [Consumes(MediaTypeNames.Application.Json)]
     public partial class AppSettingsController : SettingsControllerBase
     {
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -69,8 +63,7 @@ namespace AppService.Controllers
                 return BadRequest("The request object is empty.");
             }
 
-            await networkSettingsAdapter.SetNetworkDiscoverySettingsAsync(body, discoMethod);
-            return Ok();
+            return await ConfigureNetworkDiscoveryAsync(body, discoMethod);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
@@ -85,8 +78,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetPepSettings([FromBody] PepSettings body, CancellationToken cancellationToken = default)
         {
-            await encryptionAdapter.SetPepSettingsAsync(body);
-            return NoContent();
+            return await SetEncryptionAdapterAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -119,8 +111,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetOsdHotkey([FromBody] HotkeysCombination body, CancellationToken cancellationToken = default)
         {
-            await hotkeysAdapter.SetOsdHotkeyAsync(body);
-            return NoContent();
+            return await SetOsdHotkeyAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -149,8 +140,10 @@ namespace AppService.Controllers
         public override async Task<IActionResult> SetAllSourcesHotkeys([FromBody] IDictionary<string, HotkeysCombination> body, CancellationToken cancellationToken = default)
         {
             // Setting all sources and clearing them are Admin-only. Unlike the reads, they are not
-            // subject to the Rx mode check.
-            await hotkeysAdapter.SetAllSourcesHotkeyAsync(body);
+            // subject to the Rx mode check. The dictionary is copied into the adapter's collection.
+            var sourcesHotkeys = new HotkeysCombinations();
+            DictionaryHelper.AddRange(sourcesHotkeys, body);
+            await hotkeysAdapter.SetAllSourcesHotkeysAsync(sourcesHotkeys);
             return NoContent();
         }
 
@@ -197,16 +190,14 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetSourceHotkey([FromBody] HotkeysCombination body, string sourceId, CancellationToken cancellationToken = default)
         {
-            // The source ID is passed on unchecked here, unlike in GetSourceHotkey. Empty or
-            // unknown IDs are handled by the adapter.
-            await hotkeysAdapter.SetSourceIdHotkeyAsync(sourceId, body);
-            return NoContent();
+            // The mode, source ID and body checks and the outcome mapping are in SetSourceHotkeyAsync.
+            return await SetSourceHotkeyAsync(sourceId, body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> DeleteSourceHotkey(string sourceId, CancellationToken cancellationToken = default)
         {
-            await hotkeysAdapter.DeleteSourceIdHotkeyAsync(sourceId);
+            await hotkeysAdapter.RemoveSourceHotkeyAsync(sourceId);
             return NoContent();
         }
 
@@ -225,7 +216,7 @@ namespace AppService.Controllers
         {
             // Changing the codec requires the Admin role. The body is passed to the license
             // adapter without checks here.
-            await licenseAdapter.SetCodecSettingsAsync(body);
+            await licenseAdapter.SetCodecSettings(body);
             return NoContent();
         }
 
@@ -273,22 +264,14 @@ namespace AppService.Controllers
             [FromBody] KeyboardCode body,
             CancellationToken cancellationToken)
         {
-            // The same local-only rule as the reads applies, but no device-mode check follows, so
-            // a layout can be set in Rx mode.
+            // The same local-only rule as the reads applies; ConfigureKeyboardLayoutAsync repeats it
+            // and checks the body and the device mode.
             var remoteIpAddress = HttpContext.Connection.RemoteIpAddress?.ToString() ?? string.Empty;
             if (!remoteIpAddress.Contains("127.0.0.1") && !remoteIpAddress.Equals("::1") && !remoteIpAddress.Equals("::1"))
             {
                 return StatusCode(StatusCodes.Status403Forbidden, new LocalErrorResponseStatus { ErrorCause = ErrorCause.NotAllowed, Message = "Keyboard operations are not allowed from outside the device." });
             }
-            // The layout name is looked up from the code. If the code matches no entry in
-            // LayoutsList, First throws InvalidOperationException and no layout is set.
-            var setKeyboardLayout = localeAdapter.SetKeyboardLayoutAsync(new KeyboardLayout {Code = body, Name = LayoutsList.First(km => km.Value.Equals(body)).Key});
-
-            await setKeyboardLayout.ConfigureAwait(false);
-
-            return setKeyboardLayout.Status == TaskStatus.RanToCompletion
-                   ? NoContent()
-                   : StatusCode(StatusCodes.Status500InternalServerError);
+            return await ConfigureKeyboardLayoutAsync(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -368,15 +351,14 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override async Task<IActionResult> SetNetworkSettings([FromBody] NetworkSettings body, CancellationToken cancellationToken = default)
         {
-            // A null body gets 400 without calling the adapter, and a successful update answers
-            // 200 with no content.
+            // A null body gets 400 without calling the adapter; the validation and the outcome
+            // mapping of the update are in SetNetworkSettings(NetworkSettings).
             if (body == null)
             {
                 return BadRequest("NetworkSettings object is empty.");
             }
 
-            await networkSettingsAdapter.SetPublicNetworkSettingsAsync(body);
-            return Ok();
+            return await SetNetworkSettings(body);
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]

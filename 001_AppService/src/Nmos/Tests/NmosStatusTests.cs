@@ -76,10 +76,10 @@ namespace AppService.Nmos.Tests
             var serverInformation = serverSettings.ManualAddress != string.Empty
                 ? new NmosRegistryServerInformation
                 {
-                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, "100.100.100.100", 5050,
+                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, "100.100.100.100", 5050,
                         new List<InternalTypes.Nmos.NmosApiVersion>{InternalTypes.Nmos.NmosApiVersion.V1_2, InternalTypes.Nmos.NmosApiVersion.V1_3},
                         130, NmosHttpProtocol.Http, false),
-                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, "100.100.100.100", 5055,
+                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, "100.100.100.100", 5055,
                         new List<InternalTypes.Nmos.NmosApiVersion>{InternalTypes.Nmos.NmosApiVersion.V1_2, InternalTypes.Nmos.NmosApiVersion.V1_3},
                         130, NmosHttpProtocol.Http, false)
                 }
@@ -92,10 +92,10 @@ namespace AppService.Nmos.Tests
                 .TryGetManualServerAddress(serverSettings)
                 .Returns(Task.FromResult(new NmosRegistryServerInformation
                 {
-                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, serverSettings.ManualAddress ?? string.Empty,
+                    Query = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, serverSettings.ManualAddress ?? string.Empty,
                         serverSettings.ManualQueryPort.GetValueOrDefault(),
                         new List<InternalTypes.Nmos.NmosApiVersion>{serverSettings.ApiVersion}, null, null, null),
-                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.Unknown, serverSettings.ManualAddress ?? string.Empty,
+                    Registration = new NmosRegistryServiceInformation(NmosAnnouncementMethod.None, serverSettings.ManualAddress ?? string.Empty,
                         serverSettings.ManualRegistrationPort.GetValueOrDefault(),
                         new List<InternalTypes.Nmos.NmosApiVersion>{serverSettings.ApiVersion}, null, null, null)
                 }));
@@ -115,13 +115,13 @@ namespace AppService.Nmos.Tests
             // ReturnsForAnyArgs ignores the sample arguments, so every node interface change
             // returns canConnectToR5 whatever index or port the manager sends.
             mockConvertIp.SetNmosNodeInterface(0, 0).ReturnsForAnyArgs(canConnectToR5);
-            mockConvertIp.GetNmosRegistryServerSettings().ReturnsForAnyArgs((EnableNmosRegistry: true, SelectionMethod: NmosRegistryServerSelectionType.Manual, NmosVersion: NmosApiVersion.V4_0, ManualAddress: "testname", ManualRegisterPort: 0));
+            mockConvertIp.GetNmosRegistryServerSettings().ReturnsForAnyArgs((EnableNmosRegistry: true, SelectionMethod: NmosRegistryServerSelectionType.Manual, NmosVersion: NmosApiVersion.V1_3, ManualAddress: "testname", ManualRegisterPort: 0));
             // Every registry change is accepted or refused as canConnectToR5 says, whatever
             // selection, version, address or port is passed; this is the only input that sets the
             // expected result.
-            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V4_0, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
+            mockConvertIp.SetNmosRegistryServerSettings(NmosRegistryServerSelectionType.Manual, NmosApiVersion.V1_3, false, string.Empty, 0).ReturnsForAnyArgs(canConnectToR5);
             var networkControlInterfaceManager = Substitute.For<INetworkControlInterfaceManager>();
-            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Eno1);
+            networkControlInterfaceManager.ControlInterface.ReturnsForAnyArgs(NetworkConnector.Control);
             var mockStatusProvider = Substitute.For<IR5StatusProvider>();
             var mockNetworkSettings = Substitute.For<INetworkSettingsManager>();
             // An empty, read-only interface map means no network interface settings are available
