@@ -139,7 +139,7 @@ public sealed class Mgmt : IAsyncLifetime
 
     private async Task StartAppStandIn()
     {
-        const string socket = "/var/lib/SolvitraApp/REST.sock";
+        var socket = (string)typeof(AppClient.AppRequestsProvider).GetField("SocketPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
         Directory.CreateDirectory(Path.GetDirectoryName(socket)!);
         File.Delete(socket);
         var builder = WebApplication.CreateSlimBuilder();
