@@ -32,6 +32,7 @@ public sealed class Mgmt : IAsyncLifetime
     private Process? auth;
     private WebApplication? app;
     private static FileStream? authLock;
+    private static FileStream? appLock;
 
     public WebApplicationFactory<Program> Service { get; } = new();
     public ConcurrentQueue<string> AppSignals { get; } = new();
@@ -42,19 +43,11 @@ public sealed class Mgmt : IAsyncLifetime
     [ModuleInitializer]
     internal static void UseStubs()
     {
-        // Another test assembly that starts AuthService on the same socket and user store waits
-        // for this one to end (and this one for it), through this lock held by the process.
-        while (authLock == null)
-        {
-            try
-            {
-                authLock = new FileStream(Path.Combine(Path.GetTempPath(), "AuthService.socket.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
-            }
-            catch (IOException)
-            {
-                Thread.Sleep(500);
-            }
-        }
+        // Another test assembly that starts AuthService on the same socket and user store, or
+        // AppService on the App socket, waits for this one to end (and this one for it), through
+        // these locks held by the process.
+        authLock = Lock("AuthService.socket.lock");
+        appLock = Lock("AppService.socket.lock");
 
         Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs/bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         Environment.SetEnvironmentVariable("STUBS_STATE_DIR", StubsState);
@@ -180,6 +173,21 @@ public sealed class Mgmt : IAsyncLifetime
         {
             socket.Dispose();
             throw;
+        }
+    }
+
+    private static FileStream Lock(string name)
+    {
+        while (true)
+        {
+            try
+            {
+                return new FileStream(Path.Combine(Path.GetTempPath(), name), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+            }
+            catch (IOException)
+            {
+                Thread.Sleep(500);
+            }
         }
     }
 
