@@ -313,13 +313,14 @@ namespace AppService
 
                 Logger.Info("[INIT] Instantiating services of AppService...");
 
-                // Every manager is created, and so subscribed to the device and to the others,
-                // before the device's first status poll, and all before the first one is
-                // initialised.
-                IManager<OperationOutcome>[] managers = app.Services.GetServices<IManager<OperationOutcome>>().ToArray();
+                // The device first: its first status poll gives the current state that the
+                // managers take when they are initialised; their events report the changes after it.
                 bool deviceInitialized = app.Services.LogGetService<IConvertIP>()?.Initialize() ?? false;
                 Logger.Info("[INIT] Device initialized: {Result}", deviceInitialized);
-                foreach (IManager<OperationOutcome> manager in managers)
+
+                // Every manager is created, and so subscribed to the others, before the first one is
+                // initialised.
+                foreach (IManager<OperationOutcome> manager in app.Services.GetServices<IManager<OperationOutcome>>())
                 {
                     OperationOutcome outcome = manager.InitializeManagerAsync().GetAwaiter().GetResult();
                     Logger.Info("[INIT] {Manager} initialized: {Outcome}", manager.GetType().Name, outcome);

@@ -409,15 +409,21 @@ public class StreamingAdapter : IStreamingAdapter, IPublicDataEventSource
             bitrateBounds = mapper.Map<BitrateBounds>(streamingManager.BitrateBounds);
 
             // Only one video, audio and USB status is seeded, each keyed by its own Index. Further
-            // indices appear only through change events.
+            // indices appear only through change events, as do the statuses the manager has not
+            // received from the device yet.
             InternalTypes.Streaming.VideoStreamStatus videoStreamStatus = streamingManager.VideoStreamStatus;
-            videoStreamStatusByIndex[videoStreamStatus.Index] = mapper.Map<VideoStreamStatus>(videoStreamStatus);
+            if (videoStreamStatus != null)
+            {
+                videoStreamStatusByIndex[videoStreamStatus.Index] = mapper.Map<VideoStreamStatus>(videoStreamStatus);
+            }
 
             InternalTypes.Streaming.AudioStreamStatus audioStreamStatus = streamingManager.AudioStreamStatus;
-            audioStreamStatusByIndex[audioStreamStatus.Index] = mapper.Map<AudioStreamStatus>(audioStreamStatus);
+            if (audioStreamStatus != null)
+            {
+                audioStreamStatusByIndex[audioStreamStatus.Index] = mapper.Map<AudioStreamStatus>(audioStreamStatus);
+            }
 
             InternalTypes.Streaming.UsbStreamStatus? usbStreamStatus = streamingManager.UsbStreamStatus;
-            // The device reports a USB status only once it changes; until then none is listed.
             if (usbStreamStatus != null)
             {
                 usbStreamStatusByIndex[usbStreamStatus.Index] = mapper.Map<UsbStreamStatus>(usbStreamStatus);
