@@ -21,9 +21,24 @@ public sealed class RunningService : IAsyncLifetime
     public static readonly string Socket = (string)typeof(AuthRequestsProvider)
         .GetField("SocketPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
     private Process? process;
+    private FileStream? authLock;
 
     public async Task InitializeAsync()
     {
+        // Another test assembly that starts AuthService on the same socket and user store waits
+        // for this one to end (and this one for it), through this lock.
+        while (authLock == null)
+        {
+            try
+            {
+                authLock = new FileStream(Path.Combine(Path.GetTempPath(), "AuthService.socket.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+            }
+            catch (IOException)
+            {
+                await Task.Delay(500);
+            }
+        }
+
         var root = Service.Repository;
         foreach (var file in Directory.GetFiles(Path.Combine(root, "run/AuthService/windows-dev-config"), "UsersDb.json*"))
         {
@@ -55,6 +70,7 @@ public sealed class RunningService : IAsyncLifetime
     {
         process?.Kill(entireProcessTree: true);
         process?.WaitForExit();
+        authLock?.Dispose();
         return Task.CompletedTask;
     }
 }

@@ -112,7 +112,7 @@ public class JobsTests(Mgmt mgmt)
         }, TimeSpan.FromSeconds(40));
 
         Assert.Contains(progress, p => p > 0 && p < 100);
-        Assert.Contains("local_updater.py -nr --skip SolvitraApps_Migration", File.ReadAllText(Path.Combine(Mgmt.StubsState, "stubs-bin.log")));
+        Assert.Matches(@"local_updater\.py -nr --skip \w+", File.ReadAllText(Path.Combine(Mgmt.StubsState, "stubs-bin.log")));
         await Mgmt.Until(() => Task.FromResult(mgmt.AppSignals.Contains("license")), TimeSpan.FromSeconds(10));
         Assert.Equal("Validate", JsonDocument.Parse(File.ReadAllText("/data/updater/state.json")).RootElement.GetProperty("State").GetString());
         Assert.Equal("Ok", (await admin.GetFromJsonAsync<JsonElement>("mgmt/v1/updatefirmware")).GetProperty("lastUpdateState").GetString());

@@ -71,7 +71,7 @@ public sealed class Mgmt : IAsyncLifetime
 
         auth = Process.Start(new ProcessStartInfo("bash", ["run/start.sh", "AuthService"]) { WorkingDirectory = Root, RedirectStandardOutput = true });
         auth!.BeginOutputReadLine();
-        using var authClient = new HttpClient(new SocketsHttpHandler { ConnectCallback = (_, token) => Connect("/var/lib/SolvitraAuth/REST.sock", token) }) { BaseAddress = new Uri("http://localhost/auth/v1/users/") };
+        using var authClient = new HttpClient(new SocketsHttpHandler { ConnectCallback = (_, token) => Connect((string)typeof(AuthClient.AuthRequestsProvider).GetField("SocketPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!, token) }) { BaseAddress = new Uri("http://localhost/auth/v1/users/") };
         await Until(async () => (await authClient.GetAsync("firstlogin")).IsSuccessStatusCode, TimeSpan.FromMinutes(2));
         authClient.DefaultRequestHeaders.Authorization = Basic("defaultadmin", "no_password");
         Assert.True((await authClient.PostAsJsonAsync("factoryinit", NewUser("admin", "Admin"))).IsSuccessStatusCode);
