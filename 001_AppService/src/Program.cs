@@ -151,10 +151,10 @@ namespace AppService
                 // Discovery of the other devices and of the NMOS registry
                 AddShared<HttpClientProvider>(services);
                 AddShared<MulticastServiceFactory>(services);
-                AddShared(services, provider => new NmosRegistryServerProvider(provider.GetRequiredService<ILogger<NmosRegistryServerProvider>>(), provider.GetRequiredService<Discovery.MulticastDns.Interfaces.IMulticastServiceFactory>(), provider.GetRequiredService<Discovery.Interfaces.IHttpClientProvider>(), true));
+                AddShared(services, provider => ActivatorUtilities.CreateInstance<NmosRegistryServerProvider>(provider, true));
                 AddShared(services, _ => new MulticastDnsDiscoveryClientSettings { ServiceName = DnsSdAnnouncementProvider.ServiceType });
                 AddShared<LinkLocalMulticastAnnouncerSettings>(services);
-                AddShared(services, provider => new NmosRegistryDiscoveryClient("NMOS", provider.GetRequiredService<ILoggerFactory>(), provider.GetRequiredService<Discovery.Interfaces.IHttpClientProvider>()));
+                AddShared(services, provider => ActivatorUtilities.CreateInstance<NmosRegistryDiscoveryClient>(provider, "NMOS"));
                 AddShared(services, provider => ActivatorUtilities.CreateInstance<MulticastDnsDiscoveryClient>(provider, "mDNS"));
                 AddShared<DeviceDiscoveryClientTracker>(services);
 
