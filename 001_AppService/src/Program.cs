@@ -300,6 +300,9 @@ namespace AppService
                     app.UseSwaggerUI();
                 }
 
+                // The socket carries no client address: the web server's X-Forwarded-For gives it, which the
+                // local-only settings (keyboard layout) read.
+                app.UseForwardedHeaders(new Microsoft.AspNetCore.Builder.ForwardedHeadersOptions { ForwardedHeaders = Microsoft.AspNetCore.HttpOverrides.ForwardedHeaders.XForwardedFor });
                 app.UseHttpsRedirection();
                 app.UseCors(AllowSpecificOrigins);
                 app.UseAuthorization();

@@ -150,7 +150,8 @@ public class CipDiagnosticsProvider : ICipDiagnosticsProvider
         {
             DiagStreamIndex = (int)nativeConfigs.m_oTelemetryControl.m_uiDiagStreamIndex,
             DiagExpectedJitter = (int)nativeConfigs.m_oTelemetryControl.m_uiDiagExpectedJitter,
-            CaptureRejectedPackets = (Types.PacketResolution)nativeConfigs.m_oTelemetryControl.m_eCaptureRejectedPackets,
+            // The native values start at 0 (disabled), the managed ones at 1, as CipConfigToNativeMethods maps them.
+            CaptureRejectedPackets = (Types.PacketResolution)(nativeConfigs.m_oTelemetryControl.m_eCaptureRejectedPackets + 1),
             PushIgmpReports = nativeConfigs.m_oTelemetryControl.m_bPushIGMPReports
         };
 

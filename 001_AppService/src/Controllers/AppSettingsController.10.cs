@@ -90,7 +90,7 @@ namespace AppService.Controllers
                 return this.BadRequest($"The stream type {streamType} is not defined.");
             }
             // Only the lower bound is checked here. An index past the last stream gets to the
-            // adapter and comes back as MatchingStreamNotFound, which maps to 404.
+            // adapter and comes back as NotSupported, which maps to 404.
             if (streamIndex < 0)
             {
                 this.logger.LogDenialAuditMessageForInvalidRequest(Events.Stream_Routing_Settings, username, hostname, $"The index {streamIndex} is not within range.");
@@ -114,7 +114,7 @@ namespace AppService.Controllers
                 // adapter's code and not a controller-specific one.
                 switch (operationResult)
                 {
-                    case OperationOutcome.InvalidArgument:
+                    case OperationOutcome.BadConfiguration:
                         message = "The routing parameter are invalid.";
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.BadRequest(new LocalErrorResponseStatus
@@ -122,7 +122,7 @@ namespace AppService.Controllers
                             ErrorCause = (ErrorCause)operationResult,
                             Message = message
                         });
-                    case OperationOutcome.MatchingStreamNotFound:
+                    case OperationOutcome.NotSupported:
                         message = $"Stream {streamType} index {streamIndex} is not found.";
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.NotFound(new LocalErrorResponseStatus
@@ -130,7 +130,7 @@ namespace AppService.Controllers
                             ErrorCause = (ErrorCause)operationResult,
                             Message = message
                         });
-                    case OperationOutcome.RedundancyConfigurationMissing:
+                    case OperationOutcome.RedundancyAddressMissing:
                         message = $"Redundancy settings are missing from the routing settings.";
                         this.logger.LogFailureAuditMessage(Events.Stream_Routing_Settings, username, hostname, body, message);
                         return this.BadRequest(new LocalErrorResponseStatus
@@ -257,7 +257,7 @@ namespace AppService.Controllers
                         });
                     // This is the only client-side (400) outcome for this route: the adapter found
                     // a stream with no redundancy configuration.
-                    case OperationOutcome.RedundancyConfigurationMissing:
+                    case OperationOutcome.RedundancyAddressMissing:
                         message = $"Redundancy comfiguration is missing on at least one stream.";
                         this.logger.LogFailureAuditMessage(Events.Redundancy, username, hostname, body, message);
                         return this.BadRequest(new LocalErrorResponseStatus

@@ -48,7 +48,7 @@ public partial class AppSettingsController : SettingsControllerBase
         }
 
         // The stream index from the route is handed to the adapter without a range check here; an
-        // invalid index comes back as VideoOutOfRange and is turned into 400.
+        // invalid index comes back as BadIndex and is turned into 400.
         var result = await this.streamingAdapter.SetVideoStreamBandwidthSettingsAsync(index, body);
 
         if (result.IsSuccess())
@@ -70,14 +70,14 @@ public partial class AppSettingsController : SettingsControllerBase
                     return NotFound(new LocalErrorResponseStatus { ErrorCause = ErrorCause.NotFound, Message = errorMessage });
                 }
 
-            case InternalTypes.Device.OperationOutcome.VideoNotDefined:
+            case InternalTypes.Device.OperationOutcome.SettingNotDefined:
                 {
                     var errorMessage = $"The video quality {body.Level} is not defined.";
                     this.logger.LogFailureAuditMessage("Video bandwidth settings", username, remoteIpAddress, body.ToString(), errorMessage);
                     return BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.NotDefined, Message = errorMessage });
                 }
 
-            case InternalTypes.Device.OperationOutcome.VideoOutOfRange:
+            case InternalTypes.Device.OperationOutcome.BadIndex:
                 {
                     var errorMessage = $"The stream index {index} or the target bitrate is not valid.";
                     this.logger.LogFailureAuditMessage("Video bandwidth settings", username, remoteIpAddress, body.ToString(), errorMessage);
@@ -162,11 +162,11 @@ public partial class AppSettingsController : SettingsControllerBase
 
             // A certificate without a private key cannot serve TLS for the web server, so this
             // outcome is reported as a client error rather than an internal one.
-            case InternalTypes.Device.OperationOutcome.CertificateNeedsPrivateKey:
+            case InternalTypes.Device.OperationOutcome.ProtectedEntry:
                 this.logger.LogDenialAuditMessageForInvalidRequest("Set web server certificate", username, remoteIpAddress);
                 return StatusCode(400, new LocalErrorResponseStatus(null, ErrorCause.CertificateNeedsPrivateKey, HttpStatusCode.BadRequest.ToString(), "Certificate needs a private key to be used for the webserver."));
 
-            case InternalTypes.Device.OperationOutcome.NotFound:
+            case InternalTypes.Device.OperationOutcome.FileNotFound:
                 this.logger.LogDenialAuditMessageForInvalidRequest("Set web server certificate", username, remoteIpAddress);
                 return StatusCode(404, new LocalErrorResponseStatus(null, ErrorCause.NotFound, HttpStatusCode.NotFound.ToString(), "The specified certificate name was not found."));
 

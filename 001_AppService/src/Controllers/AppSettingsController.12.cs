@@ -71,14 +71,14 @@ namespace AppService.Controllers
                     this.logger.LogOperationSuccessAuditMessage("upload", "certificate", userName, hostName);
 
                     return this.NoContent();
-                case OperationOutcome.InvalidRequestFormat:
+                case OperationOutcome.CertificateInvalid:
                     this.logger.LogDenialAuditMessageForInvalidRequest("Upload certificate", userName, hostName);
 
                     return this.StatusCode(
                         (int)HttpStatusCode.BadRequest,
                         new LocalErrorResponseStatus(null, ErrorCause.MalformedBody, HttpStatusCode.BadRequest.ToString(), "Error while parsing certificate. N.B. Certificates must use the the RFC 7468 PEM-encoded format."));
                 // The name passed validation above but matches a reserved default name.
-                case OperationOutcome.ReservedKeyword:
+                case OperationOutcome.ProtectedEntry:
                     this.logger.LogDenialAuditMessageForInvalidRequest("Upload certificate", userName, hostName);
 
                     return this.StatusCode(
@@ -87,7 +87,7 @@ namespace AppService.Controllers
 
                 // A full certificate store is reported as 409 Conflict, because the request itself
                 // was well formed.
-                case OperationOutcome.ResourceNotAvailable:
+                case OperationOutcome.MaximumNumberReached:
                     this.logger.LogDenialAuditMessageForInvalidRequest("Upload certificate", userName, hostName);
 
                     return this.StatusCode(

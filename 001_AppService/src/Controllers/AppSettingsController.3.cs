@@ -165,9 +165,9 @@ public partial class AppSettingsController : SettingsControllerBase
         }
 
         var setResult = usbTransmitterAdapter.SetHostHidEnableSettings(body);
-        // NoChange counts as success. Re-sending the current value returns 204 and is audited as a
+        // NothingToDo counts as success. Re-sending the current value returns 204 and is audited as a
         // success, so clients can resend settings without checking them first.
-        if (setResult is OperationOutcome.Success or OperationOutcome.NoChange)
+        if (setResult is OperationOutcome.Success or OperationOutcome.NothingToDo)
         {
             logger.LogSuccessAuditMessage("UsbHost",
                 actor, hostname,

@@ -85,6 +85,16 @@ public enum VideoBandwidthLevel
 
     [EnumMember(Value = @"Custom")]
     Custom = 7,
+
+    [EnumMember(Value = @"Auto")] Auto = 8,
+    [EnumMember(Value = @"Level_1")] Level_1 = 9,
+    [EnumMember(Value = @"Level_2")] Level_2 = 10,
+    [EnumMember(Value = @"Level_3")] Level_3 = 11,
+    [EnumMember(Value = @"Level_4")] Level_4 = 12,
+    [EnumMember(Value = @"Level_5")] Level_5 = 13,
+    [EnumMember(Value = @"Level_6")] Level_6 = 14,
+    [EnumMember(Value = @"Advanced")] Advanced = 15,
+    [EnumMember(Value = @"Highest")] Highest = 17,
 }
 
 [GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]

@@ -118,7 +118,7 @@ namespace AppService.Controllers
             }
             var operationStatus = folderSettingsAdapter.SetSourceWebAppSettings(sourceId, body);
 
-            if (operationStatus == OperationOutcome.ErrorNotFound)
+            if (operationStatus == OperationOutcome.INVALID_VALUE)
             {
                 logger.LogFailureAuditMessage("Web source settings", username, hostName,
                         body, "Failed to set source settings, no corresponding folder found retaining source.");
@@ -131,7 +131,7 @@ namespace AppService.Controllers
                     }));
             }
 
-            if (operationStatus == OperationOutcome.WarningNoChange)
+            if (operationStatus == OperationOutcome.DUPLICATE)
             {
                 logger.LogFailureAuditMessage("Web source settings", username, hostName,
                         body, "No changes were set to source settings.");
@@ -488,7 +488,7 @@ namespace AppService.Controllers
 
             var operationStatus = folderSettingsAdapter.SetUsbId(id);
 
-            if (operationStatus == OperationOutcome.ErrorIdEmpty)
+            if (operationStatus == OperationOutcome.NULL_VALUE)
             {
                 logger.LogFailureAuditMessage("Usb Devices", username, hostName, body);
 

@@ -196,7 +196,7 @@ public class SourceSettingsManager : ManagerSyncBase<SourceSettingsData, Operati
         if (result == OperationOutcome.Success)
         {
             Logger.LogInformation("{ManagerTag} Default source settings are now : {Settings}.", ManagerTag, settings);
-            SignalInternalDataChanged(this, DataOperation.Update, settings);
+            SignalInternalDataChanged(this, DataOperation.Update, (sourceId: DefaultId, settings));
             return OperationOutcome.Success;
         }
 

@@ -37,6 +37,7 @@ namespace AppService.USB.Tests
             Assert.Equal(OperationOutcome.Success, manager.SetupTxForRx("rx-uuid", "127.0.0.1", keyMaterial));
             Assert.Equal(OperationOutcome.NothingToDo, manager.SetupTxForRx("rx-uuid", "127.0.0.1", keyMaterial));
             Assert.Equal(OperationOutcome.Success, manager.TeardownTxForRx("rx-uuid", "127.0.0.1"));
+            new UsbLowLevelTransmitter().TxMgr_StopReceiver(); // the native manager is one per process: free it for the App tests
         }
 
         [Fact]
@@ -57,6 +58,7 @@ namespace AppService.USB.Tests
             Assert.Equal(PskId, first!.PskId);
             Assert.Equal(16, first.KeyGen.Length);
             Assert.NotEqual(first.KeyVersion, second!.KeyVersion);
+            new UsbLowLevelReceiver().RxMgr_StopServer();
         }
 
         private static IFileStoreFactory FileStoreFactory<T>(T value) where T : class, new()

@@ -325,8 +325,8 @@ public class WebSettingsManager : ManagerSyncBase<WebSettingsData, OperationOutc
         if (signalUpdate)
         {
             Logger.LogInformation("{ManagerTag} {UsbId} are now updated with these usb settings : {Settings}.", ManagerTag, "usb Ids", settings);
-            // For USB ids the signal carries only the id that was added, not the whole list.
-            SignalInternalDataChanged(this, DataOperation.UpdateOrAdd, settings);
+            // For USB ids the signal carries a list of only the id that was added, not the whole list.
+            SignalInternalDataChanged(this, DataOperation.UpdateOrAdd, new List<string> { settings });
         }
         else
         {
