@@ -312,7 +312,7 @@ EXPORT Cip_RetCode Cip_GetStatus(Cip_Status *p)
     /* A receiver shows the stream it renders; a transmitter the input it captures. */
     const Cip_VideoStream *v = &st.video[0];
     s.m_abVideoPresent[0] = rx ? v->m_oBaseStream.m_bMasterEnable : st.hdmi.m_bIsInputConnected;
-    if (s.m_abVideoPresent[0])
+    if (s.m_abVideoPresent[0] || rx) /* a receiver's output keeps its mode without a stream (the OSD shows on it) */
         video_status(&s.m_aoVideo[0], v);
     s.m_bFrameBufferPresent = 1;
     video_status(&s.m_oFrameBuffer, v);

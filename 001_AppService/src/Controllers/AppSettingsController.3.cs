@@ -77,7 +77,7 @@ public partial class AppSettingsController : SettingsControllerBase
             
                 return Task.FromResult<IActionResult>(NoContent());
 
-            case OperationOutcome.NoUsbOverrideRuleForDevice:
+            case OperationOutcome.UsbSettingNotFound:
                 logger.LogOperationFailureAuditMessage("delete",
                     settingsName: "Usb device Id",
                     username: actor,
