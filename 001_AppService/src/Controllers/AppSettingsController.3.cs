@@ -259,7 +259,7 @@ public partial class AppSettingsController : SettingsControllerBase
     /// A successful response is raw octet-stream bytes with a download file name. Errors are still
     /// returned as JSON error objects.
     /// </summary>
-    [Produces(MediaTypeNames.Application.Octet)]
+    [Produces(MediaTypeNames.Application.Octet, MediaTypeNames.Application.Json)]
     [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<IActionResult> GetDefaultEdid(int videoConnectorId, 
         CancellationToken cancellationToken = new CancellationToken())
@@ -284,7 +284,7 @@ public partial class AppSettingsController : SettingsControllerBase
                                                           Message = $"No EDID override found for video connector id :{videoConnectorId}."}));
     }
 
-    [Produces(MediaTypeNames.Application.Octet)]
+    [Produces(MediaTypeNames.Application.Octet, MediaTypeNames.Application.Json)]
     [Authorize(AuthenticationSchemes = "Bearer", Roles = UserRoles.Admin)]
     public override Task<IActionResult> GetEdidOverride(int videoConnectorId, 
         CancellationToken cancellationToken = new CancellationToken())
@@ -433,9 +433,9 @@ public partial class AppSettingsController : SettingsControllerBase
                     actor, hostName);
                 return NoContent();
             
-            // For removal, NoChange means there was no override to remove. It is answered with 404
+            // For removal, Unchanged means there was no override to remove. It is answered with 404
             // and audited as a failure, unlike the set paths, where NoChange is a success.
-            case OperationOutcome.NoChange:
+            case OperationOutcome.Unchanged:
                 logger.LogOperationFailureAuditMessage("remove",
                     $"Video connector {videoConnectorId} EDID",
                     actor, hostName,
@@ -551,7 +551,7 @@ public partial class AppSettingsController : SettingsControllerBase
         var outcome = await videoSettingsAdapter.SetVideoPassThroughSettings(videoConnectorId, body);
         switch (outcome)
         {
-            // Success returns 200 with no body, while NoChange returns 204. Clients that expect
+            // Success returns 200 with no body, while Unchanged returns 204. Clients that expect
             // one fixed success code must accept both.
             case OperationOutcome.Success:
                 logger.LogOperationSuccessAuditMessage("set",
@@ -559,9 +559,9 @@ public partial class AppSettingsController : SettingsControllerBase
                     actor, hostName, $"to {body}");
                 return Ok();
             
-            // Unlike the USB host setter, NoChange is audited here as a failure with the reason
+            // Unlike the USB host setter, Unchanged is audited here as a failure with the reason
             // "no new setting to change".
-            case OperationOutcome.NoChange:
+            case OperationOutcome.Unchanged:
                 logger.LogOperationFailureAuditMessage("set",
                     $"Video connector {videoConnectorId} pass through setting",
                     actor, hostName,

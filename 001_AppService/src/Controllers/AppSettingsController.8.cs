@@ -207,7 +207,7 @@ namespace AppService.Controllers
                             // This outcome gives 409 instead of 500. The request is well formed,
                             // but the device's current role does not accept an IGMP control
                             // setting.
-                            case OperationOutcome.IgmpControlNotSupported:
+                            case OperationOutcome.UnsupportedParameters:
                             {
                                 var message = $"Cannot set IGMP control setting on Tx";
                                 this.logger.LogFailureAuditMessage("IGMP control", username, device, body.IgmpControl, message);
@@ -343,11 +343,11 @@ namespace AppService.Controllers
             }
 
             var outcomes = await this.nmosAdapter.SetNmosSettingsAsync(body);
-            // Only Success leads to 204. Every other outcome, including an incomplete
+            // Only Ok leads to 204. Every other outcome, including an incomplete
             // initialization, becomes a 500 that carries the adapter's outcome as the cause.
             switch (outcomes)
             {
-                case OperationOutcome.Success:
+                case OperationOutcome.Ok:
                     this.logger.LogSuccessAuditMessage("Nmos Node Settings", username, device, body.ToString());
 
                     return NoContent();

@@ -225,7 +225,7 @@ public partial class AppSettingsController : SettingsControllerBase
         // A forbidden mode is reported with status 500 while ExceptionType says Forbidden; callers
         // that rely on the status code cannot tell it apart from an internal error without reading
         // ErrorCause.
-        if (operationOutcome == OperationOutcome.PtpSettingsForbidden)
+        if (operationOutcome == OperationOutcome.ForbiddenPtpMode)
         {
             // Settings may be null even when the body is not, so the mode is read with a
             // null-conditional and "(null settings)" is printed instead.
@@ -242,7 +242,7 @@ public partial class AppSettingsController : SettingsControllerBase
         // Log interval ranges are enforced by the time adapter; the bounds in the message (Sync
         // -1..1, Announce 0..4, DelayReq 0..5) are text only and must be kept in step with that
         // adapter by hand.
-        if (operationOutcome == OperationOutcome.PtpSettingsLogIntervalOutOfRange)
+        if (operationOutcome == OperationOutcome.PtpLogIntervalsOutOfRange)
         {
             this.logger.LogDenialAuditMessageForInvalidRequest("PTP settings", authenticatedUsername, hostName, $"Settings has one or more Log Intervals out of range.");
 

@@ -313,7 +313,7 @@ public class DeviceSettingsManager :
 		BaseObject = BaseObject with { Volume = newVolume };
 		persistedSettings.Value = BaseObject;
 		convertIP.SetVolume(newVolume);
-		SignalInternalDataChanged(this, DataOperation.Modify, newVolume, GetVolumeKey());
+		SignalInternalDataChanged(this, DataOperation.Modify, newVolume, null, GetVolumeKey());
 		return OperationOutcome.Success;
 	}
 
@@ -322,7 +322,7 @@ public class DeviceSettingsManager :
 		BaseObject = BaseObject with { MuteStatus = newStatus };
 		persistedSettings.Value = BaseObject;
 		convertIP.SetMute(newStatus);
-		SignalInternalDataChanged(this, DataOperation.Modify, newStatus, GetMuteVolumeKey());
+		SignalInternalDataChanged(this, DataOperation.Modify, newStatus, null, GetMuteVolumeKey());
 		return OperationOutcome.Success;
 	}
 
@@ -435,8 +435,8 @@ public class DeviceSettingsManager :
 		locateDeviceEnabledStatus = actualSetting;
 		locateDeviceEnabledSetting = actualSetting;
 
-		SignalInternalDataChanged(this, DataOperation.Modify, actualSetting, LocateDeviceSettingKey);
-		SignalInternalDataChanged(this, DataOperation.Modify, actualSetting, LocateDeviceStatusKey);
+		SignalInternalDataChanged(this, DataOperation.Modify, actualSetting, null, LocateDeviceSettingKey);
+		SignalInternalDataChanged(this, DataOperation.Modify, actualSetting, null, LocateDeviceStatusKey);
 
 		return successful;
 	}
