@@ -61,7 +61,9 @@ public sealed class App : IAsyncLifetime
         UserToken = await Login(authClient, "bob");
 
         string workingFolder = Path.Combine(Directory.CreateTempSubdirectory("appservice-jobs").FullName, "AppService");
-        foreach (string file in Directory.GetFiles(Path.Combine(Root, "run/AppService/windows-dev-config"), "*", SearchOption.AllDirectories))
+        // Only the shipped files: the stores of a run by hand stay out.
+        var shipped = Process.Start(new ProcessStartInfo("git", ["-C", Root, "ls-files", "run/AppService/windows-dev-config"]) { RedirectStandardOutput = true })!;
+        foreach (string file in (await shipped.StandardOutput.ReadToEndAsync()).Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(f => Path.Combine(Root, f)))
         {
             string copy = Path.Combine(workingFolder, Path.GetRelativePath(Path.Combine(Root, "run/AppService"), file));
             Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
