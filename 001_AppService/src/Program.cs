@@ -152,7 +152,7 @@ namespace AppService
                 AddShared<HttpClientProvider>(services);
                 AddShared<MulticastServiceFactory>(services);
                 AddShared(services, provider => ActivatorUtilities.CreateInstance<NmosRegistryServerProvider>(provider, true));
-                AddShared(services, _ => new MulticastDnsDiscoveryClientSettings { ServiceName = DnsSdAnnouncementProvider.ServiceType });
+                AddShared(services, _ => new MulticastDnsDiscoveryClientSettings { ServiceName = DnsSdAnnouncementProvider.ServiceType + ".local" });
                 AddShared<LinkLocalMulticastAnnouncerSettings>(services);
                 AddShared(services, provider => ActivatorUtilities.CreateInstance<NmosRegistryDiscoveryClient>(provider, "NMOS"));
                 AddShared(services, provider => ActivatorUtilities.CreateInstance<MulticastDnsDiscoveryClient>(provider, "mDNS"));

@@ -7,9 +7,13 @@
  * call fails (CipRet_Fail) until Cip_Init, and again once each Cip_Init has had its Cip_Release.
  *
  * The initial state is that of a receiver or a transmitter, chosen at Cip_Init by the environment
- * variable CIPAPI_STUB_MODE=rx|tx (default tx). Nothing is kept across processes.
+ * variable CIPAPI_STUB_MODE=rx|tx (default tx), and so is the codec of the firmware it runs:
+ * CIPAPI_STUB_CODEC=jpegxs|colibri (default jpegxs). Nothing is kept across processes, but the
+ * board starts with the interface addresses that ConvertIP keeps for it in
+ * /rw/config/r5/network-config.bin, and a transmitter's streams leave from its first media port.
  */
 #include <pthread.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include "cipapi.h"
@@ -25,7 +29,7 @@ enum { NETWORK_PORT_RJ45_1G = 5, NETWORK_PORT_SFP_10G = 8 };
 enum { NETWORK_SPEED_10G = 2, NETWORK_SPEED_1G = 4 };
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static int seeded, initialised, rx; /* initialised counts Cip_Init calls not yet released */
+static int seeded, initialised, rx, jpegxs; /* initialised counts Cip_Init calls not yet released */
 
 static struct {
     Cip_Version version;
@@ -74,13 +78,16 @@ static void seed(void)
 {
     const char *mode = getenv("CIPAPI_STUB_MODE");
     rx = mode != NULL && strcmp(mode, "rx") == 0;
+    const char *codec = getenv("CIPAPI_STUB_CODEC");
+    jpegxs = codec == NULL || strcmp(codec, "colibri") != 0;
 
     st.version = (Cip_Version){ .m_uiMajor = 1, .m_uiMinor = 0, .m_uiBuild = 1 };
 
     Cip_Caps *c = &st.caps;
     c->m_bIsRX = rx;
     c->m_bIsJpegxsLicenseInstalled = c->m_bIsHdcpSupported = c->m_bIsUncompressedSupported = 1;
-    c->m_bIsCompressionSupported = c->m_bIsJpegxsSupported = c->m_bIsRedundancySupported = 1;
+    c->m_bIsCompressionSupported = c->m_bIsRedundancySupported = 1;
+    c->m_bIsJpegxsSupported = jpegxs;
     c->m_bIsIPv6Supported = c->m_bIsUncompressedAvailable = c->m_bIsCompressionAvailable = 1;
     c->m_bIsRedundancyAvailable = c->m_bIsIPv6Available = c->m_bIs12BitAvailable = 1;
     c->m_uiControlNetworkCount = 1;
@@ -100,6 +107,14 @@ static void seed(void)
         /* Locally administered MAC addresses, distinct between the rx and tx stand-ins. */
         uint8_t mac[6] = { 0x02, 0x00, 0x00, 0x00, (uint8_t)(rx ? 2 : 1), (uint8_t)i };
         memcpy(st.mac[i].auiMac, mac, 6);
+    }
+
+    Cip_NetworkConfigs saved;
+    FILE *f = fopen("/rw/config/r5/network-config.bin", "rb");
+    if (f != NULL) {
+        if (fread(&saved, sizeof saved, 1, f) == 1)
+            memcpy(st.net.m_aoNetwork, saved.m_aoNetwork, sizeof saved.m_aoNetwork);
+        fclose(f);
     }
 
     st.videoIn.m_uiAudioSelectSource = 2; /* AudioSource.Digital */
@@ -123,7 +138,7 @@ static void seed(void)
         v->m_uiRefreshRateNum = 60;
         v->m_uiRefreshRateDen = 1;
         v->m_ePixelFormat = 5;  /* YUV_10_422 */
-        v->m_uiCodec = 0x02;    /* HM_VIDEOCODEC_JPEGXS */
+        v->m_uiCodec = jpegxs ? 0x02 : 0x04; /* HM_VIDEOCODEC_JPEGXS or _COLIBRI */
         v->m_fBitRateHD = 300;
         v->m_fBitRateUHD = 1200;
     }
@@ -197,13 +212,22 @@ GET_SET(Usb, Cip_Usb, usb)
 EXPORT Cip_RetCode Cip_GetCurrentHdmiState(Cip_CurrentHdmiState *p) { return copy(p, &st.hdmi, sizeof st.hdmi); }
 EXPORT Cip_RetCode Cip_GetVersion(Cip_Version *p) { return copy(p, &st.version, sizeof st.version); }
 
+/* A transmitter's stream leaves from the static address of its first media port. */
+static Cip_RetCode source(Cip_RetCode r, Cip_BaseStream *b)
+{
+    const IPv4Settings *n = &st.net.m_aoNetwork[1].m_oIPv4Settings;
+    if (r == CipRet_Ok && !rx && n->m_bStatic)
+        memcpy(b->m_oSrc.addr, &n->m_oAddress, 4);
+    return r;
+}
+
 EXPORT Cip_RetCode Cip_SetVideoStream(uint32_t i, const Cip_VideoStream *p)
 {
     return i < CIPAPI_MAX_VIDEO ? copy(&st.video[i], p, sizeof *p) : CipRet_Fail;
 }
 EXPORT Cip_RetCode Cip_GetVideoStream(uint32_t i, Cip_VideoStream *p)
 {
-    return i < CIPAPI_MAX_VIDEO ? copy(p, &st.video[i], sizeof *p) : CipRet_Fail;
+    return i < CIPAPI_MAX_VIDEO ? source(copy(p, &st.video[i], sizeof *p), &p->m_oBaseStream) : CipRet_Fail;
 }
 EXPORT Cip_RetCode Cip_SetAudioStream(uint32_t i, const Cip_AudioStream *p)
 {
@@ -211,7 +235,7 @@ EXPORT Cip_RetCode Cip_SetAudioStream(uint32_t i, const Cip_AudioStream *p)
 }
 EXPORT Cip_RetCode Cip_GetAudioStream(uint32_t i, Cip_AudioStream *p)
 {
-    return i < CIPAPI_MAX_AUDIO ? copy(p, &st.audio[i], sizeof *p) : CipRet_Fail;
+    return i < CIPAPI_MAX_AUDIO ? source(copy(p, &st.audio[i], sizeof *p), &p->m_oBaseStream) : CipRet_Fail;
 }
 
 EXPORT Cip_RetCode Cip_Init(void)

@@ -114,20 +114,20 @@ public sealed class App : IAsyncLifetime
         }
     }
 
-    private static async Task<string> Login(HttpClient authClient, string user)
+    internal static async Task<string> Login(HttpClient authClient, string user)
     {
         using var request = new HttpRequestMessage(HttpMethod.Post, "login") { Headers = { Authorization = Basic(user, Password) } };
         var response = await authClient.SendAsync(request);
         return (await response.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("accessToken").GetString()!;
     }
 
-    private static object NewUser(string username, string role) =>
+    internal static object NewUser(string username, string role) =>
         new { username, password = Password, firstName = "First", lastName = "Last", role };
 
-    private static AuthenticationHeaderValue Basic(string user, string password) =>
+    internal static AuthenticationHeaderValue Basic(string user, string password) =>
         new("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
 
-    private static async ValueTask<Stream> Connect(string socketPath, CancellationToken token)
+    internal static async ValueTask<Stream> Connect(string socketPath, CancellationToken token)
     {
         var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
         try

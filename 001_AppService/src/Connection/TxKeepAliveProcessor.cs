@@ -39,7 +39,7 @@ namespace AppService.Connection
             var keepAliveId = (connectionToken, keepAliveToken);
             // A false result means the pair is unknown, including a token already expired or
             // removed, so a late heartbeat cannot revive it.
-            return keepAliveManager.KeepAlive(keepAliveId) ? OperationOutcome.SUCCESS : OperationOutcome.KEEPALIVE_NOT_FOUND;
+            return keepAliveManager.KeepAlive(keepAliveId) ? OperationOutcome.Success : OperationOutcome.UnknownConnection;
         }
         public OperationOutcome RemoveKeepAlive(string connectionToken, string keepAliveToken)
         {
