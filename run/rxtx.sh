@@ -183,13 +183,14 @@ case ${1:-} in
     in_transmitter avahi /usr/sbin/avahi-daemon --no-drop-root --no-chroot --no-rlimits
     write_nginx_conf
     in_transmitter nginx /usr/sbin/nginx -p "$dir/tx/nginx" -e "$dir/tx/nginx/error.log" -c "$dir/tx/nginx/nginx.conf"
-    # The test assemblies start AuthService on the same socket one at a time under this lock; the
-    # AuthService started here holds it until it stops.
+    # The test assemblies start AuthService on the same socket one at a time under this lock; it is
+    # held here for as long as the AuthService started here runs (not by its build's helpers).
     exec 9>>"${TMPDIR:-/tmp}/AuthService.socket.lock"
     flock 9
     if ! answers "$auth_socket" auth; then
-      setsid "$root/run/start.sh" AuthService > "$dir/AuthService.log" 2>&1 < /dev/null &
+      setsid "$root/run/start.sh" AuthService > "$dir/AuthService.log" 2>&1 < /dev/null 9>&- &
       echo $! > "$dir/AuthService.pid"
+      setsid tail --pid="$(cat "$dir/AuthService.pid")" -f /dev/null > /dev/null 2>&1 < /dev/null &
       wait_for AuthService "$auth_socket" auth "$(cat "$dir/AuthService.pid")"
     fi
     exec 9>&-

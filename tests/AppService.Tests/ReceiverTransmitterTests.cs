@@ -33,13 +33,25 @@ public class ReceiverTransmitterTests
             using var rx = Client(env["RX_SOCKET"], "app/v1/device/", token);
             using var tx = Client(env["TX_SOCKET"], "app/v1/device/", token);
 
+            // The transmitter's board sends from the static address of its media port, which it
+            // takes at start.
+            var media = new { name = "SFP1 Media", connectorId = "SFP1", mtu = 1500, ipv4 = new { addressAssignmentMethod = "Manual", address = "198.51.100.11", netMask = "255.255.255.0", gateway = "" }, ipv6 = new { addressAssignmentMethod = "Automatic" } };
+            Assert.True((await tx.PutAsJsonAsync("settings/network/SFP1/SFP1%20Media", media)).IsSuccessStatusCode);
+            Assert.Equal(0, Run("bash", $"{rxtx} reboot tx").ExitCode);
+
             for (var wait = Stopwatch.StartNew(); !(await rx.GetStringAsync("info/sources")).Contains(env["TX_SERIAL"]); await Task.Delay(500))
             {
                 Assert.True(wait.Elapsed < TimeSpan.FromMinutes(1), "the receiver did not discover the transmitter");
             }
 
+            Assert.True((await rx.PutAsJsonAsync($"settings/sources/{env["TX_SERIAL"]}", new { sourceId = env["TX_SERIAL"], isAllowed = true })).IsSuccessStatusCode);
             var connect = await rx.PutAsJsonAsync("settings/connection", new { connectionType = "Auto", autoSource = new { sourceId = env["TX_SERIAL"] } });
             Assert.True(connect.IsSuccessStatusCode, await connect.Content.ReadAsStringAsync());
+            Assert.Contains(env["TX_SERIAL"], await rx.GetStringAsync("status/connectedDevices"));
+            Assert.Contains(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
+
+            // Past two heartbeats the connection still stands.
+            await Task.Delay(TimeSpan.FromSeconds(12));
             Assert.Contains(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
 
             Assert.True((await rx.DeleteAsync("settings/connection")).IsSuccessStatusCode);
