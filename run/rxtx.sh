@@ -208,7 +208,8 @@ case ${1:-} in
     echo "TX_ADDRESS=$tx_address"
     echo "TX_SERIAL=$tx_serial"
     echo "RX_SERIAL=$rx_serial"
-    echo "RX_NETNS=$(netns rx)" ;;
+    echo "RX_NETNS=$(netns rx)"
+    echo "RXTX_DIR=$dir" ;;
   *)
     echo "usage: $0 start|reboot tx|rx|stop|env" >&2
     exit 2 ;;
