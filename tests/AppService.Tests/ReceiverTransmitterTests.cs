@@ -50,9 +50,11 @@ public class ReceiverTransmitterTests
             Assert.Contains(env["TX_SERIAL"], await rx.GetStringAsync("status/connectedDevices"));
             Assert.Contains(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
 
-            // Past two heartbeats the connection still stands.
-            await Task.Delay(TimeSpan.FromSeconds(12));
-            Assert.Contains(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
+            // The heartbeats keep it: it stands throughout two of them.
+            for (var held = Stopwatch.StartNew(); held.Elapsed < TimeSpan.FromSeconds(12); await Task.Delay(250))
+            {
+                Assert.Contains(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
+            }
 
             Assert.True((await rx.DeleteAsync("settings/connection")).IsSuccessStatusCode);
             Assert.DoesNotContain(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
