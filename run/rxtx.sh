@@ -56,7 +56,8 @@ wait_for() {
 prepare_instance() {
   local mode=$1 serial=$2 inst="$dir/$1"
   mkdir -p "$inst/AppService" "$inst/stubs-state"
-  cp -r "$root/run/AppService/windows-dev-config" "$inst/AppService/"
+  # Only the shipped files of the config folder: the stores of a run by hand stay out.
+  (cd "$root/run/AppService" && git ls-files windows-dev-config | xargs cp --parents -t "$inst/AppService/")
   if [ "$mode" = rx ]; then sed -i 's/TX/RX/' "$inst/AppService/windows-dev-config/BOOTSKU"; fi
   # mDNS announces and resolves (mode Both) on the control interface instead of lo.
   sed -i "s/\"lo\"/\"$control\"/; 0,/\"Mode\": 8/s//\"Mode\": 3/" "$inst/AppService/windows-dev-config/network-discovery-settings.json"
