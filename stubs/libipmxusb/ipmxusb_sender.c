@@ -51,7 +51,10 @@ static struct {
     uint32_t hotkeys[MAX_HOTKEYS], hotkey_count;
     int aggregate, hide_cursor;
     intptr_t selected_desktop;
+    uint8_t key_generator[16];
+    uint64_t iv;
     uint32_t key_version;
+    int has_key;
 } st;
 
 static void set_text(char *to, const char *s) { copy_out(to, SERIAL_SIZE, s ? s : ""); }
@@ -87,6 +90,7 @@ EXPORT void RxMgr_StopServer(void)
     pthread_mutex_lock(&lock);
     int was = st.started;
     st.started = 0;
+    st.has_key = 0;
     st.accept = NULL;
     pthread_mutex_unlock(&lock);
     if (was) {
@@ -95,21 +99,31 @@ EXPORT void RxMgr_StopServer(void)
     }
 }
 
-/* New key material for the next receiver: a random key generator and IV, and the next version. */
+/* The key material of this server run: a random key generator and IV, made at the first call
+ * after a start and returned unchanged until the server stops; each new one takes the next version. */
 EXPORT int RxMgr_GetEncryptionKey(uint8_t *aucKeyGenerator, uint64_t *puiIV, uint32_t *puiKeyVersion)
 {
     if (aucKeyGenerator == NULL || puiIV == NULL || puiKeyVersion == NULL)
         return InvalidParameter;
-    FILE *f = fopen("/dev/urandom", "rb");
-    int ok = f != NULL && fread(aucKeyGenerator, 16, 1, f) == 1 && fread(puiIV, sizeof *puiIV, 1, f) == 1;
-    if (f != NULL)
-        fclose(f);
-    if (!ok)
-        return Fail;
     pthread_mutex_lock(&lock);
-    *puiKeyVersion = ++st.key_version;
+    int ok = 1;
+    if (!st.has_key) {
+        FILE *f = fopen("/dev/urandom", "rb");
+        ok = f != NULL && fread(st.key_generator, 16, 1, f) == 1 && fread(&st.iv, sizeof st.iv, 1, f) == 1;
+        if (f != NULL)
+            fclose(f);
+        if (ok) {
+            st.has_key = 1;
+            ++st.key_version;
+        }
+    }
+    if (ok) {
+        memcpy(aucKeyGenerator, st.key_generator, 16);
+        *puiIV = st.iv;
+        *puiKeyVersion = st.key_version;
+    }
     pthread_mutex_unlock(&lock);
-    return Ok;
+    return ok ? Ok : Fail;
 }
 
 EXPORT int RxMgr_SelectReceiver(const char *szReceiver)

@@ -56,6 +56,9 @@ public class ReceiverTransmitterTests
                 Assert.Contains(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
             }
 
+            // The receiver's USB stream stays connected to the transmitter's.
+            Assert.Contains("\"streamConnectionStatus\":\"Connected\"", await rx.GetStringAsync("status/streams/usb/0"));
+
             Assert.True((await rx.DeleteAsync("settings/connection")).IsSuccessStatusCode);
             Assert.DoesNotContain(env["RX_SERIAL"], await tx.GetStringAsync("status/connectedDevices"));
         }
