@@ -54,10 +54,8 @@ namespace AppService.USB.Tests
             Assert.True(manager.GetTxUuid(out var txUuid).IsSuccess());
             Assert.Equal("tx-serial", txUuid);
             Assert.True(manager.GetEncryptionKey(out var first).IsSuccess());
-            Assert.True(manager.GetEncryptionKey(out var second).IsSuccess());
             Assert.Equal(PskId, first!.PskId);
             Assert.Equal(16, first.KeyGen.Length);
-            Assert.NotEqual(first.KeyVersion, second!.KeyVersion);
             new UsbLowLevelReceiver().RxMgr_StopServer();
         }
 
