@@ -1,9 +1,8 @@
 using System.Diagnostics;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using System.Net.Sockets;
-using System.Text;
 using Microsoft.AspNetCore.Mvc.Testing;
+using static ServiceClients;
 
 namespace AppService.Tests;
 
@@ -16,8 +15,6 @@ namespace AppService.Tests;
 /// </summary>
 public sealed class App : IAsyncLifetime
 {
-    public const string Password = "Adm1n-Passw0rd";
-    public static readonly string Root = FindRoot();
     public static readonly string StubsState = Directory.CreateTempSubdirectory("app-tests-stubs").FullName;
 
     private readonly List<FileStream> locks = [];
@@ -31,8 +28,8 @@ public sealed class App : IAsyncLifetime
     {
         // Other test assemblies start AuthService on the same socket and user store, and serve the
         // App socket that Program replaces: one at a time.
-        locks.Add(await Lock("AuthService.socket.lock"));
-        locks.Add(await Lock("AppService.socket.lock"));
+        locks.Add(Lock("AuthService.socket.lock"));
+        locks.Add(Lock("AppService.socket.lock"));
         Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs/bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         Environment.SetEnvironmentVariable("STUBS_STATE_DIR", StubsState);
         Environment.SetEnvironmentVariable("STUBS_LOG", Path.Combine(StubsState, "stubs-bin.log"));
@@ -114,60 +111,6 @@ public sealed class App : IAsyncLifetime
         {
             return false;
         }
-    }
-
-    internal static async Task<string> Login(HttpClient authClient, string user)
-    {
-        using var request = new HttpRequestMessage(HttpMethod.Post, "login") { Headers = { Authorization = Basic(user, Password) } };
-        var response = await authClient.SendAsync(request);
-        return (await response.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("accessToken").GetString()!;
-    }
-
-    internal static object NewUser(string username, string role) =>
-        new { username, password = Password, firstName = "First", lastName = "Last", role };
-
-    internal static AuthenticationHeaderValue Basic(string user, string password) =>
-        new("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
-
-    internal static async ValueTask<Stream> Connect(string socketPath, CancellationToken token)
-    {
-        var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
-        try
-        {
-            await socket.ConnectAsync(new UnixDomainSocketEndPoint(socketPath), token);
-            return new NetworkStream(socket, true);
-        }
-        catch
-        {
-            socket.Dispose();
-            throw;
-        }
-    }
-
-    private static async Task<FileStream> Lock(string name)
-    {
-        while (true)
-        {
-            try
-            {
-                return new FileStream(Path.Combine(Path.GetTempPath(), name), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
-            }
-            catch (IOException)
-            {
-                await Task.Delay(500);
-            }
-        }
-    }
-
-    private static string FindRoot()
-    {
-        string root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "AVDevice.slnx")))
-        {
-            root = Path.GetDirectoryName(root)!;
-        }
-
-        return root;
     }
 }
 

@@ -16,7 +16,7 @@ public class ReceiverTransmitterTests
     {
         Skip.IfNot(File.Exists("/usr/sbin/nginx") && File.Exists("/usr/sbin/avahi-daemon"), "nginx or avahi-daemon is not installed");
         Skip.IfNot(Run("unshare", "--net --mount true").ExitCode == 0, "namespaces cannot be created here");
-        var rxtx = Path.Combine(App.Root, "run/rxtx.sh");
+        var rxtx = Path.Combine(ServiceClients.Root, "run/rxtx.sh");
         var start = Run("bash", $"{rxtx} start");
         try
         {
@@ -25,11 +25,11 @@ public class ReceiverTransmitterTests
             using var auth = Client(env["AUTH_SOCKET"], "auth/v1/users/");
             if ((await auth.GetStringAsync("firstlogin")).Contains("true"))
             {
-                auth.DefaultRequestHeaders.Authorization = App.Basic("defaultadmin", "no_password");
-                Assert.True((await auth.PostAsJsonAsync("factoryinit", App.NewUser("admin", "Admin"))).IsSuccessStatusCode);
+                auth.DefaultRequestHeaders.Authorization = ServiceClients.Basic("defaultadmin", "no_password");
+                Assert.True((await auth.PostAsJsonAsync("factoryinit", ServiceClients.NewUser("admin", "Admin"))).IsSuccessStatusCode);
             }
 
-            string token = await App.Login(auth, "admin");
+            string token = await ServiceClients.Login(auth, "admin");
             using var rx = Client(env["RX_SOCKET"], "app/v1/device/", token);
             using var tx = Client(env["TX_SOCKET"], "app/v1/device/", token);
 
@@ -69,7 +69,7 @@ public class ReceiverTransmitterTests
     }
 
     private static HttpClient Client(string socket, string path, string? token = null) =>
-        new(new SocketsHttpHandler { ConnectCallback = (_, cancel) => App.Connect(socket, cancel) })
+        new(new SocketsHttpHandler { ConnectCallback = (_, cancel) => ServiceClients.Connect(socket, cancel) })
         {
             BaseAddress = new Uri("http://localhost/" + path),
             Timeout = TimeSpan.FromSeconds(60),

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Formats.Tar;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
@@ -11,6 +10,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
+using static ServiceClients;
 
 // One MgmtService, one AuthService and the device folders are shared by every test.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,8 +25,6 @@ namespace MgmtService.Tests;
 /// </summary>
 public sealed class Mgmt : IAsyncLifetime
 {
-    public const string Password = "Adm1n-Passw0rd";
-    public static readonly string Root = FindRoot();
     public static readonly string StubsState = Directory.CreateTempSubdirectory("mgmt-tests-stubs").FullName;
 
     private Process? auth;
@@ -146,60 +144,6 @@ public sealed class Mgmt : IAsyncLifetime
             return Results.Ok();
         });
         await app.StartAsync();
-    }
-
-    private static async Task<string> Login(HttpClient authClient, string user)
-    {
-        using var request = new HttpRequestMessage(HttpMethod.Post, "login") { Headers = { Authorization = Basic(user, Password) } };
-        var response = await authClient.SendAsync(request);
-        return (await response.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("accessToken").GetString()!;
-    }
-
-    private static object NewUser(string username, string role) =>
-        new { username, password = Password, firstName = "First", lastName = "Last", role };
-
-    private static AuthenticationHeaderValue Basic(string user, string password) =>
-        new("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
-
-    private static async ValueTask<Stream> Connect(string socketPath, CancellationToken token)
-    {
-        var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
-        try
-        {
-            await socket.ConnectAsync(new UnixDomainSocketEndPoint(socketPath), token);
-            return new NetworkStream(socket, true);
-        }
-        catch
-        {
-            socket.Dispose();
-            throw;
-        }
-    }
-
-    private static FileStream Lock(string name)
-    {
-        while (true)
-        {
-            try
-            {
-                return new FileStream(Path.Combine(Path.GetTempPath(), name), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
-            }
-            catch (IOException)
-            {
-                Thread.Sleep(500);
-            }
-        }
-    }
-
-    private static string FindRoot()
-    {
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "AVDevice.slnx")))
-        {
-            root = Path.GetDirectoryName(root)!;
-        }
-
-        return root;
     }
 }
 
