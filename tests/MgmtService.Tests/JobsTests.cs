@@ -121,9 +121,8 @@ public class JobsTests(Mgmt mgmt)
     [Fact]
     public async Task LogsAndAuditsAreDownloadedAsZipAndLogsDeleted()
     {
-        Directory.CreateDirectory("/data/audits");
         File.WriteAllText("/data/logs/tests.log", "a line");
-        File.WriteAllText("/data/audits/tests.audit", "an audit");
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync("mgmt/v1/agreements/sw", new { isAccepted = false })).StatusCode);
 
         using (var logs = new ZipArchive(await admin.GetStreamAsync("mgmt/v1/logs")))
         {
@@ -132,10 +131,8 @@ public class JobsTests(Mgmt mgmt)
 
         using (var audits = new ZipArchive(await admin.GetStreamAsync("mgmt/v1/audits?password=unused")))
         {
-            Assert.Contains(audits.Entries, entry => entry.Name == "tests.audit");
+            Assert.Contains(audits.Entries, entry => new StreamReader(entry.Open()).ReadToEnd().Contains("[Audit] Denied change to 'Mark license as accepted'"));
         }
-
-        File.Delete("/data/audits/tests.audit");
 
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync("mgmt/v1/logs")).StatusCode);
         Assert.False(File.Exists("/data/logs/tests.log"));
