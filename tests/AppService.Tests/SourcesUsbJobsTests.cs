@@ -21,6 +21,8 @@ public class SourcesUsbJobsTests(App app)
         var sources = new Dictionary<string, object> { ["src1"] = new { sourceId = "src1", isAllowed = true } };
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync(Settings + "sources", sources)).StatusCode);
         Assert.True((await admin.GetFromJsonAsync<JsonElement>(Settings + "sources")).GetProperty("src1").GetProperty("isAllowed").GetBoolean());
+        var unreadable = await admin.PutAsJsonAsync(Settings + "sources", new Dictionary<string, object> { ["src1"] = new { sourceId = "src1", isAllowed = "maybe" } });
+        Assert.Equal((HttpStatusCode.BadRequest, "MalformedBody"), (unreadable.StatusCode, (await unreadable.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("errorCause").GetString()));
 
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync(Settings + "sources/src2", new { sourceId = "src2", isAllowed = true })).StatusCode);
         Assert.True((await admin.GetFromJsonAsync<JsonElement>(Settings + "sources/src2")).GetProperty("isAllowed").GetBoolean());

@@ -412,6 +412,12 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetSourcesSettings([FromBody] IDictionary<string, SourceSettings> body, CancellationToken cancellationToken = default)
         {
+            if (body == null)
+            {
+                this.logger.LogDenialAuditMessageForInvalidRequest("SourcesSettings", this.GetAuthenticatedUsername(), this.GetHostName());
+                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
+            }
+
             return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Set(body), "SourcesSettings", body));
         }
 
@@ -424,6 +430,12 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetDefaultSourceSettings([FromBody] SourceSettings body, CancellationToken cancellationToken = default)
         {
+            if (body == null)
+            {
+                this.logger.LogDenialAuditMessageForInvalidRequest("DefaultSourceSettings", this.GetAuthenticatedUsername(), this.GetHostName());
+                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
+            }
+
             return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.SetDefault(body), "DefaultSourceSettings", body));
         }
 
@@ -436,6 +448,12 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetSourceSettings([FromBody] SourceSettings body, string sourceId, CancellationToken cancellationToken = default)
         {
+            if (body == null)
+            {
+                this.logger.LogDenialAuditMessageForInvalidRequest("SourceSettings", this.GetAuthenticatedUsername(), this.GetHostName());
+                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
+            }
+
             return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Add(sourceId, body), "SourceSettings", body));
         }
 
@@ -466,6 +484,12 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetUsbFamilyRule([FromBody] UsbRuleHolder body, UsbFamilyId usbFamilyId, CancellationToken cancellationToken = default)
         {
+            if (body == null)
+            {
+                this.logger.LogDenialAuditMessageForInvalidRequest("UsbFamilyRule", this.GetAuthenticatedUsername(), this.GetHostName());
+                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
+            }
+
             return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbFamilyRule(usbFamilyId, body.UsbRule), "UsbFamilyRule", body.UsbRule));
         }
 
@@ -490,6 +514,12 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetUsbOverrideRule([FromBody] UsbDeviceSettings body, string usbId, CancellationToken cancellationToken = default)
         {
+            if (body == null)
+            {
+                this.logger.LogDenialAuditMessageForInvalidRequest("UsbOverrideRule", this.GetAuthenticatedUsername(), this.GetHostName());
+                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
+            }
+
             return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbOverrideRule(usbId, body), "UsbOverrideRule", body));
         }
 
