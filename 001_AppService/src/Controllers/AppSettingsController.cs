@@ -412,13 +412,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetSourcesSettings([FromBody] IDictionary<string, SourceSettings> body, CancellationToken cancellationToken = default)
         {
-            if (body == null)
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest("SourcesSettings", this.GetAuthenticatedUsername(), this.GetHostName());
-                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
-            }
-
-            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Set(body), "SourcesSettings", body));
+            return body == null ? MalformedBody("SourcesSettings") : Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Set(body), "SourcesSettings", body));
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -430,13 +424,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetDefaultSourceSettings([FromBody] SourceSettings body, CancellationToken cancellationToken = default)
         {
-            if (body == null)
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest("DefaultSourceSettings", this.GetAuthenticatedUsername(), this.GetHostName());
-                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
-            }
-
-            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.SetDefault(body), "DefaultSourceSettings", body));
+            return body == null ? MalformedBody("DefaultSourceSettings") : Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.SetDefault(body), "DefaultSourceSettings", body));
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -448,13 +436,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetSourceSettings([FromBody] SourceSettings body, string sourceId, CancellationToken cancellationToken = default)
         {
-            if (body == null)
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest("SourceSettings", this.GetAuthenticatedUsername(), this.GetHostName());
-                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
-            }
-
-            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Add(sourceId, body), "SourceSettings", body));
+            return body == null ? MalformedBody("SourceSettings") : Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(sourceSettingsAdapter.Add(sourceId, body), "SourceSettings", body));
         }
 
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
@@ -484,13 +466,7 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetUsbFamilyRule([FromBody] UsbRuleHolder body, UsbFamilyId usbFamilyId, CancellationToken cancellationToken = default)
         {
-            if (body == null)
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest("UsbFamilyRule", this.GetAuthenticatedUsername(), this.GetHostName());
-                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
-            }
-
-            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbFamilyRule(usbFamilyId, body.UsbRule), "UsbFamilyRule", body.UsbRule));
+            return body == null ? MalformedBody("UsbFamilyRule") : Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbFamilyRule(usbFamilyId, body.UsbRule), "UsbFamilyRule", body.UsbRule));
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
@@ -514,13 +490,17 @@ namespace AppService.Controllers
         [Authorize(AuthenticationSchemes = "Bearer", Roles = "Admin")]
         public override Task<IActionResult> SetUsbOverrideRule([FromBody] UsbDeviceSettings body, string usbId, CancellationToken cancellationToken = default)
         {
-            if (body == null)
-            {
-                this.logger.LogDenialAuditMessageForInvalidRequest("UsbOverrideRule", this.GetAuthenticatedUsername(), this.GetHostName());
-                return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
-            }
+            return body == null ? MalformedBody("UsbOverrideRule") : Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbOverrideRule(usbId, body), "UsbOverrideRule", body));
+        }
 
-            return Task.FromResult(ControllerUtils.CheckAndHandleInvalidValue(usbReceiverAdapter.SetUsbOverrideRule(usbId, body), "UsbOverrideRule", body));
+        /// <summary>
+        /// Answers a null (unreadable) body as the first commit's setters do: a denial audit and
+        /// 400 MalformedBody.
+        /// </summary>
+        private Task<IActionResult> MalformedBody(string settingsName)
+        {
+            this.logger.LogDenialAuditMessageForInvalidRequest(settingsName, this.GetAuthenticatedUsername(), this.GetHostName());
+            return Task.FromResult<IActionResult>(BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is null or deserialization error." }));
         }
 
         [Authorize(AuthenticationSchemes = "Bearer")]
