@@ -297,6 +297,12 @@ namespace AppService.Certificates
                     keyPath = Path.Combine(certificatesDirectory, name + ".key");
                     filesystemProvider.File.WriteAllText(keyPath, privatekey);
                 }
+                else if (!isCA && filesystemProvider.File.Exists(Path.Combine(certificatesDirectory, name + ".key")))
+                {
+                    // A certificate supplied without a key must not be paired with a key left by
+                    // an earlier certificate of the same name.
+                    filesystemProvider.File.Delete(Path.Combine(certificatesDirectory, name + ".key"));
+                }
             }
             catch (CryptographicException e)
             {
