@@ -1,5 +1,6 @@
 using AppService.Controllers.PublicDataAdapters.Locale;
 using FrameworkExt;
+using InternalTypes.Device;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using ServiceCommon.Extensions;
@@ -414,7 +415,14 @@ namespace AppService.Controllers
                 }
             }
 
-            networkSettingsAdapter.SetNetworkInterfaceSettingsAsync(body, interfaceId);
+            var outcome = await networkSettingsAdapter.SetNetworkInterfaceSettingsAsync(body, interfaceId);
+            if (outcome.IsFailure())
+            {
+                logger.LogFailureAuditMessage($"Network {connectorId} {interfaceId}", username, host, body.ToString());
+
+                return StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus { ErrorCause = (ErrorCause)outcome, Message = "Failed to set the network interface settings." });
+            }
+
             // The success audit entry records the connector, the interface and the body's
             // ToString() output.
             logger.LogSuccessAuditMessage($"Network {connectorId} {interfaceId}", username, host, body.ToString());
