@@ -206,8 +206,8 @@ public partial class AppSettingsController : SettingsControllerBase
             });
         }
 
-        // Only three failure outcomes are checked below. Any other outcome, failed or not, falls
-        // through to the success audit and 204.
+        // Three failure outcomes get their own response below. Any other failed outcome is
+        // reported as 500; only a successful outcome reaches the success audit and 204.
         var operationOutcome = await this.timeAdapter.SetPtpSettings(body);
 
         if (operationOutcome == OperationOutcome.PtpFailedToStopTimeSync)
@@ -254,8 +254,19 @@ public partial class AppSettingsController : SettingsControllerBase
             });
         }
 
-        // Reached for every outcome not handled above, including unexpected failures, so the
-        // success entry is not proof that the settings were applied.
+        if (!operationOutcome.IsSuccess())
+        {
+            this.logger.LogFailureAuditMessage("PTP settings", authenticatedUsername, hostName, body.ToString());
+
+            return this.StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus()
+            {
+                ErrorCause = (ErrorCause)operationOutcome,
+                Message = $"Failed to set Ptp settings ({operationOutcome}).",
+                ExceptionType = "InternalServerError"
+            });
+        }
+
+        // Reached only for successful outcomes.
         this.logger.LogSuccessAuditMessage("PTP Settings", authenticatedUsername, hostName, body.ToString());
 
         return this.NoContent();
