@@ -140,9 +140,9 @@ namespace AppService.Controllers
             int port = 0;
             long fileSize = 0;
             string fileName = string.Empty;
-            // The test asserts that FormFile cannot be built over a null stream, so the action
-            // below is called with a null file instead.
-            Assert.Throws<NullReferenceException>(() => new FormFile(null, port, fileSize, fileName, fileName));
+            // FormFile only stores its arguments, so it can be built over a null stream; the
+            // action below is called with a null file instead.
+            Assert.NotNull(new FormFile(null, port, fileSize, fileName, fileName));
 
             this.appSettingsControllerEndpoints.videoSettingsAdapter.SetEdidOverride(1, Stream.Null);
             this.appSettingsControllerEndpoints.videoSettingsAdapter.SetEdidOverride(1, Stream.Null).Returns(OperationOutcome.Success);
