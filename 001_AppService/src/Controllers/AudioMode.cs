@@ -36,4 +36,18 @@ public class AudioMode
 
     [JsonPropertyName("measuredSampleRate")]
     public int MeasuredSampleRate { get; init; }
+
+    public override bool Equals(object? obj)
+    {
+        return obj is AudioMode other
+            && BitDepth == other.BitDepth
+            && SampleRate == other.SampleRate
+            && ChannelNumber == other.ChannelNumber
+            && MeasuredSampleRate == other.MeasuredSampleRate;
+    }
+
+    public override int GetHashCode()
+    {
+        return HashCode.Combine(BitDepth, SampleRate, ChannelNumber, MeasuredSampleRate);
+    }
 }

@@ -51,7 +51,7 @@ public class AudioSignalInfo : IEquatable<AudioSignalInfo>
         }
 
         return AudioIndex == other.AudioIndex
-            && AudioInfo == other.AudioInfo;
+            && Equals(AudioInfo, other.AudioInfo);
     }
 
     public override int GetHashCode()
@@ -88,4 +88,16 @@ public class AudioInfo
 
     [JsonPropertyName("audioDataType")]
     public AudioDataType AudioDataType { get; init; }
+
+    public override bool Equals(object? obj)
+    {
+        return obj is AudioInfo other
+            && Equals(AudioDataType, other.AudioDataType)
+            && Equals(AudioMode, other.AudioMode);
+    }
+
+    public override int GetHashCode()
+    {
+        return HashCode.Combine(AudioDataType, AudioMode);
+    }
 }
