@@ -54,7 +54,7 @@ namespace AppService.Controllers
                     &&
                 (AudioDataType == other.AudioDataType || AudioDataType.Equals(other.AudioDataType))
                     &&
-                ReferenceEquals(AudioMode, other.AudioMode)
+                object.Equals(AudioMode, other.AudioMode)
                     &&
                 (TrackingClock == other.TrackingClock || TrackingClock.Equals(other.TrackingClock))
                     &&
