@@ -54,7 +54,7 @@ public class ConnectionSettings : IEquatable<ConnectionSettings>
 
         if (equals && ConnectionType == ConnectionType.Auto)
         {
-            equals = AutoSource == other.AutoSource;
+            equals = object.Equals(AutoSource, other.AutoSource);
         }
 
         return equals;
