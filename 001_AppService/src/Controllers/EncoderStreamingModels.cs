@@ -209,6 +209,13 @@ namespace AppService.Controllers
         public int MaxUhdBitrate { get; init; }
 
         public override bool Equals(object other) {
+            if (other is BitrateBounds bounds) {
+                return
+                    MinHdBitrate == bounds.MinHdBitrate &&
+                    MaxHdBitrate == bounds.MaxHdBitrate &&
+                    MinUhdBitrate == bounds.MinUhdBitrate &&
+                    MaxUhdBitrate == bounds.MaxUhdBitrate;
+            }
             return this.Equals(other as AppService.Streaming.BitrateBounds);
         }
 
