@@ -117,7 +117,7 @@ namespace AppService.Controllers
 
             return
                 Id.Equals(other.Id) &&
-                object.ReferenceEquals(Setting, other.Setting);
+                object.Equals(Setting, other.Setting);
         }
 
         public override int GetHashCode()
