@@ -46,7 +46,7 @@ namespace AppService.Controllers
 
             return
                 Role == other.Role &&
-                ReferenceEquals(Combination, other.Combination) &&
+                Equals(Combination, other.Combination) &&
                 SourceId == other.SourceId;
         }
 
@@ -96,7 +96,7 @@ namespace AppService.Controllers
         }
 
         public override int GetHashCode() {
-            return (ActiveKey, DeadKeys).GetHashCode();
+            return System.HashCode.Combine(ActiveKey);
         }
 
         public override string ToString() {
