@@ -50,7 +50,7 @@ namespace AppService.Controllers
                 return true;
 
             return
-                ReferenceEquals(Code, other.Code)
+                object.Equals(Code, other.Code)
                     &&
                 (Description == other.Description)
                     &&
