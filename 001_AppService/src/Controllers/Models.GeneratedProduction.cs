@@ -135,7 +135,8 @@ namespace AppService.Controllers
                 return true;
             }
 
-            return MissingPacketMain.Equals(other.MissingPacketMain) &&
+            return StreamIndex.Equals(other.StreamIndex) &&
+                   MissingPacketMain.Equals(other.MissingPacketMain) &&
                    MissingPacketSec.Equals(other.MissingPacketSec) &&
                    FecCorErr.Equals(other.FecCorErr) &&
                    Replay.Equals(other.Replay) &&
@@ -149,6 +150,7 @@ namespace AppService.Controllers
                    JitterValue.Equals(other.JitterValue) &&
                    IsMacPacketDetected.Equals(other.IsMacPacketDetected) &&
                    IsUdpPacketDetected.Equals(other.IsUdpPacketDetected) &&
+                   IsPTypePacketDetected.Equals(other.IsPTypePacketDetected) &&
                    IgmpQueryCounter0.Equals(other.IgmpQueryCounter0) &&
                    IgmpQueryCounter1.Equals(other.IgmpQueryCounter1) &&
                    BitrateInInterface0.Equals(other.BitrateInInterface0) &&
@@ -456,7 +458,7 @@ namespace AppService.Controllers
         }
 
         public override int GetHashCode() {
-            return (Settings, Connectors).GetHashCode();
+            return Settings?.GetHashCode() ?? 0;
         }
 
         public override string ToString()
@@ -527,7 +529,7 @@ namespace AppService.Controllers
         }
 
         public override int GetHashCode() {
-            return (Mtu, ConnectorId, Name, Ipv4, Ipv6, SearchDomains).GetHashCode();
+            return (Mtu, ConnectorId, Name, Ipv4, Ipv6).GetHashCode();
         }
 
         public override string ToString()
