@@ -258,11 +258,24 @@ namespace AppService.Controllers.Network
             {
                 // Only a Delete operation removes the entry; every other operation adds or
                 // replaces it.
-                UpdatePublicData(theEvent == DataOperation.Delete, internalData);
                 var eth = PublicInterfaceNameUtils.ToPublic(internalData.Name);
-                // The dictionary is indexed directly by the public name, so it throws if the entry
-                // is absent after a delete.
-                PublicDataChanged?.Invoke(this, new EventArgs<(DataOperation theEvent, object data)>((theEvent, networkInterfaceSettings[eth])));
+                NetworkInterfaceSettings? changedSettings;
+                lock (adapterLock)
+                {
+                    // A deleted entry is read before its removal, so the notification carries its
+                    // last known state.
+                    networkInterfaceSettings.TryGetValue(eth, out changedSettings);
+                    UpdatePublicData(theEvent == DataOperation.Delete, internalData);
+                    if (theEvent != DataOperation.Delete)
+                    {
+                        changedSettings = networkInterfaceSettings[eth];
+                    }
+                }
+
+                if (changedSettings is not null)
+                {
+                    PublicDataChanged?.Invoke(this, new EventArgs<(DataOperation theEvent, object data)>((theEvent, changedSettings)));
+                }
             }
             else
             {
