@@ -174,6 +174,23 @@ namespace AppService.Controllers.Network
                         logger.LogWarning("{AdapterTag} Couldn't remove {InterfaceName}: Interface was not present in the dictionary.",
                                           AdapterTag, visibleLanId);
                     }
+
+                    var deletedConnectorId = NetworkConnectorUtils.InterfaceIdToInternalNetworkConnector(eth);
+                    var deletedConnectorConfig = mapper.Map<NetworkConnectorId>(deletedConnectorId);
+                    var remainingInterfaces = internalInterfaceStatus
+                        .Where(pair => pair.Key != eth &&
+                                       NetworkConnectorUtils.InterfaceIdToInternalNetworkConnector(pair.Key).ToString() ==
+                                       deletedConnectorId.ToString())
+                        .ToDictionary(pair => PublicInterfaceNameUtils.ToPublic(pair.Key), pair => pair.Value);
+                    if (remainingInterfaces.Count == 0)
+                    {
+                        publicConnectorsStatus.Remove(deletedConnectorConfig);
+                    }
+                    else
+                    {
+                        publicConnectorsStatus[deletedConnectorConfig] =
+                            NetworkStatusAdapterExtensions.ToDTO(remainingInterfaces, deletedConnectorConfig);
+                    }
                 }
                 else
                 {
@@ -250,22 +267,43 @@ namespace AppService.Controllers.Network
                 return;
             }
 
+            var ethId = PublicInterfaceNameUtils.ToPublic(internalData.Name);
+            // The entries are taken before the update, so that a Delete can still report them.
+            TryGetPublicNetworkInterfaceStatus(ethId, out var previousInterfaceStatus);
+            TryGetPublicNetworkConnectorIdStatus(previousInterfaceStatus?.ConnectorId ?? NetworkConnectorId.Control,
+                                                 out var previousConnectorStatus);
+
             UpdatePublicData(theEvent == DataOperation.Delete, internalData);
             // The global status must be rebuilt before any event is raised, so that the snapshot
             // sent to clients already includes this change.
             UpdateGlobalStatus();
 
-            var ethId = PublicInterfaceNameUtils.ToPublic(internalData.Name);
-            // After a Delete the interface entry is gone, so this indexer throws and no events are
-            // raised.
-            var networkId = publicInterfacesStatus[ethId].ConnectorId;
+            // After a Delete the interface entry is gone, so the entry taken before the update is
+            // reported instead.
+            if (!TryGetPublicNetworkInterfaceStatus(ethId, out var interfaceStatus))
+            {
+                interfaceStatus = previousInterfaceStatus;
+            }
+
+            var networkId = interfaceStatus?.ConnectorId;
+            if (!TryGetPublicNetworkConnectorIdStatus(networkId ?? NetworkConnectorId.Control, out var connectorStatus))
+            {
+                connectorStatus = previousConnectorStatus;
+            }
+
+            if (interfaceStatus is null || connectorStatus is null)
+            {
+                logger.LogWarning("{AdapterTag} Couldn't raise events for {InterfaceName}: no public data present.", AdapterTag, ethId);
+                return;
+            }
+
             // Events are raised in order: connector, then global status, then interface. A null
             // connector falls back to the Control connector entry.
-            this.PublicDataChanged?.Invoke(this, new EventArgs<(DataOperation theEvent, object data)>((theEvent, publicConnectorsStatus[networkId ?? NetworkConnectorId.Control])));
+            this.PublicDataChanged?.Invoke(this, new EventArgs<(DataOperation theEvent, object data)>((theEvent, connectorStatus)));
             PublicDataChanged?.Invoke(this,
                                       new EventArgs<(DataOperation theEvent, object data)>((theEvent, publicNetworkStatus)));
             PublicDataChanged?.Invoke(this,
-                                      new EventArgs<(DataOperation, object data)>((theEvent, publicInterfacesStatus[ethId])));
+                                      new EventArgs<(DataOperation, object data)>((theEvent, interfaceStatus)));
         }
     }
 }
