@@ -76,7 +76,11 @@ namespace AppService.Controllers
                     &&
                 (NodeName == other.NodeName)
                     &&
-                (NodeDescription == other.NodeDescription);
+                (NodeDescription == other.NodeDescription)
+                    &&
+                (DeviceName == other.DeviceName)
+                    &&
+                (DeviceDescription == other.DeviceDescription);
 
         }
 
