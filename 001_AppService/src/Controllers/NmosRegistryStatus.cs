@@ -65,7 +65,7 @@ namespace AppService.Controllers
             if (ReferenceEquals(other, this))
                 return true;
                 
-            var equals = ReferenceEquals(RegistrationService, other.RegistrationService) && ReferenceEquals(QueryService, other.QueryService);
+            var equals = object.Equals(RegistrationService, other.RegistrationService) && object.Equals(QueryService, other.QueryService);
             return equals;
         }
 
