@@ -35,12 +35,12 @@ public class NetworkConnectorStatusWithInterfaceIds : IEquatable<NetworkConnecto
 
     public bool Equals(NetworkConnectorStatusWithInterfaceIds other)
     {
-        return other is not null && (ReferenceEquals(other, this) || Status is null ? ReferenceEquals(Status, other.Status) && (InterfaceIds is null || other.InterfaceIds is null ? ReferenceEquals(InterfaceIds, other.InterfaceIds) : InterfaceIds.ContentEqual(other.InterfaceIds)) : Status.Equals(other.Status));
+        return other is not null && (ReferenceEquals(other, this) || (Status is null ? ReferenceEquals(Status, other.Status) : Status.Equals(other.Status)) && (InterfaceIds is null || other.InterfaceIds is null ? ReferenceEquals(InterfaceIds, other.InterfaceIds) : InterfaceIds.ContentEqual(other.InterfaceIds)));
     }
 
     public override int GetHashCode()
     {
-        return (Status, InterfaceIds).GetHashCode();
+        return Status?.GetHashCode() ?? 0;
     }
 
     public override string ToString()
@@ -82,7 +82,7 @@ public class NetworkStatus : IEquatable<NetworkStatus>
 
     public bool Equals(NetworkStatus other)
     {
-        return other is not null && (ReferenceEquals(other, this) || HostName == other.HostName);
+        return other is not null && (ReferenceEquals(other, this) || HostName == other.HostName && SfpModuleSpeed == other.SfpModuleSpeed && (ConnectorsStatus is not null && other.ConnectorsStatus is not null ? ConnectorsStatus.ContentEqual(other.ConnectorsStatus) : ReferenceEquals(ConnectorsStatus, other.ConnectorsStatus)));
     }
 
     public override int GetHashCode()
@@ -267,7 +267,7 @@ public class NetworkStatusDetails : IEquatable<NetworkStatusDetails>
 
     public override int GetHashCode()
     {
-        return (HostName, Connectors).GetHashCode();
+        return HostName?.GetHashCode() ?? 0;
     }
 
     public override string ToString()
