@@ -70,7 +70,7 @@ namespace AppService.Controllers
             else {
                 return
                     IsEnabled == other.IsEnabled &&
-                    ReferenceEquals(Settings, other.Settings);                    
+                    object.Equals(Settings, other.Settings);                    
             }
         }
 
