@@ -130,6 +130,7 @@ namespace AppService.Controllers
                 return true;
                 
             return
+                Mode == other.Mode &&
                 IsDelayReqEnabled == other.IsDelayReqEnabled &&
                 LogDelayReqInterval == other.LogDelayReqInterval &&
                 Domain == other.Domain &&
