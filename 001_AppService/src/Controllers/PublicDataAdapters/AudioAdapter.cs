@@ -85,8 +85,11 @@ namespace AppService.Controllers.PublicDataAdapters
             {
                 AppService.Controllers.AudioSignalInfo publicAudioSignalInfo = this.mapper.Map<AppService.Controllers.AudioSignalInfo>(audioSignalInfo);
                 // The cache is keyed by AudioIndex, so a later signal for the same index replaces
-                // the earlier entry. This write does not take adapterLock.
-                this.publicAudioSignalInfo[audioSignalInfo.AudioIndex] = publicAudioSignalInfo.AudioInfo;
+                // the earlier entry. This write takes adapterLock.
+                lock (this.adapterLock)
+                {
+                    this.publicAudioSignalInfo[audioSignalInfo.AudioIndex] = publicAudioSignalInfo.AudioInfo;
+                }
                 this.PublicDataChanged?.Invoke(
                     this,
                     new EventArgs<(DataOperation Op, object? data)>(
