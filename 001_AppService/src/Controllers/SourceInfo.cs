@@ -76,7 +76,7 @@ public class SourceInfo : IEquatable<SourceInfo>
 
     public override int GetHashCode()
     {
-        return (Uuid, SourceType, HostName, DeviceLabel, Contacts, IsConnected).GetHashCode();
+        return (Uuid, SourceType, HostName, DeviceLabel, IsConnected).GetHashCode();
     }
 
     public override string ToString()
@@ -118,7 +118,7 @@ public class SourcesInfo : System.Collections.ObjectModel.Collection<SourceInfo>
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return Count.GetHashCode();
     }
 
     public override string ToString()
