@@ -254,6 +254,7 @@ namespace AppService.Controllers
                         PublicDataChanged?.Invoke
                                     (this, 
                                         new EventArgs<(DataOperation, object)>((operation, (object) connectorStatus[connector])));
+                        UpdatePassThroughStatus();
                     }
                 }
             }
