@@ -54,14 +54,31 @@ public class VideoInfo : IEquatable<VideoInfo>
             return true;
         }
 
-        return VideoMode == other.VideoMode
+        return SameMode(VideoMode, other.VideoMode)
             && PixelFormat == other.PixelFormat
             && ResolutionScan == other.ResolutionScan;
     }
 
     public override int GetHashCode()
     {
-        return (VideoMode, PixelFormat, ResolutionScan).GetHashCode();
+        return (VideoMode?.RefreshRate, VideoMode?.Resolution?.Width, VideoMode?.Resolution?.Height, PixelFormat, ResolutionScan).GetHashCode();
+    }
+
+    private static bool SameMode(VideoMode? a, VideoMode? b)
+    {
+        if (ReferenceEquals(a, b))
+        {
+            return true;
+        }
+
+        if (a is null || b is null)
+        {
+            return false;
+        }
+
+        return a.RefreshRate == b.RefreshRate
+            && a.Resolution?.Width == b.Resolution?.Width
+            && a.Resolution?.Height == b.Resolution?.Height;
     }
 
     public override string ToString()
