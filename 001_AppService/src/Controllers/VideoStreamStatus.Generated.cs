@@ -56,7 +56,7 @@ namespace AppService.Controllers
                     &&
                 (Index == other.Index || Index.Equals(other.Index))
                     &&
-                ReferenceEquals(VideoInfo, other.VideoInfo)
+                object.Equals(VideoInfo, other.VideoInfo)
                     &&
                 (Codec == other.Codec || Codec.Equals(other.Codec))
                     &&
