@@ -500,6 +500,19 @@ namespace AppService.Controllers
                     }));
             }
 
+            // A repeated id is already stored, so it still gets 204.
+            if (operationStatus.IsFailure() && operationStatus != OperationOutcome.DUPLICATE)
+            {
+                logger.LogFailureAuditMessage("Usb Devices", username, hostName, body);
+
+                return Task.FromResult<IActionResult>(
+                    StatusCode(StatusCodes.Status500InternalServerError, new LocalErrorResponseStatus
+                    {
+                        ErrorCause = (ErrorCause)operationStatus,
+                        Message = "Failed to set usb id."
+                    }));
+            }
+
             return Task.FromResult<IActionResult>(NoContent());
         }
     }
