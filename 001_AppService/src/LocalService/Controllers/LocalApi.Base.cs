@@ -60,9 +60,9 @@ namespace LocalService.Controllers
         
         /// <inheritdoc />
         public override int GetHashCode() {
-            // The hash combines the same three fields that Equals compares. Args goes in as the
-            // list object itself.
-            return (this.MessageId, this.Severity, this.Args).GetHashCode();
+            // The hash combines MessageId and Severity, which Equals also compares. Args is left
+            // out because Equals compares its contents, not the list object.
+            return (this.MessageId, this.Severity).GetHashCode();
         }
         
         /// <inheritdoc />
