@@ -124,7 +124,7 @@ namespace AppService.Managers
                     Logger.LogError(e, "{Manager} Exception occurred in async action processing, current information update  = {EntryValue}", ManagerTag, entry?.Value?.ToString() ?? "(unknown information)");
                     // Hands the failure to whoever awaits EnqueueItem's task instead of ending the
                     // thread.
-                    entry?.Value?.TaskCompletionSource.SetException(e);
+                    entry?.Value?.TaskCompletionSource.TrySetException(e);
                 }
             }
         }
