@@ -450,6 +450,9 @@ namespace AppService.Managers
                     }
                     // Clear to dispose the inner list
                     reactiveQueueByPriority.Clear();
+                    count = 0;
+                    waitBeforeStopNormalQueue = false;
+                    Monitor.PulseAll(QueueLock);
                 }
             }
 
@@ -815,7 +818,7 @@ namespace AppService.Managers
 
         private void AddEntry(Dictionary<TPriority, List<ReactiveQueueEntry<TEntry>>> dict, TPriority priority, ReactiveQueueEntry<TEntry> entry, bool shouldConsiderToPulse = true)
         {
-            Logger.LogTrace(QueueTag + " Add part: item {Item} (shouldConsiderToPulse={ShouldConsiderToPulse} - IsEmpty={IsEmpty})", entry, shouldConsiderToPulse, IsEmpty);
+            Logger.LogTrace(QueueTag + " Add part: item {Item} (shouldConsiderToPulse={ShouldConsiderToPulse} - IsEmpty={IsEmpty})", entry, shouldConsiderToPulse, count == 0);
 
             // The delayed queue passes shouldConsiderToPulse as false, so its entries are neither
             // counted in Count nor signaled to consumers.
