@@ -63,7 +63,7 @@ public sealed record EthernetInterfaceConfig
 
     public override int GetHashCode()
     {
-        return (Dhcp4, Dhcp6, Addresses, Nameservers).GetHashCode();
+        return (Dhcp4, Dhcp6, Addresses?.Distinct().Aggregate(0, (h, a) => h ^ (a?.GetHashCode() ?? 0)) ?? 0, Nameservers).GetHashCode();
     }
 
     public override string ToString()
