@@ -142,9 +142,14 @@ public class NetworkControlInterfaceManager : ManagerBase<NetworkControlInterfac
                 discoveryResponses.Add(SetNginxConfiguration(linuxInterfaceStatus));
                 discoveryResponses.Add(await networkSettings.SetControlInterfacesAsync(new() { linuxControlInterface }));
 
-                // The first failing step decides the outcome, but the outcome is not returned or
-                // logged, and the connector is still saved below even when a step failed.
+                // The first failing step decides the outcome; a failure is logged and the
+                // connector is not saved.
                 var outcome = discoveryResponses.Any(x => x.IsFailure()) ? discoveryResponses.First(x => x.IsFailure()) : OperationOutcome.Success;
+                if (outcome.IsFailure())
+                {
+                    Logger.LogError("{ManagerTag} Cannot set control interface to {ConnectorId} ({InterfaceName}): {Outcome}", ManagerTag, newControlNetworkConnector, linuxControlInterface, outcome);
+                    return;
+                }
 
                 //3. Update settings in the file store and base object to change the control network connector
                 persistedSettings.Value = BaseObject = BaseObject with { ControlConnector = newControlNetworkConnector };
