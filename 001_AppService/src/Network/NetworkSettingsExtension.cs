@@ -148,7 +148,7 @@ namespace AppService.Network
             {
                 // This must run before link-local is worked out, because the switch below reads
                 // Dhcp4. With both families null, the result is Dhcp4 true and Dhcp6 null, so
-                // link-local is only ipv6.
+                // link-local is only ipv4.
                 ethConfigToRet = ethConfigToRet with { Dhcp4 = true };
             }
 
@@ -158,8 +158,8 @@ namespace AppService.Network
             YamlSequenceNode linkLocal = (ethConfigToRet.Dhcp4 == true, ethConfigToRet.Dhcp6.HasValue) switch
             {
                 (false, false) => new YamlSequenceNode(),
-                (false, true) => new YamlSequenceNode("ipv4"),
-                (true, false) => new YamlSequenceNode("ipv6"),
+                (false, true) => new YamlSequenceNode("ipv6"),
+                (true, false) => new YamlSequenceNode("ipv4"),
                 (true, true) => new YamlSequenceNode("ipv4", "ipv6")
             };
             #endregion
