@@ -100,7 +100,7 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
     /// Contains all the network interfaces of the device, including the ones with default configuration.
     /// </summary>
     public ReadOnlyDictionary<string, EthernetInterfaceConfig> AllNetworkInterfaceSettings => 
-        new(BaseObject.A53Configuration.Ethernets.Concat(BaseObject.R5Configuration).ToDictionary(x => x.Key, x => x.Value));
+        new(BaseObject.A53Configuration.Ethernets.Concat(BaseObject.R5Configuration).GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.First().Value));
 
     /// <summary>
     /// Tells if the client should be allowed to send IGMP queries
@@ -346,7 +346,10 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
         // The hostname goes to R5 first. Linux and the cached state change only if that write
         // succeeds.
         if (!cipNetworkProvider.WriteHostname(hostname))
+        {
             Logger.LogError("{ManagerTag} Failed to set hostname on R5.", ManagerTag);
+            return OperationOutcome.Error;
+        }
         else
         {
             linuxHostnameProvider.SetHostname(hostname);
@@ -360,8 +363,7 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
             SignalInternalDataChanged(this, DataOperation.Add, hostname);
         }
         
-        // Success is returned even when the R5 write failed; only the error log records that
-        // failure.
+        // Success is returned only when the R5 write succeeded.
         return OperationOutcome.Success;        
     }
 
@@ -422,10 +424,10 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
             Network = BaseObject.A53Configuration
         });
         
-        // Only the first interface of the previous configuration is signalled, not each changed
-        // one. This throws if Ethernets is empty.
-        SignalInternalDataChanged(this, DataOperation.Add, 
-            new EthernetInterfaceConfigJsonSerializable(networkConfiguration.Ethernets.Keys.First(), networkConfiguration.Ethernets.Values.First()));
+        // Each rewritten interface is signalled with its new configuration.
+        foreach (var kv in updatedEthernetsConfiguration.Where(kv => NetworkConnectorUtils.IsNotR5InterfaceId(kv.Key)))
+            SignalInternalDataChanged(this, DataOperation.Add, 
+                new EthernetInterfaceConfigJsonSerializable(kv.Key, kv.Value));
 
         // The file is only written here. No "netplan apply" runs, so the new NTP settings take
         // effect on a later apply.
@@ -683,6 +685,7 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
         // NetplanConfigFilePath after the file was already read.
         watcher ??= new FileSystemWatcherWrapper(BuildFileSystemWatcher());
         watcher.Changed += OnFileChanged;
+        watcher.EnableRaisingEvents = true;
         NetplanWatcher = watcher;
 
         var settings = new Dictionary<string, EthernetInterfaceConfig>(BaseObject.A53Configuration.Ethernets);
@@ -846,7 +849,7 @@ public class NetworkSettingsManager : ManagerBase<NetworkSettingsData, NetworkSe
         {
             this.watcher = watcher;
             if (watcher != null)
-                watcher.Changed += Changed;
+                watcher.Changed += (sender, args) => Changed?.Invoke(sender, args);
         }
 
         public event FileSystemEventHandler? Changed;
