@@ -78,8 +78,8 @@ public class NetworkStatusManager : ManagerBase<NetworkStatusData, NetworkStatus
             NetworkChange.NetworkAvailabilityChanged += this.OnNetworkChanged;
             this.convertipStatus.NetworkStatusChanged += this.UpdateCipStatus;
 
-            // The converter's ports are loaded before the first local scan, so the scan's copy of
-            // BaseObject already holds them and keeps them.
+            // The converter's ports are loaded before the first local scan; the scan only adds
+            // the local interfaces and keeps the ports already in BaseObject.
             this.InitializeCipStatus();
             this.InitSfpSpeed();
 
@@ -107,6 +107,10 @@ public class NetworkStatusManager : ManagerBase<NetworkStatusData, NetworkStatus
         }
 
         this.isDisposed = true;
+
+        NetworkChange.NetworkAddressChanged -= this.OnNetworkChanged;
+        NetworkChange.NetworkAvailabilityChanged -= this.OnNetworkChanged;
+        this.convertipStatus.NetworkStatusChanged -= this.UpdateCipStatus;
 
         base.Dispose(disposing);
     }
@@ -175,9 +179,9 @@ public class NetworkStatusManager : ManagerBase<NetworkStatusData, NetworkStatus
     /// <returns>The ethernet interface information.</returns>
     protected Dictionary<string, EthernetInterfaceStatus> PopulateMonitoringInterfaces(System.Net.NetworkInformation.NetworkInterface[] availableInterfaces, IPGlobalProperties globalProperties)
     {
-        // Starts from the current snapshot, so interfaces that no longer appear in
-        // availableInterfaces keep their last recorded status rather than being removed.
-        Dictionary<string, EthernetInterfaceStatus> newValues = new(this.BaseObject.NetworkInterfacesStatuses);
+        // Starts empty and holds only the scanned interfaces; interfaces that no longer appear in
+        // availableInterfaces keep their last recorded status in BaseObject rather than being removed.
+        Dictionary<string, EthernetInterfaceStatus> newValues = new();
 
         foreach (System.Net.NetworkInformation.NetworkInterface networkInterface in availableInterfaces)
         {
