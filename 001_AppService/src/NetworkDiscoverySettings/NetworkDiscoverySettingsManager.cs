@@ -174,10 +174,7 @@ public class NetworkDiscoverySettingsManager
         // Defaults are filled in only while the stored data still equals its default state.
         if (persistedSettings.Value.IsDefault())
         {
-            var mdnsAllowedInterfaces = new List<string>
-            {
-                GetNonR5ControlInterfaces().First()
-            };
+            var mdnsAllowedInterfaces = GetNonR5ControlInterfaces().Take(1).ToList();
 
             var mdnsSettings = new DeviceDiscoverySettings
             {
