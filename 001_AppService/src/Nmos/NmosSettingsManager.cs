@@ -249,7 +249,7 @@ namespace AppService.Nmos
         {
             // first validate the settings and update the BaseObject if necessary
             var newNodeSettings = BaseObject.NodeSettings;
-            var updateStatus = ProcessSetNmosNodeSettings(newNodeSettings, controlInterfaceManager.ControlInterface);
+            var updateStatus = ProcessSetNmosNodeSettings(newNodeSettings, newNodeSettings.ConnectorOverride ?? controlInterfaceManager.ControlInterface);
 
             // and update the BaseObject only if the Node settings have been stored to the storage
             if (updateStatus.IsSuccess())
