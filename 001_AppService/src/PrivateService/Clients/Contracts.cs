@@ -88,8 +88,8 @@ namespace PrivateService.Clients
             equal = equal && this.HeartbeatInterval.Equals(other.HeartbeatInterval);
             equal = equal && this.ExpectUnicastAudioStream.Equals(other.ExpectUnicastAudioStream);
             equal = equal && this.ExpectUnicastVideoStream.Equals(other.ExpectUnicastVideoStream);
-            equal = equal && object.ReferenceEquals(this.VideoStreamDetails, other.VideoStreamDetails);
-            equal = equal && object.ReferenceEquals(this.AllAudioStreamDetails, other.AllAudioStreamDetails);
+            equal = equal && object.Equals(this.VideoStreamDetails, other.VideoStreamDetails);
+            equal = equal && object.Equals(this.AllAudioStreamDetails, other.AllAudioStreamDetails);
             equal = equal && this.IsUsbAllowed.Equals(other.IsUsbAllowed);
             return equal;
         }
@@ -231,7 +231,7 @@ namespace PrivateService.Clients
             equal = equal && ((this.UnicastDestinationAddress == null && other.UnicastDestinationAddress == null) || (this.UnicastDestinationAddress != null && this.UnicastDestinationAddress.Equals(other.UnicastDestinationAddress)));
             equal = equal && this.UnicastDestinationVideoPort.Equals(other.UnicastDestinationVideoPort);
             equal = equal && this.UnicastDestinationAudioPort.Equals(other.UnicastDestinationAudioPort);
-            equal = equal && object.ReferenceEquals(this.UsbConnectionData, other.UsbConnectionData);
+            equal = equal && object.Equals(this.UsbConnectionData, other.UsbConnectionData);
             return equal;
         }
 
@@ -314,7 +314,7 @@ namespace PrivateService.Clients
             bool equal = true;
             equal = equal && ((this.ReceiverId == null && other.ReceiverId == null) || (this.ReceiverId != null && this.ReceiverId.Equals(other.ReceiverId)));
             equal = equal && ((this.ReceiverUsbAddress == null && other.ReceiverUsbAddress == null) || (this.ReceiverUsbAddress != null && this.ReceiverUsbAddress.Equals(other.ReceiverUsbAddress)));
-            equal = equal && object.ReferenceEquals(this.EncryptionData, other.EncryptionData);
+            equal = equal && object.Equals(this.EncryptionData, other.EncryptionData);
             return equal;
         }
 

@@ -171,6 +171,16 @@ namespace PrivateService.Controllers
         /// <summary>Video codec, sco-encoding-name parameter in the SDP file</summary>
         [global::System.Text.Json.Serialization.JsonPropertyName("videoCodec")]
         public VideoCodec VideoCodec { get; init; }
+
+        public override bool Equals(object other) => other is VideoStreamDetails o
+            && SdpUrl == o.SdpUrl && Source == o.Source && Destination == o.Destination && DestinationPort == o.DestinationPort
+            && RedundancySource == o.RedundancySource && RedundancyDestination == o.RedundancyDestination && RedundancyDestinationPort == o.RedundancyDestinationPort
+            && RtpPayloadType == o.RtpPayloadType && IsRedundancyEnabled == o.IsRedundancyEnabled && IsIpmxMode == o.IsIpmxMode && LinkOffset == o.LinkOffset
+            && Equals(PrivacyData, o.PrivacyData) && Width == o.Width && Height == o.Height
+            && RefreshRateNumerator == o.RefreshRateNumerator && RefreshRateDenominator == o.RefreshRateDenominator
+            && PixelFormat == o.PixelFormat && ColorSpace == o.ColorSpace && ColorTcs == o.ColorTcs && VideoCodec == o.VideoCodec;
+
+        public override int GetHashCode() => (SdpUrl, Source, Destination, DestinationPort, Width, Height).GetHashCode();
     }
 
     [global::System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
@@ -280,6 +290,15 @@ namespace PrivateService.Controllers
         /// <summary>Sample rate used or 0 if not detected</summary>
         [global::System.Text.Json.Serialization.JsonPropertyName("measuredSampleRate")]
         public int MeasuredSampleRate { get; init; }
+
+        public override bool Equals(object other) => other is AudioStreamDetails o
+            && SdpUrl == o.SdpUrl && Source == o.Source && Destination == o.Destination && DestinationPort == o.DestinationPort
+            && RedundancySource == o.RedundancySource && RedundancyDestination == o.RedundancyDestination && RedundancyDestinationPort == o.RedundancyDestinationPort
+            && RtpPayloadType == o.RtpPayloadType && IsRedundancyEnabled == o.IsRedundancyEnabled && IsIpmxMode == o.IsIpmxMode && LinkOffset == o.LinkOffset
+            && Equals(PrivacyData, o.PrivacyData) && AudioFormat == o.AudioFormat && BitDepth == o.BitDepth && SampleRate == o.SampleRate
+            && ChannelNumber == o.ChannelNumber && PacketTime.Equals(o.PacketTime) && MeasuredSampleRate == o.MeasuredSampleRate;
+
+        public override int GetHashCode() => (SdpUrl, Source, Destination, DestinationPort, SampleRate, ChannelNumber).GetHashCode();
     }
 
     /// <summary>The details of the stream audio streams.</summary>
@@ -290,6 +309,10 @@ namespace PrivateService.Controllers
         public AllAudioStreamDetails()
         {
         }
+
+        public override bool Equals(object other) => other is AllAudioStreamDetails o && this.SequenceEqual(o);
+
+        public override int GetHashCode() => Count;
     }
 
     [global::System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
@@ -354,6 +377,14 @@ namespace PrivateService.Controllers
         [global::System.Text.Json.Serialization.JsonPropertyName("pepShortRefreshId")]
         [global::System.ComponentModel.DataAnnotations.Range(0, 65535)]
         public int PepShortRefreshId { get; init; }
+
+        public override bool Equals(object other) => other is StreamPrivacyData o
+            && IsActive == o.IsActive && Protocol == o.Protocol && Mode == o.Mode && KeyVersion == o.KeyVersion && KeyId == o.KeyId
+            && PepFullRefreshId == o.PepFullRefreshId && PepShortRefreshId == o.PepShortRefreshId
+            && (InitializationVector == null ? o.InitializationVector == null : o.InitializationVector != null && InitializationVector.SequenceEqual(o.InitializationVector))
+            && (KeyGenerator == null ? o.KeyGenerator == null : o.KeyGenerator != null && KeyGenerator.SequenceEqual(o.KeyGenerator));
+
+        public override int GetHashCode() => (IsActive, Protocol, Mode, KeyVersion, KeyId).GetHashCode();
     }
 
     [global::System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.8.0 (NJsonSchema v11.0.1.0 (Newtonsoft.Json v13.0.0.0))")]
