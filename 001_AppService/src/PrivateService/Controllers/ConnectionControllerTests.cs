@@ -171,7 +171,10 @@ namespace PrivateService.Controllers
             return UnicastDestinationAddress == other.UnicastDestinationAddress
                 && UnicastDestinationVideoPort == other.UnicastDestinationVideoPort
                 && UnicastDestinationAudioPort == other.UnicastDestinationAudioPort
-                && ReferenceEquals(UsbConnectionData, other.UsbConnectionData);
+                && UnicastRedundancyDestinationAddress == other.UnicastRedundancyDestinationAddress
+                && UnicastRedundancyDestinationVideoPort == other.UnicastRedundancyDestinationVideoPort
+                && UnicastRedundancyDestinationAudioPort == other.UnicastRedundancyDestinationAudioPort
+                && Equals(UsbConnectionData, other.UsbConnectionData);
         }
 
         public override int GetHashCode() =>
@@ -244,7 +247,7 @@ namespace PrivateService.Controllers
                 return true;
             return ReceiverId == other.ReceiverId
                 && ReceiverUsbAddress == other.ReceiverUsbAddress
-                && ReferenceEquals(EncryptionData, other.EncryptionData);
+                && Equals(EncryptionData, other.EncryptionData);
         }
 
         public override int GetHashCode() => (ReceiverId, ReceiverUsbAddress).GetHashCode();
