@@ -39,7 +39,15 @@ public class UsbEncryptionData : System.IEquatable<UsbEncryptionData>
 
     public override int GetHashCode()
     {
-        return (KeyId, KeyGen, InitializationVector, KeyVersion).GetHashCode();
+        int keyGenHash = 0;
+        if (KeyGen != null)
+        {
+            var keyGenHasher = new HashCode();
+            foreach (var value in KeyGen)
+                keyGenHasher.Add(value);
+            keyGenHash = keyGenHasher.ToHashCode();
+        }
+        return (KeyId, keyGenHash, InitializationVector, KeyVersion).GetHashCode();
     }
 
     /// <summary>
