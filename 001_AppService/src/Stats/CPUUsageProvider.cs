@@ -31,6 +31,10 @@ public class CPUUsageProvider : ICPUUsageProvider
         }
         set
         {
+            if(processID != value)
+            {
+                lastProcessTickerTotal = 0;
+            }
             processID = value;
         }
     }
