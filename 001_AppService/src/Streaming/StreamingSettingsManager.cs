@@ -271,6 +271,12 @@ namespace AppService.Streaming
 
                 redundancyEntry.TaskCompletionSource.SetResult(res);
             }
+            else if (entry?.Value is SharingEntry sharingEntry)
+            {
+                Logger.LogTrace("{ManagerTag} Stream sharing mode is not implemented.", ManagerTag);
+
+                sharingEntry.TaskCompletionSource.SetResult(OperationOutcome.NotSupported);
+            }
             else
             {
                 Logger.LogError("{ManagerTag} Unknown action request {QueueEntryType} - no processing done !",
