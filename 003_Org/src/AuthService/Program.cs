@@ -398,6 +398,7 @@ namespace AuthService
                 Logger.Fatal("[INIT] AuthService stopped because of exception.");
                 Logger.Fatal(ex, "Stopped program because of exception.");
                 Console.WriteLine("AuthService caught a fatal exception.");
+                Environment.ExitCode = -1;
             }
             finally
             {
