@@ -47,9 +47,20 @@ public class CipDiagnosticsProvider : ICipDiagnosticsProvider
     /// <inheritdoc/>
     public bool WriteAllDiagnosticSettings(Types.DiagnosticDataCollection diagnostics)
     {
-        // Conversion runs before Save and can throw (for example with more than 11 services), so
-        // an exception escapes instead of reaching the error log below.
-        if (this.persister.Save(CipConfigToNativeMethods(diagnostics)))
+        // Conversion runs before Save and can throw (for example with more than 11 services); that
+        // case is logged and reported as a failed write.
+        NativeMethods.NativeMethods.Cip_DiagnosticsConfig nativeConfig;
+        try
+        {
+            nativeConfig = CipConfigToNativeMethods(diagnostics);
+        }
+        catch (IndexOutOfRangeException ex)
+        {
+            this.logger.LogError(ex, "Error converting diagnostic settings to R5 native method structs.");
+            return false;
+        }
+
+        if (this.persister.Save(nativeConfig))
         {
             this.logger.LogInformation("Successfully wrote diagnostic settings for R5.");
             return true;
