@@ -232,6 +232,7 @@ namespace ConvertIP
                     IPv4Netmask = !ipv4Mask.IsZero() ? ipv4Mask.ToString() : string.Empty,
                     IPv4Gateway = !ipv4Gateway.IsZero() ? ipv4Gateway.ToString() : string.Empty,
                     IPv4SearchDomain = ipv4SearchDomainList,
+                    IPv4Dns = !ipv4Setting.m_oDnsAddress.IsZero() ? ipv4Setting.m_oDnsAddress.ToString() : string.Empty,
                     IsIpv4Static = ipv4Static,
                     IsIpv4LlmnrActive = ipv4IsLlmnrActive,
                     IsIpv4MdnsActive = ipv4IsMdnsActive,
@@ -239,6 +240,7 @@ namespace ConvertIP
                     IPv6PrefixLen = ipv6PrefixLen,
                     IPv6Gateway = ipv6Gateway.addr.Length != 0 ? ipv6Gateway.ToString() : string.Empty,
                     IPv6SearchDomain = ipv6SearchDomainList,
+                    IPv6Dns = ipv6Setting.m_oDnsAddress.addr.Length != 0 ? ipv6Setting.m_oDnsAddress.ToString() : string.Empty,
                     IsIpv6Static = ipv6Static,
                     IsIpv6LlmnrActive = ipv6IsLlmnrActive,
                     IsIpv6MdnsActive = ipv6IsMdnsActive,
@@ -336,8 +338,8 @@ namespace ConvertIP
                         },
                         m_aoSearchDomain = ipv4SearchDomains,
                         m_bDHCPFound = !cipConfig.IsIpv4Static,
-                        m_bLLMNR = false,
-                        m_bMDNS = false,
+                        m_bLLMNR = cipConfig.IsIpv4LlmnrActive,
+                        m_bMDNS = cipConfig.IsIpv4MdnsActive,
                     };
 
                     networkConfigs[i].m_oIPv6Settings = new NativeMethods.NativeMethods.IPv6Settings
@@ -358,8 +360,8 @@ namespace ConvertIP
                         },
                         m_aoSearchDomain = ipv6SearchDomains,
                         m_bDHCPFound = !cipConfig.IsIpv6Static,
-                        m_bLLMNR = false,
-                        m_bMDNS = false,
+                        m_bLLMNR = cipConfig.IsIpv6LlmnrActive,
+                        m_bMDNS = cipConfig.IsIpv6MdnsActive,
                     };
                 }
                 else
