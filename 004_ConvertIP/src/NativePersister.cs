@@ -144,9 +144,9 @@ namespace ConvertIP
                 try
                 {
                     ptr = Marshal.AllocHGlobal(size);
-                    // Passing true frees any unmanaged memory owned by fields in the destination
-                    // block before copying in the new values.
-                    Marshal.StructureToPtr(nativeStruct, ptr, true);
+                    // Passing false leaves the destination block's prior contents alone, since the
+                    // freshly allocated block holds no earlier structure to free.
+                    Marshal.StructureToPtr(nativeStruct, ptr, false);
                     Marshal.Copy(ptr, arr, 0, size);
                 }
                 finally
