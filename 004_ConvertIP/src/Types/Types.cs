@@ -164,16 +164,19 @@ public sealed record NetworkInterface
     public override int GetHashCode()
     {
         (bool, string, uint, string, string, bool) tuple
-            = new(this.IsIpv4Static, this.IPv6Address, this.IPv6PrefixLen, this.IPv6Gateway, this.IPv6Dns, this.IsIpv6Static);
+            = new(this.IsIpv4Static, this.IPv6Address,
+                string.IsNullOrEmpty(this.IPv6Address) ? 0u : this.IPv6PrefixLen,
+                string.IsNullOrEmpty(this.IPv6Address) ? string.Empty : this.IPv6Gateway,
+                string.IsNullOrEmpty(this.IPv6Address) ? string.Empty : this.IPv6Dns, this.IsIpv6Static);
 
         return (
             this.Name,
             this.LinkSpeed,
             this.MacAddress,
             this.IPv4Address,
-            this.IPv4Netmask,
-            this.IPv4Gateway,
-            this.IPv4Dns,
+            string.IsNullOrEmpty(this.IPv4Address) ? string.Empty : this.IPv4Netmask,
+            string.IsNullOrEmpty(this.IPv4Address) ? string.Empty : this.IPv4Gateway,
+            string.IsNullOrEmpty(this.IPv4Address) ? string.Empty : this.IPv4Dns,
             tuple
         ).GetHashCode();
     }
