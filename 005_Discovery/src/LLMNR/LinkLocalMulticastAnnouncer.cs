@@ -28,7 +28,7 @@ namespace Discovery.LLMNR
 
         public string Name { get; }
 
-        public bool IsActive { get => announcerSettings != null; }
+        public bool IsActive { get => isServiceActive; }
 
         public void Dispose()
         {
