@@ -139,6 +139,8 @@ public class NmosRegistryDiscoveryClient : IDeviceDiscoveryClient, IDeviceDiscov
                         webSocketService = newNmosWebSocketService;
                         return true;
                     }
+
+                    return false;
                 }
                 catch (Exception ex)
                 {
@@ -156,8 +158,8 @@ public class NmosRegistryDiscoveryClient : IDeviceDiscoveryClient, IDeviceDiscov
             }
         }
         
-        // Also reached when the client is already active, and when StartService returned false
-        // without throwing, so true does not prove a new service started.
+        // Reached when the client is already active, so true does not prove a new service
+        // started.
         return true;
     }
     
