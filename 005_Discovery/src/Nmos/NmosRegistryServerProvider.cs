@@ -435,7 +435,7 @@ namespace Discovery.Nmos
 
                                 // Queue additional query for SRV records to get server IP and port
                                 var srvQuery = await dnsClient.QueryAsync(registryServerDomain, DnsType.SRV);
-                                if (srvQuery.Answers.First() is SRVRecord srvAnswer)
+                                if (srvQuery.Answers.FirstOrDefault() is SRVRecord srvAnswer)
                                 {
                                     var serverPort = srvAnswer.Port;
 
