@@ -141,6 +141,7 @@ namespace Discovery.Nmos
                 await webSocket.ConnectAsync(new Uri(subscriptionUrl.WebSocketHref ?? string.Empty), CancellationToken.None);
 
                 string jsonResult = string.Empty;
+                var messageBytes = new List<byte>();
 
                 logger.LogInformation("Nmos WebSocket listening started on: {Address}.", subscriptionUrl.WebSocketHref);
 
@@ -159,17 +160,26 @@ namespace Discovery.Nmos
                     {
                         try
                         {
-                            jsonResult += Encoding.UTF8.GetString(buffer);
+                            messageBytes.AddRange(new ArraySegment<byte>(buffer, 0, receiveResult.Count));
+                            if (receiveResult.EndOfMessage)
+                            {
+                                var messageData = messageBytes.ToArray();
+                                messageBytes.Clear();
+                                jsonResult = Encoding.UTF8.GetString(messageData);
+                            }
                         }
                         catch (Exception ex)
                         {
                             logger.LogError(ex, "Couldn't get UTF8 encoded JSON string from buffer.");
                         }
 
-                        if (jsonResult.Contains('\0'))
+                        if (receiveResult.EndOfMessage)
                         {
                             int index = jsonResult.IndexOf('\0');
-                            jsonResult = jsonResult.Substring(0, index);
+                            if (index >= 0)
+                            {
+                                jsonResult = jsonResult.Substring(0, index);
+                            }
 
                             try
                             {
