@@ -293,7 +293,7 @@ namespace Discovery.NmosQueryClient
             if (response.IsSuccessStatusCode)
             {
                 string wsl = $"http://{nmosServerAddress}:{nmosServerPort}";
-                wsl += response.Headers.GetValues("Location").FirstOrDefault(string.Empty);
+                wsl += response.Headers.TryGetValues("Location", out IEnumerable<string>? location) ? location.FirstOrDefault(string.Empty) : string.Empty;
                 var responseStream = response.Content.ReadAsStream(cancellationToken);
                 try
                 {
@@ -427,7 +427,10 @@ namespace Discovery.NmosQueryClient
                         case List<string>:
                             // Only the first list element is sent as a filter. A list of ["a",
                             // "b"] produces "key=a", and "b" is dropped.
-                            _ = stringBuilder.AppendIfNotNull((List<string>)o, $"&{key}={HttpUtility.UrlEncode(((List<string>)o)[0])}");
+                            if (!((List<string>)o).IsNullOrEmpty())
+                            {
+                                _ = stringBuilder.AppendIfNotNull((List<string>)o, $"&{key}={HttpUtility.UrlEncode(((List<string>)o)[0])}");
+                            }
                             break;
                         case Dictionary<string, string>:
                             foreach (var item in (Dictionary<string, string>)o)
