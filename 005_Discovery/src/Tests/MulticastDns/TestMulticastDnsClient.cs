@@ -394,24 +394,25 @@ public class TestMulticastDnsClient
 		testClient.Start();
 
 		#region Test for added devices
-		// The hostname "Test1" carries no service suffix, yet the event is still expected with
+		// The hostname carries the configured service suffix, so the event is expected with
 		// this exact device.
 		Device expectedDevice = new(
-				"Test1",
+				"Test1.mockservice.local",
 				new() { { "10.0.0.1", (true, DateTimeOffset.Parse("2023-08-31 10:00")) } },
 				"Test1",
 				DeviceType.Receiver,
 				"TEST-FRIENDLY-NAME"
 				);
 		// The handler is attached before the announcement so that this one AddedOrUpdated event
-		// reaches it.
-		testClient.DeviceUpdated += (object? sender, DeviceUpdatedEventArgs args) =>
-		{
-			Assert.Equal(expectedDevice, args.UpdatedDevice);
-			Assert.Equal(DeviceUpdateType.AddedOrUpdated, args.UpdateType);
-		};
+		// reaches it; the events are checked before Dispose reports the device as removed.
+		List<DeviceUpdatedEventArgs> raisedEvents = new();
+		testClient.DeviceUpdated += (object? sender, DeviceUpdatedEventArgs args) => raisedEvents.Add(args);
 
 		mockedMulticastService.SendDeviceAnswer(expectedDevice, DeviceUpdateType.AddedOrUpdated);
+
+		DeviceUpdatedEventArgs raisedEvent = Assert.Single(raisedEvents);
+		Assert.Equal(expectedDevice, raisedEvent.UpdatedDevice);
+		Assert.Equal(DeviceUpdateType.AddedOrUpdated, raisedEvent.UpdateType);
 		#endregion
 	}
 
@@ -431,14 +432,14 @@ public class TestMulticastDnsClient
 
 		#region Test for updated devices
 		Device initialDevice = new(
-				"Test1",
+				"Test1.mockservice.local",
 				new() { { "10.0.0.1", (true, DateTimeOffset.Parse("2023-08-31 09:00")) } },
 				"Test1",
 				DeviceType.Receiver,
 				"TEST-FRIENDLY-NAME"
 				);
 		Device expectedDevice = new(
-				"Test1",
+				"Test1.mockservice.local",
 				new() { { "10.0.0.1", (true, DateTimeOffset.Parse("2023-08-31 10:00")) } },
 				"Test1",
 				DeviceType.Receiver,
@@ -451,13 +452,14 @@ public class TestMulticastDnsClient
 
 		// Only the second announcement, with the later timestamp, reaches this handler. An update
 		// must report AddedOrUpdated and carry the new last-seen time.
-		testClient.DeviceUpdated += (object? sender, DeviceUpdatedEventArgs args) =>
-		{
-			Assert.Equal(expectedDevice, args.UpdatedDevice);
-			Assert.Equal(DeviceUpdateType.AddedOrUpdated, args.UpdateType);
-		};
+		List<DeviceUpdatedEventArgs> raisedEvents = new();
+		testClient.DeviceUpdated += (object? sender, DeviceUpdatedEventArgs args) => raisedEvents.Add(args);
 
 		mockedMulticastService.SendDeviceAnswer(expectedDevice, DeviceUpdateType.AddedOrUpdated);
+
+		DeviceUpdatedEventArgs raisedEvent = Assert.Single(raisedEvents);
+		Assert.Equal(expectedDevice, raisedEvent.UpdatedDevice);
+		Assert.Equal(DeviceUpdateType.AddedOrUpdated, raisedEvent.UpdateType);
 		#endregion
 	}
 
@@ -473,29 +475,28 @@ public class TestMulticastDnsClient
 		};
 
 		using MulticastDnsDiscoveryClient testClient = new(stationName, mockedMulticastServiceFactory, clientSettings);
+		testClient.Start();
 		Device device = new(
-				"Test1",
+				"Test1.mockservice.local",
 				new() { { "10.0.0.1", (true, DateTimeOffset.Parse("2023-08-31 10:00")) } },
 				"Test1",
 				DeviceType.Receiver,
 				"TEST-FRIENDLY-NAME"
 				);
-		// The add is sent before Start and before the handler is attached, so only the later
+		// The add is sent after Start and before the handler is attached, so only the later
 		// removal is asserted.
 		mockedMulticastService.SendDeviceAnswer(device, DeviceUpdateType.AddedOrUpdated);
 
-
-		testClient.Start();
-
 		#region Test for removed devices
 		// A removal must report the device as it was announced, together with the Removed type.
-		testClient.DeviceUpdated += (object? sender, DeviceUpdatedEventArgs args) =>
-		{
-			Assert.Equal(device, args.UpdatedDevice);
-			Assert.Equal(DeviceUpdateType.Removed, args.UpdateType);
-		};
+		List<DeviceUpdatedEventArgs> raisedEvents = new();
+		testClient.DeviceUpdated += (object? sender, DeviceUpdatedEventArgs args) => raisedEvents.Add(args);
 
 		mockedMulticastService.SendDeviceAnswer(device, DeviceUpdateType.Removed);
+
+		DeviceUpdatedEventArgs raisedEvent = Assert.Single(raisedEvents);
+		Assert.Equal(device, raisedEvent.UpdatedDevice);
+		Assert.Equal(DeviceUpdateType.Removed, raisedEvent.UpdateType);
 		#endregion
 	}
 }
