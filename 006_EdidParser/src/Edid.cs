@@ -38,7 +38,7 @@ namespace EdidParser
         /// <returns>Equality.</returns>
         public static bool operator == (Edid first, Edid second)
         {
-            return first.edidData == second.edidData;
+            return object.Equals(first, second);
         }
         /// <summary>
         /// Checks for inequality
@@ -48,7 +48,7 @@ namespace EdidParser
         /// <returns>Inequality.</returns>
         public static bool operator !=(Edid first, Edid second)
         {
-            return first.edidData != second.edidData;
+            return !object.Equals(first, second);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace EdidParser
             }
 
             Edid edid = (Edid)obj;
-            return this.edidData == edid.edidData;
+            return this.edidData.SequenceEqual(edid.edidData);
         }
 
         /// <summary>
