@@ -925,7 +925,8 @@ namespace EdidParser
                 return false;
             }
 
-            EdidBase.SStandardTiming sStandardEx = MarshallHelper.ByteArrayToStructure<EdidBase.SStandardTiming>( MarshallHelper.SubArray( edidData.DetailedTiming, (int)offset, Marshal.SizeOf<EdidBase.SStandardTiming>() ) );
+            EdidBase.SStandardTiming sStandardEx = new EdidBase.SStandardTiming();
+            sStandardEx.Standard = ByteArrayToStandardArray( MarshallHelper.SubArray( edidData.DetailedTiming, (int)offset + Marshal.SizeOf<DetailedDescHeader>(), DetailedDescriptorExtraStdTimingMaxNumber * EdidBase.SStandard.DescriptorSize ) );
 
             return GetStandardTiming( ref sStandardEx.Standard[uiSearchIndex], vidParam );
         }
@@ -1351,7 +1352,7 @@ namespace EdidParser
         // Check if header is valid
         private static bool IsHeaderValid( ref byte[] edidData, uint edidDataSize )
         {
-            bool bRet = true;
+            bool bRet = (edidData != null) && (edidDataSize >= (ulong)EdidV1Header.Length);
 
             if ((edidData != null) && (edidDataSize >= (ulong)EdidV1Header.Length)) {
                 for (int iIndex = 0; iIndex < EdidV1Header.Length; iIndex++) {
