@@ -350,9 +350,9 @@ namespace EdidParser
             }
             else if (svdCode >= 193 && svdCode <= 253)
             {
-                // Native video resolution
-                extractedVic = svdCode & 0x7F;
-                extractedNative = true;
+                // CEA-861 Video Id Codes (the code is the VIC itself)
+                extractedVic = svdCode;
+                extractedNative = false;
                 valid = true;
             }
             else if (svdCode == 254 || svdCode == 255)
