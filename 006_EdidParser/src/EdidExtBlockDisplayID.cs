@@ -158,6 +158,7 @@ namespace EdidParser
     private readonly uint revision;
 
     private readonly Dictionary<DisplayID_DataBlockTag, List<SDataBlockHeader>> dataBlockHeadersByTag = new(2);
+    private readonly Dictionary<DisplayID_DataBlockTag, List<uint>> dataBlockOffsetsByTag = new(2);
     private readonly List<SDisplayIdType1DetailedRaw> type1DetailedRawEntries = new();
     private readonly List<SDisplayIdType2DetailedRaw> type2DetailedRawEntries = new();
 
@@ -185,13 +186,14 @@ namespace EdidParser
         return;
       }
 
-      // Only the first bufferSize bytes are kept. All later offsets, including those found by
-      // GetHeaderOffset, index into this copy.
+      // Only the first bufferSize bytes are kept. All later offsets, including those recorded
+      // during the walk, index into this copy.
       edidExtBuffer = new List<byte>(MarshallHelper.SubArray<byte>(buffer, 0, (int)bufferSize));
       // The first data block header starts at offset 5 (Dis_Off.FirstDataBlock), just after the
       // fixed section header.
       var dataBlockHeader = MarshallHelper.ByteArrayToStructure<SDataBlockHeader>(
         MarshallHelper.SubArray<byte>(edidExtBuffer.ToArray(), 5, Marshal.SizeOf<SDataBlockHeader>()));
+      var dataBlockOffset = (uint)Dis_Off.FirstDataBlock;
 
       // A tag of ProductIdentification ends the walk, so that tag is never recorded even though
       // the switch lists it.
@@ -289,14 +291,25 @@ namespace EdidParser
             break;
         }
 
-        // This test decides whether the walk stops here or reads another header. The next read is
-        // at a position computed only from this block's length, not added to the current position.
-        if (edidExtBuffer.ToArray().Length >= dataBlockHeader.Length + Marshal.SizeOf<SDataBlockHeader>())
+        if (dataBlockHeadersByTag.ContainsKey((DisplayID_DataBlockTag)dataBlockHeader.Tag))
+        {
+          if (!dataBlockOffsetsByTag.TryGetValue((DisplayID_DataBlockTag)dataBlockHeader.Tag, out var offsets))
+          {
+            offsets = new();
+            dataBlockOffsetsByTag[(DisplayID_DataBlockTag)dataBlockHeader.Tag] = offsets;
+          }
+          offsets.Add(dataBlockOffset);
+        }
+
+        // This test decides whether the walk stops here or reads another header. The next header
+        // starts right after this block's payload and must lie within the declared section.
+        dataBlockOffset += (uint)(dataBlockHeader.Length + Marshal.SizeOf<SDataBlockHeader>());
+        if (localSize < dataBlockOffset + Marshal.SizeOf<SDataBlockHeader>())
         {
           break;
         }
         dataBlockHeader = MarshallHelper.ByteArrayToStructure<SDataBlockHeader>(
-          MarshallHelper.SubArray<byte>(edidExtBuffer.ToArray(), dataBlockHeader.Length + Marshal.SizeOf<SDataBlockHeader>(), Marshal.SizeOf<SDataBlockHeader>()));
+          MarshallHelper.SubArray<byte>(edidExtBuffer.ToArray(), (int)dataBlockOffset, Marshal.SizeOf<SDataBlockHeader>()));
       }
 
       // parsing is successful, so we can collect data.
@@ -452,10 +465,9 @@ namespace EdidParser
       {
         if (listTileDisplayTopology.Count > 0)
         {
-          var dataBlockHeader = listTileDisplayTopology.ElementAt(0);
-          // The payload is located by searching for the header's bytes, so the capability byte is
-          // read relative to where those bytes first appear.
-          var headerOffset = GetHeaderOffset(ref dataBlockHeader);
+          // The capability byte is read relative to the position where this header was found
+          // during the walk.
+          var headerOffset = dataBlockOffsetsByTag[DisplayID_DataBlockTag.TileDisplayTopology][0];
 
           var tileTopologyCapabilities = MarshallHelper.ByteArrayToStructure<SDisplayIdTopologyCapabilities>(
             MarshallHelper.SubArray<byte>(edidExtBuffer.ToArray(), (int)(headerOffset + (uint)Dis_TopOff.Capabilities), Marshal.SizeOf<SDisplayIdTopologyCapabilities>()));
@@ -554,8 +566,7 @@ namespace EdidParser
       if (dataBlockHeadersByTag.TryGetValue(DisplayID_DataBlockTag.TileDisplayTopology, out var listTileDisplayTopology)
           && listTileDisplayTopology.Count > 0)
       {
-        var dataBlockHeader = listTileDisplayTopology.ElementAt(0);
-        var headerOffset = GetHeaderOffset(ref dataBlockHeader);
+        var headerOffset = dataBlockOffsetsByTag[DisplayID_DataBlockTag.TileDisplayTopology][0];
 
         /* Display location in tiled topology */
         displayHorizontalLocationInTopology = (uint)(
@@ -790,8 +801,7 @@ namespace EdidParser
           // Integer division drops any remainder, but the constructor has already required an
           // exact multiple of the record size.
           var nbTimingsInBlock = dataBlockHeader.Value.Length / (uint)Marshal.SizeOf<SDisplayIdType1DetailedRaw>(); // According to standard, block is not padded to the end, so divide should be enough
-          var header = dataBlockHeader.Value;
-          var headerOffset = GetHeaderOffset(ref header);
+          var headerOffset = dataBlockOffsetsByTag[DisplayID_DataBlockTag.TypeITimingDetailed][i];
           var subArrayCount = Marshal.SizeOf<SDisplayIdType1DetailedRaw>() * (int)nbTimingsInBlock;
 
           // The payload begins right after the 3-byte header found at headerOffset.
@@ -819,8 +829,7 @@ namespace EdidParser
             return 0;
           }
           var nbTimingsInBlock = dataBlockHeader.Value.Length / (uint)Marshal.SizeOf<SDisplayIdType2DetailedRaw>(); // According to standard, block is not padded to the end, so divide should be enough
-          var header = dataBlockHeader.Value;
-          var headerOffset = GetHeaderOffset(ref header);
+          var headerOffset = dataBlockOffsetsByTag[DisplayID_DataBlockTag.TypeIITimingDetailed][i];
           var subArrayCount = Marshal.SizeOf<SDisplayIdType2DetailedRaw>() * (int)nbTimingsInBlock;
 
           var type2DetailedRawArray = ByteArrayToSDisplayIdType2DetailedRawArray(
@@ -837,15 +846,6 @@ namespace EdidParser
       }
 
       return ret;
-    }
-
-    /// <summary>
-    /// This returns the first position in the buffer where the header's three bytes occur. Two
-    /// blocks with identical headers therefore resolve to the same offset.
-    /// </summary>
-    private uint GetHeaderOffset(ref SDataBlockHeader header)
-    {
-      return (uint)edidExtBuffer.ToArray().Locate(MarshallHelper.StructureToByteArray(ref header))[0];
     }
   }
 }
