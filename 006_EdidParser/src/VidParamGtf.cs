@@ -127,15 +127,14 @@ namespace EdidParser
 
             uint wVSyncStart = wVTotalLines - wVFPAndVsync;
             uint wVSyncBackPorch = wVTotalLines - wVSyncBpLine;
-            // Both branches set success, so GTF results are always accepted whatever the check
-            // finds.
+            // GTF results are accepted only when the check finds plausible timings.
             if ((wHFPorch < wVFPorch) && (wVSyncStart < wVSyncBackPorch) && (wHFPorch >= hActive) && (wVSyncStart >= vActive))
             {
                 success = true;
             }
             else 
             {
-                success = true;
+                success = false;
             }
 
             if (success && vidParam != null)
