@@ -106,12 +106,15 @@ public class LdapLimitedTimeConnectionStore : IDisposable, ILdapLimitedTimeConne
         return LdapError.NullConnection;
       }
 
-      // An expired entry is disposed and removed on lookup, even if the timer has not run yet and
-      // even while it is marked in progress.
+      // An expired entry is disposed and removed on lookup, even if the timer has not run yet, unless
+      // it is marked in progress.
       if (conn.UtcExpiration < DateTimeOffset.UtcNow)
       {
-        conn.LdapConnection.Dispose();
-        this.ldapConnectionsByToken.Remove(ldapToken);
+        if (conn.InProgress == false)
+        {
+          conn.LdapConnection.Dispose();
+          this.ldapConnectionsByToken.Remove(ldapToken);
+        }
 
         return LdapError.ExpiredConnection;
       }
