@@ -48,8 +48,7 @@ public static class LdapUtils
     {
         var result = DomainNameFragment(name);
 
-        // A name with no dot, such as "CORP\bob", is returned as only the domain "CORP", without
-        // the user.
+        // A name with no dot, such as "CORP\bob", keeps the domain "CORP" as it is, with the user.
         if (result?.Contains('.') == true)
         {
             var domainParts =
@@ -63,7 +62,7 @@ public static class LdapUtils
             return result + "\\" + UserNameFragment(name);
         }
 
-        return result;
+        return string.IsNullOrEmpty(result) ? result : result + "\\" + UserNameFragment(name);
     }
 
     public static string ToDistinguishedName(string name)
