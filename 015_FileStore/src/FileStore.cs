@@ -66,6 +66,16 @@ public sealed class FileStore<T> : IFileStore<T>
 
     private static void ValidateTypeIsImmutableRecord(Type type)
     {
+        ValidateTypeIsImmutableRecord(type, new HashSet<Type>());
+    }
+
+    private static void ValidateTypeIsImmutableRecord(Type type, HashSet<Type> visited)
+    {
+        if (!visited.Add(type))
+        {
+            return;
+        }
+
         var properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public);
         foreach (var property in properties)
         {
@@ -86,7 +96,7 @@ public sealed class FileStore<T> : IFileStore<T>
 
             if (property.PropertyType.GetMethods().Any(m => m.Name == "<Clone>$"))
             {
-                ValidateTypeIsImmutableRecord(property.PropertyType);
+                ValidateTypeIsImmutableRecord(property.PropertyType, visited);
             }
         }
     }
