@@ -16,11 +16,11 @@ namespace InternalTypes.Nmos
         }
 
         /// <summary>
-        /// AuthenticationRequired is not carried over, so the status gets its default of false.
+        /// AuthenticationRequired is carried over; when it is unknown the status gets false.
         /// </summary>
         public NmosRegistryServiceStatus GetStatusFromVersion(NmosApiVersion version)
         {
-            return new NmosRegistryServiceStatus(Address, Port, version);
+            return new NmosRegistryServiceStatus(Address, Port, version) { AuthenticationRequired = AuthenticationRequired ?? false };
         }
 
         /// <summary>
