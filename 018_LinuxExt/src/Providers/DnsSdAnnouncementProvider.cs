@@ -32,16 +32,16 @@ namespace LinuxExt.Providers
         /// <inheritdoc/>
         public void UpdateDnsSdAnnouncedInfo(string key, string value)
         {
-            // The key is matched by substring, case-insensitively, against whole txt-record
-            // values, so a key that is part of another key's text can match several records;
-            // SingleOrDefault then throws and the catch below logs it without writing.
+            // The key is matched case-insensitively against the name before '=' in each txt-record
+            // value; if several records carry the same name, SingleOrDefault throws and the catch
+            // below logs it without writing.
             var keyValue = key + "=" + value;
             try
             {
                 if (File.Exists(DnssdAvahiServiceFilePath))
                 {
                     var dnssdServiceFile = XDocument.Load(DnssdAvahiServiceFilePath);
-                    var dnssdServiceTxtRecord = dnssdServiceFile.XPathSelectElements("/service-group/service/txt-record").Where(c => c.Value.Contains(key, StringComparison.InvariantCultureIgnoreCase)).SingleOrDefault();
+                    var dnssdServiceTxtRecord = dnssdServiceFile.XPathSelectElements("/service-group/service/txt-record").Where(c => c.Value.StartsWith(key + "=", StringComparison.InvariantCultureIgnoreCase)).SingleOrDefault();
                     if (dnssdServiceTxtRecord != null)
                     {
                         // The file is saved only when the value really changes, so repeated calls
