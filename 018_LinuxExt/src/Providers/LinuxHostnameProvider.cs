@@ -42,15 +42,18 @@ namespace LinuxExt.Providers
             }
 
             string _, __;
-            // The exit code is ignored, so CurrentHostname and the log below report the new name
-            // even when hostnamectl fails.
-            this.linuxProcess.Execute(
+            // A failed hostnamectl call leaves CurrentHostname unchanged and is reported as such.
+            if (this.linuxProcess.Execute(
                 "hostnamectl",
                 "hostname " + newHostname,
                 ProcessStartType.Wait,
                 out _,
                 true,
-                out __);
+                out __) != 0)
+            {
+                this.logger.LogWarning("Failed to set device hostname to {NewHostname}.", newHostname);
+                return false;
+            }
 
             this.CurrentHostname = newHostname;
             this.logger.LogInformation("Set new device hostname to {NewHostname}.", newHostname);
