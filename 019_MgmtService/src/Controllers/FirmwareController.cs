@@ -23,12 +23,6 @@ public class FirmwareController : FirmwareControllerBase
 {
     private readonly IFirmwareUpdate firmwareUpdate;
 
-    /// <summary>
-    /// Set only in StartFirmwareUploadSession. Controllers are normally created per request, so
-    /// GetFirmwareUpdateStatus sees null here unless the same instance was reused.
-    /// </summary>
-    private string sessionID;
-
     public FirmwareController(
         IServiceProvider serviceProvider)
     {
@@ -45,7 +39,7 @@ public class FirmwareController : FirmwareControllerBase
 
         // Null means another session already holds the upload slot, which is reported as 409
         // Conflict.
-        sessionID = firmwareUpdate.GetFirmwareUploadSession(body);
+        var sessionID = firmwareUpdate.GetFirmwareUploadSession(body);
 
         if (sessionID != null)
         {
@@ -177,9 +171,10 @@ public class FirmwareController : FirmwareControllerBase
                         FirmwareUpdateStatusLastUpdateState.Error :
                         FirmwareUpdateStatusLastUpdateState.Ok;
 
-                    // "In progress" is reported only when a session ID was issued on this instance
-                    // and the state is neither "Done" nor "Error"; otherwise it stays Ready.
-                    if (updatingState.State != "Done" && updatingState.State != "Error" && sessionID != null)
+                    // "In progress" is reported when the state is neither "Done", "Error" nor
+                    // "Validate" (installed, as the upload session also counts it); otherwise it
+                    // stays Ready.
+                    if (updatingState.State != "Done" && updatingState.State != "Error" && updatingState.State != "Validate")
                     {
                         currentState = FirmwareUpdateStatusCurrentState.UpdateInProgress;
                     }
