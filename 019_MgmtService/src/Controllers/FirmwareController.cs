@@ -79,7 +79,14 @@ public class FirmwareController : FirmwareControllerBase
             return NotFound(message);
         }
 
-        await uploadSessionConfig.UploadAsync(startOffset, partSize, lastPart ?? false, stream, cancellationToken).ConfigureAwait(false);
+        try
+        {
+            await uploadSessionConfig.UploadAsync(startOffset, partSize, lastPart ?? false, stream, cancellationToken).ConfigureAwait(false);
+        }
+        catch (HttpRequestException e)
+        {
+            return BadRequest(e.Message);
+        }
 
         return NoContent();
     }

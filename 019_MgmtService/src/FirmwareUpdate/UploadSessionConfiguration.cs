@@ -43,6 +43,7 @@ namespace MgmtService.FirmwareUpdate
         private string packageVersion;
         private PeriodicTimer? periodicTimer;
         private Task? updateTimerTask;
+        private readonly AsyncLocal<bool> inPollingLoop = new();
 
 
         private UploadSessionConfiguration(IServiceProvider serviceProvider, string sessionId, TimeSpan expirationTimeSpan, long fileSize, FirmwareType firmwareType)
@@ -229,8 +230,12 @@ namespace MgmtService.FirmwareUpdate
             }
             catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException || ex is ObjectDisposedException)
             {
-                uploadStatusState = FirmwareUploadStatusState.UploadFailed;
-                updateStatusCurrentState = FirmwareUpdateStatusCurrentState.UploadFailed;
+                if (uploadStatusState != FirmwareUploadStatusState.UploadSucceeded)
+                {
+                    uploadStatusState = FirmwareUploadStatusState.UploadFailed;
+                    updateStatusCurrentState = FirmwareUpdateStatusCurrentState.UploadFailed;
+                }
+                throw;
             }
             finally
             {
@@ -499,14 +504,14 @@ namespace MgmtService.FirmwareUpdate
                             case "Validate":
                                 firmwareUpdate.CompleteUpdate(this, FirmwareUpdateStatusLastUpdateState.Succeeded);
 
-                                if (updateTimerTask is not null)
-                                {
-                                    await updateTimerTask.ConfigureAwait(false);
-                                }
-
                                 if (periodicTimer is not null)
                                 {
                                     periodicTimer.Dispose();
+                                }
+
+                                if (updateTimerTask is not null && !inPollingLoop.Value)
+                                {
+                                    await updateTimerTask.ConfigureAwait(false);
                                 }
                                 break;
                         }
@@ -519,6 +524,7 @@ namespace MgmtService.FirmwareUpdate
         {
             try
             {
+                inPollingLoop.Value = true;
                 if (periodicTimer is not null)
                 {
                     // WaitForNextTickAsync returns false once the timer is disposed, which ends
