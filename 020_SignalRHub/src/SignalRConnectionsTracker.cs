@@ -192,15 +192,21 @@ namespace SignalRHub {
                         // Add the callback to the dictionary of events, so it can be removed later.
                         if (this.callbacks.TryAdd((connectionId, eventHash.Value),
                                 async (sender, args) => {
-                                    // Convert the data change into the DTO sent to the client.
-                                    var updateDto = this.converter.GetDatastoreUpdateDTO(args);
-                                    // A null DTO means the converter has nothing to send for this
-                                    // change, and the client is skipped.
-                                    if (updateDto != null) {
-                                        // The handler is async void from the event's point of
-                                        // view: the source never waits for the send, and an
-                                        // exception thrown here is not returned to the raiser.
-                                        await this.hubContext.Clients.Client(connectionId).SendAsync(methodName, updateDto);
+                                    try {
+                                        // Convert the data change into the DTO sent to the client.
+                                        var updateDto = this.converter.GetDatastoreUpdateDTO(args);
+                                        // A null DTO means the converter has nothing to send for this
+                                        // change, and the client is skipped.
+                                        if (updateDto != null) {
+                                            // The handler is async void from the event's point of
+                                            // view: the source never waits for the send, and an
+                                            // exception thrown here is not returned to the raiser.
+                                            await this.hubContext.Clients.Client(connectionId).SendAsync(methodName, updateDto);
+                                        }
+                                    }
+                                    catch (Exception) {
+                                        // A failed conversion or send drops this update for this
+                                        // client only; later updates are still sent.
                                     }
                                 })) {
                             // Subscribe to the sources of data modified...
