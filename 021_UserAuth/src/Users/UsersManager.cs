@@ -371,6 +371,7 @@ public sealed class UsersManager : IDisposable, IUsersManager, IUsersAuthenticat
         {
             HashedPassword = hashedPassword,
             Expiration = expiration,
+            Source = source,
             AdditionalData = additionalData
         };
 
@@ -423,12 +424,15 @@ public sealed class UsersManager : IDisposable, IUsersManager, IUsersAuthenticat
         UserProfileRecord? addedDefaultUserProfile = null;
         lock (usersSyncLock)
         {
-            prevUserProfiles = new List<UserProfileRecord>(userProfilesByUserId.Values);
-            userProfilesByUserId.Clear();
-            userAuthenticationProfilesByUserId.Clear();
-            addedDefaultUserProfile = AddDefaultAdminRecord();
-            UpdateUserProfileStore();
-            UpdateAuthenticationStore();
+            lock (authSyncLock)
+            {
+                prevUserProfiles = new List<UserProfileRecord>(userProfilesByUserId.Values);
+                userProfilesByUserId.Clear();
+                userAuthenticationProfilesByUserId.Clear();
+                addedDefaultUserProfile = AddDefaultAdminRecord();
+                UpdateUserProfileStore();
+                UpdateAuthenticationStore();
+            }
         }
 
         if (addedDefaultUserProfile is not null)
