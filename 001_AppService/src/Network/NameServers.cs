@@ -19,7 +19,10 @@ public sealed record NameServers
 
     public override int GetHashCode()
     {
-        return (Search?.GetHashCode(), Addresses?.GetHashCode()).GetHashCode();
+        var hcb = new HashCodeBuilder(17);
+        hcb.Add(Search);
+        hcb.Add(Addresses);
+        return hcb.Hash;
     }
 
     public override string ToString()
