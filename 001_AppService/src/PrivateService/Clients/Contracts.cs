@@ -231,6 +231,9 @@ namespace PrivateService.Clients
             equal = equal && ((this.UnicastDestinationAddress == null && other.UnicastDestinationAddress == null) || (this.UnicastDestinationAddress != null && this.UnicastDestinationAddress.Equals(other.UnicastDestinationAddress)));
             equal = equal && this.UnicastDestinationVideoPort.Equals(other.UnicastDestinationVideoPort);
             equal = equal && this.UnicastDestinationAudioPort.Equals(other.UnicastDestinationAudioPort);
+            equal = equal && ((this.UnicastRedundancyDestinationAddress == null && other.UnicastRedundancyDestinationAddress == null) || (this.UnicastRedundancyDestinationAddress != null && this.UnicastRedundancyDestinationAddress.Equals(other.UnicastRedundancyDestinationAddress)));
+            equal = equal && this.UnicastRedundancyDestinationVideoPort.Equals(other.UnicastRedundancyDestinationVideoPort);
+            equal = equal && this.UnicastRedundancyDestinationAudioPort.Equals(other.UnicastRedundancyDestinationAudioPort);
             equal = equal && object.Equals(this.UsbConnectionData, other.UsbConnectionData);
             return equal;
         }
