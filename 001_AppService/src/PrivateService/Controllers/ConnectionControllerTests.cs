@@ -55,8 +55,8 @@ namespace PrivateService.Controllers
                 && HeartbeatInterval == other.HeartbeatInterval
                 && ExpectUnicastAudioStream == other.ExpectUnicastAudioStream
                 && ExpectUnicastVideoStream == other.ExpectUnicastVideoStream
-                && ReferenceEquals(VideoStreamDetails, other.VideoStreamDetails)
-                && ReferenceEquals(AllAudioStreamDetails, other.AllAudioStreamDetails)
+                && Equals(VideoStreamDetails, other.VideoStreamDetails)
+                && Equals(AllAudioStreamDetails, other.AllAudioStreamDetails)
                 && IsUsbAllowed == other.IsUsbAllowed;
         }
 
