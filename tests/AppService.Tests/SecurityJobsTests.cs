@@ -3,6 +3,9 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
+using AppService.Certificates;
+using InternalTypes.Device;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace AppService.Tests;
 
@@ -48,6 +51,30 @@ public class SecurityJobsTests(App app)
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync(Certificates + "store/jobs-test")).StatusCode);
         Assert.DoesNotContain("jobs-test", (await admin.GetFromJsonAsync<string[]>(Certificates + "store"))!);
         Assert.Equal(HttpStatusCode.Forbidden, (await app.Client(app.UserToken).GetAsync(Certificates + "store")).StatusCode);
+    }
+
+    [Fact]
+    public async Task ACertificateReplacedWithoutAKeyStillLoadsAtTheNextStart()
+    {
+        using var key = RSA.Create(2048);
+        using var certificate = new CertificateRequest("CN=jobs-rekey", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var otherKey = RSA.Create(2048);
+        using var replacement = new CertificateRequest("CN=jobs-rekey", otherKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync(Certificates + "store", Form(("name", null, "jobs-rekey"), ("certificate", "c.crt", certificate.ExportCertificatePem()), ("key", "c.key", key.ExportPkcs8PrivateKeyPem())))).StatusCode);
+        try
+        {
+            Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync(Certificates + "store", Form(("name", null, "jobs-rekey"), ("certificate", "c.crt", replacement.ExportCertificatePem())))).StatusCode);
+
+            using var restarted = ActivatorUtilities.CreateInstance<CertificatesManager>(app.Service.Services);
+            Assert.Equal(OperationOutcome.Success, await restarted.InitializeManagerAsync());
+            Assert.Equal(replacement.Thumbprint, restarted.Certificates["jobs-rekey"].ThumbPrint);
+        }
+        finally
+        {
+            Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync(Certificates + "store/jobs-rekey")).StatusCode);
+        }
     }
 
     [Fact]
