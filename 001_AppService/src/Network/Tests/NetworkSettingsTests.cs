@@ -57,6 +57,16 @@ public class NetworkSettingsTests
 
     }
 
+    [Fact]
+    public async void SetHostname_FailsWhenR5RefusesIt()
+    {
+        var manager = CreateManager();
+        await manager.InitializeManagerAsync(Substitute.For<NetworkSettingsManager.IFileSystemWatcherWrapper>());
+
+        // The R5 substitute's WriteHostname returns false, so the hostname is not changed anywhere.
+        Assert.True((await manager.SetHostnameAsync("desk-2")).IsFailure());
+    }
+
 
     private NetworkSettingsManagerTestable CreateManager(
         NetplanConfiguration? netplanConfiguration = null,

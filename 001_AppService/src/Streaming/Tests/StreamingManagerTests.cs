@@ -141,6 +141,16 @@ namespace AppService.Streaming.Tests {
             Assert.Equal(OperationOutcome.HardwareFailure, result);
         }
 
+        [Fact]
+        public async void SetStreamSharingMode_NotSupported() {
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Transmitter);
+            await manager.InitializeManagerAsync();
+
+            // Sharing mode is not implemented, but the call still completes with an outcome.
+            OperationOutcome result = await manager.SetStreamSharingModeAsync(StreamType.Video, 0, SharingMode.Shared).WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(OperationOutcome.NotSupported, result);
+        }
+
         /// <summary>
         /// Builds a manager over substitutes only, so nothing touches disk or hardware. The flag
         /// drives every converter setter, so one switch decides success or the R5-failure path for
