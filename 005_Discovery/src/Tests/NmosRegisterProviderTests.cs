@@ -6,6 +6,7 @@ using Discovery.NmosRegister;
 using Discovery.Tests.NmosRegister;
 using Discovery.NmosQueryClient;
 using System.Net;
+using Makaretu.Dns;
 using NSubstitute;
 
 namespace Discovery.Tests
@@ -39,6 +40,21 @@ namespace Discovery.Tests
             // than throw.
             Assert.Equal(NmosRegisterProviderTestsData.ServerAddress2.ToString(), firstResult?.Address);
             Assert.Equal(1, firstResult?.Port);
+        }
+
+        [Fact]
+        public async Task Test_TryDiscoverUnicastDnsSd_InstanceWithoutSrvRecord()
+        {
+            var serviceName = "_nmos-servicename._tcp";
+            // The PTR answer names an instance whose SRV query comes back without answers.
+            var ptrAnswer = new Message();
+            ptrAnswer.Answers.Add(new PTRRecord { DomainName = $"stale.{serviceName}.domain1.com" });
+            var dnsClient = Substitute.For<IDnsClient>();
+            dnsClient.QueryAsync(Arg.Any<DomainName>(), DnsType.PTR, Arg.Any<CancellationToken>()).Returns(ptrAnswer);
+            dnsClient.QueryAsync(Arg.Any<DomainName>(), DnsType.SRV, Arg.Any<CancellationToken>()).Returns(new Message());
+            var provider = GetProvider();
+            var resultList = await provider.TryDiscoverUnicastDnsSd(serviceName, new List<string> { "domain1.com" }, dnsClient);
+            Assert.Empty(resultList);
         }
 
         [Fact]
