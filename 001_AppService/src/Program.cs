@@ -365,6 +365,7 @@ namespace AppService
                 Logger.Fatal("[INIT] AppService stopped because of exception.");
                 Logger.Fatal(exception, "Stopped program because of exception.");
                 Console.WriteLine("AppService caught a fatal exception.");
+                Environment.ExitCode = -1;
             }
             finally
             {
