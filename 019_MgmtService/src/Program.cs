@@ -260,6 +260,7 @@ namespace MgmtService
                 // NLog: catch any exception and log it.
                 Logger.Fatal(exception, "Stopped program because of exception.");
                 Console.WriteLine("MgmtService caught a fatal exception.");
+                Environment.ExitCode = -1;
             }
             finally
             {
