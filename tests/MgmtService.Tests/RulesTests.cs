@@ -44,6 +44,17 @@ public class RulesTests(Mgmt mgmt)
     }
 
     [Fact]
+    public async Task APartSentAgainAfterASucceededUploadIsRefusedAndTheUploadStaysSucceeded()
+    {
+        var package = Mgmt.Package("2.4.0");
+        var session = await Firmware.Uploaded(admin, package, "FirmwareUpdate");
+
+        Assert.Equal(HttpStatusCode.BadRequest, (await Firmware.Upload(admin, session, package, 0, package.Length, true)).StatusCode);
+        Assert.Equal("UploadSucceeded", (await Firmware.UploadStatus(admin, session)).GetProperty("state").GetString());
+        await admin.DeleteAsync("mgmt/v1/uploadfirmware");
+    }
+
+    [Fact]
     public async Task PartsWithAGapFailTheUpload()
     {
         var package = Mgmt.Package("2.3.0");
