@@ -87,6 +87,16 @@ public class RulesTests(Mgmt mgmt)
     }
 
     [Fact]
+    public async Task AnUpdateTheUpdaterStillRunsIsReportedInProgressWithoutASession()
+    {
+        await admin.DeleteAsync("mgmt/v1/uploadfirmware");
+        File.WriteAllText("/data/updater/state.json", """{"Version":1,"State":"Update","CompletionPct":50,"CurrentComponent":"System","NeedReboot":false}""");
+
+        Assert.Equal("UpdateInProgress", (await admin.GetFromJsonAsync<JsonElement>("mgmt/v1/updatefirmware")).GetProperty("currentState").GetString());
+        File.Delete("/data/updater/state.json");
+    }
+
+    [Fact]
     public async Task AdminJobsNeedAnAdminAndReadingJobsAnyUser()
     {
         var anonymous = mgmt.Client();
