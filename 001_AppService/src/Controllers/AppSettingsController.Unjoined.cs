@@ -1,17 +1,25 @@
 // Methods of the AppSettingsController pieces that stay out of the build (README lists them):
-// each repeats a route that an override in AppSettingsController.cs/.2/.3 serves, or serves a
-// route SettingsControllerBase does not declare, or is written against types of another version.
+// each repeats a route that an override in AppSettingsController.cs, .DiscoveryHotkeysNetworkRoutes
+// or .UsbVideoRoutes serves, or serves a route SettingsControllerBase does not declare, or is
+// written against types of another version.
 // - AppSettingsController.cs: UpdateCertificate, UpdateCACertificate (Certificate, parentPath,
-//   RestConstants, UrlEncodeSegment, AuditOperation); the overrides call .12 and .11 instead.
-// - .4: ClearAllSourcesHotkeys, DeleteSourceHotkey (routes settings/actions/...; the .2 overrides
-//   serve DELETE hotkeys/sources[/{id}]), AddUserCertificate (AddUserCertificateAsync(int, Stream),
+//   RestConstants, UrlEncodeSegment, AuditOperation); the overrides call .CertificateFormUpload
+//   and .BandwidthVolumeCertificateSetters instead.
+// - .CertificateAndConnectionDeletion: ClearAllSourcesHotkeys, DeleteSourceHotkey (routes
+//   settings/actions/...; the .DiscoveryHotkeysNetworkRoutes overrides serve DELETE
+//   hotkeys/sources[/{id}]), AddUserCertificate (AddUserCertificateAsync(int, Stream),
 //   DisableFormValueModelBinding, MaxSizeRequestBodyLimit, SecurityGlobals).
-// - .5: SetEdidOverride, DeleteEdidOverride (edid-overrides/videoInput/{id}; .3 serves the EDID routes),
-//   SetAllSourcesHotkeys (hotkeys/cec/all-sources; HotkeysCombination.IsValid; .2 serves the route).
-// - .6: SetConnectionSharingSettings (UsbPsk, Sharability, AccessPermission; .7 serves the route).
-// - .10: SetVideoCodecSettings (.2 serves the route), SetStreamEncryptionSettings (HDCP route,
-//   SetHdcpSettings); both name Routes, Authorization and Events.
-// - .11: SetVideoPassThroughSettings (PassThrough/{id}; .3 serves the route).
+// - .CertificateAuthorityDeletion: SetEdidOverride, DeleteEdidOverride
+//   (edid-overrides/videoInput/{id}; .UsbVideoRoutes serves the EDID routes), SetAllSourcesHotkeys
+//   (hotkeys/cec/all-sources; HotkeysCombination.IsValid; .DiscoveryHotkeysNetworkRoutes serves
+//   the route).
+// - .AudioButtonsConnectionSetters: SetConnectionSharingSettings (UsbPsk, Sharability,
+//   AccessPermission; .ConfigureActions serves the route).
+// - .RoutingRedundancyTimeSetters: SetVideoCodecSettings (.DiscoveryHotkeysNetworkRoutes serves
+//   the route), SetStreamEncryptionSettings (HDCP route, SetHdcpSettings); both name Routes,
+//   Authorization and Events.
+// - .BandwidthVolumeCertificateSetters: SetVideoPassThroughSettings (PassThrough/{id};
+//   .UsbVideoRoutes serves the route).
 namespace AppService.Controllers
 {
     public partial class AppSettingsController
