@@ -134,9 +134,7 @@ namespace AppService.Controllers
 
             // The route name is passed on unchanged. Whether the name may create a new certificate
             // depends on the route template check in the shared helper.
-            IActionResult result = await PostCertificateFormAsync(certificateName, certFile, keyFile, cancellationToken);
-
-            return result;
+            return await PostCertificateFormAsync(certificateName, certFile, keyFile, cancellationToken);
         }
 
         [Consumes("multipart/form-data")]
@@ -151,13 +149,11 @@ namespace AppService.Controllers
             IFormFile certFile = formFiles.GetFile("certificate") ?? formFiles.GetFile("cert") ?? formFiles.GetFile("crt");
             IFormFile keyFile = formFiles.GetFile("key") ?? formFiles.GetFile("privatekey") ?? formFiles.GetFile("private");
 
-            IActionResult result = await PostCertificateFormAsync(certificateName, certFile, keyFile, cancellationToken);
-
-            return result;
+            return await PostCertificateFormAsync(certificateName, certFile, keyFile, cancellationToken);
         }
 
         [Authorize(Roles = "Admin", AuthenticationSchemes = "Bearer")]
-        public override async Task<IActionResult> DeleteCertificate(string certificateName, CancellationToken cancellationTokens)
+        public override async Task<IActionResult> DeleteCertificate(string certificateName, CancellationToken cancellationToken)
         {
             string user = this.GetAuthenticatedUsername();
             string host = this.GetHostName();
@@ -213,9 +209,7 @@ namespace AppService.Controllers
             // CA uploads have no key part, so only the certificate field names are read.
             IFormFile certFile = formFiles.GetFile("certificate") ?? formFiles.GetFile("cert") ?? formFiles.GetFile("crt");
 
-            IActionResult result = await UploadCaCertificate(certificateName, certFile, cancellationToken);
-
-            return result;
+            return await UploadCaCertificate(certificateName, certFile, cancellationToken);
         }
 
         [Authorize(Roles = "Admin", AuthenticationSchemes = "Bearer")]
@@ -494,7 +488,7 @@ namespace AppService.Controllers
         }
 
         /// <summary>
-        /// Answers a null (unreadable) body as the first commit's setters do: a denial audit and
+        /// Answers a null (unreadable) body as the other setters do: a denial audit and
         /// 400 MalformedBody.
         /// </summary>
         private Task<IActionResult> MalformedBody(string settingsName)
