@@ -79,10 +79,7 @@ namespace AppService.Controllers.Network
                 {
                     // The copy is made under the lock, so callers can enumerate and sort it while
                     // the cache keeps changing.
-                    var temp = networkInterfaceSettings.Values.ToList();
-                    temp = temp.OrderBy(x => x.Name).ToList();
-
-                    return temp;
+                    return networkInterfaceSettings.Values.OrderBy(x => x.Name).ToList();
                 }
             }
         }

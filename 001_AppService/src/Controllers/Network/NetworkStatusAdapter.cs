@@ -67,10 +67,8 @@ namespace AppService.Controllers.Network
             {
                 lock (adapterLock)
                 {
-                    var temp = publicConnectorsStatus.Values.ToList();
                     // Entries with no Status sort by a null key, which OrderBy places first.
-                    temp = temp.OrderBy(x => x.Status?.ConnectorId).ToList();
-                    return temp;
+                    return publicConnectorsStatus.Values.OrderBy(x => x.Status?.ConnectorId).ToList();
                 }
             }
         }
@@ -82,10 +80,7 @@ namespace AppService.Controllers.Network
             {
                 lock (adapterLock)
                 {
-                    var temp = publicInterfacesStatus.Values.ToList();
-                    temp = temp.OrderBy(x => x.Name).ToList();
-
-                    return temp;
+                    return publicInterfacesStatus.Values.OrderBy(x => x.Name).ToList();
                 }
             }
         }
