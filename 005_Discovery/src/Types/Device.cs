@@ -119,8 +119,7 @@ namespace Discovery.Types
         {
             // The `with` copy would otherwise share this dictionary. Copying it leaves this
             // instance unchanged while the indexer adds or overwrites the address.
-            var gg = this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus) { [ipAddress] = (isPresent, lastDetectionTime) } };
-            return gg;
+            return this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus) { [ipAddress] = (isPresent, lastDetectionTime) } };
         }
 
         internal Device CleanIPAddressAndLastDetectionTime(DateTimeOffset expiredOn)
@@ -128,23 +127,20 @@ namespace Discovery.Types
             // Only entries detected strictly after expiredOn are kept, so one seen exactly at
             // expiredOn is dropped. The result may be empty, giving IsPresent false and
             // LastDetectionTime MinValue.
-            var gg = this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus.Where(i => i.Value.LastDetectionTime > expiredOn)) };
-            return gg;
+            return this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus.Where(i => i.Value.LastDetectionTime > expiredOn)) };
         }
 
         internal Device UpdateSerialNumber(string serialNumber)
         {
             // The dictionary is copied even though unchanged, so the returned device does not
             // share it with this one.
-            var gg = this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus), Uuid = serialNumber };
-            return gg;
+            return this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus), Uuid = serialNumber };
         }
 
         internal Device UpdateDeviceType(DeviceType deviceType)
         {
             // The dictionary is copied for the same reason, so the copies never share it.
-            var gg = this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus), DeviceType = deviceType };
-            return gg;
+            return this with { IPAddressesAndLastPresenceStatus = new(IPAddressesAndLastPresenceStatus), DeviceType = deviceType };
         }
 
         #endregion
