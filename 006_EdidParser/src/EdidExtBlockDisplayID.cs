@@ -192,7 +192,7 @@ namespace EdidParser
       // The first data block header starts at offset 5 (Dis_Off.FirstDataBlock), just after the
       // fixed section header.
       var dataBlockHeader = MarshallHelper.ByteArrayToStructure<SDataBlockHeader>(
-        MarshallHelper.SubArray<byte>(edidExtBuffer.ToArray(), 5, Marshal.SizeOf<SDataBlockHeader>()));
+        MarshallHelper.SubArray<byte>(edidExtBuffer.ToArray(), (int)Dis_Off.FirstDataBlock, Marshal.SizeOf<SDataBlockHeader>()));
       var dataBlockOffset = (uint)Dis_Off.FirstDataBlock;
 
       // A tag of ProductIdentification ends the walk, so that tag is never recorded even though
