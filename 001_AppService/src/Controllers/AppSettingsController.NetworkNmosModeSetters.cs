@@ -30,11 +30,11 @@ namespace AppService.Controllers
             await Task.CompletedTask.ConfigureAwait(false);
 
             var username = this.GetAuthenticatedUsername();
-            var device = this.GetHostName();
+            var hostName = this.GetHostName();
 
             if (body == null)
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings", username, device);
+                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings", username, hostName);
 
                 return this.BadRequest(new ErrorResponseStatus
                 {
@@ -48,7 +48,7 @@ namespace AppService.Controllers
             // per the message.
             if (!ControllerUtils.ValidateHostname(body.HostName))
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings Hostname", username, device, "The hostname is missing or invalid.");
+                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings Hostname", username, hostName, "The hostname is missing or invalid.");
 
                 return this.BadRequest(new LocalErrorResponseStatus
                 {
@@ -62,7 +62,7 @@ namespace AppService.Controllers
             // unchanged.
             if (!Enum.IsDefined(body.ControlNetworkConnector))
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings Network Control Connector", username, device);
+                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings Network Control Connector", username, hostName);
 
                 return this.BadRequest(new LocalErrorResponseStatus
                 {
@@ -73,7 +73,7 @@ namespace AppService.Controllers
 
             if (!Enum.IsDefined(body.IgmpControl))
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings IGMP", username, device);
+                this.logger.LogDenialAuditMessageForInvalidRequest("Global Network Settings IGMP", username, hostName);
 
                 return this.BadRequest(new LocalErrorResponseStatus
                 {
@@ -100,7 +100,7 @@ namespace AppService.Controllers
                 {
                     if (hostnameOutcome.IsSuccess())
                     {
-                        this.logger.LogSuccessAuditMessage("Device Hostname", username, device, body.ToString());
+                        this.logger.LogSuccessAuditMessage("Device Hostname", username, hostName, body.ToString());
                     }
                     else
                     {
@@ -109,7 +109,7 @@ namespace AppService.Controllers
                         if (hostnameOutcome == OperationOutcome.DeviceHostnameIsEmpty)
                         {
                             var message = "The device's hostname is empty.";
-                            this.logger.LogFailureAuditMessage("Device's hostname", username, device, body.HostName, message);
+                            this.logger.LogFailureAuditMessage("Device's hostname", username, hostName, body.HostName, message);
 
                             result = this.BadRequest(new LocalErrorResponseStatus
                             {
@@ -120,7 +120,7 @@ namespace AppService.Controllers
                         else
                         {
                             var message = "Failed to set the device's hostname.";
-                            this.logger.LogFailureAuditMessage("Device's hostname", username, device, body.HostName, message);
+                            this.logger.LogFailureAuditMessage("Device's hostname", username, hostName, body.HostName, message);
 
                             result = this.StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                             {
@@ -139,7 +139,7 @@ namespace AppService.Controllers
                 {
                     if (ncci.IsSuccess())
                     {
-                        this.logger.LogSuccessAuditMessage("Network Control Connector", username, device, body.ToString());
+                        this.logger.LogSuccessAuditMessage("Network Control Connector", username, hostName, body.ToString());
                     }
                     else
                     {
@@ -150,7 +150,7 @@ namespace AppService.Controllers
                             case OperationOutcome.NetworkControlInterfaceIsNotFound:
                             {
                                 var message = "Network control interface is not found.";
-                                this.logger.LogFailureAuditMessage("Network Control Connector", username, device, body.ControlNetworkConnector, message);
+                                this.logger.LogFailureAuditMessage("Network Control Connector", username, hostName, body.ControlNetworkConnector, message);
 
                                 result = StatusCode((int)HttpStatusCode.NotFound, new LocalErrorResponseStatus
                                 {
@@ -163,7 +163,7 @@ namespace AppService.Controllers
                             case OperationOutcome.NetworkControlInterfaceNotUp:
                             {
                                 var message = "Network control interface is not up.";
-                                this.logger.LogFailureAuditMessage("Network Control Connector", username, device, body.ControlNetworkConnector, message);
+                                this.logger.LogFailureAuditMessage("Network Control Connector", username, hostName, body.ControlNetworkConnector, message);
 
                                 result = StatusCode((int)HttpStatusCode.Conflict, new LocalErrorResponseStatus
                                 {
@@ -179,7 +179,7 @@ namespace AppService.Controllers
                             default:
                             {
                                 var message = $"Internal error {ncci} when processing the request.";
-                                this.logger.LogFailureAuditMessage("Network Control Connector", username, device, body.ToString(), message);
+                                this.logger.LogFailureAuditMessage("Network Control Connector", username, hostName, body.ToString(), message);
 
                                 result = StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                                 {
@@ -198,7 +198,7 @@ namespace AppService.Controllers
                 {
                     if (igmpo.IsSuccess())
                     {
-                        this.logger.LogSuccessAuditMessage("IGMP", username, device, body.ToString());
+                        this.logger.LogSuccessAuditMessage("IGMP", username, hostName, body.ToString());
                     }
                     else
                     {
@@ -210,7 +210,7 @@ namespace AppService.Controllers
                             case OperationOutcome.UnsupportedParameters:
                             {
                                 var message = $"Cannot set IGMP control setting on Tx";
-                                this.logger.LogFailureAuditMessage("IGMP control", username, device, body.IgmpControl, message);
+                                this.logger.LogFailureAuditMessage("IGMP control", username, hostName, body.IgmpControl, message);
 
                                 result = StatusCode((int)HttpStatusCode.Conflict, new LocalErrorResponseStatus
                                 {
@@ -223,7 +223,7 @@ namespace AppService.Controllers
                             case OperationOutcome.Failed:
                             {
                                 var message = $"Internal error when processing the request.";
-                                this.logger.LogFailureAuditMessage("IGMP control", username, device, body.IgmpControl, message);
+                                this.logger.LogFailureAuditMessage("IGMP control", username, hostName, body.IgmpControl, message);
 
                                 result = StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                                 {
@@ -236,7 +236,7 @@ namespace AppService.Controllers
                             default:
                             {
                                 var message = $"Internal error: {igmpo} when processing the request.";
-                                this.logger.LogFailureAuditMessage("IGMP control", username, device, body.IgmpControl, message);
+                                this.logger.LogFailureAuditMessage("IGMP control", username, hostName, body.IgmpControl, message);
 
                                 result = StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                                 {
@@ -251,7 +251,7 @@ namespace AppService.Controllers
             }
             else
             {
-                this.logger.LogSuccessAuditMessage("Global Network Settings", username, device, body.ToString());
+                this.logger.LogSuccessAuditMessage("Global Network Settings", username, hostName, body.ToString());
 
                 return this.NoContent();
             }
@@ -286,11 +286,11 @@ namespace AppService.Controllers
         private async Task<IActionResult> SetNmosSettings(NmosSettings body)
         {
             var username = this.GetAuthenticatedUsername();
-            var device = this.GetHostName();
+            var hostName = this.GetHostName();
 
             if (body == null)
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Nmos Node Settings", username, device);
+                this.logger.LogDenialAuditMessageForInvalidRequest("Nmos Node Settings", username, hostName);
 
                 return this.BadRequest(new LocalErrorResponseStatus
                 {
@@ -309,7 +309,7 @@ namespace AppService.Controllers
                 // hostname. It is rejected only when all three checks fail.
                 if (!(ControllerUtils.ValidateIPv4(ip) || ControllerUtils.ValidateIPv6(ip) || ControllerUtils.ValidateHostname(ip)))
                 {
-                    this.logger.LogDenialAuditMessageForInvalidRequest("Nmos", username, device, "Configured IP address or hostname was missing or invalid.");
+                    this.logger.LogDenialAuditMessageForInvalidRequest("Nmos", username, hostName, "Configured IP address or hostname was missing or invalid.");
 
                     // Unlike the other rejections, these 400 responses carry a plain string
                     // instead of a LocalErrorResponseStatus.
@@ -323,7 +323,7 @@ namespace AppService.Controllers
                 // port, or only a query port, is rejected.
                 if (body.RegistrySettings.ManualRegistrationPort == null || body.RegistrySettings.ManualQueryPort == null)
                 {
-                    this.logger.LogDenialAuditMessageForInvalidRequest("Nmos", username, device, "Registration or query port was missing or invalid.");
+                    this.logger.LogDenialAuditMessageForInvalidRequest("Nmos", username, hostName, "Registration or query port was missing or invalid.");
 
                     return this.BadRequest("Registration or query port was missing or invalid.");
                 }
@@ -336,7 +336,7 @@ namespace AppService.Controllers
                 if (body.RegistrySettings.NmosApiVersion == NmosApiVersion.V1_0 ||
                     body.RegistrySettings.NmosApiVersion == NmosApiVersion.V1_1)
                 {
-                    this.logger.LogDenialAuditMessageForInvalidRequest("Nmos", username, device, "Device only supports NMOS API version 1.2 or newer.");
+                    this.logger.LogDenialAuditMessageForInvalidRequest("Nmos", username, hostName, "Device only supports NMOS API version 1.2 or newer.");
 
                     return this.BadRequest("Device only supports NMOS API version 1.2 or newer.");
                 }
@@ -348,13 +348,13 @@ namespace AppService.Controllers
             switch (outcomes)
             {
                 case OperationOutcome.Ok:
-                    this.logger.LogSuccessAuditMessage("Nmos Node Settings", username, device, body.ToString());
+                    this.logger.LogSuccessAuditMessage("Nmos Node Settings", username, hostName, body.ToString());
 
                     return NoContent();
                 case OperationOutcome.NmosInitializationIncomplete:
                 {
                     var message = "Initialization incomplete.";
-                    this.logger.LogFailureAuditMessage("Nmos Node Settings", username, device, body.ToString(), message);
+                    this.logger.LogFailureAuditMessage("Nmos Node Settings", username, hostName, body.ToString(), message);
 
                     return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                     {
@@ -366,7 +366,7 @@ namespace AppService.Controllers
                 default:
                 {
                     var message = "Unknown error when processing the request.";
-                    this.logger.LogFailureAuditMessage("Nmos Node Settings", username, device, body.ToString(), message);
+                    this.logger.LogFailureAuditMessage("Nmos Node Settings", username, hostName, body.ToString(), message);
 
                     return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
                     {
@@ -390,11 +390,11 @@ namespace AppService.Controllers
             await Task.CompletedTask.ConfigureAwait(false);
 
             var username = this.GetAuthenticatedUsername();
-            var device = this.GetHostName();
+            var hostName = this.GetHostName();
 
             if (body == null)
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Operational mode settings", username, device);
+                this.logger.LogDenialAuditMessageForInvalidRequest("Operational mode settings", username, hostName);
 
                 return BadRequest(new LocalErrorResponseStatus { ErrorCause = ErrorCause.MalformedBody, Message = "The body is missing or empty." });
             }
@@ -404,7 +404,7 @@ namespace AppService.Controllers
             // rejected before the adapter sees them.
             if (!Enum.IsDefined(typeof(OperationalMode), body.Mode))
             {
-                this.logger.LogDenialAuditMessageForInvalidRequest("Operational mode settings", username, device, $"The operational mode {body.Mode} is not defined.");
+                this.logger.LogDenialAuditMessageForInvalidRequest("Operational mode settings", username, hostName, $"The operational mode {body.Mode} is not defined.");
 
                 return BadRequest(new LocalErrorResponseStatus
                 {
@@ -416,13 +416,13 @@ namespace AppService.Controllers
             var outcome = await this.deviceAdapter.SetOperationModeAsync(body.Mode);
             if (outcome.IsSuccess())
             {
-                this.logger.LogSuccessAuditMessage("Operational mode", username, device, body.Mode);
+                this.logger.LogSuccessAuditMessage("Operational mode", username, hostName, body.Mode);
                 return NoContent();
             }
 
             // Every failed mode change gives 500 with the adapter's outcome as the cause. No
             // outcome is mapped to 403 or 503 here.
-            this.logger.LogFailureAuditMessage("Operational mode", username, device, body.Mode);
+            this.logger.LogFailureAuditMessage("Operational mode", username, hostName, body.Mode);
             return StatusCode((int)HttpStatusCode.InternalServerError, new LocalErrorResponseStatus
             {
                 ErrorCause = (ErrorCause)outcome,
