@@ -54,31 +54,14 @@ public class VideoInfo : IEquatable<VideoInfo>
             return true;
         }
 
-        return SameMode(VideoMode, other.VideoMode)
+        return Equals(VideoMode, other.VideoMode)
             && PixelFormat == other.PixelFormat
             && ResolutionScan == other.ResolutionScan;
     }
 
     public override int GetHashCode()
     {
-        return (VideoMode?.RefreshRate, VideoMode?.Resolution?.Width, VideoMode?.Resolution?.Height, PixelFormat, ResolutionScan).GetHashCode();
-    }
-
-    private static bool SameMode(VideoMode? a, VideoMode? b)
-    {
-        if (ReferenceEquals(a, b))
-        {
-            return true;
-        }
-
-        if (a is null || b is null)
-        {
-            return false;
-        }
-
-        return a.RefreshRate == b.RefreshRate
-            && a.Resolution?.Width == b.Resolution?.Width
-            && a.Resolution?.Height == b.Resolution?.Height;
+        return (VideoMode, PixelFormat, ResolutionScan).GetHashCode();
     }
 
     public override string ToString()
@@ -111,6 +94,19 @@ public class VideoMode
     [JsonPropertyName("refreshRate")]
     [System.ComponentModel.DataAnnotations.Range(0, Double.MaxValue)]
     public float? RefreshRate { get; init; }
+
+    public override bool Equals(object? obj)
+    {
+        return obj is VideoMode other
+            && RefreshRate == other.RefreshRate
+            && Resolution?.Width == other.Resolution?.Width
+            && Resolution?.Height == other.Resolution?.Height;
+    }
+
+    public override int GetHashCode()
+    {
+        return (RefreshRate, Resolution?.Width, Resolution?.Height).GetHashCode();
+    }
 }
 
 
