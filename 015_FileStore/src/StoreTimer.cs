@@ -73,11 +73,11 @@ public sealed class StoreTimer : IStoreTimer, IDisposable
     {
         if (hasUpdatedSinceAction | !trackUpdates)
         {
+            hasUpdatedSinceAction = false;
             timedAction();
         }
 
         maxResetTimer?.Change(maxResetDelay, Timeout.Infinite);
         regularResetTimer?.Change(resetDelay, Timeout.Infinite);
-        hasUpdatedSinceAction = false;
     }
 }
