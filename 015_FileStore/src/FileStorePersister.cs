@@ -52,7 +52,8 @@ public sealed class FileStorePersister : IStorePersister
 
                     var serializer = new JsonSerializer
                     {
-                        TypeNameHandling = TypeNameHandling.Auto
+                        TypeNameHandling = TypeNameHandling.Auto,
+                        SerializationBinder = StoredTypesBinder.Instance
                     };
 
                     data = serializer.Deserialize<T>(jr);

@@ -22,6 +22,7 @@ internal static class JsonConversion
         var jsonDeserializationSettings = new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
+            SerializationBinder = StoredTypesBinder.Instance,
         };
 
         return JsonConvert.DeserializeObject<T>(jsonString, jsonDeserializationSettings);

@@ -50,6 +50,52 @@ public class FileStoreTest
         Assert.Equal(new SampleSettings { TemperatureAlarmTrigger = 85 }, store.Value);
     }
 
+    [Fact]
+    public void AChangeMadeWhileTheSaveRunsIsSavedAtTheNextTick()
+    {
+        var saves = 0;
+        using var savedAgain = new System.Threading.ManualResetEventSlim();
+        StoreTimer? timer = null;
+        timer = new StoreTimer(() =>
+        {
+            // The first save sees a change arrive while it runs, as the store's setter resets the timer.
+            if (++saves == 1) timer!.Reset();
+            else savedAgain.Set();
+        }, TimeSpan.FromMilliseconds(20), TimeSpan.FromMinutes(1));
+        using (timer)
+        {
+            timer.Reset();
+            Assert.True(savedAgain.Wait(TimeSpan.FromSeconds(2)));
+        }
+    }
+
+    [Fact]
+    public void AMemberStoredAsADerivedTypeLoadsBackAsThatType()
+    {
+        var filename = Path.GetTempFileName();
+        var persisterFactory = new StorePersisterFactory(loggerFactory, Path.GetDirectoryName(filename));
+        // The receiver keeps its automatic connection behind an abstract member in the same way.
+        foreach (var persister in new[] { persisterFactory.Create(Path.GetFileName(filename)), persisterFactory.CreateEncrypted(Path.GetFileName(filename), new byte[32], new byte[16]) })
+        {
+            Assert.True(persister!.Save(new SampleConnection { Settings = new SampleAutomaticSettings { SourceId = "tx1" } }));
+            Assert.True(persister.Load(out SampleConnection? loaded));
+            Assert.Equal("tx1", Assert.IsType<SampleAutomaticSettings>(loaded.Settings).SourceId);
+        }
+        File.Delete(filename);
+    }
+
+    public record SampleConnection
+    {
+        public SampleConnectionSettings? Settings { get; init; }
+    }
+
+    public abstract record SampleConnectionSettings;
+
+    public record SampleAutomaticSettings : SampleConnectionSettings
+    {
+        public string SourceId { get; init; } = string.Empty;
+    }
+
     public record SampleSettings
     {
         public bool IsEnabled { get; init; } = false;
