@@ -66,6 +66,7 @@ public class LocalPrivateJobsTests(App app)
         var file = await admin.GetAsync("private/webapp/folders/f1/image");
         Assert.Equal("image/png", file.Content.Headers.ContentType?.MediaType);
         Assert.Equal(image, await file.Content.ReadAsByteArrayAsync());
+        Assert.Equal("sandbox", file.Headers.GetValues("Content-Security-Policy").Single());
         Assert.Single((await admin.GetFromJsonAsync<JsonElement[]>("private/webapp/folders/all"))!);
 
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync("private/webapp/sources/s1", new { uuid = "s1", folderIds = new[] { "f1" } })).StatusCode);
@@ -113,7 +114,17 @@ public class LocalPrivateJobsTests(App app)
         while (message.GetProperty("key").GetString() != "settings.sources");
 
         Assert.Equal("hub", message.GetProperty("value").GetProperty("sourceId").GetString());
-        await admin.DeleteAsync("app/v1/device/settings/sources/hub");
+
+        // A deleted source is pushed too, with the settings it had.
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync("app/v1/device/settings/sources/hub")).StatusCode);
+        using var deadline = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+        do
+        {
+            message = await events.Reader.ReadAsync(deadline.Token);
+        }
+        while (message.GetProperty("key").GetString() != "settings.sources");
+
+        Assert.Equal(("Remove", "hub"), (message.GetProperty("operation").GetString(), message.GetProperty("value").GetProperty("sourceId").GetString()));
     }
 
     private static HttpRequestMessage Delete(string path, object body) =>

@@ -188,9 +188,9 @@ public class SourceSettingsAdapter : ISourceSettingsAdapter, IPublicDataEventSou
         // If the data was deleted, make a personal copy of it before updating
         // public data, as the personal copy would otherwise get overwritten with the next event.
         SourceSettings? deletedSettingsCopy = null;
-        if (newValue is AppService.SourcesSettings.SourceSettings settings && op == DataOperation.Remove)
+        if (newValue is ITuple { Length: 2 } removed && removed[0] is string removedId && op == DataOperation.Remove)
         {
-            TryGetSourceSettings(settings.Uuid, out deletedSettingsCopy);
+            TryGetSourceSettings(removedId, out deletedSettingsCopy);
         }
 
         // The cache is updated before the event is built, so subscribers receive the value now

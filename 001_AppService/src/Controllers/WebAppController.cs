@@ -394,6 +394,9 @@ namespace AppService.Controllers
 
             if (settings?.Image != null && settings.MimeType != null)
             {
+                // The type is the one given at upload; the sandbox keeps a script in the image
+                // (an SVG) from running when the image is opened on its own.
+                this.Response.Headers.ContentSecurityPolicy = "sandbox";
                 var file = new FileContentResult(settings.Image, settings.MimeType)
                 {
                     FileDownloadName = settings.Label,
