@@ -584,10 +584,12 @@ internal sealed class OSDManager :
             retVal = this.ProcessHideOSD(forceApply);
 
             // After a successful hide, the stored overlay message is republished: a null argument
-            // re-signals the current message even when it is unchanged.
+            // re-signals the current message even when it is unchanged. The message box settings
+            // recorded while the OSD was visible are then applied.
             if (retVal.IsSuccess())
             {
                 retVal = this.ProcessChangeOverlayMessage();
+                _ = this.ProcessChangeOverlayMessageBoxSettings();
             }
         }
 
@@ -1155,14 +1157,13 @@ internal sealed class OSDManager :
                     break;
             }
 
-            // The cached statuses may still be their default values when no event has arrived yet
-            // for that stream type.
+            // A stream type that had no event yet has no cached status and is left out.
             List<StreamStatusBase> streamStatuses = new List<StreamStatusBase>
             {
                 this.videoStreamStatus,
                 this.audioStreamStatus,
                 this.usbStreamStatus,
-            };
+            }.Where(i => i != null).ToList();
 
             // Any stream that is negotiating or streaming allows hiding. The OSD returns only once
             // every stream is idle or has no peripheral. Mixed states change nothing.
