@@ -785,7 +785,11 @@ namespace ConvertIP
                 // calls on this instance are not blocked for the whole wait.
                 lock (SyncLock)
                 {
-                    cipApi.Cip_GetStatus(ref latestStatus);
+                    if (cipApi.Cip_GetStatus(ref latestStatus) == Cip_RetCode.CipRet_Fail)
+                    {
+                        this.logger.LogError("Failed to get the status while waiting for the stream {StreamType} {StreamIndex}.", streamType, index);
+                        return ReturnCode.Fail;
+                    }
                 }
 
                 var streamState = latestStatus.m_aoStreams[streamIndexes.NmosIndex].m_eState;
