@@ -299,7 +299,8 @@ namespace AppService.Streaming
 
         /// <summary>
         /// A route passes only with a parsable, non-Any, non-None IPv4 address and a non-zero port,
-        /// for both the primary and the redundancy target. A null or unknown scheme returns false.
+        /// for the primary target and for a redundancy target when one is given (it is required only
+        /// while redundancy is enabled). A null or unknown scheme returns false.
         /// </summary>
         private static bool ValidateStreamingSettings(StreamRoutingSettings streamRoutingSettings)
         {
@@ -311,7 +312,8 @@ namespace AppService.Streaming
                            IPAddress.TryParse(streamRoutingSettings.Address, out var multicastAddress) &&
                            ValidateAddress(multicastAddress, true) &&
                            streamRoutingSettings.Port != 0 &&
-                           (IPAddress.TryParse(streamRoutingSettings.RedundancyAddress, out var
+                           (string.IsNullOrEmpty(streamRoutingSettings.RedundancyAddress) ||
+                            IPAddress.TryParse(streamRoutingSettings.RedundancyAddress, out var
                                                    redundancyMulticastAddress) &&
                             ValidateAddress(redundancyMulticastAddress, true) &&
                             streamRoutingSettings.RedundancyPort != 0);
@@ -322,7 +324,8 @@ namespace AppService.Streaming
                            IPAddress.TryParse(streamRoutingSettings.Address, out var unicastAddress) &&
                            ValidateAddress(unicastAddress, false) &&
                            streamRoutingSettings.Port != 0 &&
-                           (IPAddress.TryParse(streamRoutingSettings.RedundancyAddress, out var redundancyUnicastAddress) &&
+                           (string.IsNullOrEmpty(streamRoutingSettings.RedundancyAddress) ||
+                            IPAddress.TryParse(streamRoutingSettings.RedundancyAddress, out var redundancyUnicastAddress) &&
                             ValidateAddress(redundancyUnicastAddress, false) &&
                             streamRoutingSettings.RedundancyPort != 0);
 

@@ -15,6 +15,7 @@ using NSubstitute;
 
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 using Xunit;
 
@@ -51,6 +52,16 @@ namespace AppService.Streaming.Tests {
 
             _ = manager.TryGetStreamRoutingSettings(StreamType.Audio, 0, out StreamRoutingSettings? actualSettings);
             Assert.Equal(expectedRoutingSettings, actualSettings);
+        }
+
+        [Fact]
+        public async Task SetStreamRoutingSettings_WithoutRedundancyWhileRedundancyIsDisabled() {
+            StreamingSettingsManager manager = CreateManager(convertIPCanBeReached: true, OperationalMode.Transmitter);
+            await manager.InitializeManagerAsync();
+
+            // Redundancy starts disabled, so a multicast route without a redundancy target is taken.
+            OperationOutcome result = await manager.SetStreamRoutingSettingsAsync(StreamType.Audio, 0, new StreamRoutingSettings(RoutingScheme.Multicast, "239.1.23.60", 5060));
+            Assert.Equal(OperationOutcome.Success, result);
         }
 
         [Fact]
@@ -178,7 +189,7 @@ namespace AppService.Streaming.Tests {
             _ = mockConvertIP.GetStreamRoutingSettings(ConvertIP.Types.StreamType.Video, 0).Returns( ("239.1.23.48", 5050, "239.1.23.49", 5051) );
 
             _ = mockConvertIP.SetIgmpControl(Arg.Any<ConvertIP.Types.IgmpControl>()).Returns(convertIPCanBeReached);
-            _ = mockConvertIP.SetStreamRoutingSettings(Arg.Any<ConvertIP.Types.StreamType>(), Arg.Any<int>(), Arg.Any<string>(), Arg.Any<int>(), Arg.Any<string>(), Arg.Any<int>()).Returns(convertIPCanBeReached);
+            _ = mockConvertIP.SetStreamRoutingSettings(Arg.Any<ConvertIP.Types.StreamType>(), Arg.Any<int>(), Arg.Any<string>(), Arg.Any<int>(), Arg.Any<string>(), Arg.Any<int?>()).Returns(convertIPCanBeReached);
             _ = mockConvertIP.SetVideoStreamQuality(Arg.Any<int>(), Arg.Any<bool>(), Arg.Any<int>(), Arg.Any<int>(), Arg.Any<bool>()).Returns(convertIPCanBeReached);
 
             // Registered after line 150, so it overrides it: IGMP control always reports success
