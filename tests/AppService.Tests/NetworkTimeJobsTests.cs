@@ -122,7 +122,7 @@ public class NetworkTimeJobsTests(App app)
             }
         });
 
-        object Settings(bool isEnabled) => new { isEnabled, nodeSettings = new { portNumber = 5051 }, registrySettings = new { discoveryMethod = "Manual", manualAddress = "127.0.0.1", manualRegistrationPort = port, manualQueryPort = port, nmosApiVersion = "V1.3" } };
+        object Settings(bool isEnabled, string address = "127.0.0.1") => new { isEnabled, nodeSettings = new { portNumber = 5051 }, registrySettings = new { discoveryMethod = "Manual", manualAddress = address, manualRegistrationPort = port, manualQueryPort = port, nmosApiVersion = "V1.3" } };
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync("app/v1/device/settings/nmos", Settings(true))).StatusCode);
         try
         {
@@ -136,6 +136,10 @@ public class NetworkTimeJobsTests(App app)
         }
 
         Assert.False((await admin.GetFromJsonAsync<JsonElement>("app/v1/device/status/nmos")).GetProperty("isEnabled").GetBoolean());
+
+        // A registry given by a compressed IPv6 address is taken too.
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync("app/v1/device/settings/nmos", Settings(true, "::1"))).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync("app/v1/device/settings/nmos", Settings(false))).StatusCode);
     }
 
     private static string StubsLog() => File.ReadAllText(Path.Combine(App.StubsState, "stubs-bin.log"));

@@ -56,10 +56,10 @@ namespace AppService.Controllers
         private static partial Regex Ipv4Regex();
         
         /// <summary>
-        /// Accepts only eight full groups, or one to six groups, "::" and a final group; forms such
-        /// as "::1" or "fe80::" do not match.
+        /// Accepts eight full groups, or up to seven groups around one "::" that ends in a group;
+        /// "::1" and "2001:db8::1:2" match, "fe80::" does not.
         /// </summary>
-        [GeneratedRegex(@"^((([0-9A-Fa-f]{1,4}:){1,6}:)|(([0-9A-Fa-f]{1,4}:){7}))([0-9A-Fa-f]{1,4})$")]
+        [GeneratedRegex(@"^(([0-9A-Fa-f]{1,4}:){7}[0-9A-Fa-f]{1,4}|([0-9A-Fa-f]{1,4}:){1,6}:[0-9A-Fa-f]{1,4}|([0-9A-Fa-f]{1,4}:){1,5}(:[0-9A-Fa-f]{1,4}){1,2}|([0-9A-Fa-f]{1,4}:){1,4}(:[0-9A-Fa-f]{1,4}){1,3}|([0-9A-Fa-f]{1,4}:){1,3}(:[0-9A-Fa-f]{1,4}){1,4}|([0-9A-Fa-f]{1,4}:){1,2}(:[0-9A-Fa-f]{1,4}){1,5}|[0-9A-Fa-f]{1,4}:(:[0-9A-Fa-f]{1,4}){1,6}|:(:[0-9A-Fa-f]{1,4}){1,7})$")]
         private static partial Regex Ipv6Regex();
 
         /// <summary>
