@@ -18,9 +18,8 @@ internal class VidParamTimingFunc
         var width = vidParam.GetHorizontalActive();
         var height = vidParam.GetVerticalActive();
         var vRateInHz = vidParam.GetVerticalRateInHz();
-        // tmpVidParam stays null, so each source only reports whether an entry exists, and with
-        // null the comparison with vidParam is always false.
-        VidParamTiming? tmpVidParam = null;
+        // Each source fills tmpVidParam with its candidate, which is then compared with vidParam.
+        VidParamTiming tmpVidParam = new VidParamTimingGeneric();
 
         uint dmtMode = 0;
         bool foundDmt;
@@ -30,7 +29,7 @@ internal class VidParamTimingFunc
             foundDmt = GetDmtTiming(dmtMode, tmpVidParam, width, height, vRateInHz);
             if (foundDmt && vidParam == tmpVidParam)
             {
-                result = tmpVidParam!.GetVideoFamilyType();
+                result = tmpVidParam.GetVideoFamilyType();
                 found = true;
             }
 
@@ -39,19 +38,19 @@ internal class VidParamTimingFunc
 
         if (!found && ComputeCvt(width, height, vRateInHz, false, tmpVidParam) && vidParam == tmpVidParam)
         {
-            result = tmpVidParam!.GetVideoFamilyType();
+            result = tmpVidParam.GetVideoFamilyType();
             found = true;
         }
 
         if (!found && ComputeCvt(width, height, vRateInHz, true, tmpVidParam) && vidParam == tmpVidParam)
         {
-            result = tmpVidParam!.GetVideoFamilyType();
+            result = tmpVidParam.GetVideoFamilyType();
             found = true;
         }
 
         if (!found && ComputeGft(width, height, vRateInHz, tmpVidParam) && vidParam == tmpVidParam)
         {
-            result = tmpVidParam!.GetVideoFamilyType();
+            result = tmpVidParam.GetVideoFamilyType();
             found = true;
         }
 
@@ -65,7 +64,7 @@ internal class VidParamTimingFunc
                 foundCeavMode = GetCeaTiming(cevMode, tmpVidParam, width, height, vRateInHz);
                 if (foundCeavMode && vidParam == tmpVidParam)
                 {
-                    result = tmpVidParam!.GetVideoFamilyType();
+                    result = tmpVidParam.GetVideoFamilyType();
                     found = true;
                 }
 
@@ -83,7 +82,7 @@ internal class VidParamTimingFunc
                 foundSmpteMode = GetSmpteTiming(smpteMode, tmpVidParam, width, height, vRateInHz);
                 if (foundSmpteMode && vidParam == tmpVidParam)
                 {
-                    result = tmpVidParam!.GetVideoFamilyType();
+                    result = tmpVidParam.GetVideoFamilyType();
                     found = true;
                 }
 
