@@ -7,10 +7,10 @@ public static class NmosHttpProtocolExtensions
     /// </summary>
     /// <param name="protocol">Protocol enum.</param>
     /// <returns>Protocol string.</returns>
-    public static string ToString(this NmosHttpProtocol protocol)
+    public static string ToProtocolString(this NmosHttpProtocol protocol)
     {
-        // For protocol.ToString(), Enum.ToString takes precedence over this extension, so this
-        // mapping is reached only by a static call. Unlisted values give an empty string.
+        // Named apart from ToString, which Enum.ToString would otherwise take over for
+        // protocol.ToString(). Unlisted values give an empty string.
         return protocol switch
         {
             NmosHttpProtocol.Http => "http",
